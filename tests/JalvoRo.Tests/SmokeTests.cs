@@ -1,0 +1,12 @@
+using Xunit;
+
+namespace JalvoRo.Tests;
+
+public class SmokeTests
+{
+    [Fact]
+    public void ProgramAssemblyLoads()
+    {
+        Assert.Equal("JalvoRo", typeof(JalvoRo.ResponsiveForm).Assembly.GetName().Name);
+    }
+}
