@@ -7,7 +7,7 @@ internal static class MainEntry
 {
     public static int Run(string[] args)
     {
-        Log.Info($"SolteBex build={BuildInfo.GitHashShort}{(BuildInfo.IsDirty ? "+dirty" : "")} date={BuildInfo.BuildDate}");
+        Log.Info($"SolteBex build={ThisAssembly.Git.Commit}{(ThisAssembly.Git.IsDirty ? "+dirty" : "")} date={ThisAssembly.Git.CommitDate}");
 
         if (args.Length == 1 && args[0] == "--self-test")
         {
@@ -182,17 +182,17 @@ internal static class MainEntry
         string endcardForGraph = ResolveEndcardForGraph(o, endcardKind, canvasW, canvasH, out string? endcardTmpPng);
         try
         {
-            using var source = new ShmFrameSource(reader, fps, o.Duration, cts.Token, expectedWidth: canvasW, expectedHeight: canvasH);
+            using var source = new ShmFrameSource(reader, fps, o.Duration, cts.Token, dstWidth: canvasW, dstHeight: canvasH);
             using var graph = new FilterGraph(
                 canvasW, canvasH, fps,
-                srcFormat: AVPixelFormat.AV_PIX_FMT_YUV420P,
+                mainPixFmt: AVPixelFormat.AV_PIX_FMT_YUV420P,
                 endcardPath: endcardForGraph,
                 endcardDurationSec: o.EndcardDuration,
                 watermarkPath: o.WatermarkPath,
                 watermarkX: o.WatermarkX, watermarkY: o.WatermarkY,
                 watermarkWidth: o.WatermarkWidth, watermarkHeight: o.WatermarkHeight,
-                imagePath: null,
-                imageSourceDurationSec: 0,
+                imageMainPath: null,
+                imageDurationSec: 0,
                 null, true);
             using var sink = new EncoderSink(o.OutputPath, canvasW, canvasH, fps, o.Bitrate, useHardware: o.UseHardware);
 
@@ -255,14 +255,14 @@ internal static class MainEntry
         {
             using var graph = new FilterGraph(
                 canvasW, canvasH, fps,
-                srcFormat: source.PixelFormat,
+                mainPixFmt: source.PixelFormat,
                 endcardPath: endcardForGraph,
                 endcardDurationSec: o.EndcardDuration,
                 watermarkPath: o.WatermarkPath,
                 watermarkX: o.WatermarkX, watermarkY: o.WatermarkY,
                 watermarkWidth: o.WatermarkWidth, watermarkHeight: o.WatermarkHeight,
-                imagePath: null,
-                imageSourceDurationSec: 0,
+                imageMainPath: null,
+                imageDurationSec: 0,
                 null, false);
             using var sink = new EncoderSink(o.OutputPath, canvasW, canvasH, fps, o.Bitrate, useHardware: o.UseHardware);
 
@@ -329,7 +329,7 @@ internal static class MainEntry
 
         var (canvasW, canvasH) = ResolveCanvas(o.Width, o.Height, physW, physH);
 
-        using var source = new HwndFrameSource(hwnd, fps, o.Duration, cts.Token, canvasWidth: canvasW, canvasHeight: canvasH);
+        using var source = new HwndFrameSource(hwnd, fps, o.Duration, cts.Token, dstWidth: canvasW, dstHeight: canvasH);
         Log.Info($"RunHwndMode: hwnd=0x{o.HwndValue:X} src(physical)={physW}x{physH} canvas={canvasW}x{canvasH} fps={fps}");
 
         string endcardForGraph = ResolveEndcardForGraph(o, endcardKind, canvasW, canvasH, out string? endcardTmpPng);
@@ -337,14 +337,14 @@ internal static class MainEntry
         {
             using var fgGraph = new FilterGraph(
                 canvasW, canvasH, fps,
-                srcFormat: AVPixelFormat.AV_PIX_FMT_YUV420P,
+                mainPixFmt: AVPixelFormat.AV_PIX_FMT_YUV420P,
                 endcardPath: endcardForGraph,
                 endcardDurationSec: o.EndcardDuration,
                 watermarkPath: o.WatermarkPath,
                 watermarkX: o.WatermarkX, watermarkY: o.WatermarkY,
                 watermarkWidth: o.WatermarkWidth, watermarkHeight: o.WatermarkHeight,
-                imagePath: null,
-                imageSourceDurationSec: 0,
+                imageMainPath: null,
+                imageDurationSec: 0,
                 null, true);
             using var sink = new EncoderSink(o.OutputPath, canvasW, canvasH, fps, o.Bitrate, useHardware: o.UseHardware);
 
@@ -448,14 +448,14 @@ internal static class MainEntry
         {
             using var graph = new FilterGraph(
                 canvasW, canvasH, fps,
-                srcFormat: AVPixelFormat.AV_PIX_FMT_RGBA,
+                mainPixFmt: AVPixelFormat.AV_PIX_FMT_RGBA,
                 endcardPath: endcardForGraph,
                 endcardDurationSec: o.EndcardDuration,
                 watermarkPath: o.WatermarkPath,
                 watermarkX: o.WatermarkX, watermarkY: o.WatermarkY,
                 watermarkWidth: o.WatermarkWidth, watermarkHeight: o.WatermarkHeight,
-                imagePath: o.ImagePath,
-                imageSourceDurationSec: o.Duration,
+                imageMainPath: o.ImagePath,
+                imageDurationSec: o.Duration,
                 null, false);
             using var sink = new EncoderSink(o.OutputPath, canvasW, canvasH, fps, o.Bitrate, useHardware: o.UseHardware);
 
@@ -867,7 +867,7 @@ internal static class MainEntry
         SwsContext* sws = ffmpeg.sws_getContext(
             src->width, src->height, (AVPixelFormat)src->format,
             dstW, dstH, (AVPixelFormat)src->format,
-            (int)SwsFlags.SWS_LANCZOS, null, null, null);
+            ffmpeg.SWS_LANCZOS, null, null, null);
         if (sws == null)
         {
             ffmpeg.av_frame_free(&dst);

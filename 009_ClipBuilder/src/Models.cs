@@ -1,13 +1,5 @@
 namespace ClipBuilder;
 
-internal enum InputMode
-{
-    Video,
-    Image,
-    Screen,
-    Shm
-}
-
 /// <summary>
 /// Positional record, so settings are immutable and compare by value; OutputPath is the only path
 /// that cannot be null.
