@@ -55,6 +55,9 @@ internal static class FFmpegBootstrap
         // half-bound state behind.
         string dir = ResolveDllDir();
         FFmpegApi.RootPath = dir;
+        // A library that fails to load is reported by name (DllNotFoundException "Unable to load
+        // DLL 'avutil.59 under <dir>'") instead of a bare NotSupportedException on the first call.
+        DynamicallyLoadedBindings.ThrowErrorIfFunctionNotFound = true;
         // RootPath must be assigned before this call, because the bindings resolve each library
         // from that directory when they load.
         DynamicallyLoadedBindings.Initialize();

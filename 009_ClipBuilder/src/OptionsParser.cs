@@ -184,8 +184,10 @@ internal static class OptionsParser
             throw new CliArgumentException("missing required option --duration (required in --shm mode)");
         if (mode == InputMode.Image && duration < 0)
             throw new CliArgumentException("missing required option --duration (required in --image mode)");
-        // The input mode turns a missing duration into 0. The window mode keeps -1 when --duration
-        // is absent.
+        // The window mode has no end of stream, so without a positive duration it would capture nothing.
+        if (mode == InputMode.Hwnd && duration <= 0)
+            throw new CliArgumentException("missing required option --duration > 0 (required in --hwnd mode)");
+        // The input mode turns a missing duration into 0.
         if (mode == InputMode.Input && duration < 0)
             duration = 0;
 
@@ -293,7 +295,8 @@ internal static class OptionsParser
 Usage:
   SolteBex.exe (--shm <name> --duration <sec>
                   | --input <path>
-                  | --image <path> --duration <sec>) \
+                  | --image <path> --duration <sec>
+                  | --hwnd <handle> --duration <sec>) \
                   --endcard <path> [--watermark <path>] --out <path> \
                   [--fps N] [--width N] [--height N] [--bitrate kbps] \
                   [--endcard-duration sec] [--dry-run]
@@ -302,13 +305,14 @@ Input mode (mutually exclusive, exactly one):
   --shm <name>            Windows 命名共享内存基础名（不含 Global\ 前缀）
   --input <path>          已有 MP4 文件路径
   --image <path>          单张图片路径（PNG/JPG/JPEG/BMP），按 --duration 秒重复
+  --hwnd <handle>         窗口句柄（十进制或 0x 十六进制），按 --duration 秒截取
 
 Required:
   --endcard <path>        片尾描述（.json 走渲染器；.png/.jpg/.jpeg/.bmp 直接喂 movie filter）
   --out <path>            输出 mp4 路径
 
-SHM / Image 模式必填:
-  --duration <sec>        SHM=最大录制时长（0=仅靠 EOS）；Image=重复时长
+SHM / Image / Hwnd 模式必填:
+  --duration <sec>        SHM=最大录制时长（0=仅靠 EOS）；Image=重复时长；Hwnd=截取时长（> 0）
 
 Optional:
   --watermark <path>      水印 PNG，缺省则不叠
