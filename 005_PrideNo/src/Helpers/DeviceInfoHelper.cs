@@ -14,6 +14,7 @@ using Newtonsoft.Json;
 using Serilog;
 
 namespace PrideNo.Helpers;
+using StringTable = Resources.StringTable;
 
 public static class DeviceInfoHelper
 {

@@ -8,6 +8,7 @@ using PrideNo.Services;
 using Microsoft.UI.Xaml;
 
 namespace PrideNo.Helpers;
+using StringTable = Resources.StringTable;
 
 /// <summary>
 /// H5 内容编辑器入口显隐 gate。决策顺序：

@@ -27,6 +27,7 @@ using PrideNo.Rpc;
 using Resources;
 
 namespace PrideNo.Services;
+using StringTable = Resources.StringTable;
 
 public class ReviewService
 {

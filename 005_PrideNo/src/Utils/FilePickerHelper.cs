@@ -7,6 +7,7 @@ using Resources;
 using WinRT.Interop;
 
 namespace PrideNo.Utils;
+using StringTable = Resources.StringTable;
 
 public static class FilePickerHelper
 {

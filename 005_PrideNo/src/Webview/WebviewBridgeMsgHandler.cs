@@ -22,6 +22,7 @@ using Serilog;
 using UserBehaviorProvider = PrideNo.Services.UserBehaviorProvider;
 
 namespace PrideNo.Webview;
+using StringTable = Resources.StringTable;
 
 /// <summary>
 /// 基于webview2的js通信连接处理

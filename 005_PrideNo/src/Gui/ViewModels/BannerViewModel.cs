@@ -12,6 +12,7 @@ using Resources;
 using Serilog;
 
 namespace PrideNo.Gui.ViewModels;
+using StringTable = Resources.StringTable;
 
 [ObservableObject]
 public partial class BannerViewModel

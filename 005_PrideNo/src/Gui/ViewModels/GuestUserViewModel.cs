@@ -6,6 +6,7 @@ using PrideNo.Net;
 using Resources;
 
 namespace PrideNo.Gui.ViewModels;
+using StringTable = Resources.StringTable;
 
 [ObservableObject]
 public partial class GuestUserViewModel

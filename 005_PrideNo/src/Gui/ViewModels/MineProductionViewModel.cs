@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Resources;
 namespace PrideNo.Gui.ViewModels;
+using StringTable = Resources.StringTable;
 
 /// <summary>
 /// Each list holds five fixed choices, built anew for every instance.

@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 
 namespace PrideNo.Gui.ViewModels
 {
+    using Localization = Resources;
     [ObservableObject]
     public partial class RankViewModel
     {

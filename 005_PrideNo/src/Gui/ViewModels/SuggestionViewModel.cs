@@ -17,6 +17,7 @@ using Resources;
 using Serilog;
 
 namespace PrideNo.Gui.ViewModels;
+using StringTable = Resources.StringTable;
 
 public partial class SuggestionViewModel : ObservableObject
 {

@@ -5,6 +5,7 @@ using Common.Extensions;
 using Resources;
 
 namespace PrideNo.Gui.ViewModels;
+using StringTable = Resources.StringTable;
 
 [ObservableObject]
 public partial class UploadFileViewModel
