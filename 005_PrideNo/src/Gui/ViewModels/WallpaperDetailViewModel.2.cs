@@ -24,7 +24,6 @@ using Serilog;
 
 namespace PrideNo.Gui.ViewModels
 {
-    [ObservableObject]
     public partial class WallpaperDetailViewModel
     {
         /// <summary>

@@ -22,7 +22,6 @@ using PrideNo.Rpc;
 
 namespace PrideNo.Gui.ViewModels
 {
-    [ObservableObject]
     public partial class WallpaperDetailViewModel
     {
         /// <summary>

@@ -12,7 +12,6 @@ namespace PrideNo.Gui.ViewModels;
 /// <summary>
 /// 壁纸详情页 ViewModel
 /// </summary>
-[ObservableObject]
 public partial class WallpaperDetailViewModel
 {
     /// <summary>
