@@ -16,7 +16,7 @@ namespace PrideNo.Gui.ViewModels
 
         private volatile int _backGroudImageError;
         private FileInfo? _failedLogFileInfo;
-        private System.Windows.Threading.DispatcherTimer? _progressTimer;
+        private Microsoft.UI.Xaml.DispatcherTimer? _progressTimer;
 
         // 进度条增加方法
         public void StopProgressTimer()
@@ -30,7 +30,7 @@ namespace PrideNo.Gui.ViewModels
             // extra handlers or speed up the bar.
             if (_progressTimer == null)
             {
-                _progressTimer = new System.Windows.Threading.DispatcherTimer();
+                _progressTimer = new Microsoft.UI.Xaml.DispatcherTimer();
                 _progressTimer.Interval = TimeSpan.FromMilliseconds(800);
                 _progressTimer.Tick += (s, e) =>
                 {

@@ -43,7 +43,7 @@ public partial class GuestProductionViewModel
     {
         this.UserId = userId;
         LoadingCollection =
-            new IncrementalLoadingCollection<GuestProductionSource, WallpaperItemViewModel>(pageSize: 24,
+            new IncrementalLoadingCollection<GuestProductionSource, WallpaperItemViewModel>(itemsPerPage: 24,
                 () => UserId,
                 async (index) =>
                 {

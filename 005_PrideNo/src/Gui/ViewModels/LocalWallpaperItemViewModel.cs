@@ -164,7 +164,7 @@ public partial class LocalWallpaperItemViewModel
                 WallpaperType sylaNoType;
                 _ = Enum.TryParse<WallpaperType>(WallpaperInfo.SYLANOType, out sylaNoType);
                 result = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(WallpaperInfo.SYLANOId, sylaNoType,
-                    FilePath, false, sylaNoType.IsSceneWallpaperType(), needCheck:false);
+                    FilePath, false, sylaNoType.IsSceneWallpaperType(), null, showProperty: false);
                 if (result != null)
                 {
                     // A result without apply information keeps the previously known applied

@@ -150,24 +150,24 @@ public partial class SearchResultViewModel
         // already fetched.
         Keyword = keyword;
         SearchingUsersCollection = new IncrementalLoadingCollection<SearchUsersSource, SearchUserResultViewModel>(
-            pageSize: 24, // 需是2的倍数
-            parameterDelegate: () => this.Keyword,
-            pageLoadFinishCallback: this.UsersPageLoadFinishCallback,
-            loadFinishCallback: this.UsersPageLoadingCallback,
-            errorCallback: (page, msg) => ToastsHelper.ShowMainError(msg)
+            itemsPerPage: 24, // 需是2的倍数
+            parameterGetter: () => this.Keyword,
+            onEndLoading: this.UsersPageLoadFinishCallback,
+            onStartLoading: this.UsersPageLoadingCallback,
+            onError: (page, msg) => ToastsHelper.ShowMainError(msg)
         );
 
         LoadingCollection = new IncrementalLoadingCollection<SearchSource, WallpaperItemViewModel>(
-            pageSize: 24, // 需是2的倍数
-            parameterDelegate: () => this.Keyword,
-            pageLoadFinishCallback: this.PageLoadFinishCallback,
-            loadFinishCallback: this.PageLoadingCallback,
-            errorCallback: (page, msg) => ToastsHelper.ShowMainError(msg)
+            itemsPerPage: 24, // 需是2的倍数
+            parameterGetter: () => this.Keyword,
+            onEndLoading: this.PageLoadFinishCallback,
+            onStartLoading: this.PageLoadingCallback,
+            onError: (page, msg) => ToastsHelper.ShowMainError(msg)
         );
 
         SearchSuggestionCollection = new IncrementalLoadingCollection<SearchSuggestionSource, WallpaperItemViewModel>(
-            pageSize: 24, // 需是2的倍数
-            pageLoadFinishCallback: async (page, isHead) =>
+            itemsPerPage: 24, // 需是2的倍数
+            onEndLoading: async (page, isHead) =>
             {
                 // A true isHead takes the success path, and a false one the error path. "Load
                 // finished" is shown only when no pages remain and the empty page is not showing.
@@ -181,12 +181,12 @@ public partial class SearchResultViewModel
                     LoadingSuggestionWallpapersViewModel.SetErrorState(SearchSuggestionCollection.IsNullOrEmpty(), false);
                 }
             },
-            loadFinishCallback: async page =>
+            onStartLoading: async page =>
             {
                 // Page 0 is reported as a first load, and every later page as a load-more.
                 LoadingSuggestionWallpapersViewModel.SetLoadState(page == 0);
             },
-            errorCallback: (page, msg) => ToastsHelper.ShowMainError(msg)
+            onError: (page, msg) => ToastsHelper.ShowMainError(msg)
         );
 
         // The result is discarded, so construction does not wait for the first pages. Suggestions

@@ -372,7 +372,7 @@ public partial class UserViewModel
         // TokenInfoChangedEvent instead.
         if (!IsVisitor) return;
         Log.Debug(VISITOR_LOGIN);
-        App.GetService<EventBusService>().PostEvent(new VisitorInfoChangedEvent(_visitor), staticEvent: true);
+        App.GetService<EventBusService>().PostEvent(new VisitorInfoChangedEvent(_visitor), allProcess: true);
     }
     
     public void OnLogin()
@@ -380,14 +380,14 @@ public partial class UserViewModel
         if (!IsLogin) return;
         // The push connection is opened only on login. Logout cancels it.
         App.GetService<PushService>().ConnectCommand.TryExecuteAsync();
-        App.GetService<EventBusService>().PostEvent(new TokenInfoChangedEvent(_tokenInfo), staticEvent: true);
+        App.GetService<EventBusService>().PostEvent(new TokenInfoChangedEvent(_tokenInfo), allProcess: true);
     }
 
     public void OnUserInfoChange()
     {
         // Profile changes are not posted for visitors or signed-out users.
         if (!IsLogin) return;
-        App.GetService<EventBusService>().PostEvent(new UserInfoChangedEvent(_userInfo), staticEvent: true);
+        App.GetService<EventBusService>().PostEvent(new UserInfoChangedEvent(_userInfo), allProcess: true);
     }
 
     /// <summary>
@@ -411,8 +411,8 @@ public partial class UserViewModel
         // These events are posted directly rather than through OnUserInfoChange and OnLogin,
         // because IsLogin is false by now and those methods would return early. Both events carry
         // null.
-        App.GetService<EventBusService>().PostEvent(new UserInfoChangedEvent(_userInfo), staticEvent: true);
-        App.GetService<EventBusService>().PostEvent(new TokenInfoChangedEvent(_tokenInfo), staticEvent: true);
+        App.GetService<EventBusService>().PostEvent(new UserInfoChangedEvent(_userInfo), allProcess: true);
+        App.GetService<EventBusService>().PostEvent(new TokenInfoChangedEvent(_tokenInfo), allProcess: true);
         App.GetService<EventBusService>().PostEvent(new LogoutEvent());
     }
 }

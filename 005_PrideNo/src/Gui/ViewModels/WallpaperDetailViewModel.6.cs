@@ -59,8 +59,8 @@ namespace PrideNo.Gui.ViewModels
             var wallpaperType = wallpaperInfo.Format;
 
             //step1. 获取加密密钥
-            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(wallpaperId, needPlayerVersion: false,
-                playerVersion: PackageUtils.GetEnginePlayerVersion(), isLiveWallpaper: false);
+            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(wallpaperId, preview: false,
+                playerVersion: PackageUtils.GetEnginePlayerVersion(), onlyCheckVersion: false);
             // A successful response with an empty key is treated as a failure. Its error code
             // usually matches none of the branches below, so it ends in the generic download
             // error.
@@ -104,8 +104,8 @@ namespace PrideNo.Gui.ViewModels
                 {
                     App.GetService<SensorsReporter>().Track(SensorsConsts.EVENT_WALLPAPER_START_SET, reportData);
                     // The key and the wallpaper record go into the report data for the apply call.
-                    var applyResult = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(this.wallpaperId, wallpaperType, setPath, isLiveWallpaper: false, isHasSpecialEffects: wallpaperInfo.HasSpecialEffects,
-                                    reportData: new Dictionary<string, object> { { SensorsConsts.PARAM_WALLPAPER_KEY, wallpaperInfo.GetWallpaperRecord() }, { SensorsConsts.PARAM_ENCRYPT_KEY, EncryptKey } }, fromUU: wallpaperInfo.FromUU, gameId: wallpaperInfo.GameId, gameName: wallpaperInfo.GameName);
+                    var applyResult = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(this.wallpaperId, wallpaperType, setPath, preview: false, propertyConfiguable: wallpaperInfo.HasSpecialEffects,
+                                    extArgs: new Dictionary<string, object> { { SensorsConsts.PARAM_WALLPAPER_KEY, wallpaperInfo.GetWallpaperRecord() }, { SensorsConsts.PARAM_ENCRYPT_KEY, EncryptKey } }, fromUU: wallpaperInfo.FromUU, gameId: wallpaperInfo.GameId, gameName: wallpaperInfo.GameName);
                     // A non-null result carries the outcome of the apply attempt, including a
                     // corrupt file or a failed player switch.
                     if (applyResult is not null)//要么壁纸文件损坏，要么播放器切换失败
@@ -160,8 +160,8 @@ namespace PrideNo.Gui.ViewModels
             var wallpaperType = wallpaperInfo.Format;
 
             //step1. 获取加密密钥
-            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(wallpaperId, needPlayerVersion: false,
-                playerVersion: PackageUtils.GetEnginePlayerVersion(), isLiveWallpaper: false);
+            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(wallpaperId, preview: false,
+                playerVersion: PackageUtils.GetEnginePlayerVersion(), onlyCheckVersion: false);
             if (!encryptkeyRes.IsSuccess || encryptkeyRes.Data.EncryptKey.IsNullOrEmpty())
             {
                 if (encryptkeyRes.ErrCode == ApiErrors.CODE_PLAYER_VERSION_INCOMPATIBLE)
@@ -236,8 +236,8 @@ namespace PrideNo.Gui.ViewModels
             var wallpaperType = wallpaperInfo.Format;
 
             //step1. 获取加密密钥
-            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(wallpaperId, needPlayerVersion: true,
-                playerVersion: PackageUtils.GetEnginePlayerVersion(), isLiveWallpaper: false);
+            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(wallpaperId, preview: true,
+                playerVersion: PackageUtils.GetEnginePlayerVersion(), onlyCheckVersion: false);
             // A player version incompatibility here triggers the upgrade flow and returns without
             // applying.
             if (!encryptkeyRes.IsSuccess || encryptkeyRes.Data.EncryptKey.IsNullOrEmpty())
@@ -273,8 +273,8 @@ namespace PrideNo.Gui.ViewModels
                 {
                     App.GetService<SensorsReporter>().Track(SensorsConsts.EVENT_LIVE_WALLPAPER_START_SET, reportData);
                     Serilog.Log.Debug("[动态壁纸] 开始应用 wallpaperId={WallpaperId}", this.wallpaperId);
-                    var applyResult = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(this.wallpaperId, wallpaperType, setPath, isLiveWallpaper: true, isHasSpecialEffects: wallpaperInfo.HasSpecialEffects,
-                                    reportData: new Dictionary<string, object> { { SensorsConsts.PARAM_WALLPAPER_KEY, wallpaperInfo.GetWallpaperRecord() }, { SensorsConsts.PARAM_ENCRYPT_KEY, EncryptKey } }, fromUU: wallpaperInfo.FromUU, gameId: wallpaperInfo.GameId, gameName: wallpaperInfo.GameName);
+                    var applyResult = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(this.wallpaperId, wallpaperType, setPath, preview: true, propertyConfiguable: wallpaperInfo.HasSpecialEffects,
+                                    extArgs: new Dictionary<string, object> { { SensorsConsts.PARAM_WALLPAPER_KEY, wallpaperInfo.GetWallpaperRecord() }, { SensorsConsts.PARAM_ENCRYPT_KEY, EncryptKey } }, fromUU: wallpaperInfo.FromUU, gameId: wallpaperInfo.GameId, gameName: wallpaperInfo.GameName);
                     if (applyResult is not null)
                     {
                         // A null Applyed keeps the current state rather than clearing it.

@@ -139,7 +139,7 @@ public partial class WallpaperDetailViewModel
                 {
                     { SensorsReporter.WALLPAPER_RECORD_NAME, wallpaperData.GetWallpaperRecord() },
                     { "EncryptKey", EncryptKey }
-                }, switchRenderMode: true, settingLockScreen: false, fromUU: wallpaperData.FromUU, gameId:wallpaperData.GameId, gameName:wallpaperData.GameName);
+                }, showProperty: true, auto: false, fromUU: wallpaperData.FromUU, gameId:wallpaperData.GameId, gameName:wallpaperData.GameName);
 
                 if (setResult != null)
                 {
