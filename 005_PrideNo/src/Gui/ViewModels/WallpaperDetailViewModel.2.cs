@@ -32,7 +32,7 @@ namespace PrideNo.Gui.ViewModels
         /// </summary>
         private async void OnError(object? sender, string message)
         {
-            App.GetService<EventBusService>().PostEvent(new DownloadActionEvent(WallpaperId, DownloadAction.error));
+            App.GetService<EventBusService>().PostEvent(new DownloadActionEvent(Id, DownloadAction.error));
             // Stops the carousel download before any reporting. With false, no cancel is reported
             // for a download that has already failed.
             await StartCancelCarouselDownloadAsync(false);
@@ -93,7 +93,7 @@ namespace PrideNo.Gui.ViewModels
                 }
 
                 DownloadViewModel = App.GetService<DownloadManagerViewModel>()
-                    .PrepareDownloadViewModel(WallpaperId, wallpaperInfo.FileUrl);
+                    .PrepareDownloadViewModel(Id, wallpaperInfo.FileUrl);
                 DownloadViewModel.Extra = wallpaperInfo;
                 // Each handler is removed before it is added. PrepareDownloadViewModel may hand
                 // back an item that already has handlers, and this stops them from firing twice.
@@ -105,7 +105,7 @@ namespace PrideNo.Gui.ViewModels
                 DownloadViewModel.ErrorHandler += OnError;
                 App.GetService<SensorsReporter>().Track(LangExtensions.StrSwitch("start_download"),
                     SensorsReportHelper.CreateWallpaperData(wallpaperInfo));
-                App.GetService<EventBusService>().PostEvent(new DownloadActionEvent(WallpaperId, DownloadAction.start));
+                App.GetService<EventBusService>().PostEvent(new DownloadActionEvent(Id, DownloadAction.start));
                 DownloadingOrExtracting = true;
                 // The result of the download arrives through OnDownProgress, OnDownFinished and
                 // OnError, not through this await.
@@ -143,7 +143,7 @@ namespace PrideNo.Gui.ViewModels
         {
             // The wallpaper is fetched again by WallpaperId, so preview uses what the engine
             // stores now, not a cached copy.
-            var resp = await App.GetService<EngineClient>().GetWallpaper(WallpaperId, true);
+            var resp = await App.GetService<EngineClient>().GetWallpaper(Id, true);
             var record = resp.Data;
             // record is used before resp.IsSuccess is checked, so a failed response with null Data
             // throws here, before the check below.
@@ -219,7 +219,7 @@ namespace PrideNo.Gui.ViewModels
         /// </summary>
         internal async Task NextWallpaper()
         {
-            var resp = await App.GetService<EngineClient>().GetWallpaper(WallpaperId, true);
+            var resp = await App.GetService<EngineClient>().GetWallpaper(Id, true);
             var record = resp.Data;
             record.Auto = true;
             // Entrance is read for this report and then cleared, so it is credited to one switch

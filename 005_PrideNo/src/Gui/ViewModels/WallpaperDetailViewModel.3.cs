@@ -54,7 +54,7 @@ namespace PrideNo.Gui.ViewModels
                     string packPath = Path.Combine(fileFolder, (fileName + Constants.WallpaperAttach));
                     string checkInfoPath = Path.Combine(fileFolder, Constants.WallpaperPackageConfig);
 
-                    Log.Debug("[WallpaperDetailViewModel] applyWallpaper wallpaperId({Parameter1}) extract start", CurWInfoId);
+                    Log.Debug("[WallpaperDetailViewModel] applyWallpaper wallpaperId({Parameter1}) extract start", Id);
                     try
                     {
                         await Task.Run(async () =>
@@ -69,12 +69,12 @@ namespace PrideNo.Gui.ViewModels
                         throw new ApplyException(applyResult);
                     }
 
-                    Log.Debug("[WallpaperDetailViewModel] applyWallpaper wallpaperId({Parameter1}) extract ok", CurWInfoId);
+                    Log.Debug("[WallpaperDetailViewModel] applyWallpaper wallpaperId({Parameter1}) extract ok", Id);
                     // The key is fetched once and cached; later applies of the same screen reuse
                     // it and skip the request.
                     if (string.IsNullOrEmpty(EncryptKey))
                     {
-                        var encryptKeyApiRes = await App.GetService<EngineClient>().GetEncryptKey(CurWInfoId, false,
+                        var encryptKeyApiRes = await App.GetService<EngineClient>().GetEncryptKey(Id, false,
                             PackageUtils.GetEnginePlayerVersion());
                         // A successful response with an empty key is treated as a failure, the
                         // same as an error code.
@@ -123,7 +123,7 @@ namespace PrideNo.Gui.ViewModels
                     }
 
                     // The start event pairs with exactly one error or finished event posted below.
-                    App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(CurWInfoId, ExtractAction.start));
+                    App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(Id, ExtractAction.start));
                     var packageInfo = await App.GetService<WallpaperPackageService>().ExtractCustomPackageAsync(
                     packPath,
                     WallpaperDirHelper.GetWallpaperExtractDir(),
@@ -133,7 +133,7 @@ namespace PrideNo.Gui.ViewModels
                     if (packageInfo == null || packageInfo.path.IsNullOrEmpty())
                     {
                         applyResult = ApplyResult.MakeInformation(ErrorCode.decompressError);
-                        App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(CurWInfoId, ExtractAction.error));
+                        App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(Id, ExtractAction.error));
                         ToastsHelper.ShowMainError("wallpaperFileDecompressFailed");
                         DownloadingOrExtracting = false;
                         throw new ApplyException(applyResult);
@@ -147,7 +147,7 @@ namespace PrideNo.Gui.ViewModels
                     {
                         // Only existence is checked; the file's contents are not verified here.
                         applyResult = ApplyResult.MakeInformation(ErrorCode.mainDllNotFound);
-                        App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(CurWInfoId, ExtractAction.error));
+                        App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(Id, ExtractAction.error));
                         ToastsHelper.ShowMainError("wallpaperFileDecompressFailed");
                         DownloadingOrExtracting = false;
                         throw new ApplyException(applyResult);
@@ -158,7 +158,7 @@ namespace PrideNo.Gui.ViewModels
 
                     // Posted only after the main file is confirmed, so listeners see finished just
                     // for a usable package.
-                    App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(CurWInfoId, ExtractAction.finished));
+                    App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(Id, ExtractAction.finished));
 
                     // 允许继续点击壁纸应用
                     DownloadingOrExtracting = false;
@@ -257,7 +257,7 @@ namespace PrideNo.Gui.ViewModels
 
         public async Task CloseWallpaperAsync()
         {
-            var wallpaperRes = await App.GetService<EngineClient>().GetWallpaper(CurWInfoId, Constants.ARG_FromDetail);
+            var wallpaperRes = await App.GetService<EngineClient>().GetWallpaper(Id, Constants.ARG_FromDetail);
             // Analytics are built from the response data even if the lookup failed.
             var argsTrace = SensorsReportHelper.CreateWallpaperData(wallpaperRes.Data);
             App.GetService<SensorsReporter>().Track(Constants.EvtWallpaperClose, argsTrace);
@@ -268,7 +268,7 @@ namespace PrideNo.Gui.ViewModels
 
         public async Task ApplyCurrentWallpaperAsync(bool reportClick)
         {
-            var wallpaperRes = await App.GetService<EngineClient>().GetWallpaper(CurWInfoId, Constants.ARG_FromDetail);
+            var wallpaperRes = await App.GetService<EngineClient>().GetWallpaper(Id, Constants.ARG_FromDetail);
             var argsTrace = SensorsReportHelper.CreateWallpaperData(wallpaperRes.Data);
             if (reportClick)
             {

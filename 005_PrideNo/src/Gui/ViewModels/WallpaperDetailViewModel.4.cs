@@ -21,7 +21,7 @@ public partial class WallpaperDetailViewModel
     private async void StartDownload()
     {
         var engineClient = App.GetService<PrideNo.Net.EngineClient>();
-        var res = await engineClient.GetWallpaper(WallPaperId);
+        var res = await engineClient.GetWallpaper(Id);
         WallpaperInfo? wallpaperInfo = null;
         if (res.IsSuccess)
         {
@@ -33,17 +33,17 @@ public partial class WallpaperDetailViewModel
             var downloadManger = App.GetService<DownloadManagerViewModel>();
             // The stored file is checked against the server MD5, so a stale or altered local copy
             // does not count as present.
-            var exist = downloadManger.CheckWallpaperDownload(WallPaperId, serverMd5, out string errPath);
+            var exist = downloadManger.CheckWallpaperDownload(Id, serverMd5, out string errPath);
             if (exist)
             {
-                Log.Information("Wallpaper[{WallPaperId}] exist ignore download it.", WallPaperId);
+                Log.Information("Wallpaper[{WallPaperId}] exist ignore download it.", Id);
                 return;
             }
             // This check comes after the network await, so it sees the state at the moment the
             // details arrive, not when the call began.
             if (DownloadingOrExtracting)
             {
-                Log.Information("Wallpaper[{WallPaperId}] 正在下载中...", WallPaperId);
+                Log.Information("Wallpaper[{WallPaperId}] 正在下载中...", Id);
                 return;
             }
 
@@ -54,7 +54,7 @@ public partial class WallpaperDetailViewModel
     private async void StartCancelDownload(object downloadItem, string wallpaperId)
     {
         // The error action is posted before the cancel so listeners see the download end first.
-        App.GetService<PrideNo.Services.EventBusService>().PostEvent(new PrideNo.Events.DownloadActionEvent(WallPaperId, PrideNo.Events.DownloadAction.error));
+        App.GetService<PrideNo.Services.EventBusService>().PostEvent(new PrideNo.Events.DownloadActionEvent(Id, PrideNo.Events.DownloadAction.error));
         await StartCancelDownloadAsync(false);
         var extra = new Dictionary<string, object>();
         bool auto = false;

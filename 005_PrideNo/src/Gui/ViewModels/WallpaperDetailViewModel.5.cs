@@ -63,7 +63,7 @@ public partial class WallpaperDetailViewModel
                     packageFilename + SupportedExtensions.WALLPAPER_PACAKAGE_SUFFIX); //下载的压缩包路径
                 string extractPackageDir = Path.Combine(packageDir, SupportedExtensions.WALLAPER_EXTRACT_DIR);
 
-                Log.Debug(ResourceHelper.GetString("Log_StartDownloadAndExtractProcess"), mWallpaperId);
+                Log.Debug(ResourceHelper.GetString("Log_StartDownloadAndExtractProcess"), Id);
 
                 // 下载压缩包
                 try
@@ -87,15 +87,15 @@ public partial class WallpaperDetailViewModel
                     throw new ApplyException(applyResult);
                 }
 
-                Log.Debug(ResourceHelper.GetString("Log_DownloadAndExtractProcessCompleted"), mWallpaperId);
+                Log.Debug(ResourceHelper.GetString("Log_DownloadAndExtractProcessCompleted"), Id);
 
                 // 解压
-                if (string.IsNullOrEmpty(msEncryptKey))
+                if (string.IsNullOrEmpty(EncryptKey))
                 {
-                    // The key is cached in `msEncryptKey` and fetched only when it is empty, so
+                    // The key is cached in `EncryptKey` and fetched only when it is empty, so
                     // repeated runs reuse it.
                     var keyResult =  
-                        await App.GetService<EngineClient>().GetEncryptKey(mWallpaperId, false, PackageUtils.GetEnginePlayerVersion(),false);
+                        await App.GetService<EngineClient>().GetEncryptKey(Id, false, PackageUtils.GetEnginePlayerVersion(),false);
                     // On a key failure this returns without throwing, so `applyResult` keeps
                     // `GeneralError`. The `finally` still runs, but the server error report after
                     // it is skipped.
@@ -125,21 +125,21 @@ public partial class WallpaperDetailViewModel
                         return;
                     }
 
-                    msEncryptKey = keyResult.Data.EncryptKey;
+                    EncryptKey = keyResult.Data.EncryptKey;
                 }
 
                 // Every `start` event is followed by exactly one `error` or `finished` event for
                 // the same wallpaper id.
-                App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(mWallpaperId, ExtractAction.start));
+                App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(Id, ExtractAction.start));
 
                 var extractResult =
-                    await App.GetService<WallpaperPackageService>().ExtractCustomPackageAsync(fullPackagePath, WallpaperDirHelper.GetWallpaperExtractDir(),msEncryptKey);
+                    await App.GetService<WallpaperPackageService>().ExtractCustomPackageAsync(fullPackagePath, WallpaperDirHelper.GetWallpaperExtractDir(),EncryptKey);
                 // A null result and an empty `path` are both treated as an extraction failure.
                 if (extractResult == null || string.IsNullOrEmpty(extractResult.path))
                 {
                     applyResult = ApplyResult.MakeInformation(ErrorCode.ExtractPackageFailed);
 
-                    App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(mWallpaperId, ExtractAction.error));
+                    App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(Id, ExtractAction.error));
                     ToastsHelper.ShowMainError(ResourceHelper.GetString("WallpaperUnpacknError"));
 
                     DownloadingOrExtracting = false;
@@ -148,7 +148,7 @@ public partial class WallpaperDetailViewModel
                 
                 App.GetService<EventBusService>().PostEvent(new AutoDownloadWallpaperEvent());
 
-                App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(mWallpaperId, ExtractAction.finished));
+                App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(Id, ExtractAction.finished));
                 DownloadingOrExtracting = false;
 
                 // Desktop, screensaver, lock screen and IHU tool are independent steps run in this
@@ -164,12 +164,12 @@ public partial class WallpaperDetailViewModel
                         new Dictionary<string, object>
                         {
                             { SensorsEvents.WallpaperRecord, wallpaperInfo.GetWallpaperRecord() },
-                            { ApiConsts.EncryptKeyKey , msEncryptKey}
+                            { ApiConsts.EncryptKeyKey , EncryptKey}
                         },false ,wallpaperInfo.Auto,wallpaperInfo.FromUU,wallpaperInfo.GameId,wallpaperInfo.GameName);
                     if (applyResult != null)
                     {
                         // When `Applyed` is null, the previously recorded id is kept.
-                        muSuccessApplyedId=applyResult.Applyed ?? muSuccessApplyedId;
+                        Applyed=applyResult.Applyed ?? Applyed;
                     }
 
                     if (applyResult != null && applyResult.Success)
@@ -217,11 +217,11 @@ public partial class WallpaperDetailViewModel
                         new Dictionary<string, object>
                         {
                             { SensorsEvents.WallpaperRecord, wallpaperInfo.GetWallpaperRecord() },
-                            { ApiConsts.EncryptKeyKey , msEncryptKey}
+                            { ApiConsts.EncryptKeyKey , EncryptKey}
                         },false,wallpaperInfo.Auto,wallpaperInfo.FromUU,wallpaperInfo.GameId,wallpaperInfo.GameName);
                     if (applyResult != null)
                     {
-                        muSuccessApplyedId = applyResult.Applyed ?? muSuccessApplyedId;
+                        Applyed = applyResult.Applyed ?? Applyed;
                     }
 
                     if (applyResult != null && applyResult.Success)
@@ -260,7 +260,7 @@ public partial class WallpaperDetailViewModel
                         new Dictionary<string, object>
                         {
                             { SensorsEvents.WallpaperRecord, wallpaperInfo.GetWallpaperRecord() },
-                            { ApiConsts.EncryptKeyKey , msEncryptKey}
+                            { ApiConsts.EncryptKeyKey , EncryptKey}
                         },true,wallpaperInfo.Auto,wallpaperInfo.FromUU,wallpaperInfo.GameId,wallpaperInfo.GameName);
 
                     if (applyResult != null && applyResult.Success)
@@ -354,7 +354,7 @@ public partial class WallpaperDetailViewModel
             // 继续下载埋点
             App.GetService<SensorsReporter>().Track(SensorsEvents.WallpaperDownloadResume,SensorsReportHelper.CreateWallpaperData(wallpaperInfo,null));
 
-            App.GetService<EventBusService>().PostEvent(new DownloadActionEvent(mWallpaperId, DownloadAction.resume));
+            App.GetService<EventBusService>().PostEvent(new DownloadActionEvent(Id, DownloadAction.resume));
             //  继续recent中的下载
             await DownloadViewModel.ResumeCommand.TryExecuteAsync();
         }

@@ -59,7 +59,7 @@ namespace PrideNo.Gui.ViewModels
             var wallpaperType = wallpaperInfo.Format;
 
             //step1. 获取加密密钥
-            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(wallpaperId, preview: false,
+            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(Id, preview: false,
                 playerVersion: PackageUtils.GetEnginePlayerVersion(), onlyCheckVersion: false);
             // A successful response with an empty key is treated as a failure. Its error code
             // usually matches none of the branches below, so it ends in the generic download
@@ -97,14 +97,14 @@ namespace PrideNo.Gui.ViewModels
             EncryptKey = encryptkeyRes.Data.EncryptKey;
 
             //step2. 设置壁纸
-            if (App.GetService<DownloadManagerViewModel>().CheckWallpaperDownload(this.wallpaperId, enginePathMD5, out var setPath))
+            if (App.GetService<DownloadManagerViewModel>().CheckWallpaperDownload(this.Id, enginePathMD5, out var setPath))
             {
                 //step: 设置壁纸
                 if (!DownloadingOrExtracting)
                 {
                     App.GetService<SensorsReporter>().Track(SensorsConsts.EVENT_WALLPAPER_START_SET, reportData);
                     // The key and the wallpaper record go into the report data for the apply call.
-                    var applyResult = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(this.wallpaperId, wallpaperType, setPath, preview: false, propertyConfiguable: wallpaperInfo.HasSpecialEffects,
+                    var applyResult = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(this.Id, wallpaperType, setPath, preview: false, propertyConfiguable: wallpaperInfo.HasSpecialEffects,
                                     extArgs: new Dictionary<string, object> { { SensorsConsts.PARAM_WALLPAPER_KEY, wallpaperInfo.GetWallpaperRecord() }, { SensorsConsts.PARAM_ENCRYPT_KEY, EncryptKey } }, fromUU: wallpaperInfo.FromUU, gameId: wallpaperInfo.GameId, gameName: wallpaperInfo.GameName);
                     // A non-null result carries the outcome of the apply attempt, including a
                     // corrupt file or a failed player switch.
@@ -160,7 +160,7 @@ namespace PrideNo.Gui.ViewModels
             var wallpaperType = wallpaperInfo.Format;
 
             //step1. 获取加密密钥
-            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(wallpaperId, preview: false,
+            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(Id, preview: false,
                 playerVersion: PackageUtils.GetEnginePlayerVersion(), onlyCheckVersion: false);
             if (!encryptkeyRes.IsSuccess || encryptkeyRes.Data.EncryptKey.IsNullOrEmpty())
             {
@@ -185,13 +185,13 @@ namespace PrideNo.Gui.ViewModels
             }
             EncryptKey = encryptkeyRes.Data.EncryptKey;
 
-            if (App.GetService<DownloadManagerViewModel>().CheckWallpaperDownload(this.wallpaperId, enginePathMD5, out var setPath))
+            if (App.GetService<DownloadManagerViewModel>().CheckWallpaperDownload(this.Id, enginePathMD5, out var setPath))
             {
                 //step: 设置壁纸
                 if (!DownloadingOrExtracting)
                 {
                     // The helper's result is returned as is. Applyed is not updated on this path.
-                    var result = await WallpaperSetHelper.DoSetPackageScreenSaver(this.wallpaperId, wallpaperType, setPath);
+                    var result = await WallpaperSetHelper.DoSetPackageScreenSaver(this.Id, wallpaperType, setPath);
                     return result;
                 }
             }
@@ -229,14 +229,14 @@ namespace PrideNo.Gui.ViewModels
                 ToastsHelper.ShowMainError(Self.UiRes.msg_wallpaper_null);
                 return ApplyResult.MakeInformation(ErrorCode.WALLPAPER_INFO_INVALID);
             }
-            Serilog.Log.Debug("[动态壁纸] 开始设置 wallpaperId={WallpaperId}", this.wallpaperId);
+            Serilog.Log.Debug("[动态壁纸] 开始设置 wallpaperId={WallpaperId}", this.Id);
 
             var enginePath = wallpaperInfo.FileUrl;
             var enginePathMD5 = wallpaperInfo.FileMD5;
             var wallpaperType = wallpaperInfo.Format;
 
             //step1. 获取加密密钥
-            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(wallpaperId, preview: true,
+            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(Id, preview: true,
                 playerVersion: PackageUtils.GetEnginePlayerVersion(), onlyCheckVersion: false);
             // A player version incompatibility here triggers the upgrade flow and returns without
             // applying.
@@ -264,16 +264,16 @@ namespace PrideNo.Gui.ViewModels
                 return ApplyResult.MakeInformation(ErrorCode.REQUEST_ENCRYPT_KEY_FAILED);
             }
             EncryptKey = encryptkeyRes.Data.EncryptKey;
-            Serilog.Log.Debug("[动态壁纸] 获取密钥成功 wallpaperId={WallpaperId}", this.wallpaperId);
+            Serilog.Log.Debug("[动态壁纸] 获取密钥成功 wallpaperId={WallpaperId}", this.Id);
 
             //step2. 设置壁纸
-            if (App.GetService<DownloadManagerViewModel>().CheckWallpaperDownload(this.wallpaperId, enginePathMD5, out var setPath))
+            if (App.GetService<DownloadManagerViewModel>().CheckWallpaperDownload(this.Id, enginePathMD5, out var setPath))
             {
                 if (!DownloadingOrExtracting)
                 {
                     App.GetService<SensorsReporter>().Track(SensorsConsts.EVENT_LIVE_WALLPAPER_START_SET, reportData);
-                    Serilog.Log.Debug("[动态壁纸] 开始应用 wallpaperId={WallpaperId}", this.wallpaperId);
-                    var applyResult = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(this.wallpaperId, wallpaperType, setPath, preview: true, propertyConfiguable: wallpaperInfo.HasSpecialEffects,
+                    Serilog.Log.Debug("[动态壁纸] 开始应用 wallpaperId={WallpaperId}", this.Id);
+                    var applyResult = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(this.Id, wallpaperType, setPath, preview: true, propertyConfiguable: wallpaperInfo.HasSpecialEffects,
                                     extArgs: new Dictionary<string, object> { { SensorsConsts.PARAM_WALLPAPER_KEY, wallpaperInfo.GetWallpaperRecord() }, { SensorsConsts.PARAM_ENCRYPT_KEY, EncryptKey } }, fromUU: wallpaperInfo.FromUU, gameId: wallpaperInfo.GameId, gameName: wallpaperInfo.GameName);
                     if (applyResult is not null)
                     {

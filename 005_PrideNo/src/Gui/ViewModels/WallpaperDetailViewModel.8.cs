@@ -69,7 +69,7 @@ namespace PrideNo.Gui.ViewModels
                     throw new ApplyException(result);
                 }
 
-                this.DownloadViewModel = App.GetService<DownloadManagerViewModel>().PrepareDownloadViewModel(this.WallpaperId,
+                this.DownloadViewModel = App.GetService<DownloadManagerViewModel>().PrepareDownloadViewModel(this.Id,
                     info.FileUrl);
                 this.DownloadViewModel.Extra = info;
                 // Removing each handler before adding it keeps handlers from firing twice if
@@ -83,7 +83,7 @@ namespace PrideNo.Gui.ViewModels
                 this.DownloadViewModel.ErrorHandler += this.OnDownloadError;
                 App.GetService<SensorsReporter>().Track("NPX17_InterestDownload",
                     SensorsReportHelper.CreateWallpaperData(info));
-                App.GetService<EventBusService>().PostEvent(new DownloadActionEvent(this.WallpaperId, DownloadAction.start));
+                App.GetService<EventBusService>().PostEvent(new DownloadActionEvent(this.Id, DownloadAction.start));
                 // This is set before awaiting the download, so the UI shows the busy state for the
                 // whole transfer.
                 this.DownloadingOrExtracting = true;
@@ -140,9 +140,9 @@ namespace PrideNo.Gui.ViewModels
         private async Task ApplyCurrentWallpaper()
         {
             Log.Information("ApplyCurrentWallpaper - 开始执行应用壁纸命令，ID尾部：{Id}",
-                this.WallpaperId.Length > 8 ? this.WallpaperId.Substring(this.WallpaperId.Length - 8) : this.WallpaperId);
+                this.Id.Length > 8 ? this.Id.Substring(this.Id.Length - 8) : this.Id);
             App.GetService<EventBusService>().PostEvent(new ManulWallpaperEvent());
-            var response = await App.GetService<EngineClient>().GetWallpaper(this.WallpaperId, "detail");
+            var response = await App.GetService<EngineClient>().GetWallpaper(this.Id, "detail");
             Log.Information("ApplyCurrentWallpaper - 获取壁纸详情结果：{Success}", response?.IsSuccess);
             var trackData = SensorsReportHelper.CreateWallpaperData(response?.Data, null, this.Entrance);
             // Entrance is read into trackData and then cleared, so a later apply from this view is
@@ -239,7 +239,7 @@ namespace PrideNo.Gui.ViewModels
         /// </summary>
         public async Task<ApplyResult> PreCheckAndDownloadWallpaper111(WallpaperInfo info)
         {
-            Log.Information("登录前置检查：《{id}》", this.WallpaperId.Length > 8 ? this.WallpaperId.Substring(this.WallpaperId.Length - 8) : this.WallpaperId);
+            Log.Information("登录前置检查：《{id}》", this.Id.Length > 8 ? this.Id.Substring(this.Id.Length - 8) : this.Id);
 
             if (LoginHelper.IsUnlogin() && !await LoginHelper.CheckAndTriggerVisitorLoginAsync())
             {

@@ -67,7 +67,7 @@ public partial class WallpaperDetailViewModel
         // The manual-wallpaper event is posted before the wallpaper is fetched, so listeners see
         // it even when the fetch then fails.
         App.GetService<EventBusService>().PostEvent(new ManulWallpaperEvent());
-        var res = await App.GetService<EngineClient>().GetWallpaper(axk, LoginHelper.GetCookieStr());
+        var res = await App.GetService<EngineClient>().GetWallpaper(Id, LoginHelper.GetCookieStr());
         if (B(res.Data))
         {
             var dataMap = SensorsReportHelper.CreateWallpaperData(res.Data);
@@ -144,7 +144,7 @@ public partial class WallpaperDetailViewModel
     public async Task AddToInfoflow()
     {
         App.GetService<EventBusService>().PostEvent(new ManulWallpaperEvent());
-        var res = await App.GetService<EngineClient>().GetWallpaper(axk, LoginHelper.GetCookieStr());
+        var res = await App.GetService<EngineClient>().GetWallpaper(Id, LoginHelper.GetCookieStr());
         // FromUU is always true on this path, so AppendWallpaperAsync never shows the
         // screen-choice dialog here.
         res.Data.FromUU = true;
@@ -254,7 +254,7 @@ public partial class WallpaperDetailViewModel
     {
         // There is no B check or Canceled handling in this path, so the apply event is tracked for
         // every attempt, including failed fetches.
-        var res = await App.GetService<EngineClient>().GetWallpaper(axk, LoginHelper.GetCookieStr());
+        var res = await App.GetService<EngineClient>().GetWallpaper(Id, LoginHelper.GetCookieStr());
         var dataMap = SensorsReportHelper.CreateWallpaperData(res.Data);
         App.GetService<SensorsReporter>().Track("ClientWallpaperApply", dataMap);
         ApplyResult applyRes;

@@ -42,7 +42,7 @@ public partial class WallpaperDetailViewModel
             {
                 // 添加到轮播的壁纸数量已经超限，跳转到轮播设置页面管理
                 _ = UIExtensions.ShowMessageDialogAsync(App.GetService<MainWindow>(), caa.cup.aHE(), null, true, caa.cup.wg(), false, null, caa.cup.abo(), 320);
-                var limitResp = await App.GetService<EngineClient>().GetWallpaper(axk, caa.cup.aFt());
+                var limitResp = await App.GetService<EngineClient>().GetWallpaper(Id, caa.cup.aFt());
                 var limitData = SensorsReportHelper.CreateWallpaperData(limitResp?.Data, null, null);
                 App.GetService<SensorsReporter>().Track(caa.cup.aFV(), limitData);
                 return;
@@ -61,7 +61,7 @@ public partial class WallpaperDetailViewModel
 
             // Usage is tracked only after the wallpaper is stored in the carousel settings, so a
             // later failure in the service calls never undoes the local add.
-            var wallpaperResp = await App.GetService<EngineClient>().GetWallpaper(axk, caa.cup.aFt());
+            var wallpaperResp = await App.GetService<EngineClient>().GetWallpaper(Id, caa.cup.aFt());
             var trackData = SensorsReportHelper.CreateWallpaperData(wallpaperResp?.Data, null, null);
             App.GetService<SensorsReporter>().Track(caa.cup.aHe(), trackData);
 
@@ -164,7 +164,7 @@ public partial class WallpaperDetailViewModel
         // The append event and the wallpaper lookup happen before any checks, so even a rejected
         // attempt posts the event and records the failure reason.
         App.GetService<EventBusService>().PostEvent(new CarouselWallpaperAppendEvent(), false);
-        var wallpaperResp = await App.GetService<EngineClient>().GetWallpaper(axk, caa.cup.aFt());
+        var wallpaperResp = await App.GetService<EngineClient>().GetWallpaper(Id, caa.cup.aFt());
         var carouselData = SensorsReportHelper.CreateWallpaperData(wallpaperResp?.Data, null, null);
         Entrance = caa.cup.dr();
 
@@ -211,7 +211,7 @@ public partial class WallpaperDetailViewModel
             // reuse it without another request.
             if (axn.IsNullOrEmpty())
             {
-                var keyResp = await App.GetService<EngineClient>().GetEncryptKey(axk, false, Common.Utils.PackageUtils.GetEnginePlayerVersion(), false);
+                var keyResp = await App.GetService<EngineClient>().GetEncryptKey(Id, false, Common.Utils.PackageUtils.GetEnginePlayerVersion(), false);
                 // Each error code leads to a different user action, but every branch records the
                 // error code as the failure reason and stops.
                 if (!keyResp.IsSuccess || keyResp.Data.EncryptKey.IsNullOrEmpty())
