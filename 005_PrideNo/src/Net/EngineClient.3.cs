@@ -51,7 +51,7 @@ namespace PrideNo.Net
             // EngineApis.symbol. Filters that were skipped leave no empty pair behind.
             string path = $"{Net.PublicEngineApis.productions}?{string.Join(Net.EngineApis.symbol, queryParams.Select(kvp => $"{kvp.Key}={kvp.Value}").ToArray())}";
             var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, path);
-            return await SendAsync<PrideNo.Models.ProductionsResp>(req,type: 0);
+            return await SendAsync<PrideNo.Models.ProductionsResp>(req, retry: 0);
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace PrideNo.Net
             // sort parameters. VisitorApi then wraps the finished path.
             string path = $"{Net.PublicEngineApis.productions}?{Net.EngineApis.page}={page}&{Net.EngineApis.limit}={limit}";
             var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, VisitorApi(path));
-            return await SendAsync<PrideNo.Models.ProductionsResp>(req,type: 0);
+            return await SendAsync<PrideNo.Models.ProductionsResp>(req, retry: 0);
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace PrideNo.Net
             // suffix.
             string path = $"{Net.EngineApis.collectionFile}{id}{Net.EngineApis.fullJsonPath}";
             var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, path);
-            return await SendAsync<Newtonsoft.Json.Linq.JObject>(req,type: 0);
+            return await SendAsync<Newtonsoft.Json.Linq.JObject>(req, retry: 0);
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace PrideNo.Net
             // AutoApi wraps this private endpoint. The fpTicket and batchQuery endpoints are used
             // without any wrapper.
             var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, AutoApi(Net.PrivateEngineApis.harmonizationCurrentTask));
-            return await SendAsync<PrideNo.Models.HarmonizationCurrentTaskResp>(req,type: 0);
+            return await SendAsync<PrideNo.Models.HarmonizationCurrentTaskResp>(req, retry: 0);
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace PrideNo.Net
         {
             // The id is appended directly after harmonizationTask with no separator added here.
             var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, AutoApi($"{Net.PrivateEngineApis.harmonizationTask}{id}"));
-            return await SendAsync<PrideNo.Models.HarmonizationTaskResp>(req,type: 0);
+            return await SendAsync<PrideNo.Models.HarmonizationTaskResp>(req, retry: 0);
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace PrideNo.Net
             // This POST carries no body, so the fingerprint ticket depends only on the endpoint
             // and on whatever the base client adds to the request.
             var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, Net.PrivateEngineApis.fpTicket);
-            return await SendAsync<PrideNo.Models.GetFpTicketResp>(req,type: 0);
+            return await SendAsync<PrideNo.Models.GetFpTicketResp>(req, retry: 0);
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace PrideNo.Net
         public async System.Threading.Tasks.Task<Common.Net.ApiResponse<PrideNo.Models.HotSearchsResp?>> HotSearchsAsync()
         {
             var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, Net.PublicEngineApis.hotSearchs);
-            return await SendAsync<PrideNo.Models.HotSearchsResp>(req,type: 0);
+            return await SendAsync<PrideNo.Models.HotSearchsResp>(req, retry: 0);
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace PrideNo.Net
                 new System.Collections.Generic.Dictionary<string, object> { { Net.EngineApis.keys, keys } });
             // The result is keyed first by each requested key and then by field name. Keys the
             // server does not return will be absent from the outer dictionary.
-            return await SendAsync<System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, string>>>(req,type: 0);
+            return await SendAsync<System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, string>>>(req, retry: 0);
         }
 
         /// <summary>
@@ -181,7 +181,7 @@ namespace PrideNo.Net
             var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, AutoApi(Net.PrivateEngineApis.engineSettings));
             // Setting values come back as plain objects. Callers have to convert each value to the
             // type they expect.
-            return await SendAsync<System.Collections.Generic.Dictionary<string, object>>(req,type: 0);
+            return await SendAsync<System.Collections.Generic.Dictionary<string, object>>(req, retry: 0);
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace PrideNo.Net
             // the arguments changes which segment each value lands in.
             string path = $"{Net.EngineApis.queryFirst}{first}{Net.EngineApis.querySecond}{second}{Net.EngineApis.queryThird}{third}";
             var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, path);
-            return await SendAsync<System.Collections.Generic.Dictionary<string, object>>(req,type: 0);
+            return await SendAsync<System.Collections.Generic.Dictionary<string, object>>(req, retry: 0);
         }
     }
 }

@@ -142,7 +142,7 @@ namespace PrideNo.Net
             var req = new HttpRequestMessage(HttpMethod.Post, "/v4/user/auth/login-by-token").WithJsonContent(
                 new Dictionary<string, object>
                 {
-                    { "deviceId", ClientContext.GetDeviceId() },
+                    { "deviceId", userTokenReader.GetDeviceId() },
                     { "onceToken", onceToken },
                 });
             return await SendAsync<LoginByOnceTokenResp>(req);
@@ -160,7 +160,7 @@ namespace PrideNo.Net
             var req = new HttpRequestMessage(HttpMethod.Post, AutoApi("/v5/user/device-auth/login-by-uu-token")).WithJsonContent(
                 new Dictionary<string, object>
                 {
-                    { "deviceId", ClientContext.GetDeviceId() },
+                    { "deviceId", userTokenReader.GetDeviceId() },
                     { "uuToken", uu },
                     {  "deviceType", deviceType },
                 });

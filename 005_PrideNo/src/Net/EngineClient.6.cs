@@ -104,7 +104,7 @@ namespace PrideNo.Net
             var xx = await SendAsync<UploadTokensResp>(new HttpRequestMessage(HttpMethod.Post, ApiPaths.SESSION_TOKEN5)
                 .WithJsonContent(new Dictionary<string, object>()
                 {
-                    [Keys.device_id] = _userTokenReader.GetDeviceId(),
+                    [Keys.device_id] = userTokenReader.GetDeviceId(),
                     [Keys.phone_number] = phoneNumber,
                     [Keys.options] = new Dictionary<string, object>()
                     {
@@ -139,7 +139,7 @@ namespace PrideNo.Net
                 .WithJsonContent(new Dictionary<string, object>()
                 {
                     [Keys.local_wallpaper_id] = wallpaperId,
-                    [Keys.device_id] = _userTokenReader.GetDeviceId(),
+                    [Keys.device_id] = userTokenReader.GetDeviceId(),
                     [Keys.options] = new Dictionary<string, object>()
                     {
                         [Keys.title] = wallpaperTitle,

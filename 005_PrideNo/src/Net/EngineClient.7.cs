@@ -97,7 +97,7 @@ namespace PrideNo.Net
                     .WithJsonContent(new Dictionary<string, object>
                     {
                     { "type", type },
-                    { "device_id", DeviceService.GetDeviceId() },
+                    { "device_id", userTokenReader.GetDeviceId() },
                     { "last_time", TimeUtils.TimeStampInS(currentTime) },
                     { "from_time", TimeUtils.TimeStampInS(time) },
                     { "module_name",  moduleName},
@@ -122,7 +122,7 @@ namespace PrideNo.Net
                 var request = new HttpRequestMessage(HttpMethod.Post, ApiPath.VisitorLogs)
                     .WithJsonContent(new Dictionary<string, object>
                     {
-                    { "device_id", DeviceService.GetDeviceId() },
+                    { "device_id", userTokenReader.GetDeviceId() },
                     { "last_time", TimeUtils.TimeStampInS(currentTime) },
                     { "from_time", TimeUtils.TimeStampInS(time) },
                     { "module_name",  moduleName},

@@ -26,6 +26,7 @@ namespace PrideNo.Net
         {
             Log.Information("EngineClient cstr");
             this.userTokenReader = userTokenReader;
+            this.host = host;
             // The device id is read once, when the client is built, and kept for its lifetime.
             // Requests that need it use this cached value.
             _DeviceId = userTokenReader.GetDeviceId();
@@ -295,33 +296,6 @@ namespace PrideNo.Net
             return ret;
         }
 
-        public async Task<ApiResponse<BannersResp>> GetBanners(string bannerType, string category)
-        {
-            var url = $"{host}{Constants.BannersPath}";
-            // The "?" is added only when at least one filter is present. With both values blank,
-            // the URL is the bare banners path.
-            if (!string.IsNullOrWhiteSpace(bannerType) || !string.IsNullOrWhiteSpace(category))
-            {
-                url += "?";
-            }
-            if (!string.IsNullOrWhiteSpace(bannerType))
-            {
-                // Each filter is appended with a leading "&", so the first one ends up right after
-                // the "?".
-                url += $"&banner_type={bannerType}";
-            }
-            if (!string.IsNullOrWhiteSpace(category))
-            {
-                url += $"&category={category}";
-            }
-            // This removes the stray "&" after the "?". For example, a banner type of "top" with
-            // no category gives "...?&banner_type=top", which becomes "...?banner_type=top". With
-            // both filters it gives "...?banner_type=top&category=x".
-            url = url.Replace("?&", "?");
-            var ret = await Get<BannersResp>(url);
-            return ret;
-        }
-
         public async Task<ApiResponse<RanksResp>> GetRanks()
         {
             var url = $"{host}{Constants.WallpapersRanksPath}";
@@ -346,16 +320,6 @@ namespace PrideNo.Net
         {
             var url = $"{host}{Constants.WallpaperFiltersPath}";
             var ret = await Get<WallpaperFiltersResp>(url);
-            return ret;
-        }
-
-        public async Task<ApiResponse<CreateWallpaperResp>> CreateWallpaper(CreateWallpaperReq createReq)
-        {
-            var url = $"{host}{Constants.CreateWallpaperPath}";
-            // The request object is serialized to a JSON string before posting, instead of being
-            // passed as a dictionary like the other requests.
-            var jsonData = JsonConvert.SerializeObject(createReq);
-            var ret = await Post<CreateWallpaperResp>(url, jsonData);
             return ret;
         }
 
@@ -499,11 +463,5 @@ namespace PrideNo.Net
             return ret;
         }
 
-        public async Task<ApiResponse<CheckUpgradeResp>> CheckUpgrade()
-        {
-            var url = $"{host}{Constants.CheckUpgradePath}";
-            var ret = await Get<CheckUpgradeResp>(url);
-            return ret;
-        }
     }
 }
