@@ -97,17 +97,17 @@ namespace PrideNo.Gui.ViewModels
                 DownloadViewModel.Extra = wallpaperInfo;
                 // Each handler is removed before it is added. PrepareDownloadViewModel may hand
                 // back an item that already has handlers, and this stops them from firing twice.
-                DownloadViewModel.ProgressHandler -= OnDownProgress;
-                DownloadViewModel.ProgressHandler += OnDownProgress;
-                DownloadViewModel.FinishedHandler -= OnDownFinished;
-                DownloadViewModel.FinishedHandler += OnDownFinished;
+                DownloadViewModel.ProgressHandler -= OnDownloadProgress;
+                DownloadViewModel.ProgressHandler += OnDownloadProgress;
+                DownloadViewModel.FinishedHandler -= OnDownloadFinished;
+                DownloadViewModel.FinishedHandler += OnDownloadFinished;
                 DownloadViewModel.ErrorHandler -= OnError;
                 DownloadViewModel.ErrorHandler += OnError;
                 App.GetService<SensorsReporter>().Track(LangExtensions.StrSwitch("start_download"),
                     SensorsReportHelper.CreateWallpaperData(wallpaperInfo));
                 App.GetService<EventBusService>().PostEvent(new DownloadActionEvent(Id, DownloadAction.start));
                 DownloadingOrExtracting = true;
-                // The result of the download arrives through OnDownProgress, OnDownFinished and
+                // The result of the download arrives through OnDownloadProgress, OnDownloadFinished and
                 // OnError, not through this await.
                 await DownloadViewModel.DownloadCommand.TryExecuteAsync();
             }

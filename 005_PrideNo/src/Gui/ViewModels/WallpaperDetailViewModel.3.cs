@@ -40,12 +40,12 @@ namespace PrideNo.Gui.ViewModels
                 if (DownloadViewModel != null)
                 {
                     // main.dll exsit, extract
-                    DownloadViewModel.ProgressHandler -= downloadingTask_PropertyChanged;
+                    DownloadViewModel.ProgressHandler -= OnDownloadProgress;
                     // Handlers are detached before the download view model is cleaned and nulled,
                     // so no further progress or finish callbacks reach this screen while it
                     // extracts.
-                    DownloadViewModel.FinishedHandler -= downloadingTask_PropertyChanged;
-                    DownloadViewModel.ErrorHandler -= downloadingTask_PropertyChanged;
+                    DownloadViewModel.FinishedHandler -= OnDownloadFinished;
+                    DownloadViewModel.ErrorHandler -= OnError;
                     App.GetService<DownloadManagerViewModel>().CleanDownloadViewModel(DownloadViewModel);
                     DownloadViewModel = null;
 
@@ -263,7 +263,7 @@ namespace PrideNo.Gui.ViewModels
             App.GetService<SensorsReporter>().Track(Constants.EvtWallpaperClose, argsTrace);
             // Closing uses the current monitor; the wallpaper is closed after the event is tracked
             // regardless of the lookup result.
-            WallpaperSetHelper.CloseWallpaper(CurMonitorId);
+            WallpaperSetHelper.CloseWallpaper(Applyed);
         }
 
         public async Task ApplyCurrentWallpaperAsync(bool reportClick)

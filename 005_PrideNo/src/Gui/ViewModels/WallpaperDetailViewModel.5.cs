@@ -52,7 +52,7 @@ public partial class WallpaperDetailViewModel
                 // this view model.
                 DownloadViewModel.ProgressHandler -= OnDownloadProgress;
                 DownloadViewModel.FinishedHandler -= OnDownloadFinished;
-                DownloadViewModel.ErrorHandler -= OnDownloadError;
+                DownloadViewModel.ErrorHandler -= OnError;
                 App.GetService<DownloadManagerViewModel>().CleanDownloadViewModel(DownloadViewModel);
                 DownloadViewModel = null;
 

@@ -246,9 +246,9 @@ public partial class WallpaperDetailViewModel
             }
 
             App.GetService<DownloadManagerViewModel>().CleanDownloadViewModel(DownloadViewModel);
-            DownloadViewModel.ProgressHandler -= DownloadViewModelOnProgressHandler;
-            DownloadViewModel.FinishedHandler -= DownloadViewModelOnFinishedHandler;
-            DownloadViewModel.ErrorHandler -= DownloadViewModelOnErrorHandler;
+            DownloadViewModel.ProgressHandler -= OnDownloadProgress;
+            DownloadViewModel.FinishedHandler -= OnDownloadFinished;
+            DownloadViewModel.ErrorHandler -= OnError;
             await DownloadViewModel.CancelCommand.TryExecuteAsync();
             DownloadViewModel = null;
             DownloadingOrExtracting = false;
@@ -257,8 +257,8 @@ public partial class WallpaperDetailViewModel
     }
 
     /// <summary>
-    /// Same sequence as StopAndDeleteDownloading, but it detaches the OnDownloadViewModelFinished
-    /// and OnDownloadViewModelError handlers, so use the one that matches how the download was
+    /// Same sequence as StopAndDeleteDownloading, but it detaches the OnDownloadFinished
+    /// and OnError handlers, so use the one that matches how the download was
     /// subscribed.
     /// </summary>
     public async Task CancelAndCleanDownloading(bool reportCancelled = false)
@@ -274,9 +274,9 @@ public partial class WallpaperDetailViewModel
             }
 
             App.GetService<DownloadManagerViewModel>().CleanDownloadViewModel(DownloadViewModel);
-            DownloadViewModel.ProgressHandler -= DownloadViewModelOnProgressHandler;
-            DownloadViewModel.FinishedHandler -= OnDownloadViewModelFinished;
-            DownloadViewModel.ErrorHandler -= OnDownloadViewModelError;
+            DownloadViewModel.ProgressHandler -= OnDownloadProgress;
+            DownloadViewModel.FinishedHandler -= OnDownloadFinished;
+            DownloadViewModel.ErrorHandler -= OnError;
             await DownloadViewModel.CancelCommand.TryExecuteAsync();
             DownloadViewModel = null;
             DownloadingOrExtracting = false;

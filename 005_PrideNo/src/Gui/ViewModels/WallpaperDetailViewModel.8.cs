@@ -79,8 +79,8 @@ namespace PrideNo.Gui.ViewModels
                 this.DownloadViewModel.ProgressHandler += this.OnDownloadProgress;
                 this.DownloadViewModel.FinishedHandler -= this.OnDownloadFinished;
                 this.DownloadViewModel.FinishedHandler += this.OnDownloadFinished;
-                this.DownloadViewModel.ErrorHandler -= this.OnDownloadError;
-                this.DownloadViewModel.ErrorHandler += this.OnDownloadError;
+                this.DownloadViewModel.ErrorHandler -= this.OnError;
+                this.DownloadViewModel.ErrorHandler += this.OnError;
                 App.GetService<SensorsReporter>().Track("NPX17_InterestDownload",
                     SensorsReportHelper.CreateWallpaperData(info));
                 App.GetService<EventBusService>().PostEvent(new DownloadActionEvent(this.Id, DownloadAction.start));

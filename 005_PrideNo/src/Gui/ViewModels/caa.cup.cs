@@ -209,7 +209,7 @@ public partial class WallpaperDetailViewModel
         {
             // The decryption key is fetched once and kept in axn, so later adds from this view
             // reuse it without another request.
-            if (axn.IsNullOrEmpty())
+            if (EncryptKey.IsNullOrEmpty())
             {
                 var keyResp = await App.GetService<EngineClient>().GetEncryptKey(Id, false, Common.Utils.PackageUtils.GetEnginePlayerVersion(), false);
                 // Each error code leads to a different user action, but every branch records the
@@ -222,11 +222,11 @@ public partial class WallpaperDetailViewModel
                     }
                     else if (keyResp.ErrCode == Common.Net.ApiErrors.CODE_WALLPAPER_LIMIT_REACHED)
                     {
-                        _ = LoginHelper.CheckAndTriggerLoginAsync(axm ? caa.cup.aCr() : caa.cup.aCR());
+                        _ = LoginHelper.CheckAndTriggerLoginAsync(IsFuture ? caa.cup.aCr() : caa.cup.aCR());
                     }
                     else if (keyResp.ErrCode == Common.Net.ApiErrors.CODE_NEED_LOGIN)
                     {
-                        _ = LoginHelper.CheckAndTriggerLoginAsync(axm ? caa.cup.aCr() : caa.cup.aCR());
+                        _ = LoginHelper.CheckAndTriggerLoginAsync(IsFuture ? caa.cup.aCr() : caa.cup.aCR());
                     }
                     else
                     {
@@ -236,11 +236,11 @@ public partial class WallpaperDetailViewModel
                     App.GetService<SensorsReporter>().Track(caa.cup.aFV(), carouselData);
                     return;
                 }
-                axn = keyResp.Data.EncryptKey;
+                EncryptKey = keyResp.Data.EncryptKey;
             }
             // Unpacking needs both the key and the package that matched the expected MD5. A null
             // result or an empty path is treated as failure.
-            var extractInfo = await App.GetService<WallpaperPackageService>().ExtractCustomPackageAsync(packagePath, WallpaperDirHelper.GetWallpaperExtractDir(), axn);
+            var extractInfo = await App.GetService<WallpaperPackageService>().ExtractCustomPackageAsync(packagePath, WallpaperDirHelper.GetWallpaperExtractDir(), EncryptKey);
             if (extractInfo == null || extractInfo.path.IsNullOrEmpty())
             {
                 // 处理失败
