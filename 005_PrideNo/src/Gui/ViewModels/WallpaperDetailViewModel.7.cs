@@ -257,9 +257,8 @@ public partial class WallpaperDetailViewModel
     }
 
     /// <summary>
-    /// Same sequence as StopAndDeleteDownloading, but it detaches the OnDownloadFinished
-    /// and OnError handlers, so use the one that matches how the download was
-    /// subscribed.
+    /// Same sequence as StopAndDeleteDownloading; the download handlers have one name each,
+    /// so both detach the same ones.
     /// </summary>
     public async Task CancelAndCleanDownloading(bool reportCancelled = false)
     {
