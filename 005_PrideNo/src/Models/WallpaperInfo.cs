@@ -54,8 +54,8 @@ public class WallpaperInfo
     public bool Free;
 
     [JsonProperty("format")]
-    [JsonConverter(typeof(TolerantEnumConverter), Consts.WallpaperType.DfPAG)]
-    public Consts.WallpaperType Format;
+    [JsonConverter(typeof(TolerantEnumConverter), Common.Consts.WallpaperType.DfPAG)]
+    public Common.Consts.WallpaperType Format;
 
     [JsonProperty("file_url")]
     public string file_url;
