@@ -143,7 +143,7 @@ namespace PrideNo.Gui.ViewModels
         {
             // The wallpaper is fetched again by WallpaperId, so preview uses what the engine
             // stores now, not a cached copy.
-            var resp = await App.GetService<EngineClient>().GetWallpaper(Id, true);
+            var resp = await App.GetService<EngineClient>().GetWallpaper(Id);
             var record = resp.Data;
             // record is used before resp.IsSuccess is checked, so a failed response with null Data
             // throws here, before the check below.
@@ -219,7 +219,7 @@ namespace PrideNo.Gui.ViewModels
         /// </summary>
         internal async Task NextWallpaper()
         {
-            var resp = await App.GetService<EngineClient>().GetWallpaper(Id, true);
+            var resp = await App.GetService<EngineClient>().GetWallpaper(Id);
             var record = resp.Data;
             record.Auto = true;
             // Entrance is read for this report and then cleared, so it is credited to one switch
@@ -230,7 +230,7 @@ namespace PrideNo.Gui.ViewModels
             App.GetService<SensorsReporter>().Track(LangExtensions.StrSwitch("desktop_local_auto_choose"), info);
             ApplyResult applyResult;
             if (resp.IsSuccess && resp.Data != null)
-                applyResult = await StartWallpaperApply(resp.Data);
+                applyResult = await ApplyWallpaperAsync(resp.Data);
             else
                 applyResult = ApplyResult.MakeInformation(ErrorCode.Unknown);
             if (applyResult.Success)

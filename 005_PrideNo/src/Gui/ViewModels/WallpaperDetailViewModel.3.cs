@@ -281,7 +281,7 @@ namespace PrideNo.Gui.ViewModels
             ApplyResult applyResult;
             if (wallpaperRes.IsSuccess && wallpaperRes.Data != null)
             {
-                applyResult = await ApplyWallpaperCoreAsync(wallpaperRes.Data);
+                applyResult = await ApplyWallpaperAsync(wallpaperRes.Data);
             }
             else
             {

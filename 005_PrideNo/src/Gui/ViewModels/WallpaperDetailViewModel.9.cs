@@ -68,7 +68,7 @@ public partial class WallpaperDetailViewModel
         // it even when the fetch then fails.
         App.GetService<EventBusService>().PostEvent(new ManulWallpaperEvent());
         var res = await App.GetService<EngineClient>().GetWallpaper(Id, LoginHelper.GetCookieStr());
-        if (B(res.Data))
+        if (CanApplyWallpaper(res.Data))
         {
             var dataMap = SensorsReportHelper.CreateWallpaperData(res.Data);
             App.GetService<SensorsReporter>().Track("PageWallpaperUpload", dataMap);
@@ -148,7 +148,7 @@ public partial class WallpaperDetailViewModel
         // FromUU is always true on this path, so AppendWallpaperAsync never shows the
         // screen-choice dialog here.
         res.Data.FromUU = true;
-        if (B(res.Data))
+        if (CanApplyWallpaper(res.Data))
         {
             var dataMap = SensorsReportHelper.CreateWallpaperData(res.Data, null, Entrance);
             // Entrance is cleared once it is captured, so a later append is not attributed to the
@@ -239,7 +239,7 @@ public partial class WallpaperDetailViewModel
             if (result == ContentDialogResult.Primary)
             {
                 ToastsHelper.ShowMainSuccess("正在添加到轮播");
-                return await d(info);
+                return await ApplyWallpaperToDisplayAsync(info);
             }
 
             // Closing the screen dialog without the Primary button is reported as UiUpdateError
@@ -247,12 +247,12 @@ public partial class WallpaperDetailViewModel
             return ApplyResult.MakeInformation(ErrorCode.UiUpdateError, null);
         }
 
-        return await d(info);
+        return await ApplyWallpaperToDisplayAsync(info);
     }
 
     public async Task PublicWallpaper()
     {
-        // There is no B check or Canceled handling in this path, so the apply event is tracked for
+        // There is no CanApplyWallpaper check or Canceled handling in this path, so the apply event is tracked for
         // every attempt, including failed fetches.
         var res = await App.GetService<EngineClient>().GetWallpaper(Id, LoginHelper.GetCookieStr());
         var dataMap = SensorsReportHelper.CreateWallpaperData(res.Data);
@@ -260,7 +260,7 @@ public partial class WallpaperDetailViewModel
         ApplyResult applyRes;
         if (res.IsSuccess && res.Data != null)
         {
-            applyRes = await D(res.Data);
+            applyRes = await ApplyWallpaperAsync(res.Data);
         }
         else
         {

@@ -75,8 +75,8 @@ public partial class WallpaperDetailViewModel
     }
 
     /// <summary>
-    /// The finished package is moved into its package folder, then extracted and applied as
-    /// the pending flags ask (DownloadAndExtract).
+    /// The finished package is moved into its package folder, then added to the carousel
+    /// (CarouselDownload) or extracted and applied as the pending flags ask (DownloadAndExtract).
     /// </summary>
     private void OnDownloadFinished(object? sender, DownloadItemViewModel item)
     {
@@ -84,6 +84,15 @@ public partial class WallpaperDetailViewModel
         if (item.Extra is WallpaperInfo info)
         {
             App.GetService<DownloadManagerViewModel>().MoveToPackageFolder(item, info.FileMD5);
+        }
+        if (mbAddToCarouselWhenDownloaded)
+        {
+            mbAddToCarouselWhenDownloaded = false;
+            App.GetService<DownloadManagerViewModel>().CleanDownloadViewModel(item);
+            DownloadViewModel = null;
+            DownloadingOrExtracting = false;
+            _ = AddToCarouselAsync();
+            return;
         }
         DownloadAndExtract(item);
     }

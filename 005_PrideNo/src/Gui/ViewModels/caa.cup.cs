@@ -179,7 +179,7 @@ public partial class WallpaperDetailViewModel
 
         // This reads wallpaperResp.Data without a null check on the response, so it depends on
         // GetWallpaper always returning an object.
-        if (!b(wallpaperResp.Data))
+        if (!CanApplyWallpaper(wallpaperResp.Data))
         {
             carouselData[caa.cup.rW()] = caa.cup.aHh();
             App.GetService<SensorsReporter>().Track(caa.cup.aFV(), carouselData);

@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Common.Extensions;
+using Common.Models;
+using CommunityToolkit.Mvvm.Input;
+using PrideNo.Helpers;
+using PrideNo.Models;
+using Serilog;
+using WallpaperType = Common.Consts.WallpaperType;
+
+namespace PrideNo.Gui.ViewModels;
+
+/// <summary>
+/// The apply steps the other parts of this class call under these names (.8, .9 and caa.cup
+/// called some of them B/b, d and D; .2 StartWallpaperApply, .3 ApplyWallpaperCoreAsync).
+/// </summary>
+public partial class WallpaperDetailViewModel
+{
+    /// <summary>
+    /// Set by CarouselDownload: once the package is downloaded, it is added to the carousel.
+    /// </summary>
+    private bool mbAddToCarouselWhenDownloaded;
+
+    /// <summary>
+    /// False for a wallpaper that cannot be applied: invalid data or off the shelf. A null info
+    /// passes, so the caller reports it as not found.
+    /// </summary>
+    private bool CanApplyWallpaper(WallpaperInfo? info)
+    {
+        if (info == null)
+        {
+            return true;
+        }
+        if (!info.IsDataValid() || !info.Obtainable)
+        {
+            Log.Warning("[WallpaperDetailViewModel] wallpaper {Id} cannot be applied", Id);
+            return false;
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Applies the wallpaper: login (or visitor login) and the screen choice first
+    /// (PreCheckAndDownloadWallpaper111), then ApplyWallpaperToDisplayAsync.
+    /// </summary>
+    private Task<ApplyResult> ApplyWallpaperAsync(WallpaperInfo info)
+    {
+        return PreCheckAndDownloadWallpaper111(info);
+    }
+
+    /// <summary>
+    /// Applies to the chosen displays: scene wallpapers as live wallpapers, others as static
+    /// ones. Either asks the server for the wallpaper's key first and stops on its refusal.
+    /// </summary>
+    private Task<ApplyResult> ApplyWallpaperToDisplayAsync(WallpaperInfo info)
+    {
+        return info.Format.IsSceneWallpaperType()
+            ? SetLiveWallpaperToDesktopAsync(info)
+            : SetWallpaperToDesktopAsync(info);
+    }
+
+    /// <summary>
+    /// Sets the extracted main file of the package as the wallpaper.
+    /// </summary>
+    private async void StartWallpaper(string id, string mainFilePath, WallpaperType format, string resolution, WallpaperInfo info)
+    {
+        var result = await WallpaperSetHelper.DoSetNormalWallpaperWithExceptionRetry(id, format, mainFilePath, false,
+            new Dictionary<string, object>());
+        if (result != null)
+        {
+            Applyed = result.Applyed ?? Applyed;
+        }
+    }
+
+    /// <summary>
+    /// Downloads the package to add it to the carousel (AddToCarouselAsync) when done.
+    /// </summary>
+    [RelayCommand]
+    private async Task CarouselDownload(WallpaperInfo info)
+    {
+        mbAddToCarouselWhenDownloaded = true;
+        await DownloadCurrentWallpaper(info);
+    }
+}
