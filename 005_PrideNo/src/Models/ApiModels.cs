@@ -23,12 +23,6 @@ namespace PrideNo.Models
         [JsonProperty("token")] public string Token;
     }
 
-    public class LoginByUUTokenResp
-    {
-        [JsonProperty("user_id")] public string UserId;
-        [JsonProperty("token")] public string Token;
-    }
-
     public class GetFpTicketResp
     {
         [JsonProperty("ticket")] public string Ticket;

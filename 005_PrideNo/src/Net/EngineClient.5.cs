@@ -1,4 +1,3 @@
-using PrideNo.Context;
 using PrideNo.Models;
 using Common.Net;
 using Common.Models;
@@ -10,7 +9,6 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Common.Services;
-using PrideNo.Context.Stores;
 using System.Collections.Concurrent;
 
 namespace PrideNo.Net

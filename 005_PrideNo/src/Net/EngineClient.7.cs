@@ -2,7 +2,6 @@ using Common.Extensions;
 using Common.Models;
 using Common.Net;
 using Common.Utils;
-using PrideNo.Enums;
 using PrideNo.Models;
 using System.Net.Http;
 
