@@ -1,7 +1,5 @@
-using PrideNo.Gui.ViewModels.UI;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using PrideNo.Gui.Services;
 
 namespace PrideNo.Gui.ViewModels
 {

@@ -10,7 +10,6 @@ using CommunityToolkit.Mvvm.Input;
 using PrideNo.Gui.ViewModels.Enums;
 using PrideNo.Models;
 using PrideNo.Net;
-using PrideNo.Support.Runtime.Handle;
 using Serilog;
 
 

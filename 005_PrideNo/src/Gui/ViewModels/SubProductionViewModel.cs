@@ -1,11 +1,8 @@
 using Common.Extensions;
 using Common.Utils;
-using Data.Models.App;
-using PrideNo.Components;
 using PrideNo.Helpers;
 using PrideNo.Models;
 using PrideNo.Net;
-using PrideNo.Pages;
 using Serilog;
 
 namespace PrideNo.Gui.ViewModels;
