@@ -21,21 +21,21 @@ public partial class EnviromentViewModel
     {
         //绑定combox
         this.ComboboxItems = new ObservableCollection<string>();
-        foreach (var item in App.AppEnviroments.EnvParams)
+        foreach (var item in Common.App.AppEnviroments.EnvParams)
         {
             // Names are added in EnvParams order, so a list position lines up with CurrentIndex.
             this.ComboboxItems.Add(item.EnvName);
         }
 
         //绑定当前选中环境
-        this.SelectedItem = App.AppEnviroments.CurrentIndex;
-        this.CustomLogicApi = App.AppEnviroments.LogicApi;
-        this.CustomLogicPush = App.AppEnviroments.LogicPush;
+        this.SelectedItem = Common.App.AppEnviroments.CurrentIndex;
+        this.CustomLogicApi = Common.App.AppEnviroments.LogicApi;
+        this.CustomLogicPush = Common.App.AppEnviroments.LogicPush;
         // Editing is enabled only when the current index is exactly 6; every other index leaves
         // the fields read-only.
-        this.IsReadOnly = !(App.AppEnviroments.CurrentIndex == 6);
+        this.IsReadOnly = !(Common.App.AppEnviroments.CurrentIndex == 6);
         // A null, empty or whitespace-only custom host falls back to the default web view host.
-        this.CustomVirtualHost = string.IsNullOrWhiteSpace(App.AppEnviroments.CustomVirtualHost) ? Constants.WebviewVirtualHost : App.AppEnviroments.CustomVirtualHost;
+        this.CustomVirtualHost = string.IsNullOrWhiteSpace(Common.App.AppEnviroments.CustomVirtualHost) ? Constants.WebviewVirtualHost : Common.App.AppEnviroments.CustomVirtualHost;
     }
 
     #region 绑定属性
