@@ -5,8 +5,9 @@ using Serilog.Events;
 using System.Diagnostics;
 using System.IO;
 using EmbeddedStrings;
+using static Common.Constants;
 
-namespace FenvoVo;
+namespace Common.Helpers;
 
 public static class LogHelper
 {

@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using static Common.Constants;
+
+namespace Common.Helpers;
+
+/// <summary>
+/// Folders a process writes to, chosen by kind.
+/// </summary>
+public enum WriteLocationType
+{
+    New,
+    Config,
+    Log,
+    Cache,
+    TempDownload,
+    WallpaperPreviewCache,
+    REVIEW,
+    DataLocation,
+    Document,
+    Local,
+    Root,
+    UserFile,
+    eInboxFile,
+    壁纸锁屏拷贝缓存文件夹,
+}
+
+public static class DirectoryHelper
+{
+    /// <summary>
+    /// The folder the running program was started from.
+    /// </summary>
+    public static string CurrentPath()
+    {
+        return AppContext.BaseDirectory;
+    }
+
+    /// <summary>
+    /// The folder for the given kind, created when missing. The default kind is the per-user data
+    /// folder itself; kinds with no folder of their own get a sub-folder of it named after the kind.
+    /// </summary>
+    public static string WriteLocation(WriteLocationType type = WriteLocationType.New)
+    {
+        var path = type switch
+        {
+            WriteLocationType.New or WriteLocationType.Local => CommonPaths.AppDataDir,
+            WriteLocationType.Config => CommonPaths.ConfigDir,
+            WriteLocationType.Log => CommonPaths.LogDir,
+            WriteLocationType.Cache or WriteLocationType.TempDownload => CommonPaths.TempDir,
+            WriteLocationType.WallpaperPreviewCache => CommonPaths.ImageCacheDir,
+            WriteLocationType.REVIEW => CommonPaths.ReviewDir,
+            WriteLocationType.DataLocation => CommonPaths.DatabaseDir,
+            WriteLocationType.Document => Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
+            WriteLocationType.Root => LauncherHelper.RootPath(),
+            _ => Path.Combine(CommonPaths.AppDataDir, type.ToString()),
+        };
+        Directory.CreateDirectory(path);
+        return path;
+    }
+}
