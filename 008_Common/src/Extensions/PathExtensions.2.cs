@@ -2,7 +2,7 @@ using System.Diagnostics;
 
 namespace Common.Extensions;
 
-public static class PathExtensions
+public static partial class PathExtensions
 {
     public static string NormalizePath(this string path)
     {

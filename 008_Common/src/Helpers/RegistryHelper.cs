@@ -1,3 +1,4 @@
+using Common.Config;
 using Common.Extensions;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Win32;

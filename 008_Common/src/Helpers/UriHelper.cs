@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Text.Json;
 
+using Common.Config;
 using Common.Extensions;
 using Newtonsoft.Json;
 using Resources;

@@ -220,7 +220,7 @@ public class HttpDnsResolver
                 }
 
                 string json = await response.Content.ReadAsStringAsync(ct);
-                HttpDnsResponse? httpDns = JsonSerializer.Deserialize<HttpDnsResponse>(json);
+                RecordResult? httpDns = JsonSerializer.Deserialize<RecordResult>(json);
 
                 if (httpDns == null)
                 {
@@ -231,13 +231,13 @@ public class HttpDnsResolver
 
                 // A response for a different domain is rejected so a mismatched answer is never
                 // cached under this name.
-                if (httpDns.Domain == domain && httpDns.IPs != null && httpDns.IPs.Length > 0)
+                if (httpDns.Domain == domain && httpDns.Addrs != null && httpDns.Addrs.Length > 0)
                 {
-                    Serilog.Log.Information(LaResources.hS(), serverIp, domain, httpDns.IPs, httpDns.TTL);
-                    return (httpDns.IPs, httpDns.TTL);
+                    Serilog.Log.Information(LaResources.hS(), serverIp, domain, httpDns.Addrs, httpDns.Ttl);
+                    return (httpDns.Addrs, httpDns.Ttl);
                 }
 
-                Serilog.Log.Error(LaResources.hs(), httpDns.Code, httpDns.Message, serverIp, domain, httpDns.Domain, json);
+                Serilog.Log.Error(LaResources.hs(), httpDns.Status, httpDns.Desc, serverIp, domain, httpDns.Domain, json);
                 last = new Exception(LaResources.hT() + serverIp);
             }
             catch (OperationCanceledException)

@@ -1,0 +1,51 @@
+using System.Diagnostics;
+using Serilog;
+
+namespace Common.Helpers;
+
+public static class ProcessHelper
+{
+    /// <summary>
+    /// Kills every process with the given name (".exe" optional); failures are logged.
+    /// </summary>
+    public static void CloseProcess(string processName)
+    {
+        foreach (var process in Process.GetProcessesByName(Path.GetFileNameWithoutExtension(processName)))
+        {
+            try
+            {
+                process.Kill();
+            }
+            catch (Exception e)
+            {
+                Log.Warning(e, "CloseProcess {Name} failed", processName);
+            }
+            finally
+            {
+                process.Dispose();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Starts the program with the arguments in its own folder; the new process id, or -1 when it
+    /// could not be started.
+    /// </summary>
+    public static int LaunchProcess(string path, string args)
+    {
+        try
+        {
+            using var process = Process.Start(new ProcessStartInfo(path, args ?? string.Empty)
+            {
+                UseShellExecute = false,
+                WorkingDirectory = Path.GetDirectoryName(path) ?? string.Empty,
+            });
+            return process?.Id ?? -1;
+        }
+        catch (Exception e)
+        {
+            Log.Error(e, "LaunchProcess {Path} failed", path);
+            return -1;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Common.Models;
+
+public enum DisplayChangedReason
+{
+    Other,
+    FromInit,
+    AddOrRemove,
+    BoundsChanged,
+    BoundsRatioChanged,
+    OnlyDpiChanged,
+}
