@@ -14,7 +14,7 @@ namespace Common.UI.Utils
         /// Counters are cached per Process object so each call reuses the same counters; entries
         /// are disposed and dropped once their process exits or is no longer passed in.
         /// </summary>
-        static Dictionary<Process, PerformanceCounterCache> _performanceCounterCacheMap = new();
+        static Dictionary<Process, ProcessPerformanceMonitor> _performanceCounterCacheMap = new();
         
         static ComprehensiveSystemMonitor _comprehensiveSystemMonitor;
         static NVIDIAGPUMonitor _nvidiaGPUMonitor;
@@ -199,7 +199,7 @@ namespace Common.UI.Utils
 
                 foreach (var process in processes)
                 {
-                    PerformanceCounterCache? cache = null;
+                    ProcessPerformanceMonitor? cache = null;
                     if (_performanceCounterCacheMap.ContainsKey(process))
                     {
                         cache = _performanceCounterCacheMap[process];
@@ -218,7 +218,7 @@ namespace Common.UI.Utils
                         }
                         else
                         {
-                            cache = new PerformanceCounterCache(process);
+                            cache = new ProcessPerformanceMonitor(process);
                             _performanceCounterCacheMap.Add(process, cache);
                         }
                     }

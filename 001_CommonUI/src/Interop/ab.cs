@@ -1,0 +1,10 @@
+namespace Interop
+{
+    /// <summary>
+    /// Hook code passed to CommandLineNative.ArgvCallback (HC_* values of a Windows hook).
+    /// </summary>
+    internal enum ab
+    {
+        HC_ACTION = 0,
+    }
+}
