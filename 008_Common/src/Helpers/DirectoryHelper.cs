@@ -36,6 +36,26 @@ public static class DirectoryHelper
     }
 
     /// <summary>
+    /// Creates the per-user folders the processes write to (called once at start-up).
+    /// </summary>
+    public static void MakeSureDirectory()
+    {
+        string[] dirs =
+        [
+            CommonPaths.AppDataDir, CommonPaths.ConfigDir, CommonPaths.SavedTempDir, CommonPaths.TempDir,
+            CommonPaths.ImageCacheDir, CommonPaths.ImageCaptureDir, CommonPaths.UpgradeDownloadDir,
+            CommonPaths.SilentUpgradeDownloadDir, CommonPaths.PluginsUpgradeDownloadDir, CommonPaths.WallpaperCacheDir,
+            CommonPaths.TempWebView2Dir, CommonPaths.DatabaseDir, CommonPaths.LogDir, CommonPaths.LogDirUI,
+            CommonPaths.TempCefDir, CommonPaths.TempVideoDir, CommonPaths.ThemeDir, CommonPaths.ReviewDir,
+            CommonPaths.TempDataDir, CommonPaths.ThemeCacheDir, CommonPaths.CefRootCacheDir,
+        ];
+        foreach (var dir in dirs)
+        {
+            Directory.CreateDirectory(dir);
+        }
+    }
+
+    /// <summary>
     /// The folder for the given kind, created when missing. The default kind is the per-user data
     /// folder itself; kinds with no folder of their own get a sub-folder of it named after the kind.
     /// </summary>
