@@ -25,7 +25,7 @@ public class BaseClient
     private SemaphoreSlim _mutex = new SemaphoreSlim(8);
 
     private readonly HandleApiResponse _errorHandler;
-    private readonly IUserTokenReader _userTokenReader;
+    protected readonly IUserTokenReader _userTokenReader;
 
     private readonly IHttpClientFactory httpClientFactory;
 
