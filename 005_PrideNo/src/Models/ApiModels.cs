@@ -28,11 +28,6 @@ namespace PrideNo.Models
         [JsonProperty("ticket")] public string Ticket;
     }
 
-    public class AutoWallpaperResp
-    {
-        [JsonProperty("id")] public string ID;
-    }
-
     /// <summary>A user's public profile; also the record of a user search.</summary>
     public class UsersProfile
     {
