@@ -4,7 +4,6 @@ using Resources;
 using Common.Extensions;
 using Common.Helpers;
 using Common.Interface;
-using Common.Service;
 using Common.Utils;
 using PrideNo.Models;
 using PrideNo.Services;

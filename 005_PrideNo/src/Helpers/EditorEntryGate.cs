@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Resources;
-using Common.Service;
 using Common.Utils;
 using PrideNo.Services;
 using Microsoft.UI.Xaml;

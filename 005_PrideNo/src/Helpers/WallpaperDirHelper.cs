@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Common.Constants;
+using static Common.Constants;
 using Common.Extensions;
 using Common.Helpers;
 using Common.Utils;

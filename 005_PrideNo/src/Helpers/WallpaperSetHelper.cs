@@ -19,7 +19,6 @@ using PrideNo.Gui.ViewModels;
 using PrideNo.Gui.Views;
 using PrideNo.Models;
 using PrideNo.Net;
-using PrideNo.Net.Models;
 using PrideNo.Rpc;
 using PrideNo.Services;
 using PrideNo.Utils;

@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using Common.Constants;
+using static Common.Constants;
 using Common.Utils;
 using PrideNo.Gui.Views;
 using PrideNo.Utils;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using Common.Core.Models;
 using Common.UI.Services;
 using PrideNo.Utils;
 using Serilog;

@@ -1,0 +1,6 @@
+namespace Common;
+
+public static class LogExtension
+{
+    public const string __LOG_PREFIX = "[PrideNo] ";
+}
