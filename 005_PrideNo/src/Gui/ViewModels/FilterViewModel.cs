@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using Common.CSharpExtender;
 using Common.Extensions;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
@@ -100,7 +99,7 @@ public partial class FilterViewModel
     {
         // 自身选中,或者多选的选项选中,设置变化
         if (e.PropertyName == nameof(WallpaperFilterItemViewModel.SelectedIndex) ||
-            e.PropertyName == nameof(WallpaperFilterItemViewModel.IsSelected))
+            e.PropertyName == nameof(WallpaperFilterItemViewModel.SelectedItems))
         {
             CheckFiltersChanged();
             if (!_isResetting)
