@@ -28,7 +28,7 @@ namespace PrideNo.Gui.ViewModels
             // items simply show as not in use.
             try
             {
-                var client = await App.GetService<RpcClientPool>().ConnectToAsync<IWallpaperRpcService>(RpcSystemEnum.Core.Describe());
+                var client = await App.GetService<RpcClientPool>().ConnectToAsync<IWallpaperRpcService>(Core.CoreConstants.WallpaperServiceNamePipeName);
                 if (client != null)
                 {
                     // The call is capped at two seconds so a slow background service cannot stall

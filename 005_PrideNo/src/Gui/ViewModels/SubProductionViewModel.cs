@@ -36,7 +36,7 @@ public class SubProductionSource : IIncrementalSource<object>
             try
             {
                 var rpcClientPool = App.GetService<Common.Rpc.RpcClientPool>();
-                var rpcService = await rpcClientPool.ConnectToAsync<Common.Rpc.Interfaces.IWallpaperRpcService>(ConstStr.USED_DESKTOP_KEY);
+                var rpcService = await rpcClientPool.ConnectToAsync<Common.Rpc.Interfaces.IWallpaperRpcService>(Core.CoreConstants.WallpaperServiceNamePipeName);
                 if (rpcService != null)
                 {
                     // The desktop query is capped at two seconds; on failure or timeout the page
