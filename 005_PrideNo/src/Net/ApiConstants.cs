@@ -104,6 +104,36 @@ namespace PrideNo.Net
         public const string engineSettings = "engine-settings";
     }
 
+    /// <summary>Query keys and path pieces of the engine requests in EngineClient.3.cs.</summary>
+    public static class EngineApis
+    {
+        public const string symbol = "&";
+        public const string sort = nameof(sort);
+        public const string limit = nameof(limit);
+        public const string page = nameof(page);
+        public const string filter_sfw = nameof(filter_sfw);
+        public const string filter_type = nameof(filter_type);
+        public const string filter_tag = nameof(filter_tag);
+        public const string keys = nameof(keys);
+        public const string queryKey = "key";
+        public const string queryCors = "cors";
+        public const string queryPg = "pg";
+        public const string queryJsonp = "jsonp";
+        public const string ecryptkey = "ecryptkey";
+        public const string collectionFile = "collection/";
+        public const string fullJsonPath = "/full.json";
+        public const string queryFirst = "query?first=";
+        public const string querySecond = "&second=";
+        public const string queryThird = "&third=";
+    }
+
+    /// <summary>Public engine endpoints of EngineClient.3.cs.</summary>
+    public static class PublicEngineApis
+    {
+        public const string productions = nameof(productions);
+        public const string hotSearchs = nameof(hotSearchs);
+    }
+
     /// <summary>JSON field and header names of the requests; each is its own name.</summary>
     public static class Keys
     {

@@ -252,8 +252,8 @@ namespace PrideNo.Net
         public async Task<ApiResponse<object>> UploadedLog(DateTime start, DateTime end, string url, string ext)
         {
             // Uses the user id currently held by Auth at the moment of the call; if no one is
-            // logged in, whatever userTokenReader.UserId holds is sent as is.
-            return await UploadedLog(userTokenReader.UserId, start, end, url, ext);
+            // logged in, whatever userTokenReader.GetUserId() holds is sent as is.
+            return await UploadedLog(userTokenReader.GetUserId(), start, end, url, ext);
         }
 
 
