@@ -53,6 +53,9 @@ internal sealed class MediaSessionMonitor : IDisposable {
     // Fired with the new current session ID whenever it changes (including → null).
     internal event Action<string> CurrentSessionChanged;
 
+    /// <summary>Fired with the session ID when a listener failed on one of its events.</summary>
+    internal event Action<string> MonitorError;
+
     /// <summary>True once <see cref="StartAsync"/> has completed successfully.</summary>
     public bool IsStarted { get; private set; }
 
@@ -75,7 +78,7 @@ internal sealed class MediaSessionMonitor : IDisposable {
     // Returns true if the given component is the active session.
     private bool IsSessionActive(SessionSubscription component) {
         var activeId = currentSessionId;
-        return activeId != null && component.SourceAppId == activeId;
+        return activeId != null && component.SourceAppId() == activeId;
     }
 
     // Records (or clears) the play timestamp of a session and re-picks the current session.
@@ -321,6 +324,7 @@ internal sealed class MediaSessionMonitor : IDisposable {
         SessionUpdated = null;
         TimelinePropertiesChanged = null;
         CurrentSessionChanged = null;
+        MonitorError = null;
         IsStarted = false;
 
         Log.Information("MediaSessionMonitor: disposed.");
@@ -473,15 +477,15 @@ internal sealed class MediaSessionMonitor : IDisposable {
     // -------------------------------------------------------------------------
 
     private void AttachSessionEvents(SessionSubscription component) {
-        component.AddOnPlaybackInfoChanged(this.OnPlaybackInfoChanged);
+        component.AddPlaybackChanged(this.OnPlaybackInfoChanged);
         component.AddMediaPropertiesChanged(this.OnMediaPropertiesChanged);
-        component.AddOnTimelinePropertiesChanged(this.OnTimelinePropertiesChanged);
+        component.AddTimelineChanged(this.OnTimelinePropertiesChanged);
     }
 
     private void DetachSessionEvents(SessionSubscription component) {
-        component.RemoveOnPlaybackInfoChanged(this.OnPlaybackInfoChanged);
+        component.RemovePlaybackChanged(this.OnPlaybackInfoChanged);
         component.RemoveMediaPropertiesChanged(this.OnMediaPropertiesChanged);
-        component.RemoveOnTimelinePropertiesChanged(this.OnTimelinePropertiesChanged);
+        component.RemoveTimelineChanged(this.OnTimelinePropertiesChanged);
     }
 
     // -------------------------------------------------------------------------
@@ -497,7 +501,7 @@ internal sealed class MediaSessionMonitor : IDisposable {
         // Only Playing counts as active. Paused, stopped and other states remove the play
         // timestamp.
         bool contextActive = args.PlaybackStatus == GlobalSystemMediaTransportControlsSessionPlaybackStatus.Playing;
-        SetPlayTimestamp(component.SourceAppId, contextActive);
+        SetPlayTimestamp(component.SourceAppId(), contextActive);
 
         // Only the active session is forwarded to listeners.
         if (IsSessionActive(component)) {
@@ -506,7 +510,8 @@ internal sealed class MediaSessionMonitor : IDisposable {
             }
             catch (Exception ex) {
                 Log.Error(ex, "MediaSessionMonitor: OnPlaybackInfoChanged handler threw for active session '{AppUserModelId}'; continuing.",
-                    component.SourceAppId);
+                    component.SourceAppId());
+                MonitorError?.Invoke(component.SourceAppId());
             }
         }
     }
@@ -522,7 +527,8 @@ internal sealed class MediaSessionMonitor : IDisposable {
         }
         catch (Exception ex) {
             Log.Error(ex, "MediaSessionMonitor: OnMediaPropertiesChanged handler threw for session '{AppUserModelId}'; continuing.",
-                component.SourceAppId);
+                component.SourceAppId());
+            MonitorError?.Invoke(component.SourceAppId());
         }
     }
 
@@ -537,7 +543,8 @@ internal sealed class MediaSessionMonitor : IDisposable {
         }
         catch (Exception ex) {
             Log.Error(ex, "MediaSessionMonitor: OnTimelinePropertiesChanged handler threw for session '{AppUserModelId}'; continuing.",
-                component.SourceAppId);
+                component.SourceAppId());
+            MonitorError?.Invoke(component.SourceAppId());
         }
     }
 }

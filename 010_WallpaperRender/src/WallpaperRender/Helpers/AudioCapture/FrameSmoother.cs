@@ -37,8 +37,9 @@ namespace WallpaperRender.Helpers.AudioCapture
         /// Reads 128 values as 2 chunks of 64, each split into 8 groups of 8, and reduces them to
         /// 16 group maxima; audioBuffer must hold at least 128 entries.
         /// </summary>
-        private void Process(float[] audioBuffer, float speed, Span<float> outProcessedAudio)
+        public void Process(float[] audioBuffer, float speed, Span<float> outProcessedAudio)
         {
+            _frameCount++;
             Span<float> mergedValues = stackalloc float[16];
             
             for (int chunk = 0; chunk < 2; chunk++)

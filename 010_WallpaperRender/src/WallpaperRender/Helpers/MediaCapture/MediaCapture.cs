@@ -167,7 +167,13 @@ public sealed class MediaCapture : IDisposable
                 Volatile.Write(ref _snapshot, initial);
 
                 var monitor = new MediaSessionMonitor();
-                monitor.CurrentSessionChanged += HandleCurrentSessionChanged;
+                // The monitor reports the new current session by id; a session it has not connected
+                // yet has no subscription to read.
+                monitor.CurrentSessionChanged += sessionId =>
+                {
+                    var subscription = sessionId == null ? null : monitor.GetSession(sessionId);
+                    if (subscription != null) HandleCurrentSessionChanged(subscription);
+                };
                 monitor.SessionRemoved += HandleSessionRemoved;
                 monitor.PlaybackInfoChanged += HandlePlaybackInfoChanged;
                 monitor.SessionUpdated += HandleSessionUpdated;
