@@ -1,6 +1,7 @@
 using Common;
 using Common.Consts;
 using Common.Helpers;
+using Common.Interface;
 using Newtonsoft.Json;
 using System;
 using System.ComponentModel;
@@ -129,6 +130,12 @@ public class WallpaperModel : IWallpaperModel
     public bool IsCarousel { get; set; }
     public string? GameId { get; set; }
     public string? GameName { get; set; }
+    [JsonIgnore] public IDisplayMonitor Layout { get; set; }
+
+    public bool Compare(IWallpaperModel other)
+    {
+        return other != null && WallpaperInfo?.Id == other.WallpaperInfo?.Id && FilePath == other.FilePath;
+    }
 }
 
 public sealed class WallpaperRestoreDiagnosticContext

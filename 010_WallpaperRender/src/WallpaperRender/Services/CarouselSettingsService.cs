@@ -1,7 +1,7 @@
 using Serilog;
 using System;
 using System.Collections.Generic;
-using Common.Constants;
+using static Common.Constants;
 using Common.Helpers;
 using Common.Interface;
 using System.Collections.Concurrent;

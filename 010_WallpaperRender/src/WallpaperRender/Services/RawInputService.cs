@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
 using System.Text;
-using Common.Constants;
+using static Common.Constants;
 using Common.Consts;
 using Common.Helpers.Pinvoke;
 using Common.Interface;

@@ -3,12 +3,9 @@ using Common.Consts;
 using Common.Display;
 using Common.Interface;
 using Newtonsoft.Json;
-using RawInput.Sharp;
 using Serilog;
-using WallpaperRender.Display.Window;
 using WallpaperRender.Interface;
 using WallpaperRender.Models;
-using WallpaperRender.UI;
 using WallpaperRender.Wallpapers;
 using Screen = System.Windows.Forms.Screen;
 

@@ -1,0 +1,22 @@
+using Common.Interface;
+using WallpaperRender.Models;
+
+namespace WallpaperRender.Interface;
+
+public interface IUserSettingsService
+{
+    ISettingsModel Settings { get; }
+
+    /// <summary>The layouts saved to restore the wallpapers at the next start.</summary>
+    List<IWallpaperLayoutModel> WallpaperLayout { get; }
+
+    event EventHandler ChangedHandler;
+
+    void Save();
+
+    void Save<T>();
+
+    void Load<T>();
+
+    void LoadAll();
+}
