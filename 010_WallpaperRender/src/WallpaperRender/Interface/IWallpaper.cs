@@ -75,6 +75,10 @@ public interface IWallpaper
 
     IDisplayMonitor Screen { get; set; }
 
+    bool IsPrimaryScreen => Model?.IsPrimaryScreenWallpaper ?? false;
+
+    string ScreenDeviceName => Screen?.DeviceName;
+
     void SetVolume(int volume);
 
     void SetMute(bool mute);

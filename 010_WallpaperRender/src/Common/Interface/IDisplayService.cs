@@ -1,8 +1,7 @@
-using Common.Interface;
 using System.Drawing;
 using Common.Models;
 
-namespace WallpaperRender.Interface;
+namespace Common.Interface;
 
 public interface IDisplayService
 {

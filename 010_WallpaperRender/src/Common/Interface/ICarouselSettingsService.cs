@@ -1,7 +1,6 @@
-using Common.Interface;
 using WallpaperRender.Models;
 
-namespace WallpaperRender.Interface;
+namespace Common.Interface;
 
 public interface ICarouselSettingsService
 {
