@@ -171,7 +171,7 @@ namespace WallpaperRender.Services
                                 Log.Debug("显示壁纸");
                                 await DisplayWallpaper(false, false, model, monitor);
 
-                                Pinvoke.NativeMethods.InvalidateRect(setting.Handle, IntPtr.Zero, false);
+                                Common.Helpers.Pinvoke.NativeMethods.InvalidateRect(setting.Handle, IntPtr.Zero, false);
                                 SetDesktopPictureOrLockscreen(setting);
                                 Log.Debug("显示壁纸完成");
 
