@@ -17,6 +17,20 @@ namespace FCountWrapper
         }
 
         /// <summary>
+        /// Registers the native log callback (held in s_nativeLog so it stays alive while the native
+        /// side keeps it) and initialises the native library once. Ignored after disposal.
+        /// </summary>
+        public bool Initialize(string dataDir, NativeLogHandler logHandler)
+        {
+            if (!_disposed && !_initialized)
+            {
+                s_nativeLog = logHandler;
+                _initialized = NativeMethods.Initialize(dataDir, s_nativeLog);
+            }
+            return _initialized;
+        }
+
+        /// <summary>
         /// Flushes pending events exactly once, since _disposed is set after the flush and later
         /// calls skip it. Unlike Flush, it does not check _initialized.
         /// </summary>
