@@ -49,7 +49,7 @@ public partial class App : Application
         // the window never opens.
         _cancellationTokenSource = new CancellationTokenSource();
         this.InitializeComponent();
-        LauncherHelper.SetCurrentProcessType(LauncherHelper.CurrentProcessType.App);
+        LauncherHelper.SetCurrentProcessType(LauncherHelper.CurrentProcessType.Upgrade);
         InitLogger();
         UpgradeThreadPoolUtils.Init(DispatcherQueue.GetForCurrentThread());
         DispatcherQueue.GetForCurrentThread().ShutdownStarting += OnDispatcherQueueShutdownStarting;
@@ -77,6 +77,14 @@ public partial class App : Application
         // Skip(1) drops the executable path. Each remaining argument is a key and value joined by
         // one separator.
         var cmds = Environment.GetCommandLineArgs().Skip(1).ToArray();
+        StartUpgrade(ParseArguments(cmds));
+    }
+
+    /// <summary>
+    /// Reads the update request from the arguments; creates no window.
+    /// </summary>
+    internal static MainUpgradeViewModel ParseArguments(string[] cmds)
+    {
         var viewModel = new MainUpgradeViewModel();
         foreach (var arg in cmds)
         {
@@ -146,7 +154,11 @@ public partial class App : Application
                 }
             }
         }
+        return viewModel;
+    }
 
+    private void StartUpgrade(MainUpgradeViewModel viewModel)
+    {
         // If IsValid fails, no window is shown and the process exits immediately.
         if (viewModel.IsValid())
         {

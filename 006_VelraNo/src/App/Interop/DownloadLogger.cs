@@ -1,4 +1,5 @@
 using Downloader.Extensions.Logging;
+using ILogger = Downloader.Extensions.Logging.ILogger;
 using Serilog;
 using System;
 using System.Threading.Tasks;
