@@ -4,6 +4,7 @@ using System;
 using System.Runtime.InteropServices;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
+using Microsoft.Windows.ApplicationModel.DynamicDependency;
 
 namespace VelraNo;
 
@@ -27,6 +28,13 @@ public static class Program
     [STAThread]
     static void Main(string[] args)
     {
+        // The Windows App SDK's own bootstrap initializer is turned off in the project (it would run
+        // whenever the assembly loads); the framework package is bound here instead.
+        if (!Bootstrap.TryInitialize(Microsoft.WindowsAppSDK.Release.MajorMinor, Microsoft.WindowsAppSDK.Release.VersionTag,
+                new PackageVersion(Microsoft.WindowsAppSDK.Runtime.Version.UInt64), Bootstrap.InitializeOptions.OnNoMatch_ShowUI, out var hr))
+        {
+            Environment.Exit(hr);
+        }
         XamlCheckProcessRequirements();
         WinRT.ComWrappersSupport.InitializeComWrappers();
         Application.Start(_ =>
