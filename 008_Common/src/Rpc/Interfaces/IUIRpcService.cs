@@ -1,4 +1,3 @@
-using Common.Models;
 using Common.Rpc.Models;
 using Common.Rpc.RpcErrors;
 
@@ -8,7 +7,7 @@ namespace Common.Rpc.Interfaces;
 /// RPC contract of the UI process (PrideNo), served over its named pipe and called by the
 /// wallpaper server process (ElbeLix).
 /// </summary>
-public interface IUIRpcService
+public partial interface IUIRpcService
 {
     event EventHandler<UserLoginInfo> TokenChanged;
 
@@ -35,6 +34,4 @@ public interface IUIRpcService
     Task ShowBatteryDialog();
 
     Task NotifyWallpaperCarousel(NotifyWallpaperCarouselEvent ev);
-
-    Task ShowCommonToast(ApplyErrorLevel level, string message);
 }
