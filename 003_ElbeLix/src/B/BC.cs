@@ -1,0 +1,43 @@
+using System;
+using System.Drawing;
+
+namespace B;
+
+/// <summary>
+/// DPI scaling of popup sizes by the system DPI: A(int) for pixel sizes, a(float) for font and
+/// line sizes. 96 dpi is scale 1.
+/// </summary>
+internal static class BC
+{
+    private static float? _scale;
+
+    private static float Scale
+    {
+        get
+        {
+            if (_scale == null)
+            {
+                try
+                {
+                    using var graphics = Graphics.FromHwnd(IntPtr.Zero);
+                    _scale = graphics.DpiX / 96f;
+                }
+                catch (Exception)
+                {
+                    _scale = 1f;
+                }
+            }
+            return _scale.Value;
+        }
+    }
+
+    public static int A(int value)
+    {
+        return (int)Math.Round(value * Scale);
+    }
+
+    public static float a(float value)
+    {
+        return value * Scale;
+    }
+}
