@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using ElbeLix.Services;
 using Serilog;
+using Timer = System.Threading.Timer;
 
 namespace ElbeLix.Utils
 {
