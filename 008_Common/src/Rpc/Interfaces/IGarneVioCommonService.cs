@@ -1,10 +1,13 @@
+using Common.Rpc.Models;
+using Common.Services;
+
 namespace Common.Rpc.Interfaces;
 
 /// <summary>
 /// RPC contract of ElbeLix's second ("common") server, served by IPC.CommonService and called by
 /// the UI process.
 /// </summary>
-public partial interface IGarneVioCommonService
+public interface IGarneVioCommonService
 {
     Task UIProcessStart();
 
@@ -12,7 +15,11 @@ public partial interface IGarneVioCommonService
 
     Task CheckUpgrade();
 
+    Task<CheckPluginUpgradeResp> CheckPluginUpgrade(PluginInformation info);
+
     Task CancelPluginsUpgrade();
+
+    event EventHandler<PluginUpgradeInformation> PluginUpgradeProgressChanged;
 
     Task<int> ProcId();
 

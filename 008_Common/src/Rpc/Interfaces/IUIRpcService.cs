@@ -1,3 +1,4 @@
+using Common.Models;
 using Common.Rpc.Models;
 using Common.Rpc.RpcErrors;
 
@@ -7,7 +8,7 @@ namespace Common.Rpc.Interfaces;
 /// RPC contract of the UI process (PrideNo), served over its named pipe and called by the
 /// wallpaper server process (ElbeLix).
 /// </summary>
-public partial interface IUIRpcService
+public interface IUIRpcService
 {
     event EventHandler<UserLoginInfo> TokenChanged;
 
@@ -18,6 +19,8 @@ public partial interface IUIRpcService
     Task UserPropertiesUiReady(string window, string pkg, string id);
 
     Task SilentUpgradeReady(UpgradeInformation info);
+
+    Task PluginSilentUpgradeReady(PluginUpgradeInformation info);
 
     Task WallpaperProcessStart();
 
@@ -34,4 +37,6 @@ public partial interface IUIRpcService
     Task ShowBatteryDialog();
 
     Task NotifyWallpaperCarousel(NotifyWallpaperCarouselEvent ev);
+
+    Task ShowCommonToast(ApplyErrorLevel level, string message);
 }
