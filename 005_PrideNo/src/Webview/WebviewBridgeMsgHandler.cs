@@ -6,11 +6,9 @@ using PrideNo.Gui.ViewModels;
 using PrideNo.Gui.Views;
 using PrideNo.Helpers;
 using PrideNo.Models;
-using PrideNo.Models.Config;
-using PrideNo.Models.WebviewBridgeModel;
+using static PrideNo.Models.WebviewBridgeModel;
 using PrideNo.Services;
 using PrideNo.Utils;
-using Common.Converter;
 using Common.Extensions;
 using Common.Interface;
 using Common.Models;
@@ -22,6 +20,7 @@ using Serilog;
 using UserBehaviorProvider = PrideNo.Services.UserBehaviorProvider;
 
 namespace PrideNo.Webview;
+using StringTable = Resources.StringTable;
 
 /// <summary>
 /// 基于webview2的js通信连接处理
