@@ -22,7 +22,6 @@ using PrideNo.Rpc;
 
 namespace PrideNo.Gui.ViewModels
 {
-    [ObservableObject]
     public partial class WallpaperDetailViewModel
     {
         /// <summary>
@@ -41,12 +40,12 @@ namespace PrideNo.Gui.ViewModels
                 if (DownloadViewModel != null)
                 {
                     // main.dll exsit, extract
-                    DownloadViewModel.ProgressHandler -= downloadingTask_PropertyChanged;
+                    DownloadViewModel.ProgressHandler -= OnDownloadProgress;
                     // Handlers are detached before the download view model is cleaned and nulled,
                     // so no further progress or finish callbacks reach this screen while it
                     // extracts.
-                    DownloadViewModel.FinishedHandler -= downloadingTask_PropertyChanged;
-                    DownloadViewModel.ErrorHandler -= downloadingTask_PropertyChanged;
+                    DownloadViewModel.FinishedHandler -= OnDownloadFinished;
+                    DownloadViewModel.ErrorHandler -= OnError;
                     App.GetService<DownloadManagerViewModel>().CleanDownloadViewModel(DownloadViewModel);
                     DownloadViewModel = null;
 
@@ -55,7 +54,7 @@ namespace PrideNo.Gui.ViewModels
                     string packPath = Path.Combine(fileFolder, (fileName + Constants.WallpaperAttach));
                     string checkInfoPath = Path.Combine(fileFolder, Constants.WallpaperPackageConfig);
 
-                    Log.Debug("[WallpaperDetailViewModel] applyWallpaper wallpaperId({Parameter1}) extract start", CurWInfoId);
+                    Log.Debug("[WallpaperDetailViewModel] applyWallpaper wallpaperId({Parameter1}) extract start", Id);
                     try
                     {
                         await Task.Run(async () =>
@@ -70,12 +69,12 @@ namespace PrideNo.Gui.ViewModels
                         throw new ApplyException(applyResult);
                     }
 
-                    Log.Debug("[WallpaperDetailViewModel] applyWallpaper wallpaperId({Parameter1}) extract ok", CurWInfoId);
+                    Log.Debug("[WallpaperDetailViewModel] applyWallpaper wallpaperId({Parameter1}) extract ok", Id);
                     // The key is fetched once and cached; later applies of the same screen reuse
                     // it and skip the request.
                     if (string.IsNullOrEmpty(EncryptKey))
                     {
-                        var encryptKeyApiRes = await App.GetService<EngineClient>().GetEncryptKey(CurWInfoId, false,
+                        var encryptKeyApiRes = await App.GetService<EngineClient>().GetEncryptKey(Id, false,
                             PackageUtils.GetEnginePlayerVersion());
                         // A successful response with an empty key is treated as a failure, the
                         // same as an error code.
@@ -124,7 +123,7 @@ namespace PrideNo.Gui.ViewModels
                     }
 
                     // The start event pairs with exactly one error or finished event posted below.
-                    App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(CurWInfoId, ExtractAction.start));
+                    App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(Id, ExtractAction.start));
                     var packageInfo = await App.GetService<WallpaperPackageService>().ExtractCustomPackageAsync(
                     packPath,
                     WallpaperDirHelper.GetWallpaperExtractDir(),
@@ -134,7 +133,7 @@ namespace PrideNo.Gui.ViewModels
                     if (packageInfo == null || packageInfo.path.IsNullOrEmpty())
                     {
                         applyResult = ApplyResult.MakeInformation(ErrorCode.decompressError);
-                        App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(CurWInfoId, ExtractAction.error));
+                        App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(Id, ExtractAction.error));
                         ToastsHelper.ShowMainError("wallpaperFileDecompressFailed");
                         DownloadingOrExtracting = false;
                         throw new ApplyException(applyResult);
@@ -148,7 +147,7 @@ namespace PrideNo.Gui.ViewModels
                     {
                         // Only existence is checked; the file's contents are not verified here.
                         applyResult = ApplyResult.MakeInformation(ErrorCode.mainDllNotFound);
-                        App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(CurWInfoId, ExtractAction.error));
+                        App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(Id, ExtractAction.error));
                         ToastsHelper.ShowMainError("wallpaperFileDecompressFailed");
                         DownloadingOrExtracting = false;
                         throw new ApplyException(applyResult);
@@ -159,7 +158,7 @@ namespace PrideNo.Gui.ViewModels
 
                     // Posted only after the main file is confirmed, so listeners see finished just
                     // for a usable package.
-                    App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(CurWInfoId, ExtractAction.finished));
+                    App.GetService<EventBusService>().PostEvent(new ExtractActionEvent(Id, ExtractAction.finished));
 
                     // 允许继续点击壁纸应用
                     DownloadingOrExtracting = false;
@@ -258,18 +257,18 @@ namespace PrideNo.Gui.ViewModels
 
         public async Task CloseWallpaperAsync()
         {
-            var wallpaperRes = await App.GetService<EngineClient>().GetWallpaper(CurWInfoId, Constants.ARG_FromDetail);
+            var wallpaperRes = await App.GetService<EngineClient>().GetWallpaper(Id, Constants.ARG_FromDetail);
             // Analytics are built from the response data even if the lookup failed.
             var argsTrace = SensorsReportHelper.CreateWallpaperData(wallpaperRes.Data);
             App.GetService<SensorsReporter>().Track(Constants.EvtWallpaperClose, argsTrace);
             // Closing uses the current monitor; the wallpaper is closed after the event is tracked
             // regardless of the lookup result.
-            WallpaperSetHelper.CloseWallpaper(CurMonitorId);
+            WallpaperSetHelper.CloseWallpaper(Applyed);
         }
 
         public async Task ApplyCurrentWallpaperAsync(bool reportClick)
         {
-            var wallpaperRes = await App.GetService<EngineClient>().GetWallpaper(CurWInfoId, Constants.ARG_FromDetail);
+            var wallpaperRes = await App.GetService<EngineClient>().GetWallpaper(Id, Constants.ARG_FromDetail);
             var argsTrace = SensorsReportHelper.CreateWallpaperData(wallpaperRes.Data);
             if (reportClick)
             {
@@ -282,7 +281,7 @@ namespace PrideNo.Gui.ViewModels
             ApplyResult applyResult;
             if (wallpaperRes.IsSuccess && wallpaperRes.Data != null)
             {
-                applyResult = await ApplyWallpaperCoreAsync(wallpaperRes.Data);
+                applyResult = await ApplyWallpaperAsync(wallpaperRes.Data);
             }
             else
             {

@@ -59,8 +59,8 @@ namespace PrideNo.Gui.ViewModels
             var wallpaperType = wallpaperInfo.Format;
 
             //step1. 获取加密密钥
-            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(wallpaperId, needPlayerVersion: false,
-                playerVersion: PackageUtils.GetEnginePlayerVersion(), isLiveWallpaper: false);
+            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(Id, preview: false,
+                playerVersion: PackageUtils.GetEnginePlayerVersion(), onlyCheckVersion: false);
             // A successful response with an empty key is treated as a failure. Its error code
             // usually matches none of the branches below, so it ends in the generic download
             // error.
@@ -97,15 +97,15 @@ namespace PrideNo.Gui.ViewModels
             EncryptKey = encryptkeyRes.Data.EncryptKey;
 
             //step2. 设置壁纸
-            if (App.GetService<DownloadManagerViewModel>().CheckWallpaperDownload(this.wallpaperId, enginePathMD5, out var setPath))
+            if (App.GetService<DownloadManagerViewModel>().CheckWallpaperDownload(this.Id, enginePathMD5, out var setPath))
             {
                 //step: 设置壁纸
                 if (!DownloadingOrExtracting)
                 {
                     App.GetService<SensorsReporter>().Track(SensorsConsts.EVENT_WALLPAPER_START_SET, reportData);
                     // The key and the wallpaper record go into the report data for the apply call.
-                    var applyResult = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(this.wallpaperId, wallpaperType, setPath, isLiveWallpaper: false, isHasSpecialEffects: wallpaperInfo.HasSpecialEffects,
-                                    reportData: new Dictionary<string, object> { { SensorsConsts.PARAM_WALLPAPER_KEY, wallpaperInfo.GetWallpaperRecord() }, { SensorsConsts.PARAM_ENCRYPT_KEY, EncryptKey } }, fromUU: wallpaperInfo.FromUU, gameId: wallpaperInfo.GameId, gameName: wallpaperInfo.GameName);
+                    var applyResult = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(this.Id, wallpaperType, setPath, preview: false, propertyConfiguable: wallpaperInfo.HasSpecialEffects,
+                                    extArgs: new Dictionary<string, object> { { SensorsConsts.PARAM_WALLPAPER_KEY, wallpaperInfo.GetWallpaperRecord() }, { SensorsConsts.PARAM_ENCRYPT_KEY, EncryptKey } }, fromUU: wallpaperInfo.FromUU, gameId: wallpaperInfo.GameId, gameName: wallpaperInfo.GameName);
                     // A non-null result carries the outcome of the apply attempt, including a
                     // corrupt file or a failed player switch.
                     if (applyResult is not null)//要么壁纸文件损坏，要么播放器切换失败
@@ -160,8 +160,8 @@ namespace PrideNo.Gui.ViewModels
             var wallpaperType = wallpaperInfo.Format;
 
             //step1. 获取加密密钥
-            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(wallpaperId, needPlayerVersion: false,
-                playerVersion: PackageUtils.GetEnginePlayerVersion(), isLiveWallpaper: false);
+            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(Id, preview: false,
+                playerVersion: PackageUtils.GetEnginePlayerVersion(), onlyCheckVersion: false);
             if (!encryptkeyRes.IsSuccess || encryptkeyRes.Data.EncryptKey.IsNullOrEmpty())
             {
                 if (encryptkeyRes.ErrCode == ApiErrors.CODE_PLAYER_VERSION_INCOMPATIBLE)
@@ -185,13 +185,13 @@ namespace PrideNo.Gui.ViewModels
             }
             EncryptKey = encryptkeyRes.Data.EncryptKey;
 
-            if (App.GetService<DownloadManagerViewModel>().CheckWallpaperDownload(this.wallpaperId, enginePathMD5, out var setPath))
+            if (App.GetService<DownloadManagerViewModel>().CheckWallpaperDownload(this.Id, enginePathMD5, out var setPath))
             {
                 //step: 设置壁纸
                 if (!DownloadingOrExtracting)
                 {
                     // The helper's result is returned as is. Applyed is not updated on this path.
-                    var result = await WallpaperSetHelper.DoSetPackageScreenSaver(this.wallpaperId, wallpaperType, setPath);
+                    var result = await WallpaperSetHelper.DoSetPackageScreenSaver(this.Id, wallpaperType, setPath);
                     return result;
                 }
             }
@@ -229,15 +229,15 @@ namespace PrideNo.Gui.ViewModels
                 ToastsHelper.ShowMainError(Self.UiRes.msg_wallpaper_null);
                 return ApplyResult.MakeInformation(ErrorCode.WALLPAPER_INFO_INVALID);
             }
-            Serilog.Log.Debug("[动态壁纸] 开始设置 wallpaperId={WallpaperId}", this.wallpaperId);
+            Serilog.Log.Debug("[动态壁纸] 开始设置 wallpaperId={WallpaperId}", this.Id);
 
             var enginePath = wallpaperInfo.FileUrl;
             var enginePathMD5 = wallpaperInfo.FileMD5;
             var wallpaperType = wallpaperInfo.Format;
 
             //step1. 获取加密密钥
-            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(wallpaperId, needPlayerVersion: true,
-                playerVersion: PackageUtils.GetEnginePlayerVersion(), isLiveWallpaper: false);
+            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(Id, preview: true,
+                playerVersion: PackageUtils.GetEnginePlayerVersion(), onlyCheckVersion: false);
             // A player version incompatibility here triggers the upgrade flow and returns without
             // applying.
             if (!encryptkeyRes.IsSuccess || encryptkeyRes.Data.EncryptKey.IsNullOrEmpty())
@@ -264,17 +264,17 @@ namespace PrideNo.Gui.ViewModels
                 return ApplyResult.MakeInformation(ErrorCode.REQUEST_ENCRYPT_KEY_FAILED);
             }
             EncryptKey = encryptkeyRes.Data.EncryptKey;
-            Serilog.Log.Debug("[动态壁纸] 获取密钥成功 wallpaperId={WallpaperId}", this.wallpaperId);
+            Serilog.Log.Debug("[动态壁纸] 获取密钥成功 wallpaperId={WallpaperId}", this.Id);
 
             //step2. 设置壁纸
-            if (App.GetService<DownloadManagerViewModel>().CheckWallpaperDownload(this.wallpaperId, enginePathMD5, out var setPath))
+            if (App.GetService<DownloadManagerViewModel>().CheckWallpaperDownload(this.Id, enginePathMD5, out var setPath))
             {
                 if (!DownloadingOrExtracting)
                 {
                     App.GetService<SensorsReporter>().Track(SensorsConsts.EVENT_LIVE_WALLPAPER_START_SET, reportData);
-                    Serilog.Log.Debug("[动态壁纸] 开始应用 wallpaperId={WallpaperId}", this.wallpaperId);
-                    var applyResult = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(this.wallpaperId, wallpaperType, setPath, isLiveWallpaper: true, isHasSpecialEffects: wallpaperInfo.HasSpecialEffects,
-                                    reportData: new Dictionary<string, object> { { SensorsConsts.PARAM_WALLPAPER_KEY, wallpaperInfo.GetWallpaperRecord() }, { SensorsConsts.PARAM_ENCRYPT_KEY, EncryptKey } }, fromUU: wallpaperInfo.FromUU, gameId: wallpaperInfo.GameId, gameName: wallpaperInfo.GameName);
+                    Serilog.Log.Debug("[动态壁纸] 开始应用 wallpaperId={WallpaperId}", this.Id);
+                    var applyResult = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(this.Id, wallpaperType, setPath, preview: true, propertyConfiguable: wallpaperInfo.HasSpecialEffects,
+                                    extArgs: new Dictionary<string, object> { { SensorsConsts.PARAM_WALLPAPER_KEY, wallpaperInfo.GetWallpaperRecord() }, { SensorsConsts.PARAM_ENCRYPT_KEY, EncryptKey } }, fromUU: wallpaperInfo.FromUU, gameId: wallpaperInfo.GameId, gameName: wallpaperInfo.GameName);
                     if (applyResult is not null)
                     {
                         // A null Applyed keeps the current state rather than clearing it.
