@@ -1,6 +1,14 @@
+using Common.App;
+using Common.Interface;
+using Common.Net;
 using Common.Rpc;
+using Common.Services;
+using Common.UI.Services;
+using ElbeLix.Net;
+using ElbeLix.Services;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using Serilog;
 
 namespace ElbeLix;
 
@@ -13,7 +21,14 @@ public partial class App
     {
         services.
             AddHttpClient().
-            AddSingleton<RpcClientPool>()
+            AddSingleton<EngineClient>(f => new EngineClient(f.GetRequiredService<IHttpClientFactory>(),
+                f.GetRequiredService<IUserTokenReader>(),
+                AppEnviroments.LogicApi, new BaseClient.HandleApiResponse((code, msg, status, url, exceptionMsg) => false))).
+            AddSingleton<RpcClientPool>().
+            AddSingleton<LogicSettingService>().
+            AddSingleton<IUserTokenReader, UserTokenReaderImpl>().
+            AddSingleton<IUserBehaviorReader, UserBehaviorReaderImpl>().
+            AddSingleton<Serilog.ILogger>(_ => Log.Logger)
             ;
     }).Build();
 

@@ -3,15 +3,15 @@ using Common.Models;
 using Common.Net;
 using Common.Utils;
 using Newtonsoft.Json.Linq;
-using ProjectConst = FenvoVo.Consts.ProjectConst;
+using ProjectConst = ElbeLix.Net.ProjectConst;
 
-namespace FenvoVo.Net;
+namespace ElbeLix.Net;
 
 /// <summary>
 /// Thin typed wrapper over BaseClient: each method builds one JSON request to a fixed ProjectConst
 /// path and returns the base SendAsync result.
 /// </summary>
-public class EngineClient : BaseClient
+public partial class EngineClient : BaseClient
 {
     /// <summary>
     /// Kept here as well as in the base so request bodies can carry the device id read at call
