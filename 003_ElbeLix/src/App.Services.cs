@@ -1,0 +1,39 @@
+using Common.App;
+using Common.Interface;
+using Common.Net;
+using Common.Rpc;
+using Common.Services;
+using Common.UI.Services;
+using ElbeLix.Net;
+using ElbeLix.Services;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Serilog;
+
+namespace ElbeLix;
+
+public partial class App
+{
+    /// <summary>
+    /// Built once on first use; every service is a singleton.
+    /// </summary>
+    private static readonly IHost appHost = Host.CreateDefaultBuilder().ConfigureServices((host, services) =>
+    {
+        services.
+            AddHttpClient().
+            AddSingleton<EngineClient>(f => new EngineClient(f.GetRequiredService<IHttpClientFactory>(),
+                f.GetRequiredService<IUserTokenReader>(),
+                AppEnviroments.LogicApi, new BaseClient.HandleApiResponse((code, msg, status, url, exceptionMsg) => false))).
+            AddSingleton<RpcClientPool>().
+            AddSingleton<LogicSettingService>().
+            AddSingleton<IUserTokenReader, UserTokenReaderImpl>().
+            AddSingleton<IUserBehaviorReader, UserBehaviorReaderImpl>().
+            AddSingleton<Serilog.ILogger>(_ => Log.Logger)
+            ;
+    }).Build();
+
+    private static bool IsFristOpenAfterBoot()
+    {
+        return false;
+    }
+}
