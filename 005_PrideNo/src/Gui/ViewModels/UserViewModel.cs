@@ -12,7 +12,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using Common.UI.Events;
 using Common.UI.Utils;
 using PrideNo.Events;
-using PrideNo.Legacy.Gui.Enums;
 using PrideNo.Gui.Views;
 using PrideNo.Net;
 using PrideNo.Services;
