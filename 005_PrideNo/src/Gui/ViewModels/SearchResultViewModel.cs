@@ -17,7 +17,6 @@ using Common.UI.Models;
 using Microsoft.UI.Dispatching;
 using Serilog;
 using WinUIEx;
-using ActivationKind = Common.Models.ActivationKind;
 using Common.Services;
 
 namespace PrideNo.Gui.ViewModels;
