@@ -1,11 +1,6 @@
 using Common;
-using Common.Constants;
-using Common.Enums;
-using Common.Events;
 using Common.Extensions;
 using Common.Utils;
-using Entity;
-using Image.Class;
 using Serilog;
 using System.Runtime.InteropServices;
 
@@ -309,6 +304,7 @@ namespace JalvoRo
                 BackColor = Color.Transparent
             };
             left_shadow_bg.Controls.Add(icon);
+            left_shadow_bg.Controls.Add(tag);
             background_img_panel.Controls.Add(left_shadow_bg);
             var normal_bg = new Panel
             {
