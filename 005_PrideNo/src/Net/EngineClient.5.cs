@@ -1,4 +1,3 @@
-using PrideNo.Context;
 using PrideNo.Models;
 using Common.Net;
 using Common.Models;
@@ -10,7 +9,6 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Common.Services;
-using PrideNo.Context.Stores;
 using System.Collections.Concurrent;
 
 namespace PrideNo.Net
@@ -142,7 +140,7 @@ namespace PrideNo.Net
             var req = new HttpRequestMessage(HttpMethod.Post, "/v4/user/auth/login-by-token").WithJsonContent(
                 new Dictionary<string, object>
                 {
-                    { "deviceId", ClientContext.GetDeviceId() },
+                    { "deviceId", userTokenReader.GetDeviceId() },
                     { "onceToken", onceToken },
                 });
             return await SendAsync<LoginByOnceTokenResp>(req);
@@ -160,7 +158,7 @@ namespace PrideNo.Net
             var req = new HttpRequestMessage(HttpMethod.Post, AutoApi("/v5/user/device-auth/login-by-uu-token")).WithJsonContent(
                 new Dictionary<string, object>
                 {
-                    { "deviceId", ClientContext.GetDeviceId() },
+                    { "deviceId", userTokenReader.GetDeviceId() },
                     { "uuToken", uu },
                     {  "deviceType", deviceType },
                 });

@@ -5,14 +5,11 @@ using System.Text;
 using System.Threading.Tasks;
 using Common;
 using Common.Consts;
-using Common.Exceptions;
 using Common.Extensions;
 using Common.Helpers;
 using Common.Models;
-using Common.Models.Ui;
 using Common.Rpc.Models;
 using Common.Services;
-using Common.UI.Servicies;
 using Common.UI.Utils;
 using Common.Utils;
 using PrideNo.Gui.Views;
@@ -27,6 +24,7 @@ using PrideNo.Rpc;
 using Resources;
 
 namespace PrideNo.Services;
+using StringTable = Resources.StringTable;
 
 public class ReviewService
 {

@@ -139,7 +139,7 @@ public partial class WallpaperDetailViewModel
                 {
                     { SensorsReporter.WALLPAPER_RECORD_NAME, wallpaperData.GetWallpaperRecord() },
                     { "EncryptKey", EncryptKey }
-                }, switchRenderMode: true, settingLockScreen: false, fromUU: wallpaperData.FromUU, gameId:wallpaperData.GameId, gameName:wallpaperData.GameName);
+                }, showProperty: true, auto: false, fromUU: wallpaperData.FromUU, gameId:wallpaperData.GameId, gameName:wallpaperData.GameName);
 
                 if (setResult != null)
                 {
@@ -246,9 +246,9 @@ public partial class WallpaperDetailViewModel
             }
 
             App.GetService<DownloadManagerViewModel>().CleanDownloadViewModel(DownloadViewModel);
-            DownloadViewModel.ProgressHandler -= DownloadViewModelOnProgressHandler;
-            DownloadViewModel.FinishedHandler -= DownloadViewModelOnFinishedHandler;
-            DownloadViewModel.ErrorHandler -= DownloadViewModelOnErrorHandler;
+            DownloadViewModel.ProgressHandler -= OnDownloadProgress;
+            DownloadViewModel.FinishedHandler -= OnDownloadFinished;
+            DownloadViewModel.ErrorHandler -= OnError;
             await DownloadViewModel.CancelCommand.TryExecuteAsync();
             DownloadViewModel = null;
             DownloadingOrExtracting = false;
@@ -257,9 +257,8 @@ public partial class WallpaperDetailViewModel
     }
 
     /// <summary>
-    /// Same sequence as StopAndDeleteDownloading, but it detaches the OnDownloadViewModelFinished
-    /// and OnDownloadViewModelError handlers, so use the one that matches how the download was
-    /// subscribed.
+    /// Same sequence as StopAndDeleteDownloading; the download handlers have one name each,
+    /// so both detach the same ones.
     /// </summary>
     public async Task CancelAndCleanDownloading(bool reportCancelled = false)
     {
@@ -274,9 +273,9 @@ public partial class WallpaperDetailViewModel
             }
 
             App.GetService<DownloadManagerViewModel>().CleanDownloadViewModel(DownloadViewModel);
-            DownloadViewModel.ProgressHandler -= DownloadViewModelOnProgressHandler;
-            DownloadViewModel.FinishedHandler -= OnDownloadViewModelFinished;
-            DownloadViewModel.ErrorHandler -= OnDownloadViewModelError;
+            DownloadViewModel.ProgressHandler -= OnDownloadProgress;
+            DownloadViewModel.FinishedHandler -= OnDownloadFinished;
+            DownloadViewModel.ErrorHandler -= OnError;
             await DownloadViewModel.CancelCommand.TryExecuteAsync();
             DownloadViewModel = null;
             DownloadingOrExtracting = false;
