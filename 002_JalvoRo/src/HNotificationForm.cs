@@ -1,4 +1,5 @@
 using Common;
+using static Common.Constants;
 using Common.Extensions;
 using Common.Utils;
 using Serilog;
