@@ -66,6 +66,8 @@ public class NotificationTests : IDisposable
         Assert.Contains("Title", texts);
         Assert.Contains("Subtitle", texts);
         Assert.Contains("Tag", texts);
+        card.Dispose();
+        File.Delete(image);
     }
 
     [Fact]
