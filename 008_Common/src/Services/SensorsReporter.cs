@@ -1,3 +1,4 @@
+using Common.Interface;
 using FCountWrapper;
 using SensorsData.Analytics;
 using Serilog;
@@ -32,10 +33,10 @@ public class SensorsReporter
         public const string CategorySeparator = ",";
     }
 
+    private readonly IUserTokenReader _userTokenReader;
     private readonly string _dataDir;
     private readonly SensorsAnalytics _sensors;
     private readonly FCountClient _fcount = new FCountClient();
-    private readonly string _distinctId = Guid.NewGuid().ToString();
     private readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
     private readonly TaskCompletionSource _propertiesReady = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
 
@@ -45,9 +46,10 @@ public class SensorsReporter
     /// <summary>Raised with the common properties when the FCount library cannot be initialised.</summary>
     public event EventHandler<Dictionary<string, object>> FCountInitFailed;
 
-    public SensorsReporter(string dataDir = null)
+    public SensorsReporter(IUserTokenReader userTokenReader, string dataDir = null)
     {
-        _dataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "sensors");
+        _userTokenReader = userTokenReader;
+        _dataDir = dataDir ?? Path.Combine(Constants.CommonPaths.AppDataDir, "sensors");
         _sensors = new SensorsAnalytics(new LoggingConsumer(_dataDir, "sensors"));
         Task.Run(LoadProperties);
     }
@@ -105,7 +107,7 @@ public class SensorsReporter
                 all[pair.Key] = pair.Value;
             }
         }
-        _sensors.Track(_distinctId, eventName, all);
+        _sensors.Track(DistinctId(), eventName, all);
     }
 
     /// <summary>
@@ -120,13 +122,28 @@ public class SensorsReporter
     }
 
     /// <summary>
-    /// Called when the user or the user's info changes: sets the profile and retries FCount if
-    /// it is not initialised yet.
+    /// Called when the user or the user's info changes: a logged-in user gets the profile set (and
+    /// FCount is retried if it is not initialised yet); otherwise FCount ends the user's session.
     /// </summary>
     public void UpdateUserProfileSet()
     {
-        _sensors.ProfileSet(_distinctId, AllProperties());
-        EnsureFCount();
+        if (_userTokenReader.IsLogin())
+        {
+            _sensors.ProfileSet(_userTokenReader.GetUserId(), AllProperties());
+            EnsureFCount();
+        }
+        else
+        {
+            _fcount.UserLogout();
+        }
+    }
+
+    /// <summary>
+    /// Events of a logged-in user go under the user id, others under the device id.
+    /// </summary>
+    private string DistinctId()
+    {
+        return _userTokenReader.IsLogin() ? _userTokenReader.GetUserId() : _userTokenReader.GetDeviceId();
     }
 
     /// <summary>

@@ -1,4 +1,6 @@
 using System.Text.Json;
+using Common.Interface;
+using Common.Models;
 using Common.Services;
 using Xunit;
 
@@ -13,7 +15,7 @@ public class SensorsReporterTests
         var dir = Path.Combine(Path.GetTempPath(), "sensors-test-" + Guid.NewGuid().ToString("N"));
         try
         {
-            var reporter = new SensorsReporter(dir);
+            var reporter = new SensorsReporter(new DeviceOnlyTokenReader(), dir);
             await reporter.WaitPropertiesReadyAsync();
 
             reporter.Track("app_exit", "UiDuration", 42L);
@@ -23,6 +25,7 @@ public class SensorsReporterTests
             var evt = JsonDocument.Parse(line).RootElement;
             Assert.Equal("track", evt.GetProperty("type").GetString());
             Assert.Equal("app_exit", evt.GetProperty("event").GetString());
+            Assert.Equal("dev-1", evt.GetProperty("distinct_id").GetString());
             var props = evt.GetProperty("properties");
             Assert.Equal(42, props.GetProperty("UiDuration").GetInt64());
             Assert.Equal("Windows", props.GetProperty("$os").GetString());
@@ -40,7 +43,7 @@ public class SensorsReporterTests
         var blocker = Path.GetTempFileName();
         try
         {
-            var reporter = new SensorsReporter(blocker);
+            var reporter = new SensorsReporter(new DeviceOnlyTokenReader(), blocker);
             await reporter.WaitPropertiesReadyAsync();
             Dictionary<string, object> got = null;
             reporter.FCountInitFailed += (_, properties) => got = properties;
@@ -55,4 +58,22 @@ public class SensorsReporterTests
             File.Delete(blocker);
         }
     }
+}
+
+/// <summary>A visitor that is not logged in, on device "dev-1".</summary>
+internal class DeviceOnlyTokenReader : IUserTokenReader
+{
+    public void Refresh() { }
+    public bool TryRefresh() => false;
+    public void ClearVisitorInfo() { }
+    public bool IsVisitor() => false;
+    public bool IsLogin() => false;
+    public string GetDeviceId() => "dev-1";
+    public string GetVisitorId() => null;
+    public string GetUserId() => null;
+    public string GetToken() => null;
+    public string GetUUOnceToken() => null;
+    public string GetVisitorToken() => null;
+    public TokenInfoResp GetTokenInfo() => null;
+    public VisitorInfoResp GetVisitorInfo() => null;
 }
