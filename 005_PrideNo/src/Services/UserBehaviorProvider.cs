@@ -31,7 +31,7 @@ public class UserPropertyConfig
 /// </summary>
 public class UserBehaviorProvider : IUserBehaviorReader
 {
-    public event EventHandler<EventArgs> ChangedHandler;
+    public event EventHandler ChangedHandler;
 
     /// <summary>
     /// The file sits in the app's writable location. The same path is used as the mutex name, so
