@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using PrideNo.Gui.Views;
 using PrideNo.Events;
 using Common;
+using Constants = Common.Rpc.Constants;
 using Common.Extensions;
 using Common.Utils;
 using Common.Helpers;

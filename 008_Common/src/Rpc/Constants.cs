@@ -1,14 +1,36 @@
 namespace Common.Rpc;
 
 /// <summary>
-/// Names PrideNo uses to reach and start the wallpaper (engine) process: its pipe, process and
-/// single-instance key, pointing at the shared names of Common.Constants.
+/// Names PrideNo uses to reach and start the other processes over RPC: the wallpaper process's RPC
+/// server (AppName, also its pipe) and the scene engine's (EngineExName), the wallpaper process's
+/// executable, its single-instance key and the arguments that make it end its process group. They
+/// point at the shared names of Common.Constants; PrideNo.Core.CoreConstants caches the Get* values.
 /// </summary>
 public static class Constants
 {
-    public const string WallpaperServiceNamePipeName = "WallpaperService";
-    public const string EngineProcessName = Common.Constants.ServerProcessName;
-    public const string EngineProcessNameWithExtensionName = Common.Constants.AppProcess;
-    public const string EngineFileExistSingleKey = Common.Constants.ServerProcessName + "_SingleInstance";
-    public const string EngineProcessKillGroupArgs = "Failed to kill the engine process group";
+    public const string AppName = Common.Constants.ServerProcessName;
+    public const string EngineExName = Common.Constants.SceneWallpaperRenderProcessName;
+
+    public static string WallpaperServiceNamePipeName => GetWallpaperServiceNamePipeName();
+    public static string EngineProcessName => GetEngineProcessName();
+    public static string EngineProcessNameWithExtensionName => GetEngineProcessNameWithExtensionName();
+    public static string EngineFileExistSingleKey => GetAppIdWithVersionKey();
+    public static string EngineProcessKillGroupArgs => GetCommonArgs();
+
+    public static string GetWallpaperServiceNamePipeName() => AppName;
+
+    public static string GetEngineProcessName() => Common.Constants.ServerProcessName;
+
+    public static string GetEngineProcessNameWithExtensionName() => Common.Constants.AppProcess;
+
+    /// <summary>The wallpaper process's single-instance key: its name and version.</summary>
+    public static string GetAppIdWithVersionKey() => $"{Common.Constants.ServerProcessName}_{Common.Utils.PackageUtils.VersionName}";
+
+    public static string GetCommonArgs() => "--kill-process-group";
+}
+
+/// <summary>The RPC client name of the wallpaper process, as some callers name it.</summary>
+public static class RpcConst
+{
+    public const string RpcClientName = Constants.AppName;
 }
