@@ -414,7 +414,7 @@ public partial class AppSettingsViewModel :
 
         // A null service means no connection could be made. The change then stays saved but is not
         // applied until the wallpaper service restarts.
-        var service = await App.GetService<RpcClientPool>().ConnectToAsync<IWallpaperRpcService>(Core.CoreConstants.WallpaperServiceNamePipeName);
+        var service = await App.GetService<RpcClientPool>().ConnectToAsync<IWallpaperRpcService>(Common.Rpc.Constants.WallpaperServiceNamePipeName);
 
         if (service == null) Log.Warning("Cannot connected to wallpaper service, please restart wallpaper service manually.");
         else

@@ -287,7 +287,7 @@ public partial class LocalWallpaperItemViewModel
                     {
                         ApplyResult? result = ApplyResult.MakeInformation(ErrorCode.InnerError);
                         _isOperationEnabled = false;
-                        var rpcClient = await App.GetService<RpcClientPool>().ConnectToAsync<IWallpaperRpcService>(Core.CoreConstants.WallpaperServiceNamePipeName);
+                        var rpcClient = await App.GetService<RpcClientPool>().ConnectToAsync<IWallpaperRpcService>(Common.Rpc.Constants.WallpaperServiceNamePipeName);
                         if (rpcClient != null)
                         {
                             // The query is bounded at 2 seconds and yields null on timeout, which

@@ -29,7 +29,7 @@ namespace PrideNo.Gui.ViewModels {
 
                 try {
                     var rpcService = await App.GetService<RpcClientPool>()
-                        .ConnectToAsync<Common.Rpc.Interfaces.IWallpaperRpcService>(Core.CoreConstants.WallpaperServiceNamePipeName);
+                        .ConnectToAsync<Common.Rpc.Interfaces.IWallpaperRpcService>(Common.Rpc.Constants.WallpaperServiceNamePipeName);
                     if (rpcService != null) {
                         // A slow service is cut off after two seconds; the list then loads with no
                         // applied marks.

@@ -28,7 +28,7 @@ namespace PrideNo.Gui.ViewModels
             // items simply show as not in use.
             try
             {
-                var client = await App.GetService<RpcClientPool>().ConnectToAsync<IWallpaperRpcService>(Core.CoreConstants.WallpaperServiceNamePipeName);
+                var client = await App.GetService<RpcClientPool>().ConnectToAsync<IWallpaperRpcService>(Common.Rpc.Constants.WallpaperServiceNamePipeName);
                 if (client != null)
                 {
                     // The call is capped at two seconds so a slow background service cannot stall

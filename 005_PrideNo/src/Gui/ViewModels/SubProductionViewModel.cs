@@ -36,7 +36,7 @@ public class SubProductionSource : IIncrementalSource<object>
             try
             {
                 var rpcClientPool = App.GetService<Common.Rpc.RpcClientPool>();
-                var rpcService = await rpcClientPool.ConnectToAsync<Common.Rpc.Interfaces.IWallpaperRpcService>(Core.CoreConstants.WallpaperServiceNamePipeName);
+                var rpcService = await rpcClientPool.ConnectToAsync<Common.Rpc.Interfaces.IWallpaperRpcService>(Common.Rpc.Constants.WallpaperServiceNamePipeName);
                 if (rpcService != null)
                 {
                     // The desktop query is capped at two seconds; on failure or timeout the page

@@ -70,7 +70,7 @@ public partial class WallpaperDetailViewModel
             // If the engine is reachable and this wallpaper is already in use, the method opens
             // property configuration instead of applying again, and never reaches the key request
             // or download below.
-            var rpcClient = await App.GetService<RpcClientPool>().ConnectToAsync<IWallpaperRpcService>(Core.CoreConstants.WallpaperServiceNamePipeName);
+            var rpcClient = await App.GetService<RpcClientPool>().ConnectToAsync<IWallpaperRpcService>(Common.Rpc.Constants.WallpaperServiceNamePipeName);
             if (rpcClient != null)
             {
                 // A two-second cap keeps a slow engine from blocking the apply; a timeout yields
