@@ -94,6 +94,23 @@ public class CmdArgs
         return _values.TryGetValue(Normalize(name), out var value) ? value : null;
     }
 
+    /// <summary>
+    /// True when the UI is started hidden to preload (AppArgs.Preload).
+    /// </summary>
+    public bool IsProload()
+    {
+        return Common.Models.AppArgs.FromCmgArgs(this).Preload;
+    }
+
+    /// <summary>
+    /// True for the hidden preload that autostart runs at boot (preload and start-from "AutoBoot").
+    /// </summary>
+    public bool IsPreloadFromBoot()
+    {
+        var args = Common.Models.AppArgs.FromCmgArgs(this);
+        return args.Preload && args.StartFrom == "AutoBoot";
+    }
+
     private static string Normalize(string name)
     {
         var trimmed = (name ?? string.Empty).Trim();
