@@ -4,7 +4,6 @@ using Resources;
 using Common.Extensions;
 using Common.Helpers;
 using Common.Interface;
-using Common.Service;
 using Common.Utils;
 using PrideNo.Models;
 using PrideNo.Services;
@@ -14,6 +13,7 @@ using Newtonsoft.Json;
 using Serilog;
 
 namespace PrideNo.Helpers;
+using StringTable = Resources.StringTable;
 
 public static class DeviceInfoHelper
 {

@@ -2,7 +2,6 @@ using Common.Extensions;
 using Common.Models;
 using Common.Net;
 using Common.Utils;
-using PrideNo.Enums;
 using PrideNo.Models;
 using System.Net.Http;
 
@@ -97,7 +96,7 @@ namespace PrideNo.Net
                     .WithJsonContent(new Dictionary<string, object>
                     {
                     { "type", type },
-                    { "device_id", DeviceService.GetDeviceId() },
+                    { "device_id", userTokenReader.GetDeviceId() },
                     { "last_time", TimeUtils.TimeStampInS(currentTime) },
                     { "from_time", TimeUtils.TimeStampInS(time) },
                     { "module_name",  moduleName},
@@ -122,7 +121,7 @@ namespace PrideNo.Net
                 var request = new HttpRequestMessage(HttpMethod.Post, ApiPath.VisitorLogs)
                     .WithJsonContent(new Dictionary<string, object>
                     {
-                    { "device_id", DeviceService.GetDeviceId() },
+                    { "device_id", userTokenReader.GetDeviceId() },
                     { "last_time", TimeUtils.TimeStampInS(currentTime) },
                     { "from_time", TimeUtils.TimeStampInS(time) },
                     { "module_name",  moduleName},

@@ -7,32 +7,13 @@ using Common.Extensions;
 using Common.Interface;
 using Common.Models;
 using Common.Net;
-using Common.Net.I;
-using Common.Net.Model;
-using Common.Net.Request;
-using Common.Net.Response;
-using Common.Net.WebSocket;
-using Common.Net.WebSocket.I;
 using Common.Utils;
 using CommunityToolkit.Mvvm.ComponentModel;
 using Common.UI.Events;
 using Common.UI.Utils;
 using PrideNo.Events;
-using PrideNo.Gui.Data;
 using PrideNo.Legacy.Gui.Enums;
-using PrideNo.Legacy.Gui.Event;
-using PrideNo.Legacy.Gui.Model;
-using PrideNo.Legacy.Gui.Model.Entity;
-using PrideNo.Legacy.Gui.Util;
-using PrideNo.Legacy.Gui.Util.Li;
-using PrideNo.Legacy.Gui.Util.Script;
-using PrideNo.Legacy.Gui.View;
-using PrideNo.Legacy.Gui.View.Category;
-using PrideNo.Legacy.Gui.ViewModel;
 using PrideNo.Gui.Views;
-using PrideNo.Legacy.Gui.ViewModel.Category;
-using PrideNo.Legacy.Gui.ViewModel.Mine;
-using PrideNo.Legacy.Util;
 using PrideNo.Net;
 using PrideNo.Services;
 using Microsoft.Extensions.Hosting;
@@ -41,8 +22,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Serilog;
 using SQLite;
-using Common.Reader;
-using PrideNo.Launch;
 using PrideNo.Net.Push;
 using Path = System.IO.Path;
 using static Constants;
@@ -372,7 +351,7 @@ public partial class UserViewModel
         // TokenInfoChangedEvent instead.
         if (!IsVisitor) return;
         Log.Debug(VISITOR_LOGIN);
-        App.GetService<EventBusService>().PostEvent(new VisitorInfoChangedEvent(_visitor), staticEvent: true);
+        App.GetService<EventBusService>().PostEvent(new VisitorInfoChangedEvent(_visitor), allProcess: true);
     }
     
     public void OnLogin()
@@ -380,14 +359,14 @@ public partial class UserViewModel
         if (!IsLogin) return;
         // The push connection is opened only on login. Logout cancels it.
         App.GetService<PushService>().ConnectCommand.TryExecuteAsync();
-        App.GetService<EventBusService>().PostEvent(new TokenInfoChangedEvent(_tokenInfo), staticEvent: true);
+        App.GetService<EventBusService>().PostEvent(new TokenInfoChangedEvent(_tokenInfo), allProcess: true);
     }
 
     public void OnUserInfoChange()
     {
         // Profile changes are not posted for visitors or signed-out users.
         if (!IsLogin) return;
-        App.GetService<EventBusService>().PostEvent(new UserInfoChangedEvent(_userInfo), staticEvent: true);
+        App.GetService<EventBusService>().PostEvent(new UserInfoChangedEvent(_userInfo), allProcess: true);
     }
 
     /// <summary>
@@ -411,8 +390,8 @@ public partial class UserViewModel
         // These events are posted directly rather than through OnUserInfoChange and OnLogin,
         // because IsLogin is false by now and those methods would return early. Both events carry
         // null.
-        App.GetService<EventBusService>().PostEvent(new UserInfoChangedEvent(_userInfo), staticEvent: true);
-        App.GetService<EventBusService>().PostEvent(new TokenInfoChangedEvent(_tokenInfo), staticEvent: true);
+        App.GetService<EventBusService>().PostEvent(new UserInfoChangedEvent(_userInfo), allProcess: true);
+        App.GetService<EventBusService>().PostEvent(new TokenInfoChangedEvent(_tokenInfo), allProcess: true);
         App.GetService<EventBusService>().PostEvent(new LogoutEvent());
     }
 }

@@ -67,8 +67,8 @@ public partial class WallpaperDetailViewModel
         // The manual-wallpaper event is posted before the wallpaper is fetched, so listeners see
         // it even when the fetch then fails.
         App.GetService<EventBusService>().PostEvent(new ManulWallpaperEvent());
-        var res = await App.GetService<EngineClient>().GetWallpaper(axk, LoginHelper.GetCookieStr());
-        if (B(res.Data))
+        var res = await App.GetService<EngineClient>().GetWallpaper(Id, LoginHelper.GetCookieStr());
+        if (CanApplyWallpaper(res.Data))
         {
             var dataMap = SensorsReportHelper.CreateWallpaperData(res.Data);
             App.GetService<SensorsReporter>().Track("PageWallpaperUpload", dataMap);
@@ -144,11 +144,11 @@ public partial class WallpaperDetailViewModel
     public async Task AddToInfoflow()
     {
         App.GetService<EventBusService>().PostEvent(new ManulWallpaperEvent());
-        var res = await App.GetService<EngineClient>().GetWallpaper(axk, LoginHelper.GetCookieStr());
+        var res = await App.GetService<EngineClient>().GetWallpaper(Id, LoginHelper.GetCookieStr());
         // FromUU is always true on this path, so AppendWallpaperAsync never shows the
         // screen-choice dialog here.
         res.Data.FromUU = true;
-        if (B(res.Data))
+        if (CanApplyWallpaper(res.Data))
         {
             var dataMap = SensorsReportHelper.CreateWallpaperData(res.Data, null, Entrance);
             // Entrance is cleared once it is captured, so a later append is not attributed to the
@@ -239,7 +239,7 @@ public partial class WallpaperDetailViewModel
             if (result == ContentDialogResult.Primary)
             {
                 ToastsHelper.ShowMainSuccess("正在添加到轮播");
-                return await d(info);
+                return await ApplyWallpaperToDisplayAsync(info);
             }
 
             // Closing the screen dialog without the Primary button is reported as UiUpdateError
@@ -247,20 +247,20 @@ public partial class WallpaperDetailViewModel
             return ApplyResult.MakeInformation(ErrorCode.UiUpdateError, null);
         }
 
-        return await d(info);
+        return await ApplyWallpaperToDisplayAsync(info);
     }
 
     public async Task PublicWallpaper()
     {
-        // There is no B check or Canceled handling in this path, so the apply event is tracked for
+        // There is no CanApplyWallpaper check or Canceled handling in this path, so the apply event is tracked for
         // every attempt, including failed fetches.
-        var res = await App.GetService<EngineClient>().GetWallpaper(axk, LoginHelper.GetCookieStr());
+        var res = await App.GetService<EngineClient>().GetWallpaper(Id, LoginHelper.GetCookieStr());
         var dataMap = SensorsReportHelper.CreateWallpaperData(res.Data);
         App.GetService<SensorsReporter>().Track("ClientWallpaperApply", dataMap);
         ApplyResult applyRes;
         if (res.IsSuccess && res.Data != null)
         {
-            applyRes = await D(res.Data);
+            applyRes = await ApplyWallpaperAsync(res.Data);
         }
         else
         {
