@@ -26,4 +26,32 @@ public static class FileUtils
             Log.Warning(e, "SafeDelete failed: {Path}", path);
         }
     }
+
+    /// <summary>
+    /// True when the file is older than maxAge: by its last write, or by its creation when
+    /// byCreationTime is set. A missing file counts as expired.
+    /// </summary>
+    public static bool FileExpired(FileInfo file, TimeSpan maxAge, bool byCreationTime)
+    {
+        file.Refresh();
+        if (!file.Exists)
+        {
+            return true;
+        }
+        var time = byCreationTime ? file.CreationTimeUtc : file.LastWriteTimeUtc;
+        return DateTime.UtcNow - time > maxAge;
+    }
+
+    public static bool FileExpired(string path, TimeSpan maxAge, bool byCreationTime)
+    {
+        return FileExpired(new FileInfo(path), maxAge, byCreationTime);
+    }
+
+    /// <summary>
+    /// Free bytes available to the user on the drive holding the path.
+    /// </summary>
+    public static long GetFreeSpace(string path)
+    {
+        return new DriveInfo(Path.GetPathRoot(Path.GetFullPath(path))!).AvailableFreeSpace;
+    }
 }
