@@ -55,6 +55,48 @@ public static partial class LangExtensions
         return long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out var number) ? number != 0 : def;
     }
 
+    /// <summary>
+    /// The value as long (numbers, or text holding an integer); def otherwise.
+    /// </summary>
+    public static long SafeLong(this object value, long def = 0)
+    {
+        switch (value)
+        {
+            case long l:
+                return l;
+            case int or short or byte or uint:
+                return Convert.ToInt64(value);
+            case null:
+                return def;
+        }
+        return long.TryParse(value.ToString(), NumberStyles.Integer, CultureInfo.InvariantCulture, out var result) ? result : def;
+    }
+
+    /// <summary>
+    /// The value as float (numbers, or text holding one, invariant culture); def otherwise.
+    /// </summary>
+    public static float SafeFloat(this object value, float def)
+    {
+        switch (value)
+        {
+            case float f:
+                return f;
+            case double or int or long or decimal:
+                return Convert.ToSingle(value, CultureInfo.InvariantCulture);
+            case null:
+                return def;
+        }
+        return float.TryParse(value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out var result) ? result : def;
+    }
+
+    /// <summary>
+    /// The text as an absolute Uri; null when it is not one.
+    /// </summary>
+    public static Uri SafeUri(this string value)
+    {
+        return Uri.TryCreate(value, UriKind.Absolute, out var uri) ? uri : null;
+    }
+
     public static string Base64Encode(this string value)
     {
         return Convert.ToBase64String(Encoding.UTF8.GetBytes(value));
