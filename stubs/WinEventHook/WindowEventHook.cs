@@ -82,7 +82,7 @@ namespace WinEventHook
             _callback = OnWinEvent;
         }
 
-        public void HookToThread(int threadId)
+        public void HookToThread(uint threadId)
         {
             if (_thread != null)
             {
@@ -93,7 +93,7 @@ namespace WinEventHook
             _thread = new Thread(() =>
             {
                 _loopThreadId = GetCurrentThreadId();
-                IntPtr hook = SetWinEventHook((uint)_eventMin, (uint)_eventMax, IntPtr.Zero, _callback, 0, (uint)threadId, WINEVENT_OUTOFCONTEXT);
+                IntPtr hook = SetWinEventHook((uint)_eventMin, (uint)_eventMax, IntPtr.Zero, _callback, 0, threadId, WINEVENT_OUTOFCONTEXT);
                 started.Set();
                 while (GetMessage(out _, IntPtr.Zero, 0, 0) > 0)
                 {
