@@ -277,10 +277,10 @@ namespace WallpaperRender.Services
 
                             nextCarouselWallpaper.FailedCount = 0;
                             nextCarouselWallpaper.Status = CarouselWallpaperStatus.Playing;
-                            // _lastWallpaper is read here without a null check. It is set above
-                            // only when the wallpaper service lists at least one wallpaper.
-                            nextCarouselWallpaper.RestoreToken = _lastWallpaper.Model.Token;
-                            nextCarouselWallpaper.RestoreUserId = _lastWallpaper.Model.UserId;
+                            // _lastWallpaper is set above only when the wallpaper service lists
+                            // at least one wallpaper.
+                            nextCarouselWallpaper.RestoreToken = _lastWallpaper?.Model.Token;
+                            nextCarouselWallpaper.RestoreUserId = _lastWallpaper?.Model.UserId;
 
                             this.AnalyzeWallpaperErrorCode(nextCarouselWallpaper.Type, 0);
 
