@@ -2,6 +2,9 @@ using WallpaperRender.Models;
 
 namespace Common.Interface;
 
+/// <summary>
+/// The carousel playlist, shared through one file by the server and the UI process.
+/// </summary>
 public interface ICarouselSettingsService
 {
     event EventHandler ChangedHandler;

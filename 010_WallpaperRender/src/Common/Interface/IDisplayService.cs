@@ -3,6 +3,9 @@ using Common.Models;
 
 namespace Common.Interface;
 
+/// <summary>
+/// The displays of this machine and their changes.
+/// </summary>
 public interface IDisplayService
 {
     List<IDisplayMonitor> DisplayMonitors { get; }

@@ -3,6 +3,9 @@ using WallpaperRender.Models;
 
 namespace WallpaperRender.Interface;
 
+/// <summary>
+/// The user's wallpaper settings and the layouts saved to restore at the next start.
+/// </summary>
 public interface IUserSettingsService
 {
     ISettingsModel Settings { get; }

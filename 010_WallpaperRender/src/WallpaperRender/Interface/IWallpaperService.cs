@@ -5,6 +5,9 @@ using WallpaperRender.Models;
 
 namespace WallpaperRender.Interface;
 
+/// <summary>
+/// The wallpaper host: applies, closes and restores the wallpapers on the desktop.
+/// </summary>
 public interface IWallpaperService : IDisposable
 {
     List<IWallpaper> Wallpapers { get; }
