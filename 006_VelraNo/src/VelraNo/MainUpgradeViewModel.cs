@@ -61,20 +61,20 @@ public class MainUpgradeViewModel : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// Downloads and checks the installer, then starts it.
+    /// Downloads and checks the installer, then starts it. Any failure is logged and shown.
     /// </summary>
     public async void StartDownload(CancellationToken token)
     {
-        var installer = await DownloadAsync(token);
-        if (installer == null) return;
         try
         {
+            var installer = await DownloadAsync(token);
+            if (installer == null) return;
             Process.Start(new ProcessStartInfo(installer) { UseShellExecute = true });
             UpgradeThreadPoolUtils.RunInUiThread(() => InstallStarted?.Invoke(this, EventArgs.Empty));
         }
         catch (Exception ex)
         {
-            Log.Error(ex, "starting the installer {Installer} failed", installer);
+            Log.Error(ex, "upgrade to {Version} failed", VersionName);
             UpgradeThreadPoolUtils.RunInUiThread(() => HasFailed = true);
         }
     }
