@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Resources;
-using Common.Service;
 using Common.Utils;
 using PrideNo.Services;
 using Microsoft.UI.Xaml;
 
 namespace PrideNo.Helpers;
+using StringTable = Resources.StringTable;
 
 /// <summary>
 /// H5 内容编辑器入口显隐 gate。决策顺序：

@@ -24,7 +24,6 @@ using Serilog;
 
 namespace PrideNo.Gui.ViewModels
 {
-    [ObservableObject]
     public partial class WallpaperDetailViewModel
     {
         /// <summary>
@@ -33,7 +32,7 @@ namespace PrideNo.Gui.ViewModels
         /// </summary>
         private async void OnError(object? sender, string message)
         {
-            App.GetService<EventBusService>().PostEvent(new DownloadActionEvent(WallpaperId, DownloadAction.error));
+            App.GetService<EventBusService>().PostEvent(new DownloadActionEvent(Id, DownloadAction.error));
             // Stops the carousel download before any reporting. With false, no cancel is reported
             // for a download that has already failed.
             await StartCancelCarouselDownloadAsync(false);
@@ -94,21 +93,21 @@ namespace PrideNo.Gui.ViewModels
                 }
 
                 DownloadViewModel = App.GetService<DownloadManagerViewModel>()
-                    .PrepareDownloadViewModel(WallpaperId, wallpaperInfo.FileUrl);
+                    .PrepareDownloadViewModel(Id, wallpaperInfo.FileUrl);
                 DownloadViewModel.Extra = wallpaperInfo;
                 // Each handler is removed before it is added. PrepareDownloadViewModel may hand
                 // back an item that already has handlers, and this stops them from firing twice.
-                DownloadViewModel.ProgressHandler -= OnDownProgress;
-                DownloadViewModel.ProgressHandler += OnDownProgress;
-                DownloadViewModel.FinishedHandler -= OnDownFinished;
-                DownloadViewModel.FinishedHandler += OnDownFinished;
+                DownloadViewModel.ProgressHandler -= OnDownloadProgress;
+                DownloadViewModel.ProgressHandler += OnDownloadProgress;
+                DownloadViewModel.FinishedHandler -= OnDownloadFinished;
+                DownloadViewModel.FinishedHandler += OnDownloadFinished;
                 DownloadViewModel.ErrorHandler -= OnError;
                 DownloadViewModel.ErrorHandler += OnError;
                 App.GetService<SensorsReporter>().Track(LangExtensions.StrSwitch("start_download"),
                     SensorsReportHelper.CreateWallpaperData(wallpaperInfo));
-                App.GetService<EventBusService>().PostEvent(new DownloadActionEvent(WallpaperId, DownloadAction.start));
+                App.GetService<EventBusService>().PostEvent(new DownloadActionEvent(Id, DownloadAction.start));
                 DownloadingOrExtracting = true;
-                // The result of the download arrives through OnDownProgress, OnDownFinished and
+                // The result of the download arrives through OnDownloadProgress, OnDownloadFinished and
                 // OnError, not through this await.
                 await DownloadViewModel.DownloadCommand.TryExecuteAsync();
             }
@@ -144,7 +143,7 @@ namespace PrideNo.Gui.ViewModels
         {
             // The wallpaper is fetched again by WallpaperId, so preview uses what the engine
             // stores now, not a cached copy.
-            var resp = await App.GetService<EngineClient>().GetWallpaper(WallpaperId, true);
+            var resp = await App.GetService<EngineClient>().GetWallpaper(Id);
             var record = resp.Data;
             // record is used before resp.IsSuccess is checked, so a failed response with null Data
             // throws here, before the check below.
@@ -220,7 +219,7 @@ namespace PrideNo.Gui.ViewModels
         /// </summary>
         internal async Task NextWallpaper()
         {
-            var resp = await App.GetService<EngineClient>().GetWallpaper(WallpaperId, true);
+            var resp = await App.GetService<EngineClient>().GetWallpaper(Id);
             var record = resp.Data;
             record.Auto = true;
             // Entrance is read for this report and then cleared, so it is credited to one switch
@@ -231,7 +230,7 @@ namespace PrideNo.Gui.ViewModels
             App.GetService<SensorsReporter>().Track(LangExtensions.StrSwitch("desktop_local_auto_choose"), info);
             ApplyResult applyResult;
             if (resp.IsSuccess && resp.Data != null)
-                applyResult = await StartWallpaperApply(resp.Data);
+                applyResult = await ApplyWallpaperAsync(resp.Data);
             else
                 applyResult = ApplyResult.MakeInformation(ErrorCode.Unknown);
             if (applyResult.Success)
