@@ -9,7 +9,7 @@ using wr;
 using Serilog;
 using System.IO;
 using System.Collections.Generic;
-using Common.Constants;
+using static Common.Constants;
 using System;
 
 namespace ElbeLix.Helpers

@@ -7,7 +7,6 @@ using Common.Rpc.Interfaces;
 using Common.Rpc.Models;
 using Common.Services;
 using Common.Utils;
-using GarneVioEngine.Launcher.Services;
 using ElbeLix;
 using ElbeLix.Services;
 using Newtonsoft.Json.Linq;

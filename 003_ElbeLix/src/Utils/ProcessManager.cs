@@ -1,8 +1,7 @@
-using Common.Constants;
+using static Common.Constants;
 using Common.Helpers;
 using Common.Models;
 using Common.UI.SingleInstance;
-using ElbeLix.Constant;
 using ElbeLix.Services;
 using Serilog;
 using System.Diagnostics;

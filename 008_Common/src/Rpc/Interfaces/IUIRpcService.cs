@@ -1,5 +1,6 @@
 using Common.Models;
 using Common.Rpc.Models;
+using Common.Services;
 using Common.Rpc.RpcErrors;
 
 namespace Common.Rpc.Interfaces;

@@ -1,6 +1,4 @@
-using Common.Services;
-
-namespace Common.Rpc.Models;
+namespace Common.Services;
 
 /// <summary>
 /// Progress and error state of one plugin's upgrade, reset between attempts; the same fields as
