@@ -88,30 +88,6 @@ public partial class WallpaperRpcService : IWallpaperRpcService
         };
     }
 
-    public async Task CloseWallpaper(ApplyedInformation? key)
-    {
-        if (key is null)
-            return;
-
-        Log.Debug("[Rpc] (退）开始关闭壁纸 {applyedId}, {window}",  key.ApplyedId, key.Window);
-        var wallpaperService = App.GetService<IWallpaperService>();
-        List<IWallpaper> willcloseWallpaperItems = new();
-        var wallpapers = new List<IWallpaper>(wallpaperService.Wallpapers);
-        foreach (var item in wallpapers)
-        {
-            if (item.Model.WallpaperInfo.Id == key.ApplyedId)
-            {
-                willcloseWallpaperItems.Add(item);
-            }
-        }
-            
-        foreach (var item in willcloseWallpaperItems)
-        {
-            wallpaperService.CloseWallpaper(item.Model);
-        }
-        Log.Debug("[Rpc] (退）结束关闭壁纸 {applyedId}, {window}",  key.ApplyedId, key.Window);
-    }
-
     public async Task<WallpaperPausedStatus> GetWallpaperPaused(ApplyedInformation key)
     {
         WallpaperPausedStatus result = new();

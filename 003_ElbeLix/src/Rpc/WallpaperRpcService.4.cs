@@ -32,19 +32,6 @@ public partial class WallpaperRpcService : IWallpaperRpcService
         await SetWallpaperPreviewAsync(id, type, data, source, timestamp);
 
     /// <summary>
-    /// The preview is built on the UI thread, because wallpaper windows and WebView2 controls are
-    /// tied to the thread that created them.
-    /// </summary>
-    public async Task<SetWallpaperResp> SetWallpaperPreviewAsync(
-        string id,
-        WallpaperType type,
-        string data,
-        string source,
-        int timestamp,
-        Dictionary<string, object>? exArgs = null) =>
-        await App.Current.RunInUIThreadAsync(() => SetWallpaperPreviewInner(id, type, data, source, timestamp, exArgs));
-
-    /// <summary>
     /// Applies the same fps limit to every WebView2 wallpaper in turn, awaiting each one; other
     /// wallpaper types are left alone.
     /// </summary>

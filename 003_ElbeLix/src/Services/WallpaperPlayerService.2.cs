@@ -4,15 +4,12 @@ using System.Text.Json;
 using Common;
 using Common.Extensions;
 using Common.Helpers;
-using Common.Input;
 using Common.Job;
 using Common.Models;
-using Common.Native;
 using Common.Rpc;
 using Common.Rpc.Interfaces;
 using Common.Services;
 using Common.Utils;
-using Common.ViewModels;
 using ElbeLix.Net;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
@@ -23,19 +20,6 @@ namespace ElbeLix.Services;
 
 public partial class WallpaperPlayerService : WallpaperRender.Interface.IWallpaperPlayerDelegate
 {
-    public async void ShowBatteryDialog()
-    {
-        var dialogService = App.Current.Services.GetService<IDialogService>();
-        if (dialogService != null)
-        {
-            var confirm = await dialogService.ShowConfirmBoxAsync("应用正以后台模式运行，因此被系统监控功耗", "关闭后台功耗监控", "跳过");
-            if (confirm == true)
-            {
-                Process.Start("explorer.exe", "ms-settings:privacy-backgroundapps");
-            }
-        }
-    }
-
     public async Task LogFlush()
     {
 #if DEBUG
@@ -129,35 +113,6 @@ public partial class WallpaperPlayerService : WallpaperRender.Interface.IWallpap
         catch (Exception ex)
         {
             Log.Error(ex, "[录屏] [WallpaperPlayerService] 启动录屏失败出现异常");
-            return false;
-        }
-    }
-
-    /// <summary>
-    /// 结束录屏
-    /// </summary>
-    public async Task<bool> StopScreenRecordingAsync(string title)
-    {
-        try
-        {
-            Log.Information("[录屏] [WallpaperPlayerService] 开始结束录屏, title: {Title}", title);
-
-            // 向渲染引擎发起 StopScreenRecording RPC 调用，传递 title
-            var result = await RpcServer.Instance.CallRendererProcessAsync("StopScreenRecording", title);
-            Log.Information("[录屏] [WallpaperPlayerService] StopScreenRecording RPC 调用完成, 结果: {Result}", result ?? "null");
-
-            // 检查返回结果 - 成功时为 RecordSuccess，失败时为具体错误原因
-            bool success = result?.Trim().Equals("RecordSuccess", StringComparison.OrdinalIgnoreCase) == true;
-            if (success)
-                Log.Information("[录屏] [WallpaperPlayerService] 录屏结束成功, title: {Title}", title);
-            else
-                Log.Error("[录屏] [WallpaperPlayerService] 录屏结束失败, 返回: {Result}", result ?? "null");
-
-            return success;
-        }
-        catch (Exception ex)
-        {
-            Log.Error(ex, "[录屏] [WallpaperPlayerService] 结束录屏失败出现异常");
             return false;
         }
     }
@@ -304,19 +259,6 @@ public partial class WallpaperPlayerService : WallpaperRender.Interface.IWallpap
         {
             Log.Information(e, wr.agv.bB());
         }
-    }
-
-    private async Task CheckDxVersion()
-    {
-        var supportApi = await Common.Utils.VulkanUtils.GetSupportRenderApiVersion();
-        if (supportApi == null)
-        {
-            Log.Error(wr.agv.Rs());
-            return;
-        }
-        RegistryHelper.SetConfigRegistryValue("DirectXApiVersion", Common.Utils.VulkanUtils.DirectXApiVersion);
-        RegistryHelper.SetConfigRegistryValue("LastSuccessProjectUri", supportApi.DxVersion.Support);
-        Log.Information(wr.agv.RT(), supportApi.DxVersion.Support);
     }
 
     private static async Task<bool> CheckNetworkAvailableAsync()

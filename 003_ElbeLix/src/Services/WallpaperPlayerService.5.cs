@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Text.Json;
 using Common;
-using Common.Enums;
 using Common.Extensions;
 using Common.Interface;
 using Common.Models;
@@ -24,34 +23,6 @@ namespace ElbeLix.Services;
 
 public partial class WallpaperPlayerService : IWallpaperPlayerDelegate
 {
-    /// <summary>
-    ///     向引擎保存用户属性
-    /// </summary>
-    /// <param name="properties">用户属性</param>
-    /// <returns>true:保存成功 false:保存失败</returns>
-    public async Task<bool> SaveUserProperties(string properties)
-    {
-        Log.Information(SID.ID("向引擎保存用户属性..."));
-        var checkResult = await WaitEnginePlayerReady();
-        if (checkResult != ErrorCode.Success) return false;
-
-        try
-        {
-            var engineService = await App.GetService<RpcClientPool>().ConnectToAsync<ISceneEngineRpcService>(
-                AppConst.CmSceneEngine);
-            if (engineService is null) return false;
-            // Bounded at 5 seconds; a timeout throws and is logged, and false is returned.
-            return await engineService.SaveUserProperties(properties)
-                .WithTimeoutAsync(TimeSpan.FromSeconds(5));
-        }
-        catch (Exception ex)
-        {
-            Log.Error(ex, SID.ID("向引擎保存用户属性失败"));
-        }
-
-        return false;
-    }
-
     /// <summary>
     ///     打开壁纸
     /// </summary>

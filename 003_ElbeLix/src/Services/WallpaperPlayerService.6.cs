@@ -221,7 +221,7 @@ public partial class WallpaperPlayerService : IWallpaperPlayerDelegate
         await Task.Run(ReportEnvironment);
     }
 
-    private async Task<string> UploadUserLogAsync()
+    public async Task<string> UploadUserLogAsync()
     {
         Log.Information(Sr.UploadUserLogStart);
         // Upload is opt-in through logic settings; a missing value counts as disabled and returns

@@ -11,9 +11,7 @@ using Newtonsoft.Json;
 using Serilog;
 using WallpaperRender.Exceptions;
 using WallpaperRender.Interface;
-using WallpaperRender.Model;
 using WallpaperRender.Services;
-using Win32.Explorer;
 
 namespace ElbeLix.Services;
 
@@ -35,7 +33,7 @@ public partial class WallpaperPlayerService : IWallpaperPlayerDelegate
         return _processId != null && _processId.HasExited == false;
     }
 
-    private Job.ProcessJob? _job;
+    private Common.Job.ProcessJob? _job;
 
     /// <summary>
     /// 壁纸播放器进程
@@ -1085,18 +1083,6 @@ public partial class WallpaperPlayerService : IWallpaperPlayerDelegate
     }
 
     /// <summary>
-    /// 获取壁纸接口token
-    /// </summary>
-    /// <param name="id">在线壁纸标识</param>
-    /// <param name="deviceId">设备标识符</param>
-    /// <param name="countdown">倒计时</param>
-    /// <returns></returns>
-    public async Task<string> GetWallpaperToken(string id, string deviceId, int countdown)
-    {
-        return await _rpcClient.GetWallpaperToken(id, deviceId, countdown);
-    }
-
-    /// <summary>
     ///     验证在线壁纸是否可用
     /// </summary>
     /// <param name="id">在线壁纸标识</param>
@@ -1144,25 +1130,6 @@ public partial class WallpaperPlayerService : IWallpaperPlayerDelegate
     }
 
     /// <summary>
-    /// 上传用户日志
-    /// </summary>
-    /// <returns>上传结果</returns>
-    public async Task<string> UploadUserLogAsync()
-    {
-        try
-        {
-            return await _rpcClient.UploadUserLog();
-        }
-        catch (Exception e)
-        {
-            Log.Error(e, "Failed to upload user log");
-            // Failures return an empty string rather than throwing, so the fire-and-forget wrapper
-            // below never has an unobserved exception from the RPC call.
-            return string.Empty;
-        }
-    }
-
-    /// <summary>
     ///     上传用户日志
     /// </summary>
     public void UploadUserLog()
@@ -1195,29 +1162,11 @@ public partial class WallpaperPlayerService : IWallpaperPlayerDelegate
     }
 
     /// <summary>
-    /// 删除无用文件
-    /// </summary>
-    public async Task<bool> DeleteUselessFile(string projectPath, bool deleteDirectly)
-    {
-        return await _rpcClient.DeleteUselessFile(projectPath, deleteDirectly);
-    }
-
-    /// <summary>
     /// 上传用文件列检查，目录检查
     /// </summary>
     public async Task<bool> WorkBeforePublish(string projectPath, Dictionary<string, object> ext)
     {
         return await _rpcClient.WorkBeforePublish(projectPath, ext);
-    }
-
-    /// <summary>
-    /// 保存加载用户属性
-    /// </summary>
-    /// <param name="window">目标窗口</param>
-    /// <returns></returns>
-    public async Task<bool> SaveUserProperties(string window)
-    {
-        return await _rpcClient.SaveUserProperties(window);
     }
 
     /// <summary>
