@@ -5,6 +5,7 @@ using Common.Rpc;
 using Common.Services;
 using Common.UI.Services;
 using ElbeLix.Net;
+using ElbeLix.Net.Push;
 using ElbeLix.Services;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -26,6 +27,14 @@ public partial class App
                 AppEnviroments.LogicApi, new BaseClient.HandleApiResponse((code, msg, status, url, exceptionMsg) => false))).
             AddSingleton<RpcClientPool>().
             AddSingleton<LogicSettingService>().
+            AddSingleton<EventBusService>().
+            AddSingleton<PushService>().
+            AddSingleton<PushMessageHandleService>().
+            AddSingleton<PushNotificationService>().
+            AddSingleton<WndMessageService>().
+            AddSingleton<GameAccountService>().
+            AddSingleton<TraceReportService>().
+            AddSingleton<DefaultUploadService>().
             AddSingleton<IUserTokenReader, UserTokenReaderImpl>().
             AddSingleton<IUserBehaviorReader, UserBehaviorReaderImpl>().
             AddSingleton<Serilog.ILogger>(_ => Log.Logger)
