@@ -129,7 +129,7 @@ public static class DeviceInfoHelper
         }
 
         // 获取分辨率偏好
-        var resolutionPreference = UserBehaviorProvider.ResolutionPreference(lastestResolution);
+        var resolutionPreference = UserBehaviorProvider.ResolutionPreference(lastestResolution, null);
         var ussage = RegistryHelper.GetBehaviorRegistryValue(StringTable.ES());
 
         return new Dictionary<string, object>

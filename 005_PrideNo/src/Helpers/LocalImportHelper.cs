@@ -268,8 +268,8 @@ public static class LocalImportHelper
                 showId!,
                 showFormat,
                 localWallpaper.FilePath!,
-                showHangup: false,
-                isSceneWallpaper: showFormat.IsSceneWallpaperType());
+                preview: false,
+                propertyConfiguable: showFormat.IsSceneWallpaperType(), extArgs: null);
         }
         else
         {
@@ -277,7 +277,7 @@ public static class LocalImportHelper
                 id,
                 type,
                 localWallpaper.FilePath!,
-                showHangup: false);
+                preview: false);
         }
 
         // The cover check runs fire-and-forget so the flow can return without waiting. If the

@@ -17,6 +17,10 @@ namespace PrideNo.Services
     /// </summary>
     public class LogicSettingService
     {
+        /// <summary>Groups of the remote settings read by the wallpaper-set helper.</summary>
+        public const string FIELD_NAME_PUBLIC_INFO = "public_info";
+        public const string FIELD_NAME_GENERAL = "general";
+
         /// <summary>
         /// Set on any failed sync and never cleared here, so one failure stays reported even after
         /// later syncs succeed.

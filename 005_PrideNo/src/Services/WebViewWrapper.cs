@@ -69,7 +69,7 @@ public class WebViewWrapper : IWebviewBridgeMsgHandler
                     WebView2Helper.UpdateSettings(webview);
                     // Registering the filter makes WebResourceRequested fire for the virtual host,
                     // where the Origin headers get added.
-                    webview.CoreWebView2.AddWebResourceRequestedFilter(Constants.VirtualHostName, CoreWebView2WebResourceContext.All);
+                    webview.CoreWebView2.AddWebResourceRequestedFilter(Constants.WebviewVirtualHost, CoreWebView2WebResourceContext.All);
                     webview.CoreWebView2.WebResourceRequested += this.CoreWebView2WebResourceRequested;
                     var directory = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
                     Console.WriteLine("EvsaRia AppBpath: " + directory);
@@ -87,7 +87,7 @@ public class WebViewWrapper : IWebviewBridgeMsgHandler
                     // Added before any navigation so the start script runs in every document this
                     // control loads, including the blank page used when recycling.
                     await webview.CoreWebView2.AddScriptToExecuteOnDocumentCreatedAsync(text);
-                    webview.CoreWebView2.SetVirtualHostNameToFolderMapping(Constants.VirtualHostName,
+                    webview.CoreWebView2.SetVirtualHostNameToFolderMapping(Constants.WebviewVirtualHost,
                         filePath, CoreWebView2HostResourceAccessKind.Allow);
                     webview.CoreWebView2.SetVirtualHostNameToFolderMapping(Constants.LocalhostUdwHost,
                         DirectoryHelper.WriteLocation(WriteLocationType.DataLocation), CoreWebView2HostResourceAccessKind.Allow);
