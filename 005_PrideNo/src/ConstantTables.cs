@@ -128,4 +128,24 @@ namespace PrideNo
         public const string WPROGRAM_VALUE = "DataBurryPoints.WPROGRAM_VALUE";
     }
 
+    internal static class RegistryKeys
+    {
+        public const string WPROGRAM_VALUE = "RegistryKeys.WPROGRAM_VALUE";
+    }
+
+    internal static class RegConstants
+    {
+        public const string REGISTRY_NAME_CAROUSEL_CARDINAL = "RegConstants.REGISTRY_NAME_CAROUSEL_CARDINAL";
+    }
+
+    internal static class CompatFormat
+    {
+        public const string CompatFormatKey = "CompatFormat.CompatFormatKey";
+    }
+
+    internal static class PageNavigationHelper
+    {
+        public const string KEY_TAB_SCROLL_TO_SELECTED_ITEM = "PageNavigationHelper.KEY_TAB_SCROLL_TO_SELECTED_ITEM";
+    }
+
 }
