@@ -17,7 +17,7 @@ using PrideNo.Net.Push;
 using Common.Extensions;
 using Common.Helpers;
 using Common.Interface;
-using Common.Net.BaseClient;
+using static Common.Net.BaseClient;
 using Common.Rpc;
 using Common.Rpc.Interfaces;
 using Common.Services;

@@ -1,0 +1,21 @@
+// Written by hand in place of what the XAML compiler generates from ActivityPage.xaml (the compiler runs only
+// on Windows): load the markup, set the x:Name fields, attach the events the markup names.
+using System;
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+
+namespace PrideNo.Gui.Views.Pages;
+
+public sealed partial class ActivityPage
+{
+    private WebView2 webview;
+    private bool _contentLoaded;
+
+    public void InitializeComponent()
+    {
+        if (_contentLoaded) return;
+        _contentLoaded = true;
+        Application.LoadComponent(this, new Uri("ms-appx:///src/Gui/Views/Pages/ActivityPage.xaml"));
+        webview = (WebView2)FindName(nameof(webview));
+    }
+}
