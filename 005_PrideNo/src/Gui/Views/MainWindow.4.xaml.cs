@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using PrideNo.Gui.Models;
 using PrideNo.Gui.Views.Pages;
 using Common.Extensions;
 using Common.Helpers;
 using Common.Interface;
 using Common.Models;
 using Common.Services;
-using Common.UI.Controls;
 using Common.UI.Utils;
 using PrideNo.Gui.ViewModels;
 using PrideNo.Helpers;
@@ -310,6 +308,11 @@ public sealed partial class MainWindow : Window
     {
         _trayIcon.setHidden(false);
         MainContentGrid.Visibility = WindowsVisibility.Visible;
+        mainContentView.Visibility = Visibility.Visible;
+        loadingView.Visibility = Visibility.Collapsed;
+        // Hides any quick notification left over from the loading phase once the main content is
+        // visible.
+        ToggleQuickNotification(false);
     }
 
     private async void ShowPluginUpgradeSuccess()

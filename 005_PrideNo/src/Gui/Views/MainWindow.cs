@@ -8,17 +8,12 @@ using System.Web;
 using Windows.UI;
 using CommunityToolkit.WinUI.Helpers;
 using CommunityToolkit.WinUI.Media;
-using PrideNo.Gui.Atoms.LiquidGlass;
 using PrideNo.Helpers;
-using PrideNo.Gui.Views.Components;
 using PrideNo.Gui.Views.Pages;
 using PrideNo.Gui.Views.Pages.Web;
 using PrideNo.Models;
 using PrideNo.Net;
 using PrideNo.Services;
-using PrideNo.Services.AutoFix;
-using PrideNo.Schemas;
-using PrideNo.StaticInstances;
 using PrideNo.Utils;
 using Common;
 using Common.Rpc;
@@ -26,8 +21,6 @@ using Common.Helpers;
 using Common.Rpc.Interfaces;
 using Common.Extensions;
 using Common.Services;
-using Common.UI.Delegates;
-using Common.UI.Extensions;
 using Common.UI.Helpers;
 using Common.UI.Models;
 using Common.UI.Services;
@@ -44,10 +37,7 @@ using Serilog;
 using ImageEx;
 using CommunityToolkit.WinUI.Animations;
 
-using Schmd = PrideNo.Schemas;
-using PrideNo.Net.Contracts;
 using Microsoft.Web.WebView2.Core;
-using Common.Schemas;
 
 namespace PrideNo.Gui.Views;
 
@@ -170,7 +160,7 @@ public sealed partial class MainWindow
     /// <summary>
     /// 启动插件进程, 失败时弹窗让用户选择反馈或重新安装.
     /// </summary>
-    private async Task TryLaunchPlugin(PluginInformation plugin, bool useShellExec, string args, bool forceIfRunning)
+    public async Task TryLaunchPlugin(PluginInformation plugin, bool useShellExec, string args, bool forceIfRunning)
     {
         // 需要登录的插件, 先登录并获取凭证
         if (plugin.PluginName.Equals("fp-plugin"))
@@ -197,8 +187,48 @@ public sealed partial class MainWindow
                 + " --uid=" + GetCurrentUser().UserId;
         }
 
+        var dict = new Dictionary<string, string>()
+        {
+            {
+                TrackPropNames.Msg, TrackPropNames.MsgSource.WallpaperApply
+            },
+            {
+                TrackPropNames.isCloseNewbieGuid, (!(SettingService.Settings.IsCloseNewbieGuide ?? false)).ToString()
+            }
+        };
+
+        var sensors = App.GetService<SensorsReporter>();
+
+        sensors.Track(TrackEventNames.ApplyWallpaper, TrackViewNames.Index, dict);
+
         var pluginsManage = App.GetService<PluginsManageService>();
-        var code = await pluginsManage.LaunchPluginProcessAsync(plugin.PluginName, forceIfRunning, args);
+        int code;
+        try
+        {
+            code = await pluginsManage.LaunchPluginProcessAsync(plugin.PluginName, forceIfRunning, args);
+        }
+        catch (Exception e)
+        {
+            var dict2 = new Dictionary<string, string>()
+            {
+                {
+                    TrackPropNames.EventValue, "false"
+                },
+                {
+                    TrackPropNames.CrashCode, "-1"
+                },
+                {
+                    TrackPropNames.CrashName, "PluginInitiatedActionFailed"
+                },
+                {
+                    TrackPropNames.ErrorMessage, e.ToString()
+                }
+            };
+
+            sensors.Track("ApiError", TrackViewNames.Index, dict2);
+
+            throw;
+        }
         if (code == 0)
         {
             ToastsHelper.ShowMainInfo(plugin.PluginDisplayName + " 已启动");
