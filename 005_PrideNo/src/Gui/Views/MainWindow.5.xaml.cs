@@ -6,8 +6,6 @@ using Common.Rpc.Interfaces;
 using Common.Rpc.Models;
 using Common.Services;
 using Common.Utils;
-using PrideNo.Db.Models;
-using PrideNo.Gui.Pages;
 using PrideNo.Gui.Views;
 using PrideNo.Gui.Views.Pages;
 using PrideNo.Helpers;
@@ -105,15 +103,6 @@ public sealed partial class MainWindow : Window
         await Task.Delay(300);
         applyQuickNotification.IsOpen = false;
         Log.Information("Notification closed");
-    }
-
-    private async void ShowMainContent()
-    {
-        mainContentView.Visibility = Visibility.Visible;
-        loadingView.Visibility = Visibility.Collapsed;
-        // Hides any quick notification left over from the loading phase once the main content is
-        // visible.
-        ToggleQuickNotification(false);
     }
 
     #endregion
