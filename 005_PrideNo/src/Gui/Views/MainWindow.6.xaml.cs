@@ -24,8 +24,6 @@ using Microsoft.UI.Xaml.Controls.Primitives;
 using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml.Media.Imaging;
 using Microsoft.Win32;
-using PrideNo.Gui.ViewModels.Pages;
-using Common.Resources;
 using WallpaperRender.Interface;
 using Windows.Graphics;
 using Windows.System;
