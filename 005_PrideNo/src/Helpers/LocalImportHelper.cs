@@ -31,8 +31,8 @@ public static class LocalImportHelper
         var action = await LocalImportChoiceDialogControl.ShowAsync(App.GetService<MainWindow>());
         switch (action)
         {
-            case LocalImportAction.Single:
-            case LocalImportAction.Video:
+            case LocalImportAction.ImageVideo:
+            case LocalImportAction.Html:
                 ReportImportChoiceSelected(action, entrance);
                 return await ImportFromPicker(action, localVm);
             case LocalImportAction.Editor:

@@ -24,7 +24,7 @@ public static class PrideNoSinkLoggerConfigurationExtensions
         // and is initialised before Serilog receives it.
         var customSink = new LogBrokerSink(logBroker.AddLogEvent, logBroker.DispatcherQueue,
             dispatcherQueuePriority);
-        customSink.InitInstance();
+        customSink.TryStartPump();
         return sinkConfiguration.Sink(customSink);
     }
 }

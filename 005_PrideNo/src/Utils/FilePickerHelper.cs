@@ -27,7 +27,7 @@ public static class FilePickerHelper
     // 缩略图格式化为指定宽高图片
     private static string url_formatter3 = StringTable.CachedString1583();
 
-    public static string FixImageUrl(string url, int width, int height)
+    public static string FixImageUrl(this string url, int width, int height)
     {
         // Non-network URLs, and URLs that already contain url_pattern_old, are returned unchanged.
         if (!UriHelper.isNetworkUrl(url))
@@ -55,7 +55,7 @@ public static class FilePickerHelper
     /**
      * 是否禁用gif url
      */
-    public static string FixImageUrl(string url, int width, int height, bool disableGif)
+    public static string FixImageUrl(this string url, int width, int height, bool disableGif)
     {
         if (!UriHelper.isNetworkUrl(url))
         {

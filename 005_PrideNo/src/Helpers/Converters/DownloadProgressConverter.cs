@@ -17,23 +17,23 @@ namespace PrideNo.Helpers.Converters
             {
                 if (viewModel.Status == 0)
                 {
-                    return (viewModel.Progress * 0.95f).ToString(targetType); // 用于降低进度
+                    return (viewModel.Progress * 0.95f).ToString(); // 用于降低进度
                 }
                 else if (viewModel.Status == 1)
                 {
-                    return (viewModel.Progress * 0.95f).ToString(targetType); // 用于降低进度
+                    return (viewModel.Progress * 0.95f).ToString(); // 用于降低进度
                 }
                 else if (viewModel.Status == 2)
                 {
-                    return (95).ToString(targetType);
+                    return (95).ToString();
                 }
                 else if (viewModel.Status == 100)
                 {
-                    return (100).ToString(targetType);
+                    return (100).ToString();
                 }
                 else
                 {
-                    return (0).ToString(targetType);
+                    return (0).ToString();
                 }
             }
 
