@@ -44,16 +44,24 @@ public class ModelTests
     {
         DirectoryHelper.MakeSureDirectory();
         var path = global::Common.Constants.CommonPaths.EnviromentsPath;
-        File.WriteAllText(path, "{\"SelectedEnv\":\"Custom\",\"CustomLogicApi\":\"https://custom.example/graphql\",\"CustomLogicPush\":\"wss://custom.example/sub\"}");
+        var before = File.Exists(path) ? File.ReadAllText(path) : null;
+        try
+        {
+            EnvironmentFile.Write("{\"SelectedEnv\":\"Custom\",\"CustomLogicApi\":\"https://custom.example/graphql\",\"CustomLogicPush\":\"wss://custom.example/sub\"}");
 
-        Assert.Equal("https://custom.example/graphql", AppEnviroments.LogicApi);
-        Assert.Equal("wss://custom.example/sub", AppEnviroments.LogicPush);
-        Assert.Equal((int)AppEnvEnum.Custom, AppEnviroments.CurrentIndex);
-        Assert.False(AppEnviroments.IsRelease);
+            Assert.Equal("https://custom.example/graphql", AppEnviroments.LogicApi);
+            Assert.Equal("wss://custom.example/sub", AppEnviroments.LogicPush);
+            Assert.Equal((int)AppEnvEnum.Custom, AppEnviroments.CurrentIndex);
+            Assert.False(AppEnviroments.IsRelease);
 
-        AppEnviroments.SetEnv(AppEnvEnum.Preview);
+            AppEnviroments.SetEnv(AppEnvEnum.Preview);
 
-        Assert.Equal("Preview", (string)JObject.Parse(File.ReadAllText(path))["SelectedEnv"]);
-        Assert.Equal("https://app-preview-api.example/graphql", AppEnviroments.LogicApi);
+            Assert.Equal("Preview", (string)JObject.Parse(File.ReadAllText(path))["SelectedEnv"]);
+            Assert.Equal("https://app-preview-api.example/graphql", AppEnviroments.LogicApi);
+        }
+        finally
+        {
+            EnvironmentFile.Write(before);
+        }
     }
 }

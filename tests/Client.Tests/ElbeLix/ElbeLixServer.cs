@@ -90,9 +90,7 @@ internal static class ElbeLixServer
     private static Listener Start()
     {
         var server = new Listener();
-        var path = global::Common.Constants.CommonPaths.EnviromentsPath;
-        Directory.CreateDirectory(Path.GetDirectoryName(path)!);
-        File.WriteAllText(path, JsonConvert.SerializeObject(new
+        EnvironmentFile.Write(JsonConvert.SerializeObject(new
         {
             SelectedEnv = "Custom",
             CustomLogicApi = server.BaseUrl,
