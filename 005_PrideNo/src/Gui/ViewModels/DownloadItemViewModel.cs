@@ -101,9 +101,10 @@ public partial class DownloadItemViewModel : ObservableObject
     }
 
     [RelayCommand]
-    private void Cancel()
+    private Task Cancel()
     {
         _cancellation?.Cancel();
         Status = 0;
+        return Task.CompletedTask;
     }
 }

@@ -19,6 +19,7 @@ using Common.Services;
 using PrideNo.Services;
 using PrideNo.Net;
 using PrideNo.Rpc;
+using Constants = Common.Constants;
 
 namespace PrideNo.Gui.ViewModels
 {

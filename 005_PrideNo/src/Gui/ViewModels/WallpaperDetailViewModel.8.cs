@@ -6,7 +6,6 @@ using Common.Models;
 using Common.Net;
 using Common.Rpc.Models;
 using Common.Services;
-using Common.Services.Setting;
 using Common.UI.Events;
 using Common.Utils;
 using PrideNo.Events;
@@ -20,12 +19,8 @@ using Serilog;
 using Common.Extensions;
 using Common.Helpers;
 using Common.UI.Utils;
-using Common.View;
-using PrideNo.Gui.Utils;
-using PrideNo.Gui.Views.Settings;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Media.Imaging;
-using Page = Common.UI.Models.Page;
 
 namespace PrideNo.Gui.ViewModels
 {

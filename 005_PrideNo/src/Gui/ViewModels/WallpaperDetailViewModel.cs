@@ -10,26 +10,17 @@ using Common.Models;
 using Common.Rpc.Models;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using PrideNo.Aria2;
-using PrideNo.Constants;
 using PrideNo.Events;
-using PrideNo.Gui.Models;
 using PrideNo.Gui.Views;
 using PrideNo.Models;
 using PrideNo.Rpc;
 using PrideNo.Services;
 using PrideNo.Utils;
-using PrideNo.Utils.Networks;
-using PrideNo.Utils.Wallpaper;
 using Microsoft.UI.Xaml;
 using Newtonsoft.Json;
 using Serilog;
 using PrideNo.Helpers;
-using PrideNo.Models.Json;
-using PrideNo.Utils.BackendHandler;
 using Common.Consts;
-using WallpaperApplier;
-using CommunityToolkit.WinUI.Helpers;
 
 namespace PrideNo.Gui.ViewModels;
 
