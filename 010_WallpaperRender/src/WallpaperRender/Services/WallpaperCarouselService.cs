@@ -22,6 +22,12 @@ namespace WallpaperRender.Services
 {
     public class WallpaperCarouselService
     {
+        // Keys of the carousel operation's request and response arguments (WallpaperCarouselReq.ExArgs,
+        // RespArgs), shared with the UI process.
+        public const string ARG_KEY_STATUS = nameof(ARG_KEY_STATUS);
+        public const string ARG_KEY_UNAVAILABLE = nameof(ARG_KEY_UNAVAILABLE);
+        public const string ARG_KEY_DESIGNED_START_WPID = nameof(ARG_KEY_DESIGNED_START_WPID);
+
         public event EventHandler CarouselStatusChanged;
         public event EventHandler<Tuple<string, ICarouselWallpaperModel>> CarouselWallpaperChanged;
         public event EventHandler<Tuple<int, ICarouselWallpaperModel>> CarouselWallpaperError;
