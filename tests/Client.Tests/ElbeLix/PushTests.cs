@@ -35,6 +35,8 @@ public class PushTests
         var settings = Path.Combine(DirectoryHelper.WriteLocation(), "settings.json");
         Directory.CreateDirectory(Path.GetDirectoryName(settings)!);
         var json = File.Exists(settings) ? JObject.Parse(File.ReadAllText(settings)) : new JObject();
+        json.Remove("UserId");
+        json.Remove("Token");
         json["VisitorId"] = "visitor-1";
         json["VisitorToken"] = "visitor-token";
         File.WriteAllText(settings, json.ToString());
