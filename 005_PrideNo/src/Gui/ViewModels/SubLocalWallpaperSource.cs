@@ -55,7 +55,7 @@ namespace PrideNo.Gui.ViewModels {
                         if (!_bingWallpaper.IsNullOrEmpty()) {
                             // Carousel value 0 means a single applied wallpaper, so only then is a
                             // match also marked in use.
-                            var currentMode = (RegistryHelper.GetCarouselRegistryValue()).SafeInt();
+                            var currentMode = (RegistryHelper.GetCarouselRegistryValue(RegKeysVar.IsInCarousel)).SafeInt();
                             foreach (var app in _bingWallpaper) {
                                 // A match on either the local id or the DDBZId counts, and only
                                 // the first matching entry is applied.

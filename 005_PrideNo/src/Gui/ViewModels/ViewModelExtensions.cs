@@ -19,6 +19,11 @@ internal static class ViewModelExtensions
     public static IEnumerable<(T item, int index)> WithIndex<T>(this IEnumerable<T> source)
         => source.Select((item, index) => (item, index));
 
+    public static void AddRange<T>(this HashSet<T> set, IEnumerable<T> items)
+    {
+        foreach (var item in items) set.Add(item);
+    }
+
     public static void RemoveLast<T>(this IList<T> list)
     {
         if (list.Count > 0) list.RemoveAt(list.Count - 1);

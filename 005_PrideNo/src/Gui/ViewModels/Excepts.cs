@@ -1,0 +1,9 @@
+namespace PrideNo.Gui.ViewModels;
+
+/// <summary>
+/// Names of failures the view models log by name (nameof).
+/// </summary>
+internal enum Excepts
+{
+    GetPicturesFailed
+}
