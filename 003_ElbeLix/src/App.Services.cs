@@ -7,6 +7,7 @@ using Common.UI.Services;
 using ElbeLix.Net;
 using ElbeLix.Net.Push;
 using ElbeLix.Services;
+using ElbeLix.Services.ShareRecord;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Serilog;
@@ -35,6 +36,7 @@ public partial class App
             AddSingleton<GameAccountService>().
             AddSingleton<TraceReportService>().
             AddSingleton<DefaultUploadService>().
+            AddSingleton<ShareRecordVideoService>().
             AddSingleton<IUserTokenReader, UserTokenReaderImpl>().
             AddSingleton<IUserBehaviorReader, UserBehaviorReaderImpl>().
             AddSingleton<Serilog.ILogger>(_ => Log.Logger)
