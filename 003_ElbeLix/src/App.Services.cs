@@ -8,6 +8,7 @@ using ElbeLix.Net;
 using ElbeLix.Net.Push;
 using ElbeLix.Services;
 using ElbeLix.Services.ShareRecord;
+using ElbeLix.Services.WebView;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Serilog;
@@ -37,6 +38,8 @@ public partial class App
             AddSingleton<TraceReportService>().
             AddSingleton<DefaultUploadService>().
             AddSingleton<ShareRecordVideoService>().
+            AddSingleton<MainRouterService>().
+            AddSingleton<WebViewManagerService>().
             AddSingleton<IUserTokenReader, UserTokenReaderImpl>().
             AddSingleton<IUserBehaviorReader, UserBehaviorReaderImpl>().
             AddSingleton<Serilog.ILogger>(_ => Log.Logger)
