@@ -7,6 +7,7 @@ using Common.UI.Services;
 using ElbeLix.Net;
 using ElbeLix.Net.Push;
 using ElbeLix.Services;
+using ElbeLix.Services.DisplayDriver;
 using ElbeLix.Services.ShareRecord;
 using ElbeLix.Services.WebView;
 using Microsoft.Extensions.DependencyInjection;
@@ -40,6 +41,7 @@ public partial class App
             AddSingleton<ShareRecordVideoService>().
             AddSingleton<MainRouterService>().
             AddSingleton<WebViewManagerService>().
+            AddSingleton<DisplayDriverWatchService>().
             AddSingleton<IUserTokenReader, UserTokenReaderImpl>().
             AddSingleton<IUserBehaviorReader, UserBehaviorReaderImpl>().
             AddSingleton<Serilog.ILogger>(_ => Log.Logger)

@@ -15,6 +15,27 @@ namespace ElbeLix.Net;
 public partial class EngineClient
 {
     /// <summary>
+    /// 客户端上报异常, with the link to an uploaded log (<paramref name="url"/>) beside the message and
+    /// data; otherwise as the four-argument form.
+    /// </summary>
+    public async Task PostClientErrorAsync(int errorCode, string msg, string data, string url, string extra)
+    {
+        var errorData = new JObject();
+        errorData["msg"] = msg;
+        errorData["data"] = data;
+        errorData["url"] = url;
+        errorData["extra"] = extra;
+
+        await SendAsync<object>(new HttpRequestMessage(HttpMethod.Post, AutoApi(ProjectConst.PostError)).WithJsonContent(
+            new Dictionary<string, object>
+            {
+                ["errorCode"] = errorCode,
+                ["deviceId"] = _userTokenReader.GetDeviceId(),
+                ["extra"] = errorData
+            }));
+    }
+
+    /// <summary>
     /// Upgrade information of the package configured under <paramref name="key"/>, for this
     /// version and channel.
     /// </summary>
