@@ -1,15 +1,10 @@
 using CommunityToolkit.WinUI.Animations;
-using PrideNo.Dtos;
-using PrideNo.Gui.Services;
 using PrideNo.Gui.UserControls;
 using PrideNo.Gui.ViewModels;
 using PrideNo.Gui.Views.Pages;
-using PrideNo.Gui.Views.Pages.Si;
 using PrideNo.Gui.Views.Pages.Web;
 using PrideNo.Helpers;
 using PrideNo.Services;
-using PrideNo.Shared.Helpers;
-using PrideNo.Shared.MessageHandler;
 using PrideNo.Utils;
 using Microsoft.UI;
 using Microsoft.UI.Composition.SystemBackdrops;
@@ -32,12 +27,6 @@ using WinRT.Interop;
 using WinUIEx;
 using Microsoft.UI.Xaml.Input;
 using System.Collections.Generic;
-using Common.Services.Umami;
-using PrideNo.Data;
-using PrideNo.Dtos.SentryStats;
-using PrideNo.Gui.ViewModels.Pages.Mine;
-using Common.Helpers.PluginUpgrader;
-using Common.IPC;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Page = Microsoft.UI.Xaml.Controls.Page;
@@ -45,7 +34,6 @@ using Path = System.IO.Path;
 using Microsoft.Win32;
 using InfoBar = Microsoft.UI.Xaml.Controls.InfoBar;
 using Common.UI;
-using PrideNo.Gui.Xaml;
 
 
 namespace PrideNo.Gui.Views
@@ -421,56 +409,6 @@ namespace PrideNo.Gui.Views
             }
 
             _ = LaunchPlugin(PluginManager.Instance.EditorPluginInfo, forceLaunch: true, args);
-        }
-
-        /// <summary>
-        /// isUpgraded is passed in the forceLaunch position of LaunchPlugin. The tracked newbie
-        /// flag is the negation of IsCloseNewbieGuide, with null counted as not closed, so an unset
-        /// setting reports "True".
-        /// </summary>
-        public async Task TryLaunchPlugin(PluginInformation info, bool isUpgraded = false, string args = "",
-            bool needAsk = true)
-        {
-            var dict = new Dictionary<string, string>()
-            {
-                {
-                    TrackPropNames.Msg, TrackPropNames.MsgSource.WallpaperApply
-                },
-                {
-                    TrackPropNames.isCloseNewbieGuid, (!(SettingService.Settings.IsCloseNewbieGuide ?? false)).ToString()
-                }
-            };
-
-            var sensors = App.GetService<SensorsReporter>();
-
-            sensors.Track(TrackEventNames.ApplyWallpaper, TrackViewNames.Index, dict);
-
-            try
-            {
-                await LaunchPlugin(info, isUpgraded, args);
-            }
-            catch (Exception e)
-            {
-                var dict2 = new Dictionary<string, string>()
-                {
-                    {
-                        TrackPropNames.EventValue, "false"
-                    },
-                    {
-                        TrackPropNames.CrashCode, "-1"
-                    },
-                    {
-                        TrackPropNames.CrashName, "PluginInitiatedActionFailed"
-                    },
-                    {
-                        TrackPropNames.ErrorMessage, e.ToString()
-                    }
-                };
-
-                sensors.Track("ApiError", TrackViewNames.Index, dict2);
-
-                throw;
-            }
         }
 
         /// <summary>

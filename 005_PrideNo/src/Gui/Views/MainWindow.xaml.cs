@@ -22,7 +22,6 @@ using Common.Extensions;
 using Common.Helpers;
 using PrideNo.Services;
 using Microsoft.Extensions.DependencyInjection;
-using PrideNo.Gui.Models;
 using Microsoft.UI;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media.Animation;
@@ -43,15 +42,11 @@ using PrideNo.ViewModels;
 using Serilog;
 using Common.Rpc.Models;
 using Common.Services;
-using static Common.Utils.StringUtils;
 using Common.Utils;
 using WinUIEx;
 using Common.Models;
-using PrideNo.Events.Defines;
 using Common;
 using PrideNo.Net;
-using PrideNo.Service;
-using PrideNo.Utils.Extensions;
 
 namespace PrideNo.Gui.Views;
 
