@@ -5,6 +5,42 @@ namespace Common.Helpers;
 
 public static class ProcessHelper
 {
+    public enum ProcessStatus
+    {
+        Exited,
+        NotResponding,
+        /// <summary>
+        /// Running, with no main window whose responsiveness could be checked.
+        /// </summary>
+        Running,
+        /// <summary>
+        /// Running, and its main window responds.
+        /// </summary>
+        Alive,
+    }
+
+    public static ProcessStatus GetProcessStatus(this Process process)
+    {
+        try
+        {
+            process.Refresh();
+            if (process.HasExited)
+            {
+                return ProcessStatus.Exited;
+            }
+            if (process.MainWindowHandle == IntPtr.Zero)
+            {
+                return ProcessStatus.Running;
+            }
+            return process.Responding ? ProcessStatus.Alive : ProcessStatus.NotResponding;
+        }
+        catch (Exception)
+        {
+            // Gone or not readable.
+            return ProcessStatus.Exited;
+        }
+    }
+
     /// <summary>
     /// Kills every process with the given name (".exe" optional); failures are logged.
     /// </summary>
