@@ -10,6 +10,7 @@ using ElbeLix.Services;
 using ElbeLix.Services.DisplayDriver;
 using ElbeLix.Services.ShareRecord;
 using ElbeLix.Services.WebView;
+using ElbeLix.Utils;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Serilog;
@@ -42,6 +43,13 @@ public partial class App
             AddSingleton<MainRouterService>().
             AddSingleton<WebViewManagerService>().
             AddSingleton<DisplayDriverWatchService>().
+            AddSingleton<UpgradeService>().
+            AddSingleton<SilentUpgradeService>().
+            AddSingleton<PluginsUpgradeService>().
+            AddSingleton<EnginePlayerUpgradeService>().
+            AddSingleton<ImageStorageService>().
+            AddSingleton<NotificationService>().
+            AddSingleton<ProcessManager>().
             AddSingleton<IUserTokenReader, UserTokenReaderImpl>().
             AddSingleton<IUserBehaviorReader, UserBehaviorReaderImpl>().
             AddSingleton<Serilog.ILogger>(_ => Log.Logger)

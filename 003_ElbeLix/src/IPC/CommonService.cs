@@ -15,6 +15,8 @@ using WallpaperRender;
 
 namespace IPC
 {
+    using App = ElbeLix.App;
+
     internal class CommonService: IGarneVioCommonService
     {
         public async Task UIProcessStart()

@@ -117,6 +117,14 @@ public partial class EngineClient
     }
 
     /// <summary>
+    /// The engine player package for this client: version, download link and MD5.
+    /// </summary>
+    public Task<ApiResponse<GetEnginePlayerResp>> GetEnginePlayerAsync()
+    {
+        return SendAsync<GetEnginePlayerResp>(new HttpRequestMessage(HttpMethod.Get, ProjectConst.EnginePlayer));
+    }
+
+    /// <summary>
     /// The Steam CM server list; the servers are in the payload's "result" array.
     /// </summary>
     public Task<ApiResponse<JObject>> GetSteamCmServersAsync()

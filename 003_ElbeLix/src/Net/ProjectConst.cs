@@ -20,6 +20,7 @@ public static class ProjectConst
     public const string GetCustomizeSettings = "GetCustomizeSettings";
     public const string EncryptionKey = "/EncryptionKey/:id";
     public const string EnginePlayerConfigs = "/EnginePlayerConfigs";
+    public const string EnginePlayer = "/EnginePlayer";
     public const string SteamCmServers = "/SteamCmServers";
     public const string WallpaperToken = "/WallpaperToken/:id";
     public const string ShareActivity = "/ShareActivity";

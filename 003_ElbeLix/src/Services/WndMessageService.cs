@@ -93,7 +93,7 @@ public class WndMessageService
         public MessageWindow(WndMessageService owner)
         {
             _owner = owner;
-            CreateHandle(new CreateParams { Caption = Constants.WallpaperWndMessageService });
+            CreateHandle(new CreateParams { Caption = Common.Constants.WallpaperWndMessageService });
         }
 
         protected override void WndProc(ref Message m)

@@ -34,6 +34,7 @@ using ElbeLix.Services.DisplayDriver;
 using ElbeLix.Services.ShareRecord;
 using ElbeLix.SysTray;
 using ElbeLix.Utils;
+using IPC;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using Sentry;
@@ -804,7 +805,7 @@ internal class ax : ISentryEventExceptionProcessor
         App.GetService<WallpaperPlayerService>().StopService();
         App.GetService<PushNotificationService>().StopService();
         StreamJsonRpcServer<WallpaperRpcService>.StopRpcServer();
-        StreamJsonRpcServer<Bf>.StopRpcServer();
+        StreamJsonRpcServer<CommonService>.StopRpcServer();
         App.GetService<EnginePlayerUpgradeService>().Stop();
         App.GetService<DisplayDriverWatchService>().Dispose();
         CleanupOnExit();
@@ -1924,7 +1925,7 @@ internal class ax : ISentryEventExceptionProcessor
         try
         {
             new StreamJsonRpcServer<WallpaperRpcService>().StartRpcServer(wr.agv.kx(), new WallpaperRpcService());
-            new StreamJsonRpcServer<Bf>().StartRpcServer(wr.agv.kY(), new Bf());
+            new StreamJsonRpcServer<CommonService>().StartRpcServer(wr.agv.kY(), new CommonService());
         }
         catch (Exception)
         {

@@ -82,9 +82,9 @@ public class PushNotificationService
         try
         {
             await EnsureNotificationProcessAsync();
-            if (!WndMessageService.Send(Constants.NotificationWndMessageService, ToNotificationText(data)))
+            if (!WndMessageService.Send(Common.Constants.NotificationWndMessageService, ToNotificationText(data)))
             {
-                Log.Warning("Notification window {Window} not found", Constants.NotificationWndMessageService);
+                Log.Warning("Notification window {Window} not found", Common.Constants.NotificationWndMessageService);
             }
         }
         catch (Exception e)
@@ -104,7 +104,7 @@ public class PushNotificationService
 
     private static async Task EnsureNotificationProcessAsync()
     {
-        if (Process.GetProcessesByName(Constants.NotificationProcessName).Length > 0)
+        if (Process.GetProcessesByName(Common.Constants.NotificationProcessName).Length > 0)
         {
             return;
         }
@@ -117,7 +117,7 @@ public class PushNotificationService
         });
         // The new process needs a moment to create its message window.
         var waited = 0;
-        while (waited < NotificationWindowWaitMs && !WndMessageService.WindowExists(Constants.NotificationWndMessageService))
+        while (waited < NotificationWindowWaitMs && !WndMessageService.WindowExists(Common.Constants.NotificationWndMessageService))
         {
             await Task.Delay(200);
             waited += 200;

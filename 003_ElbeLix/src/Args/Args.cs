@@ -1,0 +1,12 @@
+namespace Args;
+
+/// <summary>
+/// Pipe names the server process connects to.
+/// </summary>
+internal static class Args
+{
+    /// <summary>
+    /// The UI process's RPC pipe; the same name ax connects the UI on.
+    /// </summary>
+    public static string ServerPipeName => wr.agv.kI();
+}
