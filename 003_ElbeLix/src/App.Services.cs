@@ -10,6 +10,7 @@ using ElbeLix.Services;
 using ElbeLix.Services.DisplayDriver;
 using ElbeLix.Services.ShareRecord;
 using ElbeLix.Services.WebView;
+using ElbeLix.SysTray;
 using ElbeLix.Utils;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -50,6 +51,8 @@ public partial class App
             AddSingleton<ImageStorageService>().
             AddSingleton<NotificationService>().
             AddSingleton<ProcessManager>().
+            AddSingleton<DesktopWidgetService>().
+            AddSingleton<SysTrayService>().
             AddSingleton<IUserTokenReader, UserTokenReaderImpl>().
             AddSingleton<IUserBehaviorReader, UserBehaviorReaderImpl>().
             AddSingleton<Serilog.ILogger>(_ => Log.Logger)

@@ -168,6 +168,14 @@ public partial class EngineClient
     }
 
     /// <summary>
+    /// The user's account of a game; a failure means it is not bound.
+    /// </summary>
+    public Task<ApiResponse<object>> GetGameUserInfoAsync(string gameId)
+    {
+        return SendAsync<object>(new HttpRequestMessage(HttpMethod.Get, ProjectConst.GameUserInfo.Replace(":id", gameId)));
+    }
+
+    /// <summary>
     /// Reports that the user opened a game's profile privacy setting.
     /// </summary>
     public Task<ApiResponse<object>> PostGameProfileSettingEventAsync(string appId)

@@ -26,6 +26,7 @@ public static class ProjectConst
     public const string ShareActivity = "/ShareActivity";
     public const string Wallpapers = "/UsedWallpapers";
     public const string GameProfileSettingEvent = "/GameProfileSettingEvent";
+    public const string GameUserInfo = "/GameUserInfo/:id";
 
     public static string Channel => PackageUtils.AppChannel;
 }

@@ -1,3 +1,7 @@
+using Common.Net;
+using Common.UI.Events;
+using ElbeLix.Net;
+using ElbeLix.Services.GameLogin;
 using Newtonsoft.Json.Linq;
 using Serilog;
 
@@ -51,6 +55,61 @@ public class GameAccountService
             }
         }
         return Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// Makes sure the user's account is bound for <paramref name="gameId"/>: a cached binding is
+    /// AlreadyBound, a server probe that finds the account binds it, a failed probe is Failed.
+    /// </summary>
+    public async Task<EnsureBoundResult> EnsureBoundAsync(string gameId)
+    {
+        if (string.IsNullOrEmpty(gameId))
+        {
+            return EnsureBoundResult.Skipped(gameId ?? string.Empty);
+        }
+        if (IsGameIdBoundCached(gameId))
+        {
+            return EnsureBoundResult.AlreadyBound(gameId);
+        }
+        var response = await ProbeUserInfoForceAsync(gameId);
+        if (response == null || !response.IsSuccess)
+        {
+            return EnsureBoundResult.Failed(gameId, GameBindError.ProbeFailed);
+        }
+        lock (_boundGameIds)
+        {
+            _boundGameIds.Add(gameId);
+        }
+        return EnsureBoundResult.Bound(gameId);
+    }
+
+    /// <summary>
+    /// Asks the server for the user's account of the game; success means it is bound.
+    /// </summary>
+    public Task<ApiResponse<object>> ProbeUserInfoForceAsync(string gameId)
+    {
+        return App.GetService<EngineClient>().GetGameUserInfoAsync(gameId);
+    }
+
+    /// <summary>
+    /// For a game wallpaper whose game is not bound, asks (through the event bus) to show the
+    /// binding tips; true when the tips were asked for.
+    /// </summary>
+    public Task<bool> EvaluateTipsForWallpaperAndReturnAsync(string wallpaperId, string gameId, string gameName, bool isPreview, bool isNative)
+    {
+        if (string.IsNullOrEmpty(gameId) || IsGameIdBoundCached(gameId))
+        {
+            return Task.FromResult(false);
+        }
+        Log.Information("Game bind tips for {GameId} (wallpaper {WallpaperId}, native {Native})", gameId, wallpaperId, isNative);
+        App.GetService<EventBusService>().PostEvent(new GameAccountBindTipsEvent
+        {
+            GameId = gameId,
+            GameName = gameName,
+            WallpaperId = wallpaperId,
+            IsPreview = isPreview
+        });
+        return Task.FromResult(true);
     }
 
     public void CloseLoginWindowOnAppTerminate()

@@ -3,7 +3,6 @@ using System.Text.Json;
 using System.Collections.Generic;
 using Common;
 using Common.Models;
-using Common.Models.Steam;
 using Common.Rpc;
 using Common.Rpc.Interfaces;
 using Common.Services;
@@ -19,9 +18,6 @@ using WallpaperRender.Interface;
 using win32render;
 using Serilog;
 using System.Windows;
-using Common.Resources;
-using Common.Services.SteamIM;
-using Common.Steam;
 
 namespace ElbeLix.SysTray;
 
