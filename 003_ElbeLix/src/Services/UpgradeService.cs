@@ -297,8 +297,10 @@ public class UpgradeService
                     .Replace('/', '_')
                     .TrimEnd('=');
 
+            // VelraNo reads each argument as KEY=VALUE and compares the key exactly, so the keys
+            // carry no "--" prefix.
             var args =
-                $"--{versionNameKey}={QuoteArgument(resp.VersionName)} --{tipsKey}={QuoteArgument(resp.Tips)} --{downloadUrlKey}={QuoteArgument(resp.DownloadUrl)} --{fileMd5Key}={QuoteArgument(resp.FileMd5)} --{forceUpdateKey}={forceUpdate}  --{apiHostKey}={dlProxy} --{processCommandKey}={encodedCommand}";
+                $"{versionNameKey}={QuoteArgument(resp.VersionName)} {tipsKey}={QuoteArgument(resp.Tips)} {downloadUrlKey}={QuoteArgument(resp.DownloadUrl)} {fileMd5Key}={QuoteArgument(resp.FileMd5)} {forceUpdateKey}={forceUpdate}  {apiHostKey}={dlProxy} {processCommandKey}={encodedCommand}";
 
             // UseShellExecute must be true for the elevation verb to take effect.
             var info = new ProcessStartInfo
