@@ -1,0 +1,48 @@
+using Common.Rpc.Interfaces;
+using Common.Rpc.Models;
+using ElbeLix.Services;
+using Serilog;
+
+namespace ElbeLix.Rpc;
+
+/// <summary>
+/// The calls the UI makes under names the other parts of the class do not use: each joins the
+/// member that does the work.
+/// </summary>
+public partial class WallpaperRpcService : IWallpaperRpcService
+{
+    /// <summary>
+    /// Whether the shown wallpaper uses the playing album's cover (asked of the engine by window).
+    /// </summary>
+    public Task<bool> IsUseAlbumCover(ApplyedInformation applyedWallpaper)
+    {
+        return App.GetService<WallpaperPlayerService>().IsUseAlbumCover(applyedWallpaper.Window);
+    }
+
+    public Task<WallpaperCarouselResp> WallpaperCarouselOperation(WallpaperCarouselReq req)
+    {
+        return WallpaperCarouselAsync(req);
+    }
+
+    /// <summary>
+    /// The fps limit of the web wallpapers.
+    /// </summary>
+    public Task SetWebWallpaperFps(int fps)
+    {
+        return FpsSourceThresholdSet(fps);
+    }
+
+    /// <summary>
+    /// Captures the shown wallpaper and sets the capture as the lock-screen image.
+    /// </summary>
+    public async Task SetWallpaperLockScreenAsync(ApplyedInformation applyedWallpaper)
+    {
+        var capture = await GetWallpaperScreenCapture(applyedWallpaper, string.Empty);
+        if (string.IsNullOrEmpty(capture))
+        {
+            Log.Warning("Lock screen not set: no capture of {Id}", applyedWallpaper?.ApplyedId);
+            return;
+        }
+        App.GetService<WallpaperPlayerService>().SetLockScreenImage(capture);
+    }
+}
