@@ -1,9 +1,12 @@
 using Common.App;
+using Common.Extensions;
+using Common.Helpers;
 using Common.Interface;
 using Common.Net;
 using Common.Rpc;
 using Common.Services;
 using Common.UI.Services;
+using Common.Utils;
 using ElbeLix.Net;
 using ElbeLix.Net.Push;
 using ElbeLix.Services;
@@ -59,8 +62,23 @@ public partial class App
             ;
     }).Build();
 
+    /// <summary>
+    /// Start time of the previous launch, read (and replaced by this launch's) when the start
+    /// stages begin.
+    /// </summary>
+    private static long lastStartTime = long.MaxValue;
+
+    private static void RecordStartTime(long startTimestamp)
+    {
+        lastStartTime = RegistryHelper.GetBehaviorRegistryValue("ServerLastStartTime").SafeLong();
+        RegistryHelper.SetBehaviorRegistryValue("ServerLastStartTime", startTimestamp);
+    }
+
+    /// <summary>
+    /// True when the previous launch happened before the current boot.
+    /// </summary>
     private static bool IsFristOpenAfterBoot()
     {
-        return false;
+        return lastStartTime < TimeUtils.GetBootTime();
     }
 }

@@ -54,6 +54,7 @@ public partial class App : ISingleInstance
     internal void Start(ServerArgs args)
     {
         _args = args;
+        RecordStartTime(_startTimestamp);
         StartController(args);
     }
 
