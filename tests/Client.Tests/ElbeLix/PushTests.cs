@@ -45,9 +45,10 @@ public class PushTests
 
     /// <summary>
     /// Serves one push connection: sends <paramref name="push"/> after the client's auth message,
-    /// records every client message, and closes once <paramref name="done"/> says so.
+    /// records every client message, and closes once <paramref name="done"/> says so (and, when
+    /// given, <paramref name="holdUntil"/> holds or 10 s passed).
     /// </summary>
-    private static async Task<List<JObject>> RunPushAsync(string push, Func<List<JObject>, bool> done)
+    private static async Task<List<JObject>> RunPushAsync(string push, Func<List<JObject>, bool> done, Func<bool> holdUntil = null)
     {
         _ = ElbeLixServer.Instance;
         EnsureApp();
@@ -74,6 +75,10 @@ public class PushTests
                     lock (received) isDone = done(received);
                     if (isDone)
                     {
+                        for (var i = 0; holdUntil != null && !holdUntil() && i < 100; i++)
+                        {
+                            await Task.Delay(100);
+                        }
                         finished.TrySetResult();
                         break;
                     }
@@ -141,11 +146,10 @@ public class PushTests
         var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         var push = "{\"op\":\"upload_log\",\"data\":{\"user_id\":\"u1\",\"start_time\":" + (now - 3600) +
                    ",\"end_time\":" + (now + 3600) + ",\"token\":\"up-token\",\"url\":\"" + server.BaseUrl + "upload\"}}";
-        await RunPushAsync(push, messages => messages.Count >= 2);
-        for (var i = 0; i < 100 && !server.Requests.Any(r => r.StartsWith("/Uploaded")); i++)
+        await RunPushAsync(push, messages => messages.Count >= 2, () =>
         {
-            await Task.Delay(100);
-        }
+            lock (server.Requests) return server.Requests.Any(r => r.StartsWith("/Uploaded"));
+        });
 
         var zip = Assert.Single(uploads);
         Assert.Equal((byte)'P', zip[0]);
