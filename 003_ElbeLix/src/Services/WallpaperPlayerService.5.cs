@@ -18,6 +18,7 @@ using Serilog;
 using WallpaperRender;
 using WallpaperRender.Interface;
 using Timer = System.Threading.Timer;
+using ENV = System.Environment;
 
 namespace ElbeLix.Services;
 
