@@ -1118,7 +1118,7 @@ public static class WallpaperSetHelper
                         ToastsHelper.ShowApplyError(resultGot.ErrMsg.IsNullOrEmpty()
                                 ? GeneralConst.STR_SET_FAILED
                                 : resultGot.ErrMsg,
-                            resultGot.ErrMsg.IsNullOrEmpty() ? ApplyErrorLevel.Info : resultGot.ErrorLevel);
+                            resultGot.ErrMsg.IsNullOrEmpty() ? ApplyErrorLevel.Info : (ApplyErrorLevel)resultGot.ErrorLevel);
                     }
                 }
 
@@ -1174,7 +1174,7 @@ public static class WallpaperSetHelper
                     ToastsHelper.ShowApplyError(screenSaverResult.ErrMsg.IsNullOrEmpty()
                             ? GeneralConst.STR_SET_FAILED
                             : screenSaverResult.ErrMsg,
-                        screenSaverResult.ErrMsg.IsNullOrEmpty() ? ApplyErrorLevel.Info : screenSaverResult.ErrorLevel);
+                        screenSaverResult.ErrMsg.IsNullOrEmpty() ? ApplyErrorLevel.Info : (ApplyErrorLevel)screenSaverResult.ErrorLevel);
                     return screenSaverResult;
                 }
             }
@@ -1253,7 +1253,7 @@ public static class WallpaperSetHelper
                         ToastsHelper.ShowApplyError(result.ErrMsg.IsNullOrEmpty()
                                 ? GeneralConst.STR_SET_FAILED
                                 : result.ErrMsg,
-                            result.ErrMsg.IsNullOrEmpty() ? ApplyErrorLevel.Info : result.ErrorLevel);
+                            result.ErrMsg.IsNullOrEmpty() ? ApplyErrorLevel.Info : (ApplyErrorLevel)result.ErrorLevel);
                     }
                 }
 
@@ -1300,7 +1300,7 @@ public static class WallpaperSetHelper
                     ToastsHelper.ShowApplyError(screenSaverResult.ErrMsg.IsNullOrEmpty()
                             ? GeneralConst.STR_SET_FAILED
                             : screenSaverResult.ErrMsg,
-                        screenSaverResult.ErrMsg.IsNullOrEmpty() ? ApplyErrorLevel.Info : screenSaverResult.ErrorLevel);
+                        screenSaverResult.ErrMsg.IsNullOrEmpty() ? ApplyErrorLevel.Info : (ApplyErrorLevel)screenSaverResult.ErrorLevel);
                     return screenSaverResult;
                 }
             }
