@@ -5,8 +5,10 @@ namespace Common.Rpc;
 /// server (AppName, also its pipe) and the scene engine's (EngineExName), the wallpaper process's
 /// executable, its single-instance key and the arguments that make it end its process group. They
 /// point at the shared names of Common.Constants; PrideNo.Core.CoreConstants caches the Get* values.
+/// Internal to PrideNo: a public Common.Rpc.Constants would make Common.Constants ambiguous in every
+/// other part that imports both namespaces.
 /// </summary>
-public static class Constants
+internal static class Constants
 {
     public const string AppName = Common.Constants.ServerProcessName;
     public const string EngineExName = Common.Constants.SceneWallpaperRenderProcessName;
@@ -30,7 +32,7 @@ public static class Constants
 }
 
 /// <summary>The RPC client name of the wallpaper process, as some callers name it.</summary>
-public static class RpcConst
+internal static class RpcConst
 {
     public const string RpcClientName = Constants.AppName;
 }
