@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using Common.Rpc.Interfaces;
+using Common.Rpc.Models;
 using Common.Services;
 namespace PrideNo.Gui.ViewModels
 {
