@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using CommunityToolkit.Labs.WinUI.TransitionHelper;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.WinUI.Animations;
 using Common.Extensions;
@@ -23,8 +22,8 @@ using Serilog;
 using SQLite;
 using PrideNo.Net.Push;
 using Path = System.IO.Path;
-using static Constants;
-using static LangNames;
+using static PrideNo.Net.Constants;
+using static PrideNo.Gui.ViewModels.LangNames;
 
 namespace PrideNo.Gui.ViewModels;
 
