@@ -69,6 +69,16 @@ public partial class WallpaperDetailViewModel
     private bool mbSetLockscreenWhenDownloaded;
     private bool mbUpdateEncryptIHUToolWhenDownloanded;
 
+    /// <summary>
+    /// Puts the text on the clipboard (the copy-id and copy-info commands).
+    /// </summary>
+    private void CopyTextToClipboard(string text)
+    {
+        var package = new Windows.ApplicationModel.DataTransfer.DataPackage();
+        package.SetText(text);
+        Windows.ApplicationModel.DataTransfer.Clipboard.SetContent(package);
+    }
+
     private void OnDownloadProgress(object? sender, int progress)
     {
         App.GetService<EventBusService>().PostEvent(new DownloadActionEvent(Id, DownloadAction.downloading));

@@ -88,8 +88,8 @@ public partial class WallpaperDetailViewModel
         {
             try
             {
-                var fid = s.fid;
-                var name = s.name;
+                var fid = s.Id;
+                var name = s.Name;
                 var hash = s.FileMD5;
                 // The clipboard text has three lines in the fixed order MD5, fid, name. A null
                 // field shows as an empty value after its label and does not throw.
