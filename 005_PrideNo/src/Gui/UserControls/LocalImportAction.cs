@@ -8,6 +8,8 @@ namespace PrideNo.Gui.UserControls
         None,
         ImageVideo,
         Html,
-        Editor
+        Editor,
+        Single,
+        Video
     }
 }
