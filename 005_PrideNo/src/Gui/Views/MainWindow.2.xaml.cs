@@ -123,8 +123,8 @@ namespace PrideNo.Gui.Views
 
         public void ClosePreviewWindow()
         {
-            if (apd is not null)
-                apd.Close();
+            if (previewWindow is not null)
+                previewWindow.Close();
         }
 
         /// <summary>
@@ -141,20 +141,20 @@ namespace PrideNo.Gui.Views
 
                 Log.Debug(UiAssets.UI_0130);
 
-                if (apd != null)
+                if (previewWindow != null)
                 {
-                    await DispatcherQueue.EnqueueAsync(apd.StartWindTransition);
+                    await DispatcherQueue.EnqueueAsync(previewWindow.StartWindTransition);
 
-                    apd.Close();
+                    previewWindow.Close();
                 }
 
-                apd = new PreviewWindow(applyedWallpaper, leftCount);
+                previewWindow = new PreviewWindow(applyedWallpaper, leftCount);
 
-                apd.Closed += PreviewWindow_Closed;
+                previewWindow.Closed += PreviewWindow_Closed;
 
                 await DispatcherQueue.EnqueueAsync(() =>
                 {
-                    apd.Activate();
+                    previewWindow.Activate();
                 });
             }
             finally
@@ -240,7 +240,7 @@ namespace PrideNo.Gui.Views
 
         public int GetMainFrameWidth()
         {
-            return (int)apw.ActualWidth;
+            return (int)AbkframeNav.ActualWidth;
         }
 
         private void UpgradeButton_OnTapped(object sender, TappedRoutedEventArgs e)
@@ -287,11 +287,11 @@ namespace PrideNo.Gui.Views
         /// </summary>
         public void GotoMinePage(string? subpage = null)
         {
-            var last = apw.BackStack.FirstOrDefault();
+            var last = AbkframeNav.BackStack.FirstOrDefault();
 
             if (last is not null && last.SourcePageType == typeof(MinePage) && last.Parameter == subpage)
             {
-                apw.GoBack();
+                AbkframeNav.GoBack();
 
                 return;
             }
@@ -732,11 +732,11 @@ namespace PrideNo.Gui.Views
                 sensors.Track(TrackEventNames.WallpaperUpgradeDialogShow, TrackViewNames.Plugin, dict);
 
                 // One upgrade control is reused across notifications and only its PluginInfo is
-                // replaced. The window's XamlRoot is used when apw has no content yet.
+                // replaced. The window's XamlRoot is used when AbkframeNav has no content yet.
                 _pluginUpgradeDialog ??= new PluginUpgradeControl();
                 _pluginUpgradeDialog.PluginInfo = e;
 
-                var xamlRoot = apw.Content is null ? XamlRoot : apw.Content.XamlRoot;
+                var xamlRoot = AbkframeNav.Content is null ? XamlRoot : AbkframeNav.Content.XamlRoot;
 
                 var dialog = new RedirectedDialog(xamlRoot)
                 {

@@ -90,13 +90,13 @@ public sealed partial class MainWindow : Window
 
             // A page that implements IPageBack handles its own inner back step first; the frame
             // only goes back when that page reports it cannot.
-            if (NavFrame.Content is IPageBack pageBack && pageBack.CanGoBack())
+            if (AbkframeNav.Content is IPageBack pageBack && pageBack.CanGoBack())
                 pageBack.GoBack();
             else
-                NavFrame.GoBack();
-        }, () => NavFrame.Content is Page);
+                AbkframeNav.GoBack();
+        }, () => AbkframeNav.Content is Page);
 
-        ClearSearchResult = new RelayCommand(ClearSearch, () => NavFrame.Content is SearchPage);
+        ClearSearchResult = new RelayCommand(ClearSearch, () => AbkframeNav.Content is SearchPage);
     }
 
     private void InitWindow()
@@ -147,8 +147,8 @@ public sealed partial class MainWindow : Window
 
                     // Back navigation is enabled before going to the login page so the user can
                     // return from it.
-                    EnsureBackEnabled(NavFrame);
-                    NavFrame.Navigate(typeof(LoginPage), loginEvent.LoginTip);
+                    EnsureBackEnabled(AbkframeNav);
+                    AbkframeNav.Navigate(typeof(LoginPage), loginEvent.LoginTip);
                 });
         });
     }
@@ -186,7 +186,7 @@ public sealed partial class MainWindow : Window
 
         // The message switches when the current page reports unsaved changes, so the user knows
         // those changes will be lost.
-        if (NavFrame.Content is IContentChange page && await page.IsContentChanged())
+        if (AbkframeNav.Content is IContentChange page && await page.IsContentChanged())
             message = "";
 
         // Logout happens only when the primary button is chosen; any other result leaves the
@@ -211,7 +211,7 @@ public sealed partial class MainWindow : Window
         // The unsaved-changes check is made only for a logged-in user; otherwise resources are
         // released and the window closes straight away.
         if (LoginHelper.IsLogin()
-            && NavFrame.Content is IContentChange page && await page.IsContentChanged())
+            && AbkframeNav.Content is IContentChange page && await page.IsContentChanged())
         {
             if (await CloseForceConfirm())
             {
@@ -241,7 +241,7 @@ public sealed partial class MainWindow : Window
         // Returns true without a dialog when no user is logged in, when the page does not track
         // changes, or when nothing has changed.
         if (!LoginHelper.IsLogin()
-            || NavFrame.Content is not IContentChange page || !await page.IsContentChanged())
+            || AbkframeNav.Content is not IContentChange page || !await page.IsContentChanged())
             return true;
 
         var result = await UIExtensions.ShowMessageDialogAsync(App.GetService<MainWindow>(), "", "", true, null, false, "", "", 540);
@@ -365,7 +365,7 @@ public sealed partial class MainWindow : Window
     {
         ((App)Common.App.Instance).BackgroundTask.EnqueueTask(() =>
         {
-            App.GetService<EventBusService>().PostEvent(new HotKeywordEvent(NavFrame.CurrentSourcePageType,
+            App.GetService<EventBusService>().PostEvent(new HotKeywordEvent(AbkframeNav.CurrentSourcePageType,
                 EventType.Delete, hotKeyword));
         });
     }
@@ -399,19 +399,19 @@ public sealed partial class MainWindow : Window
             return;
 
         //按CTRL或者未获得焦点，忽略该事件
-        if (ctrl || !NavFrame.IsFocused(FocusState.Programmatic))
+        if (ctrl || !AbkframeNav.IsFocused(FocusState.Programmatic))
             return;
 
 
         switch (e.Key)
         {
             case VirtualKey.Left:
-                if (NavFrame.CanGoBack)
-                    NavFrame.GoBack();
+                if (AbkframeNav.CanGoBack)
+                    AbkframeNav.GoBack();
                 break;
             case VirtualKey.Right:
-                if (NavFrame.CanGoForward)
-                    NavFrame.GoForward();
+                if (AbkframeNav.CanGoForward)
+                    AbkframeNav.GoForward();
                 break;
             case VirtualKey.Back:
                 // Backspace goes through LeftNavBack so the unsaved-changes check and the page's
@@ -450,7 +450,7 @@ public sealed partial class MainWindow : Window
             return;
 
         if (e.Key is VirtualKey.Right or VirtualKey.Space or VirtualKey.Enter
-            && NavFrame.IsFocused(FocusState.Programmatic))
+            && AbkframeNav.IsFocused(FocusState.Programmatic))
         {
             //更改自动完成列表为打开状态
             autoSuggestBox.IsSuggestionListOpen = true;

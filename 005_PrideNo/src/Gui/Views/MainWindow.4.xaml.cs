@@ -47,7 +47,7 @@ public sealed partial class MainWindow : Window
             return;
         }
 
-        if (srcType == _currentPageType && args == _currentPageArgs)
+        if (srcType == _currentPageType && args == _currentPageParameter)
         {
             Console.WriteLine("页面已打开, 忽略重复跳转");
             return;
@@ -57,7 +57,7 @@ public sealed partial class MainWindow : Window
         {
             // Falls back to comparing serialized arguments so equal but distinct objects still
             // count as a repeat; a serialization failure is logged and navigation continues.
-            if (srcType == _currentPageType && args.JsonStringify() == _currentPageArgs.JsonStringify())
+            if (srcType == _currentPageType && args.JsonStringify() == _currentPageParameter.JsonStringify())
             {
                 Console.WriteLine("页面参数相同, 忽略重复跳转");
                 return;
@@ -106,7 +106,7 @@ public sealed partial class MainWindow : Window
         Log.Information($"跳转到{srcType}");
         // Navigation only happens after all checks pass, and the back-button counter restarts on
         // each successful navigation.
-        NavigationFrame.Navigate(srcType, args);
+        AbkframeNav.Navigate(srcType, args);
         _backRequestCount = 0;
     }
 
@@ -116,18 +116,18 @@ public sealed partial class MainWindow : Window
         {
             // Copied to a list first because removing from BackStack while enumerating the query
             // would modify the collection being read.
-            var backStackItems = NavigationFrame.BackStack.Where(x => x.SourcePageType == typeof(MinePage)).ToList();
+            var backStackItems = AbkframeNav.BackStack.Where(x => x.SourcePageType == typeof(MinePage)).ToList();
             if (!backStackItems.IsNullOrEmpty())
             {
                 foreach (var backStackItem in backStackItems)
                 {
-                    NavigationFrame.BackStack.Remove(backStackItem);
+                    AbkframeNav.BackStack.Remove(backStackItem);
                 }
             }
 
             // Only pages that need a login or visitor state are left on logout; other pages stay
             // where they are.
-            if (NavigationFrame.Content is ILoginRequired || NavigationFrame.Content is IVisitorRequired)
+            if (AbkframeNav.Content is ILoginRequired || AbkframeNav.Content is IVisitorRequired)
             {
                 Log.Information("登出时返回并关闭我的页面");
                 // Short wait before leaving the page after logout.
@@ -232,9 +232,9 @@ public sealed partial class MainWindow : Window
         {
             // Before the root has a XamlRoot, no scale or coordinates can be computed, so the
             // update is skipped.
-            if (RootGrid?.XamlRoot == null) return;
+            if (AbkRootGrid?.XamlRoot == null) return;
             // 获取DPI缩放比例
-            double scaling = RootGrid.XamlRoot.RasterizationScale;
+            double scaling = AbkRootGrid.XamlRoot.RasterizationScale;
 
             // A zero scale would make the inset divisions below produce infinity.
             if (scaling == 0) scaling = 1;
@@ -291,7 +291,7 @@ public sealed partial class MainWindow : Window
             {
                 // In detail mode everything except the rightmost 48 units is passthrough, e.g. a
                 // root 1000 units wide gives a 952-unit rect before scaling.
-                var logicalRect = new Rect(0, 0, RootGrid.ActualWidth - 48, RootGrid.ActualHeight);
+                var logicalRect = new Rect(0, 0, AbkRootGrid.ActualWidth - 48, AbkRootGrid.ActualHeight);
                 RectInt32 titleBarRect = InitRectInt32(logicalRect, scaling);
                 RectInt32[] nonclientRegionArray = { titleBarRect };
                 InputNonClientPointerSource nonClientInputSrc = InputNonClientPointerSource.GetForWindowId(AppWindow.Id);
