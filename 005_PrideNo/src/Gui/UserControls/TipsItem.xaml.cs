@@ -1,4 +1,3 @@
-using CommunityToolkit.WinUI.Helpers;
 using Common.Models;
 using Common.Net;
 using Common.UI.Events;
