@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Common.Models;
 using Common.Utils;
+using PrideNo.Services;
 using Serilog;
 
 namespace PrideNo.Lifecycle;
@@ -35,7 +36,7 @@ internal class AppLifecycleController
     /// <summary>
     /// First launch: logger and remote settings, then the UI thread's dispatcher, Sentry and the
     /// services, then the shell (single instance, the UI's own RPC server, the link to the server
-    /// process).
+    /// process); then <see cref="LauncherInitFinishedEvent"/> tells the main window the launch is done.
     /// </summary>
     public void HandleAppArgs(AppArgs appArgs)
     {
@@ -49,6 +50,7 @@ internal class AppLifecycleController
             await _lifeCycle.OnLaunched();
             await _lifeCycle.OnLaunchedBeforeUi();
             await _lifeCycle.OnShellLaunched(appArgs);
+            App.GetService<EventBusService>().PostEvent(LauncherInitFinishedEvent.LauncherInitStatus.Finished);
         }
         catch (Exception e)
         {

@@ -29,7 +29,6 @@ using WinRT.Interop;
 using WinUIEx;
 using static PrideNo.Services.MainRouterService;
 using Point = Windows.Foundation.Point;
-using MessageBox = PrideNo.Utils.MessageBox;
 
 namespace PrideNo.Gui.Views;
 

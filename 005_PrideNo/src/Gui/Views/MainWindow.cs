@@ -6,7 +6,6 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using System.Web;
 using Windows.UI;
-using CommunityToolkit.WinUI.Helpers;
 using CommunityToolkit.WinUI.Media;
 using PrideNo.Helpers;
 using PrideNo.Gui.Views.Pages;
@@ -34,7 +33,6 @@ using Microsoft.UI.Xaml.Input;
 using Microsoft.Win32;
 using Sentry;
 using Serilog;
-using ImageEx;
 using CommunityToolkit.WinUI.Animations;
 
 using Microsoft.Web.WebView2.Core;

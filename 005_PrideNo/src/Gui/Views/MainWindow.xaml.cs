@@ -38,7 +38,6 @@ using Microsoft.UI.Xaml.Media;
 using Sentry;
 using CommunityToolkit.Mvvm.Messaging;
 using Exception = System.Exception;
-using PrideNo.ViewModels;
 using Serilog;
 using Common.Rpc.Models;
 using Common.Services;
