@@ -273,7 +273,7 @@ internal class AppLifeCycle : ISentryEventExceptionProcessor
         Log.Information("======= launched before ui");
         // 设置线程池
         ThreadPoolUtils.Init(DispatcherQueue.GetForCurrentThread());
-        LauncherHelper.SetCurrentProcessType(LauncherHelper.CurrentProcessType.UI);
+        LauncherHelper.SetCurrentProcessType(LauncherHelper.CurrentProcessType.Ui);
         Log.Information("当前进程类型: " + RuntimeUtils.Env);
         Log.Information("======= init sentry");
         // Sentry is set up before services start so exceptions raised during startup are reported.

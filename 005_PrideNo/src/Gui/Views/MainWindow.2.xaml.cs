@@ -1,4 +1,5 @@
 using CommunityToolkit.WinUI.Animations;
+using PrideNo.Extensions;
 using PrideNo.Gui.UserControls;
 using PrideNo.Gui.ViewModels;
 using PrideNo.Gui.Views.Pages;
@@ -261,23 +262,23 @@ namespace PrideNo.Gui.Views
 
         internal void GotoHomePage(string? id = null)
         {
-            NavigateTo(typeof(IndexPage), id);
+            NavigateToPage(typeof(IndexPage), id);
         }
 
         public void GotoWebViewPage(string url)
         {
-            NavigateTo(typeof(WebViewPage), url);
+            NavigateToPage(typeof(WebViewPage), url);
         }
 
 
         public void GotoAppSettingsPage(Dictionary<string, string> dict = null)
         {
-            NavigateTo(typeof(AppSettingsPage), dict);
+            NavigateToPage(typeof(AppSettingsPage), dict);
         }
 
         public void GotoWallpaperDetail(string id, Dictionary<string, string> query = null)
         {
-            NavigateTo(typeof(WallpaperDetailPage), new WallpaperDetailPage.DetailParam(id, query));
+            NavigateToPage(typeof(WallpaperDetailPage), new WallpaperDetailPage.DetailParam(id, query));
         }
 
         /// <summary>
@@ -296,12 +297,12 @@ namespace PrideNo.Gui.Views
                 return;
             }
 
-            NavigateTo(typeof(MinePage), subpage);
+            NavigateToPage(typeof(MinePage), subpage);
         }
 
         public void GotoMineUpdatePage()
         {
-            NavigateTo(typeof(Pages.Mine.MineUpdatePage), null);
+            NavigateToPage(typeof(Pages.Mine.MineUpdatePage), null);
         }
 
         public void GotoGuestsPage(string userId)
@@ -314,7 +315,7 @@ namespace PrideNo.Gui.Views
                 return;
             }
 
-            NavigateTo(typeof(GuestsPage), userId);
+            NavigateToPage(typeof(GuestsPage), userId);
         }
 
         public async void GotoProductionPage(Dictionary<string, string> dict = null)
@@ -342,32 +343,32 @@ namespace PrideNo.Gui.Views
                 }
             }
 
-            NavigateTo(typeof(ProductionPage), new ScrollParam(dict, y));
+            NavigateToPage(typeof(ProductionPage), new ScrollParam(dict, y));
         }
 
         public void GotoDraftPage()
         {
-            NavigateTo(typeof(DraftPage), null);
+            NavigateToPage(typeof(DraftPage), null);
         }
 
         public void GotoWalletPage(Dictionary<string, string> dict)
         {
-            NavigateTo(typeof(WalletPage), dict);
+            NavigateToPage(typeof(WalletPage), dict);
         }
 
         public void GotoCreatorPage()
         {
-            NavigateTo(typeof(CreatorPage), null);
+            NavigateToPage(typeof(CreatorPage), null);
         }
 
         public void GotoFeedbackPage(string url)
         {
-            NavigateTo(typeof(FeedbackPage), url);
+            NavigateToPage(typeof(FeedbackPage), url);
         }
 
         public void GotoActivityPage(string url)
         {
-            NavigateTo(typeof(ActivityPage), url);
+            NavigateToPage(typeof(ActivityPage), url);
         }
 
         private void FirstIcon_PointerEntered(object sender, PointerRoutedEventArgs e)

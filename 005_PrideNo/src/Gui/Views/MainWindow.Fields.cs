@@ -1,14 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
+using Common.UI.Models;
+using Windows.Graphics;
+using WinUIEx;
 
 namespace PrideNo.Gui.Views;
 
 /// <summary>
-/// The main window's state that its other parts use and none declares: the child windows and
-/// dialogs it keeps one of, the page shown, and the closing flags.
+/// What the main window's other parts (and App) use and none declares: the child windows and
+/// dialogs it keeps one of, the page shown, the closing flags, its size and its page stack.
 /// </summary>
 public sealed partial class MainWindow
 {
@@ -44,5 +48,41 @@ public sealed partial class MainWindow
     private void PreviewWindow_Closed(object sender, WindowEventArgs args)
     {
         previewWindow = null;
+    }
+
+    /// <summary>
+    /// The size the window opens with: the width below which the side panel is hidden.
+    /// </summary>
+    public void SetDefaultSize()
+    {
+        this.SetWindowSize(1280, 800);
+    }
+
+    private void MoveAndResize(int width, int height, int x, int y)
+    {
+        AppWindow.MoveAndResize(new RectInt32(x, y, width, height));
+    }
+
+    /// <summary>
+    /// The pages of the main frame: the one shown, then those behind and ahead of it.
+    /// </summary>
+    public PageStack DumpPage()
+    {
+        var stack = new PageStack();
+        stack.CurrentPage = AbkframeNav.CurrentSourcePageType?.Name ?? "";
+        foreach (var entry in AbkframeNav.BackStack)
+        {
+            stack.BackPages.Add(entry.SourcePageType.Name);
+        }
+        foreach (var entry in AbkframeNav.ForwardStack)
+        {
+            stack.ForwardPages.Add(entry.SourcePageType.Name);
+        }
+        return stack;
+    }
+
+    private Task<PageStack> BuildCasualPageStack()
+    {
+        return Task.FromResult(DumpPage());
     }
 }

@@ -469,7 +469,7 @@ public sealed partial class MainWindow : Window
 
     private void WPBOnClick(object sender, System.EventArgs e)
     {
-        NavigatePage(typeof(IndexPage), null);
+        NavigateToPage(typeof(IndexPage), null);
     }
 
     private void TopDarkOverlayOnLoaded(object sender, RoutedEventArgs e)
@@ -729,7 +729,7 @@ public sealed partial class MainWindow : Window
                 }
                 else
                 {
-                    this.NavigatePage(typeof(SearchResultPage1), KeywordFixed);
+                    this.NavigateToPage(typeof(SearchResultPage1), KeywordFixed);
                 }
             }
 

@@ -17,6 +17,11 @@ public partial class PopTextboxWithFavorite : TextBox
         KeyDown += OnKeyDown;
     }
 
+    public int Length()
+    {
+        return Text?.Length ?? 0;
+    }
+
     private void OnKeyDown(object sender, KeyRoutedEventArgs e)
     {
         if (e.Key == VirtualKey.Enter)
