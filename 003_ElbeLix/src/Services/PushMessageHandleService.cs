@@ -14,27 +14,27 @@ namespace ElbeLix.Services
         {
             try
             {
-                if (op == AppTrace.PUSH_ERROR)
+                if (op == PushOperations.ERROR)
                 {
                     return data.JsonToObject<ErrorPushData>();
                 }
-                else if (op == AppTrace.PUSH_RESULT)
+                else if (op == PushOperations.RESULT)
                 {
                     return data.JsonToObject<ResultPushData>();
                 }
-                else if (op == AppTrace.PUSH_ORDER_PAIDR)
+                else if (op == PushOperations.ORDER_PAID)
                 {
                     return data.JsonToObject<OrderPaidData>();
                 }
-                else if (op == AppTrace.PUSH_USER_UPLOAD_LOGS)
+                else if (op == PushOperations.UPLOAD_LOG)
                 {
                     return data.JsonToObject<UploadLogData>();
                 }
-                else if (op == AppTrace.PUSH_STATIC_COVER_READY)
+                else if (op == PushOperations.STATIC_COVER_READY)
                 {
                     return data.JsonToObject<StaticCoverData>();
                 }
-                else if (op == AppTrace.PUSH_OPERATION_DATA)
+                else if (op == PushOperations.OPERATION_PUSH)
                 {
                     return data.JsonToObject<OperationPushData>();
                 }
@@ -52,7 +52,7 @@ namespace ElbeLix.Services
 
         public void HandleMessage(string op,  string data)
         {
-             if(op == AppTrace.PUSH_GAME_BIND_RESULT)
+             if(op == PushOperations.GAME_BIND_RESULT)
             {
                 try
                 {
@@ -65,7 +65,7 @@ namespace ElbeLix.Services
                 }
                 return;
             }
-             else if(op == AppTrace.PUSH_DATA_CHANGED)
+             else if(op == PushOperations.GAME_DATA_CHANGED)
             {
                 try
                 {

@@ -36,6 +36,30 @@ public static class DirectoryHelper
     }
 
     /// <summary>
+    /// Copies the files of a folder into another, overwriting; with recursive, sub-folders too.
+    /// </summary>
+    public static void CopyDirectory(string sourceDir, string destinationDir, bool recursive)
+    {
+        var dir = new DirectoryInfo(sourceDir);
+        if (!dir.Exists)
+        {
+            throw new DirectoryNotFoundException(sourceDir);
+        }
+        Directory.CreateDirectory(destinationDir);
+        foreach (var file in dir.GetFiles())
+        {
+            file.CopyTo(Path.Combine(destinationDir, file.Name), true);
+        }
+        if (recursive)
+        {
+            foreach (var subDir in dir.GetDirectories())
+            {
+                CopyDirectory(subDir.FullName, Path.Combine(destinationDir, subDir.Name), true);
+            }
+        }
+    }
+
+    /// <summary>
     /// Creates the per-user folders the processes write to (called once at start-up).
     /// </summary>
     public static void MakeSureDirectory()

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ElbeLix.Services.Logging;
 using WallpaperRender.Models;
 
 namespace ElbeLix.Services.ShareRecord;
