@@ -16,7 +16,7 @@ internal static class BackgroundDailyTasks
     private static Task<bool>? _warmupTask;
 
     /// <summary>
-    /// 后台以 `--warmup` 参数运行 ShareCli 进行预热。
+    /// 后台以 `--self-test` 参数运行 ShareCli 进行预热。
     /// 已有预热任务时直接返回原 Task；超时后允许再次预热。
     /// 返回值（成功/失败）仅供诊断日志使用。
     /// </summary>
@@ -43,7 +43,7 @@ internal static class BackgroundDailyTasks
 
         try
         {
-            var psi = new ProcessStartInfo(cliPath, "--warmup")
+            var psi = new ProcessStartInfo(cliPath, "--self-test")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
