@@ -1,15 +1,17 @@
-using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using Serilog;
 
 namespace ElbeLix.Services;
 
 /// <summary>
-/// Posts a file to an upload endpoint with its upload token; returns the server's "packId", or
-/// null when the upload fails or the answer has none.
+/// Uploads one file to an upload endpoint with its upload token; the answer's "packId" is the
+/// uploaded file's id.
 /// </summary>
 public class DefaultUploadService
 {
+    /// <summary>
+    /// The uploaded file's id; null when the upload failed.
+    /// </summary>
     public async Task<string> UploadFile(string endPoint, string token, string filePath)
     {
         try
@@ -23,12 +25,11 @@ public class DefaultUploadService
 
             var response = await httpClient.PostAsync(endPoint, content);
             var responseContent = await response.Content.ReadAsStringAsync();
-
             return JObject.Parse(responseContent)["packId"]?.ToString();
         }
         catch (Exception e)
         {
-            Log.Error(e, "Upload of {File} failed", filePath);
+            Log.Error(e, "File upload failed: {File}", filePath);
         }
 
         return null;

@@ -1,19 +1,15 @@
-using Common.Net;
-using ElbeLix.Services.GameLogin;
 using Newtonsoft.Json.Linq;
 using Serilog;
 
 namespace ElbeLix.Services;
 
 /// <summary>
-/// Game-account binding as the process sees it: the game ids known to be bound, kept from the
-/// push results (game_bind_result, game_data_changed). The game sign-in window and the backend
-/// probe are not part of this build: a plain stand-in that reports a game as bound only when a
-/// push said so, and otherwise skips the binding.
+/// Which games the user's game accounts are bound to, as the push server reports it (bind results
+/// and data changes), cached for the wallpaper tips and reports.
 /// </summary>
 public class GameAccountService
 {
-    private readonly HashSet<string> _boundGameIds = new();
+    private readonly HashSet<string> _boundGameIds = new(StringComparer.OrdinalIgnoreCase);
 
     public bool IsGameIdBoundCached(string gameId)
     {
@@ -23,67 +19,35 @@ public class GameAccountService
         }
     }
 
-    public Task<EnsureBoundResult> EnsureBoundAsync(string gameId)
-    {
-        var result = IsGameIdBoundCached(gameId) ? EnsureBoundResult.AlreadyBound(gameId) : EnsureBoundResult.Skipped(gameId);
-        return Task.FromResult(result);
-    }
-
     /// <summary>
-    /// Whether a binding tip was shown for the wallpaper's game: never, without the sign-in window.
-    /// </summary>
-    public Task<bool> EvaluateTipsForWallpaperAndReturnAsync(string wallpaperId, string gameId, string gameName, bool isPreview, bool isNative)
-    {
-        Log.Information("Game tips for {WallpaperId} ({GameId}): bound={Bound}", wallpaperId, gameId, IsGameIdBoundCached(gameId));
-        return Task.FromResult(false);
-    }
-
-    /// <summary>
-    /// Success when the game is known bound; otherwise a not-bound answer.
-    /// </summary>
-    public Task<ApiResponse<JObject>> ProbeUserInfoForceAsync(string gameId)
-    {
-        var bound = IsGameIdBoundCached(gameId);
-        return Task.FromResult(new ApiResponse<JObject>(bound ? 0 : (int)GameBindError.ProbeFailed, bound ? "bound" : "not bound", 200));
-    }
-
-    /// <summary>
-    /// game_bind_result push: {"GameId": "...", "Success": true}.
+    /// A bind result push: {"game_id": "...", "success": true}. A successful bind is cached.
     /// </summary>
     public void OnBindResult(JObject result)
     {
-        var gameId = result.Value<string>("GameId");
-        if (string.IsNullOrEmpty(gameId))
+        var gameId = result.Value<string>("game_id");
+        var success = result.Value<bool?>("success") ?? false;
+        Log.Information("Game bind result {GameId}: {Success}", gameId, success);
+        if (!success || string.IsNullOrEmpty(gameId))
         {
             return;
         }
         lock (_boundGameIds)
         {
-            if (result.Value<bool?>("Success") ?? false)
-            {
-                _boundGameIds.Add(gameId);
-            }
-            else
-            {
-                _boundGameIds.Remove(gameId);
-            }
+            _boundGameIds.Add(gameId);
         }
     }
 
     /// <summary>
-    /// game_data_changed push (换绑检测): the account data of the listed game ids changed, so
-    /// their cached binding no longer holds and is dropped until a push reports it again.
+    /// A data-changed push: its "bound_game_ids" values replace the cached bindings.
     /// </summary>
-    public Task OnDataChangedAsync(IDictionary<string, IList<string>> gameData)
+    public Task OnDataChangedAsync(IDictionary<string, IList<string>> data)
     {
         lock (_boundGameIds)
         {
-            foreach (var gameIds in gameData.Values)
+            if (data.TryGetValue("bound_game_ids", out var bound))
             {
-                foreach (var gameId in gameIds)
-                {
-                    _boundGameIds.Remove(gameId);
-                }
+                _boundGameIds.Clear();
+                _boundGameIds.UnionWith(bound);
             }
         }
         return Task.CompletedTask;

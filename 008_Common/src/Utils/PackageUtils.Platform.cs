@@ -3,7 +3,7 @@ namespace Common.Utils;
 public static partial class PackageUtils
 {
     /// <summary>
-    /// The platform name this client reports to the logic backend (push "platform" field).
+    /// The platform name the client reports to the logic and push servers.
     /// </summary>
     public static string GetLogicPlatform()
     {
