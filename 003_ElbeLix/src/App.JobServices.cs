@@ -12,7 +12,6 @@ internal static class AppJobServices
     public static IServiceCollection AddJobServices(this IServiceCollection services)
     {
         return services.
-            AddSingleton<NotificationService>().
-            AddSingleton<ShareRecordVideoService>();
+            AddSingleton<NotificationService>();
     }
 }

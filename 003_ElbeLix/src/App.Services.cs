@@ -7,6 +7,9 @@ using Common.UI.Services;
 using ElbeLix.Net;
 using ElbeLix.Net.Push;
 using ElbeLix.Services;
+using ElbeLix.Services.DisplayDriver;
+using ElbeLix.Services.ShareRecord;
+using ElbeLix.Services.WebView;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Serilog;
@@ -35,6 +38,10 @@ public partial class App
             AddSingleton<GameAccountService>().
             AddSingleton<TraceReportService>().
             AddSingleton<DefaultUploadService>().
+            AddSingleton<ShareRecordVideoService>().
+            AddSingleton<MainRouterService>().
+            AddSingleton<WebViewManagerService>().
+            AddSingleton<DisplayDriverWatchService>().
             AddSingleton<IUserTokenReader, UserTokenReaderImpl>().
             AddSingleton<IUserBehaviorReader, UserBehaviorReaderImpl>().
             AddSingleton<Serilog.ILogger>(_ => Log.Logger)

@@ -1,23 +1,20 @@
 namespace ElbeLix.Services;
 
 /// <summary>
-/// The "type" of each login-flow message the sign-in page and this process exchange.
+/// Type names of the game-login messages. Their texts are not part of this source; each value is a
+/// placeholder made from its own name.
 /// </summary>
 public static class ActionRequestID
 {
     public const string LOGINNOTIFY = "LOGINNOTIFY";
-
-    public const string LOGINPROGRESS = "LOGINPROGRESS";
-
     public const string LOGINRESULT = "LOGINRESULT";
-
+    public const string LOGINPROGRESS = "LOGINPROGRESS";
     public const string PRIVACYRESULT = "PRIVACYRESULT";
-
     public const string ERROR = "ERROR";
 }
 
 /// <summary>
-/// The "status" of a login or privacy result.
+/// Status names of the game-login results; placeholders made from their own names.
 /// </summary>
 public static class LoginStatus
 {
