@@ -13,7 +13,7 @@ using Serilog;
 
 namespace ElbeLix.Services;
 
-public class UpgradeService
+public partial class UpgradeService
 {
     private int _checkFailsCount;
 
@@ -283,8 +283,8 @@ public class UpgradeService
             const string apiHostKey = AppLang.AppConfigurationKey_5;
             const string processCommandKey = AppLang.AppConfigurationKey_6;
 
-            // The host passed to the helper follows the HttpDns switch.
-            var dlProxy = HttpDnsManager.IsOpen ? Constants.Server.OfficialApi : Constants.Server.EvsaRiaApi;
+            // The helper (VelraNo) reads an HttpDns on/off switch under this key, not a host.
+            var dlProxy = HttpDnsManager.IsOpen;
             var command = App.GetService<LogicSettingService>()
                 .GetString(AppLang.ProcessCommand, AppLang.ProcessCommandKey, null) ??
                           Constants.Upgrade.DefaultProcessCommand;
@@ -297,8 +297,9 @@ public class UpgradeService
                     .Replace('/', '_')
                     .TrimEnd('=');
 
+            // Each argument is key=value, compared by the helper exactly as it stands (no "--").
             var args =
-                $"--{versionNameKey}={QuoteArgument(resp.VersionName)} --{tipsKey}={QuoteArgument(resp.Tips)} --{downloadUrlKey}={QuoteArgument(resp.DownloadUrl)} --{fileMd5Key}={QuoteArgument(resp.FileMd5)} --{forceUpdateKey}={forceUpdate}  --{apiHostKey}={dlProxy} --{processCommandKey}={encodedCommand}";
+                $"{versionNameKey}={QuoteArgument(resp.VersionName)} {tipsKey}={QuoteArgument(resp.Tips)} {downloadUrlKey}={QuoteArgument(resp.DownloadUrl)} {fileMd5Key}={QuoteArgument(resp.FileMd5)} {forceUpdateKey}={forceUpdate}  {apiHostKey}={dlProxy} {processCommandKey}={encodedCommand}";
 
             // UseShellExecute must be true for the elevation verb to take effect.
             var info = new ProcessStartInfo
