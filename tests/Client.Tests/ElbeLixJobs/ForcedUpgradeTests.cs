@@ -1,0 +1,81 @@
+using System.Diagnostics;
+using System.Reflection;
+using System.Text;
+using Client.Tests.ElbeLix;
+using global::Common.Models;
+using global::ElbeLix.Services;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Client.Tests.ElbeLixJobs;
+
+/// <summary>
+/// The forced upgrade starts the updater (006 VelraNo) with one KEY=VALUE token per setting. The
+/// helper here is a script that writes down the arguments it was started with, so the test sees
+/// the command line as the updater receives it.
+/// </summary>
+[Collection("ElbeLix")]
+public class ForcedUpgradeTests
+{
+    private static string Key(string name) =>
+        (string)typeof(global::ElbeLix.App).Assembly.GetType("ElbeLix.AppLang")!
+            .GetField(name, BindingFlags.Public | BindingFlags.Static)!.GetRawConstantValue()!;
+
+    [Fact]
+    public async Task UpgradeHelperGetsTheKeyValueTokensVelraNoReads()
+    {
+        if (OperatingSystem.IsWindows())
+        {
+            return;
+        }
+        _ = ElbeLixServer.Instance;
+        var dir = Directory.CreateTempSubdirectory("elbelix-upgrade-");
+        try
+        {
+            var argsFile = Path.Combine(dir.FullName, "args.txt");
+            var helper = Path.Combine(dir.FullName, "UpgradeHelper.sh");
+            File.WriteAllText(helper, $"#!/bin/sh\nfor a in \"$@\"; do printf '%s\\n' \"$a\"; done > '{argsFile}'\n");
+            File.SetUnixFileMode(helper, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+
+            var resp = new CheckUpgradeResp
+            {
+                VersionName = "1.4.0",
+                Tips = "fixes \"a\" and b",
+                DownloadUrl = "https://download.test/setup.exe?v=1&k=2",
+                FileMd5 = "0123456789abcdef0123456789abcdef",
+            };
+            var start = typeof(UpgradeService).GetMethod("StartUpgradeHelperAsync", BindingFlags.NonPublic | BindingFlags.Instance)!;
+            var started = await (Task<bool>)start.Invoke(new UpgradeService(), [helper, resp, true])!;
+            Assert.True(started);
+
+            for (var i = 0; i < 50 && !File.Exists(argsFile); i++)
+            {
+                await Task.Delay(100);
+            }
+            var tokens = File.ReadAllLines(argsFile);
+
+            // VelraNo splits each token at the separator: the first part is the key, compared as
+            // it stands; the rest, joined again, is the value.
+            var values = tokens.Select(t => t.Split('=')).ToDictionary(p => p[0], p => string.Join("=", p.Skip(1)));
+            Assert.DoesNotContain(tokens, t => t.StartsWith("--"));
+            Assert.Equal("1.4.0", values[Key("AppConfigurationKey_2")]);
+            Assert.Equal("fixes \"a\" and b", values[Key("AppConfigurationKey_4")]);
+            Assert.Equal(resp.DownloadUrl, values[Key("AppConfigurationKey")]);
+            Assert.Equal(resp.FileMd5, values[Key("AppConfigurationKey_1")]);
+            Assert.True(bool.Parse(values[Key("AppConfigurationKey_3")]));
+            // The HttpDNS switch is a flag, not a host.
+            Assert.True(bool.TryParse(values[Key("AppConfigurationKey_5")], out _));
+            // The domain map is URL-safe base64 of a JSON object, decoded as VelraNo decodes it.
+            var base64 = values[Key("AppConfigurationKey_6")].Replace('-', '+').Replace('_', '/');
+            while (base64.Length % 4 != 0)
+            {
+                base64 += "=";
+            }
+            Assert.IsType<JObject>(JToken.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(base64))));
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+}
