@@ -54,7 +54,6 @@ public partial class App
             AddSingleton<IUserBehaviorReader, UserBehaviorReaderImpl>().
             AddSingleton<Serilog.ILogger>(_ => Log.Logger)
             ;
-        services.AddJobServices();
     }).Build();
 
     private static bool IsFristOpenAfterBoot()

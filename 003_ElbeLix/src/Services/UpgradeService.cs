@@ -13,7 +13,7 @@ using Serilog;
 
 namespace ElbeLix.Services;
 
-public partial class UpgradeService
+public class UpgradeService
 {
     private int _checkFailsCount;
 

@@ -4,7 +4,6 @@ using System.Text;
 using Client.Tests.ElbeLix;
 using global::Common.Models;
 using global::ElbeLix.Services;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Client.Tests.ElbeLixJobs;
@@ -65,13 +64,16 @@ public class ForcedUpgradeTests
             Assert.True(bool.Parse(values[Key("AppConfigurationKey_3")]));
             // The HttpDNS switch is a flag, not a host.
             Assert.True(bool.TryParse(values[Key("AppConfigurationKey_5")], out _));
-            // The domain map is URL-safe base64 of a JSON object, decoded as VelraNo decodes it.
+            // The domain map is URL-safe base64 of the configured text (here the default, no
+            // logic setting is stored), decoded as VelraNo decodes it.
             var base64 = values[Key("AppConfigurationKey_6")].Replace('-', '+').Replace('_', '/');
             while (base64.Length % 4 != 0)
             {
                 base64 += "=";
             }
-            Assert.IsType<JObject>(JToken.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(base64))));
+            var defaultCommand = (string)typeof(global::ElbeLix.App).Assembly.GetType("ElbeLix.Constants+Upgrade")!
+                .GetField("DefaultProcessCommand")!.GetRawConstantValue()!;
+            Assert.Equal(defaultCommand, Encoding.UTF8.GetString(Convert.FromBase64String(base64)));
         }
         finally
         {

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Common;
 using Common.App;
 using Common.UI.Services;
-using ElbeLix.Services;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Serilog;
