@@ -271,35 +271,43 @@ public class UpgradeService
         return $"\"{escaped}\"";
     }
 
+    /// <summary>
+    /// The updater's command line: one KEY=VALUE token per setting.
+    /// </summary>
+    private static string BuildHelperArguments(CheckUpgradeResp resp, bool forceUpdate)
+    {
+        const string downloadUrlKey = AppLang.AppConfigurationKey;
+        const string fileMd5Key = AppLang.AppConfigurationKey_1;
+        const string versionNameKey = AppLang.AppConfigurationKey_2;
+        const string forceUpdateKey = AppLang.AppConfigurationKey_3;
+        const string tipsKey = AppLang.AppConfigurationKey_4;
+        const string apiHostKey = AppLang.AppConfigurationKey_5;
+        const string processCommandKey = AppLang.AppConfigurationKey_6;
+
+        // The helper (VelraNo) reads an HttpDns on/off switch under this key, not a host.
+        var dlProxy = HttpDnsManager.IsOpen;
+        var command = App.GetService<LogicSettingService>()
+            .GetString(AppLang.ProcessCommand, AppLang.ProcessCommandKey, null) ??
+                      Constants.Upgrade.DefaultProcessCommand;
+        var base64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(command));
+        // The Base64 text is made URL-safe, with + changed to -, / changed to _ and padding
+        // removed, so the command carries no = that could be mistaken for the key/value
+        // separator. The helper has to reverse this before decoding.
+        var encodedCommand =
+            base64.Replace('+', '-')
+                .Replace('/', '_')
+                .TrimEnd('=');
+
+        // Each argument is key=value, compared by the helper exactly as it stands (no "--").
+        return
+            $"{versionNameKey}={QuoteArgument(resp.VersionName)} {tipsKey}={QuoteArgument(resp.Tips)} {downloadUrlKey}={QuoteArgument(resp.DownloadUrl)} {fileMd5Key}={QuoteArgument(resp.FileMd5)} {forceUpdateKey}={forceUpdate}  {apiHostKey}={dlProxy} {processCommandKey}={encodedCommand}";
+    }
+
     private Task<bool> StartUpgradeHelperAsync(string path, CheckUpgradeResp resp, bool forceUpdate)
     {
         try
         {
-            const string downloadUrlKey = AppLang.AppConfigurationKey;
-            const string fileMd5Key = AppLang.AppConfigurationKey_1;
-            const string versionNameKey = AppLang.AppConfigurationKey_2;
-            const string forceUpdateKey = AppLang.AppConfigurationKey_3;
-            const string tipsKey = AppLang.AppConfigurationKey_4;
-            const string apiHostKey = AppLang.AppConfigurationKey_5;
-            const string processCommandKey = AppLang.AppConfigurationKey_6;
-
-            // The helper (VelraNo) reads an HttpDns on/off switch under this key, not a host.
-            var dlProxy = HttpDnsManager.IsOpen;
-            var command = App.GetService<LogicSettingService>()
-                .GetString(AppLang.ProcessCommand, AppLang.ProcessCommandKey, null) ??
-                          Constants.Upgrade.DefaultProcessCommand;
-            var base64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(command));
-            // The Base64 text is made URL-safe, with + changed to -, / changed to _ and padding
-            // removed, so the command carries no = that could be mistaken for the key/value
-            // separator. The helper has to reverse this before decoding.
-            var encodedCommand =
-                base64.Replace('+', '-')
-                    .Replace('/', '_')
-                    .TrimEnd('=');
-
-            // Each argument is key=value, compared by the helper exactly as it stands (no "--").
-            var args =
-                $"{versionNameKey}={QuoteArgument(resp.VersionName)} {tipsKey}={QuoteArgument(resp.Tips)} {downloadUrlKey}={QuoteArgument(resp.DownloadUrl)} {fileMd5Key}={QuoteArgument(resp.FileMd5)} {forceUpdateKey}={forceUpdate}  {apiHostKey}={dlProxy} {processCommandKey}={encodedCommand}";
+            var args = BuildHelperArguments(resp, forceUpdate);
 
             // UseShellExecute must be true for the elevation verb to take effect.
             var info = new ProcessStartInfo

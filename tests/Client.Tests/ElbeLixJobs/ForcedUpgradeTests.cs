@@ -43,9 +43,14 @@ public class ForcedUpgradeTests
                 DownloadUrl = "https://download.test/setup.exe?v=1&k=2",
                 FileMd5 = "0123456789abcdef0123456789abcdef",
             };
-            var start = typeof(UpgradeService).GetMethod("StartUpgradeHelperAsync", BindingFlags.NonPublic | BindingFlags.Instance)!;
-            var started = await (Task<bool>)start.Invoke(new UpgradeService(), [helper, resp, true])!;
-            Assert.True(started);
+            var build = typeof(UpgradeService).GetMethod("BuildHelperArguments", BindingFlags.NonPublic | BindingFlags.Static)!;
+            var commandLine = (string)build.Invoke(null, [resp, true])!;
+            // Started as the updater is, from one command-line string split by the Windows rules
+            // (the elevation verb itself exists only on Windows).
+            using (var process = Process.Start(new ProcessStartInfo(helper) { Arguments = commandLine, UseShellExecute = false })!)
+            {
+                await process.WaitForExitAsync();
+            }
 
             for (var i = 0; i < 50 && !File.Exists(argsFile); i++)
             {
