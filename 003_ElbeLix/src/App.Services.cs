@@ -37,6 +37,7 @@ public partial class App
             AddSingleton<PushNotificationService>().
             AddSingleton<WndMessageService>().
             AddSingleton<GameAccountService>().
+            AddSingleton<DesktopWidgetService>().
             AddSingleton<TraceReportService>().
             AddSingleton<DefaultUploadService>().
             AddSingleton<ShareRecordVideoService>().
