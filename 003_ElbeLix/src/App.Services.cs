@@ -1,15 +1,19 @@
 using Common.App;
+using Common.Extensions;
+using Common.Helpers;
 using Common.Interface;
 using Common.Net;
 using Common.Rpc;
 using Common.Services;
 using Common.UI.Services;
+using Common.Utils;
 using ElbeLix.Net;
 using ElbeLix.Net.Push;
 using ElbeLix.Services;
 using ElbeLix.Services.DisplayDriver;
 using ElbeLix.Services.ShareRecord;
 using ElbeLix.Services.WebView;
+using ElbeLix.SysTray;
 using ElbeLix.Utils;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -37,7 +41,6 @@ public partial class App
             AddSingleton<PushNotificationService>().
             AddSingleton<WndMessageService>().
             AddSingleton<GameAccountService>().
-            AddSingleton<DesktopWidgetService>().
             AddSingleton<TraceReportService>().
             AddSingleton<DefaultUploadService>().
             AddSingleton<ShareRecordVideoService>().
@@ -51,14 +54,31 @@ public partial class App
             AddSingleton<ImageStorageService>().
             AddSingleton<NotificationService>().
             AddSingleton<ProcessManager>().
+            AddSingleton<DesktopWidgetService>().
+            AddSingleton<SysTrayService>().
             AddSingleton<IUserTokenReader, UserTokenReaderImpl>().
             AddSingleton<IUserBehaviorReader, UserBehaviorReaderImpl>().
             AddSingleton<Serilog.ILogger>(_ => Log.Logger)
             ;
     }).Build();
 
+    /// <summary>
+    /// Start time of the previous launch, read (and replaced by this launch's) when the start
+    /// stages begin.
+    /// </summary>
+    private static long lastStartTime = long.MaxValue;
+
+    private static void RecordStartTime(long startTimestamp)
+    {
+        lastStartTime = RegistryHelper.GetBehaviorRegistryValue("ServerLastStartTime").SafeLong();
+        RegistryHelper.SetBehaviorRegistryValue("ServerLastStartTime", startTimestamp);
+    }
+
+    /// <summary>
+    /// True when the previous launch happened before the current boot.
+    /// </summary>
     private static bool IsFristOpenAfterBoot()
     {
-        return false;
+        return lastStartTime < TimeUtils.GetBootTime();
     }
 }
