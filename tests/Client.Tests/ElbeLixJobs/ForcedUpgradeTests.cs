@@ -52,10 +52,6 @@ public class ForcedUpgradeTests
                 await process.WaitForExitAsync();
             }
 
-            for (var i = 0; i < 50 && !File.Exists(argsFile); i++)
-            {
-                await Task.Delay(100);
-            }
             var tokens = File.ReadAllLines(argsFile);
 
             // VelraNo splits each token at the separator: the first part is the key, compared as
