@@ -81,6 +81,11 @@ public class PushNotificationService
         await App.GetService<PushService>().Send(new PushAckRequest(data.TaskId));
         try
         {
+            // JalvoRo reads the image from disk: a pushed link is fetched into the image cache first.
+            if (Uri.TryCreate(data.Image, UriKind.Absolute, out var imageUri) && imageUri.Scheme.StartsWith("http"))
+            {
+                data.Image = await App.GetService<ImageStorageService>().GetImageFileAsync(data.Image);
+            }
             await EnsureNotificationProcessAsync();
             if (!WndMessageService.Send(Common.Constants.NotificationWndMessageService, ToNotificationText(data)))
             {
