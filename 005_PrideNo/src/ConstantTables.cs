@@ -148,4 +148,135 @@ namespace PrideNo
         public const string KEY_TAB_SCROLL_TO_SELECTED_ITEM = "PageNavigationHelper.KEY_TAB_SCROLL_TO_SELECTED_ITEM";
     }
 
+    internal static class UiAssets
+    {
+        public const string MainIconPath = "UiAssets.MainIconPath";
+        public const string UI_0010 = "UiAssets.UI_0010";
+        public const string UI_0017 = "UiAssets.UI_0017";
+        public const string UI_0047 = "UiAssets.UI_0047";
+        public const string UI_0049 = "UiAssets.UI_0049";
+        public const string UI_0053 = "UiAssets.UI_0053";
+        public const string UI_0061 = "UiAssets.UI_0061";
+        public const string UI_0062 = "UiAssets.UI_0062";
+        public const string UI_0063 = "UiAssets.UI_0063";
+        public const string UI_0064 = "UiAssets.UI_0064";
+        public const string UI_0065 = "UiAssets.UI_0065";
+        public const string UI_0067 = "UiAssets.UI_0067";
+        public const string UI_0068 = "UiAssets.UI_0068";
+        public const string UI_0069 = "UiAssets.UI_0069";
+        public const string UI_0070 = "UiAssets.UI_0070";
+        public const string UI_0071 = "UiAssets.UI_0071";
+        public const string UI_0072 = "UiAssets.UI_0072";
+        public const string UI_0073 = "UiAssets.UI_0073";
+        public const string UI_0078 = "UiAssets.UI_0078";
+        public const string UI_0079 = "UiAssets.UI_0079";
+        public const string UI_0080 = "UiAssets.UI_0080";
+        public const string UI_0081 = "UiAssets.UI_0081";
+        public const string UI_0082 = "UiAssets.UI_0082";
+        public const string UI_0083 = "UiAssets.UI_0083";
+        public const string UI_0084 = "UiAssets.UI_0084";
+        public const string UI_0085 = "UiAssets.UI_0085";
+        public const string UI_0086 = "UiAssets.UI_0086";
+        public const string UI_0089 = "UiAssets.UI_0089";
+        public const string UI_0116 = "UiAssets.UI_0116";
+        public const string UI_0120 = "UiAssets.UI_0120";
+        public const string UI_0127 = "UiAssets.UI_0127";
+        public const string UI_0128 = "UiAssets.UI_0128";
+        public const string UI_0130 = "UiAssets.UI_0130";
+        public const string UI_0131 = "UiAssets.UI_0131";
+        public const string UI_0132 = "UiAssets.UI_0132";
+        public const string UI_0133 = "UiAssets.UI_0133";
+        public const string UI_0134 = "UiAssets.UI_0134";
+        public const string UI_0135 = "UiAssets.UI_0135";
+        public const string UI_0136 = "UiAssets.UI_0136";
+        public const string UI_0137 = "UiAssets.UI_0137";
+        public const string UI_0138 = "UiAssets.UI_0138";
+        public const string UI_0139 = "UiAssets.UI_0139";
+        public const string UI_0140 = "UiAssets.UI_0140";
+        public const string UI_0141 = "UiAssets.UI_0141";
+        public const string UI_0142 = "UiAssets.UI_0142";
+        public const string UI_0143 = "UiAssets.UI_0143";
+        public const string UI_0144 = "UiAssets.UI_0144";
+        public const string UI_0145 = "UiAssets.UI_0145";
+        public const string UI_0147 = "UiAssets.UI_0147";
+        public const string UI_0148 = "UiAssets.UI_0148";
+        public const string UI_0149 = "UiAssets.UI_0149";
+        public const string UI_0150 = "UiAssets.UI_0150";
+        public const string UI_0151 = "UiAssets.UI_0151";
+        public const string UI_0152 = "UiAssets.UI_0152";
+        public const string UI_0153 = "UiAssets.UI_0153";
+        public const string UI_0154 = "UiAssets.UI_0154";
+        public const string UI_0155 = "UiAssets.UI_0155";
+        public const string UI_0156 = "UiAssets.UI_0156";
+    }
+
+    internal static class TrackPropNames
+    {
+        public const string CrashCode = "TrackPropNames.CrashCode";
+        public const string CrashName = "TrackPropNames.CrashName";
+        public const string CurrentVersion = "TrackPropNames.CurrentVersion";
+        public const string CurrentWallpaperVersion = "TrackPropNames.CurrentWallpaperVersion";
+        public const string DesktopWidgetVersion = "TrackPropNames.DesktopWidgetVersion";
+        public const string ErrorMessage = "TrackPropNames.ErrorMessage";
+        public const string EventValue = "TrackPropNames.EventValue";
+        public const string IsSpecialVersion = "TrackPropNames.IsSpecialVersion";
+        public const string Msg = "TrackPropNames.Msg";
+        public const string MsgSource = "TrackPropNames.MsgSource";
+        public const string PluginApplyWallpaper = "TrackPropNames.PluginApplyWallpaper";
+        public const string SpecialCompatibilityVersion = "TrackPropNames.SpecialCompatibilityVersion";
+        public const string TargetVersion = "TrackPropNames.TargetVersion";
+        public const string UpdatePeriod = "TrackPropNames.UpdatePeriod";
+        public const string isCloseNewbieGuid = "TrackPropNames.isCloseNewbieGuid";
+    }
+
+    internal static class TrackEventNames
+    {
+        public const string ApplyWallpaper = "TrackEventNames.ApplyWallpaper";
+        public const string EditorClick = "TrackEventNames.EditorClick";
+        public const string SpecialVersionDialogShow = "TrackEventNames.SpecialVersionDialogShow";
+        public const string UpgradeButtonClick = "TrackEventNames.UpgradeButtonClick";
+        public const string UpgradeWindowOpen = "TrackEventNames.UpgradeWindowOpen";
+        public const string WallpaperUpgradeDialogShow = "TrackEventNames.WallpaperUpgradeDialogShow";
+    }
+
+    internal static class TrackViewNames
+    {
+        public const string Index = "TrackViewNames.Index";
+        public const string Plugin = "TrackViewNames.Plugin";
+        public const string Upgrade = "TrackViewNames.Upgrade";
+    }
+
+    internal static class SensorsEvents
+    {
+        public const string BehaviorRegistry = "SensorsEvents.BehaviorRegistry";
+        public const string ClickActivityEntrance = "SensorsEvents.ClickActivityEntrance";
+        public const string ClickSearchSource = "SensorsEvents.ClickSearchSource";
+        public const string DecompressionFail = "SensorsEvents.DecompressionFail";
+        public const string EnterHomepage = "SensorsEvents.EnterHomepage";
+        public const string EnterProductMyPage = "SensorsEvents.EnterProductMyPage";
+        public const string EnterSelf = "SensorsEvents.EnterSelf";
+        public const string HomePopupSearchPopClick = "SensorsEvents.HomePopupSearchPopClick";
+        public const string IhuToolSetFail = "SensorsEvents.IhuToolSetFail";
+        public const string IhuToolSetStart = "SensorsEvents.IhuToolSetStart";
+        public const string IhuToolSetSucceed = "SensorsEvents.IhuToolSetSucceed";
+        public const string LockScreenAuthFailed = "SensorsEvents.LockScreenAuthFailed";
+        public const string LockScreenSetFail = "SensorsEvents.LockScreenSetFail";
+        public const string LockScreenSetStart = "SensorsEvents.LockScreenSetStart";
+        public const string LockScreenSetSucceed = "SensorsEvents.LockScreenSetSucceed";
+        public const string Reason = "SensorsEvents.Reason";
+        public const string SearchContent = "SensorsEvents.SearchContent";
+        public const string WallpaperAuthFailed = "SensorsEvents.WallpaperAuthFailed";
+        public const string WallpaperDownloadResume = "SensorsEvents.WallpaperDownloadResume";
+        public const string WallpaperRecord = "SensorsEvents.WallpaperRecord";
+        public const string WallpaperSetFail = "SensorsEvents.WallpaperSetFail";
+        public const string WallpaperSetStart = "SensorsEvents.WallpaperSetStart";
+        public const string WallpaperSetSucceed = "SensorsEvents.WallpaperSetSucceed";
+    }
+
+    internal static class SharedConstants
+    {
+        public const string FromSatelliteAppToShellIpcCommand = "SharedConstants.FromSatelliteAppToShellIpcCommand";
+        public const string SET_WALLPAPER = "SharedConstants.SET_WALLPAPER";
+    }
+
 }
