@@ -15,6 +15,27 @@ namespace ElbeLix.Net;
 public partial class EngineClient
 {
     /// <summary>
+    /// 客户端上报异常, with the link to an uploaded log (<paramref name="url"/>) beside the message and
+    /// data; otherwise as the four-argument form.
+    /// </summary>
+    public async Task PostClientErrorAsync(int errorCode, string msg, string data, string url, string extra)
+    {
+        var errorData = new JObject();
+        errorData["msg"] = msg;
+        errorData["data"] = data;
+        errorData["url"] = url;
+        errorData["extra"] = extra;
+
+        await SendAsync<object>(new HttpRequestMessage(HttpMethod.Post, AutoApi(ProjectConst.PostError)).WithJsonContent(
+            new Dictionary<string, object>
+            {
+                ["errorCode"] = errorCode,
+                ["deviceId"] = _userTokenReader.GetDeviceId(),
+                ["extra"] = errorData
+            }));
+    }
+
+    /// <summary>
     /// Upgrade information of the package configured under <paramref name="key"/>, for this
     /// version and channel.
     /// </summary>
@@ -96,6 +117,14 @@ public partial class EngineClient
     }
 
     /// <summary>
+    /// The engine player package for this client: version, download link and MD5.
+    /// </summary>
+    public Task<ApiResponse<GetEnginePlayerResp>> GetEnginePlayerAsync()
+    {
+        return SendAsync<GetEnginePlayerResp>(new HttpRequestMessage(HttpMethod.Get, ProjectConst.EnginePlayer));
+    }
+
+    /// <summary>
     /// The Steam CM server list; the servers are in the payload's "result" array.
     /// </summary>
     public Task<ApiResponse<JObject>> GetSteamCmServersAsync()
@@ -136,6 +165,14 @@ public partial class EngineClient
                 ["deviceId"] = _userTokenReader.GetDeviceId(),
                 ["ids"] = ids,
             }));
+    }
+
+    /// <summary>
+    /// The user's account of a game; a failure means it is not bound.
+    /// </summary>
+    public Task<ApiResponse<object>> GetGameUserInfoAsync(string gameId)
+    {
+        return SendAsync<object>(new HttpRequestMessage(HttpMethod.Get, ProjectConst.GameUserInfo.Replace(":id", gameId)));
     }
 
     /// <summary>
