@@ -221,7 +221,13 @@ namespace PrideNo
         public const string EventValue = "TrackPropNames.EventValue";
         public const string IsSpecialVersion = "TrackPropNames.IsSpecialVersion";
         public const string Msg = "TrackPropNames.Msg";
-        public const string MsgSource = "TrackPropNames.MsgSource";
+        public static class MsgSource
+        {
+            public const string DesktopWidgetToast = "TrackPropNames.MsgSource.DesktopWidgetToast";
+            public const string GlobalMsg = "TrackPropNames.MsgSource.GlobalMsg";
+            public const string WallpaperApply = "TrackPropNames.MsgSource.WallpaperApply";
+            public const string WallpaperUpdateDialog = "TrackPropNames.MsgSource.WallpaperUpdateDialog";
+        }
         public const string PluginApplyWallpaper = "TrackPropNames.PluginApplyWallpaper";
         public const string SpecialCompatibilityVersion = "TrackPropNames.SpecialCompatibilityVersion";
         public const string TargetVersion = "TrackPropNames.TargetVersion";
@@ -275,7 +281,12 @@ namespace PrideNo
 
     internal static class SharedConstants
     {
-        public const string FromSatelliteAppToShellIpcCommand = "SharedConstants.FromSatelliteAppToShellIpcCommand";
+        public static class FromSatelliteAppToShellIpcCommand
+        {
+            public const string MenuLoaded = "SharedConstants.FromSatelliteAppToShellIpcCommand.MenuLoaded";
+            public const string ReceiveCompatibilityVersion = "SharedConstants.FromSatelliteAppToShellIpcCommand.ReceiveCompatibilityVersion";
+            public const string ShowEditor = "SharedConstants.FromSatelliteAppToShellIpcCommand.ShowEditor";
+        }
         public const string SET_WALLPAPER = "SharedConstants.SET_WALLPAPER";
     }
 
