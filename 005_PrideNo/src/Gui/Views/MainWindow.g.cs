@@ -59,8 +59,8 @@ public sealed partial class MainWindow
         WPBLogoImageBtn.Click += (s, _) => WPBOnClick(s, EventArgs.Empty);
         SearchBarHolder.SizeChanged += AutoSuggestBoxTextChanged;
         TopSearchBtn.Click += TopSearchBtn_Click;
-        Find<Button>("TopProductionBtn").Click += (s, _) => GotoProduction(s, EventArgs.Empty);
-        Find<AbkImageButton>("TopPersonalHomeBtn").Click += (s, _) => BtnOnPersonalHomeTapped(s, EventArgs.Empty);
+        Find<Button>("TopDreamBtn").Click += (s, _) => GotoProduction(s, EventArgs.Empty);
+        Find<AbkImageButton>("TopLogoutBtn").Click += (s, _) => BtnOnPersonalHomeTapped(s, EventArgs.Empty);
         Find<Grid>("TopComboboxHolder").Loaded += PingStatusOnLoaded;
         SearchResultPanel.Tapped += SearchResultPanelTapped;
         Find<Button>("ClearSearchHistoryButton").Click += ClearSearchHistoryBtn;
