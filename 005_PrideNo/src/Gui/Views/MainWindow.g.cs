@@ -59,6 +59,12 @@ public sealed partial class MainWindow
         WPBLogoImageBtn.Click += (s, _) => WPBOnClick(s, EventArgs.Empty);
         SearchBarHolder.SizeChanged += AutoSuggestBoxTextChanged;
         TopSearchBtn.Click += TopSearchBtn_Click;
+        TopSearchTextInput.KeyDown += SearchKeyDown;
+        TopSearchTextInput.PreviewKeyDown += OnSearchTextPreviewKeyDown;
+        TopSearchTextInput.SizeChanged += TopSearchTextInputSizeChanged;
+        TopSearchTextInput.SelectionChanged += TopSearchTextInputSelectionChanged;
+        AbkframeNav.Navigating += OnNavigating;
+        AbkframeNav.Navigated += OnPageNavigated;
         Find<Button>("TopDreamBtn").Click += (s, _) => GotoProduction(s, EventArgs.Empty);
         Find<AbkImageButton>("TopLogoutBtn").Click += (s, _) => BtnOnPersonalHomeTapped(s, EventArgs.Empty);
         Find<Grid>("TopComboboxHolder").Loaded += PingStatusOnLoaded;

@@ -27,7 +27,6 @@ public partial class PopTextboxWithFavorite : TextBox
         if (e.Key == VirtualKey.Enter)
         {
             QuerySubmitted?.Invoke(this, Text);
-            e.Handled = true;
         }
     }
 }
