@@ -128,15 +128,15 @@ public partial class WallpaperPlayerService : IWallpaperPlayerDelegate
     {
         // Acquired and released at once, so this only waits until whoever holds the player lock
         // has finished; the player process check below runs after the lock is released.
-        await mPlayerLocker.WaitAsync();
-        mPlayerLocker.Release();
+        await _semaphoreSlimForStartProcess.WaitAsync();
+        _semaphoreSlimForStartProcess.Release();
         // The player process is only recreated when none exists; otherwise the close request is
         // logged and ignored.
-        if (mPlayerProc == null)
+        if (_processId == null)
         {
-            CancelCheckPlayerProcess();
+            ResetToken();
             Log.Information(Strings.MSG_CLOSE_WALLPAPERPLAYER);
-            await CreatePlayerProcess();
+            await InternalTryStartWallpaperPlayerProcess();
         }
         else
         {

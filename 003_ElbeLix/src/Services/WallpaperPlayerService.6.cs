@@ -138,8 +138,8 @@ public partial class WallpaperPlayerService : IWallpaperPlayerDelegate
                 _playerReadyTcs.SetResult(true);
                 // A connected player resets the auto-pause counter.
                 _autoPauseSeconds = 0;
-                List<int> processIds = ProcessHelper.GetProcessIds(Sr.EngineProcessName);
-                Log.Information(Sr.EngineProcessIds, LangExtensions.Join(processIds, Sr.StringDiv));
+                List<int> processIds = Process.GetProcessesByName(Sr.EngineProcessName).Select(p => p.Id).ToList();
+                Log.Information(Sr.EngineProcessIds, LangExtensions.Join(processIds.Select(id => id.ToString()), Sr.StringDiv));
             }
 
             return sceneEngine != null;

@@ -160,7 +160,7 @@ public partial class WallpaperPlayerService : IWallpaperPlayerDelegate
 
     private void OnEnginePlayerUpgradeChanged(object? sender, EnginePlayerUpgradeInformation e)
     {
-        if (e.UpgradeStatus == EnginePlayerUpgradeInformation.EnginePlayerUpgradeStatus.Complete)
+        if (e.UpgradeStatus == EnginePlayerUpgradeInformation.EnginePlayerUpgradeStatus.Success)
         {
             Log.Information("升级线程通知播放器开始启动");
             _ = TryStartWallpaperPlayerProcess();
@@ -1176,7 +1176,7 @@ public partial class WallpaperPlayerService : IWallpaperPlayerDelegate
     public bool RestartWhenimageMode()
     {
         var isRestart = true;
-        ReadOnlyCollection<IWallpaper> currentList = App.GetService<IWallpaperService>().Wallpapers;
+        ReadOnlyCollection<IWallpaper> currentList = App.GetService<IWallpaperService>().Wallpapers.AsReadOnly();
         // Restart only when no scene wallpaper is actively playing, meaning every one is paused by
         // image mode or is not a scene wallpaper.
         foreach (var wallpaper in currentList)
