@@ -25,4 +25,8 @@ internal static class RegistryKeyDefinitions
     public const string MirrorScreenCount = "RegistryKeyDefinitions.MirrorScreenCount";
 
     public const string VideoPlayMode = "RegistryKeyDefinitions.VideoPlayMode";
+
+    public const string WpChangeErrorRet = "RegistryKeyDefinitions.WpChangeErrorRet";
+
+    public const string SessionChangeReason = "RegistryKeyDefinitions.SessionChangeReason";
 }

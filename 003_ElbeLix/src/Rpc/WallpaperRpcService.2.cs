@@ -68,7 +68,7 @@ public partial class WallpaperRpcService : IWallpaperRpcService
         App.GetService<IUserSettingsService>().Save();
 
         // 触发事件
-        App.GetService<EventBusService>().PostEvent(new WallpaperChangeEvent(IsCache: true));
+        App.GetService<EventBusService>().PostEvent(new WallpaperChangeEvent(true));
 
         var selectDisplay = App.GetService<IUserSettingsService>().Settings.SelectedDisplay;
         int errCode = await App.GetService<IWallpaperService>().SetWallpaperPreviewAsync(wallpaperModel, selectDisplay, true);
@@ -81,7 +81,7 @@ public partial class WallpaperRpcService : IWallpaperRpcService
                 ApplyedId = wallpaperModel.WallpaperInfo.Id,
                 Window = wallpaperModel.WallpaperInfo.Title,
                 Format = wallpaperModel.WallpaperInfo.Type,
-                WallpaperDir = GetWallpaperDir(wallpaperModel.FilePath)
+                WallpaperDir = GetWallpaperDirectory(wallpaperModel.FilePath)
             },
             Success = errCode == 0,
             ErrCode = errCode

@@ -305,7 +305,7 @@ public partial class WallpaperRpcService : IWallpaperRpcService
             var videoPath = data?.Value<string>(Constants.WpEngine.FIELD_WALLPAPER_VIDEO_PATH);
             if (wallpaperId.IsNullOrEmpty() || manifestPath.IsNullOrEmpty())
             {
-                Log.Warning($"{nameof(SendOSCMessage)}() {Constants.WpEngine.LOG_HEAD}转发壁纸属性死参数不可为NULL");
+                Log.Warning($"{nameof(PlayerNotify)}() {Constants.WpEngine.LOG_HEAD}转发壁纸属性死参数不可为NULL");
                 return Error("壁纸ID或壁纸属性文件路径不可为空");
             }
 

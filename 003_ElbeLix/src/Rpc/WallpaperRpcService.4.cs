@@ -32,6 +32,19 @@ public partial class WallpaperRpcService : IWallpaperRpcService
         await SetWallpaperPreviewAsync(id, type, data, source, timestamp);
 
     /// <summary>
+    /// The preview is built on the UI thread, because wallpaper windows and WebView2 controls are
+    /// tied to the thread that created them.
+    /// </summary>
+    public async Task<SetWallpaperResp> SetWallpaperPreviewAsync(
+        string id,
+        WallpaperType type,
+        string data,
+        string source,
+        int timestamp,
+        Dictionary<string, object>? exArgs = null) =>
+        await App.Current.RunInUIThreadAsync(() => SetWallpaperPreviewInner(id, type, data, source, timestamp, exArgs));
+
+    /// <summary>
     /// Applies the same fps limit to every WebView2 wallpaper in turn, awaiting each one; other
     /// wallpaper types are left alone.
     /// </summary>
@@ -156,20 +169,20 @@ public partial class WallpaperRpcService : IWallpaperRpcService
             // carries "WorkerWDestoryedError" as its message.
             if (wallpaperException.ErrCode == 20118)
             {
-                var workerW = Pinvoke.NativeMethods.FindWindow("WorkerW", null);
+                var workerW = NativeMethods.FindWindow("WorkerW", null);
                 if (workerW.Equals(IntPtr.Zero))
                 {
                     Log.Warning("WPEngineHasNoWorkerWHandle,code:{Code}", wallpaperException.ErrCode);
                     screenMessage = "WorkerWDestoryedError";
                 }
-                if (RegistryHelper.GetBehaviorRegistryValue(RegistryHelper.Key_WpChange_Error_Ret).SafeInt() == 2)
+                if (RegistryHelper.GetBehaviorRegistryValue(RegistryKeyDefinitions.WpChangeErrorRet).SafeInt() == 2)
                 {
                     vaild = true;
                 }
             }
             // Code 10108 is marked valid on the same registry condition as 20118, but it skips the
             // WorkerW lookup.
-            if (wallpaperException.ErrCode == 10108 && RegistryHelper.GetBehaviorRegistryValue(RegistryHelper.Key_WpChange_Error_Ret).SafeInt() == 2)
+            if (wallpaperException.ErrCode == 10108 && RegistryHelper.GetBehaviorRegistryValue(RegistryKeyDefinitions.WpChangeErrorRet).SafeInt() == 2)
             {
                 vaild = true;
             }
@@ -178,13 +191,13 @@ public partial class WallpaperRpcService : IWallpaperRpcService
             // added so far are still sent.
             try
             {
-                additional[HandlerExceptionAppendArgsKeys.DaemonPlayerArgs] = RegistryHelper.GetBehaviorRegistryValue(RegistryHelper.Key_Session_ChangeReason);
+                additional[HandlerExceptionAppendArgsKeys.DaemonPlayerArgs] = RegistryHelper.GetBehaviorRegistryValue(RegistryKeyDefinitions.SessionChangeReason);
                 additional[HandlerExceptionAppendArgsKeys.Message] = screenMessage;
                 additional[HandlerExceptionAppendArgsKeys.Vaild] = vaild;
                 additional[HandlerExceptionAppendArgsKeys.WallpaperInfo] = wallpaperException.Model;
                 // NeedReset falls back to false when the exception carries no model.
                 additional[HandlerExceptionAppendArgsKeys.NeedReset] = wallpaperException.Model?.WallpaperInfo.Retry??false;
-                additional[HandlerExceptionAppendArgsKeys.SystemMetrics_4096] = Pinvoke.NativeMethods.GetSystemMetrics(4096);
+                additional[HandlerExceptionAppendArgsKeys.SystemMetrics_4096] = NativeMethods.GetSystemMetrics(4096);
                 if (wallpaperException.ErrCode == 20118)
                 {
                     additional[HandlerExceptionAppendArgsKeys.WorkWDiagnosticSnapshot] = App.GetService<IWallpaperService>().LastWorkerWDiagnosticSnapshot;
@@ -235,14 +248,14 @@ public partial class WallpaperRpcService : IWallpaperRpcService
             {
                 // The message shown is the one mapped from the error code, not the exception's own
                 // text.
-                OnApplyWallpaperFail?.Invoke(this, new ApplyWallpaperError { Message = TransErrCodeToMsg(wallpaperException.ErrCode) });
+                WallpaperError?.Invoke(this, new ApplyWallpaperError { Message = TransErrCodeToMsg(wallpaperException.ErrCode) });
             }
         }
         else if (ex is EnginePlayerException enginePlayerException)
         {
             // Engine player failures are not reported or logged; their raw message goes to the
             // interface regardless of slideshow state.
-            OnApplyWallpaperFail?.Invoke(this, new ApplyWallpaperError { Message = enginePlayerException.Message });
+            WallpaperError?.Invoke(this, new ApplyWallpaperError { Message = enginePlayerException.Message });
         }
     }
 

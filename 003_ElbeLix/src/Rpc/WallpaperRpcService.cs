@@ -75,6 +75,7 @@ public partial class WallpaperRpcService : IWallpaperRpcService
         FFTFrameAvailableEventHandler();
     }
 
+#if WALLPAPER_RPC_FOREIGN_DESIGN // another design's members (OnceCompleteService, ILocalWallpaperService, Wallpaper/PlayType/AppType, IPCService, ...): types that exist in no part; the build joins these members in WallpaperRpcService.Join.cs
     private async void EnginePlayerService_EnginePlayerError(object? sender, Exception e)
     {
         string error = wr.agv.Kr();
@@ -214,6 +215,7 @@ public partial class WallpaperRpcService : IWallpaperRpcService
             Wallpapers = applyedInformation
         });
     }
+#endif
 
     private string GetProcessErrorMessage(int innerCode)
     {
@@ -583,6 +585,7 @@ public partial class WallpaperRpcService : IWallpaperRpcService
         return await SetWallpaperPreviewAsync(id, format, filePath, token, countDown, null);
     }
 
+#if WALLPAPER_RPC_FOREIGN_DESIGN // another design's members (OnceCompleteService, ILocalWallpaperService, Wallpaper/PlayType/AppType, IPCService, ...): types that exist in no part; the build joins these members in WallpaperRpcService.Join.cs
     public async Task<SetWallpaperResp> SetWallpaperAsync(string id, WallpaperType format, string filePath, string token,
         bool native, Dictionary<string, object>? extArgs)
     {
@@ -849,7 +852,9 @@ public partial class WallpaperRpcService : IWallpaperRpcService
             return response2;
         });
     }
+#endif
     
+#if WALLPAPER_RPC_FOREIGN_DESIGN // another design's members (OnceCompleteService, ILocalWallpaperService, Wallpaper/PlayType/AppType, IPCService, ...): types that exist in no part; the build joins these members in WallpaperRpcService.Join.cs
     public async Task CloseWallpaperAsync(ApplyedInformation applyedWallpaper)
     {
         await App.GetService<UserBehaviorListenerService>().UploadAsync(async () =>
@@ -919,6 +924,7 @@ public partial class WallpaperRpcService : IWallpaperRpcService
             return Task.FromResult(false);
         return Task.FromResult(true);
     }
+#endif
 
     public Task<CheckEnginePlayerVersionResp> CheckEnginePlayerVersion()
     {
@@ -945,6 +951,7 @@ public partial class WallpaperRpcService : IWallpaperRpcService
         await Task.CompletedTask;
     }
 
+#if WALLPAPER_RPC_FOREIGN_DESIGN // another design's members (OnceCompleteService, ILocalWallpaperService, Wallpaper/PlayType/AppType, IPCService, ...): types that exist in no part; the build joins these members in WallpaperRpcService.Join.cs
     public async Task ExitAsync()
     {
         await App.GetService<OnceCompleteService>().RunAsync(async () =>
@@ -1066,6 +1073,7 @@ public partial class WallpaperRpcService : IWallpaperRpcService
             }
         }
     }
+#endif
 
     /// <summary>
     /// Creates the restore timer on first use and starts it if it is idle. The rules are checked

@@ -57,6 +57,9 @@ public class CustomThreadingTimer : IDisposable
         }
     }
 
+    /// <summary>Restarts the countdown with the current interval.</summary>
+    public void Restart() => Restart(Interval);
+
     /// <summary>
     /// Stops, then starts again with a full period of <paramref name="interval"/> milliseconds.
     /// </summary>
