@@ -18,6 +18,10 @@ using ElbeLix.Utils;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Serilog;
+using WallpaperRender.Factories;
+using WallpaperRender.Interface;
+using WallpaperRender.MsgWindows;
+using WallpaperRender.Services;
 
 namespace ElbeLix;
 
@@ -58,7 +62,25 @@ public partial class App
             AddSingleton<SysTrayService>().
             AddSingleton<IUserTokenReader, UserTokenReaderImpl>().
             AddSingleton<IUserBehaviorReader, UserBehaviorReaderImpl>().
-            AddSingleton<Serilog.ILogger>(_ => Log.Logger)
+            AddSingleton<Serilog.ILogger>(_ => Log.Logger).
+            AddSingleton<SensorsReporter>(f => new SensorsReporter(f.GetRequiredService<IUserTokenReader>())).
+            AddSingleton<CdnFailoverRegistry>().
+            AddSingleton<PluginsManageService>().
+            AddSingleton<WallpaperRender.Interface.IUserSettingsService, UserSettingsService>().
+            AddSingleton<IDisplayService, DisplayService>().
+            AddSingleton<ICarouselSettingsService, CarouselSettingsService>().
+            AddSingleton<IWallpaperFactory, WallpaperFactory>().
+            AddSingleton<IWallpaperService, WallpaperService>().
+            AddSingleton<WallpaperService>(f => (WallpaperService)f.GetRequiredService<IWallpaperService>()).
+            AddSingleton<WallpaperCarouselService>().
+            AddSingleton<RawInputService>().
+            AddSingleton<WndProcMsgWindow>().
+            AddSingleton<WallpaperPlayerService>().
+            AddSingleton<IPlaybackMonitorService, PlaybackMonitorService>().
+            AddSingleton<GeneralSettingService>().
+            AddSingleton<ScreenSaverSettingService>().
+            AddSingleton<WallpaperCollectService>().
+            AddSingleton<WallpaperEngineMonitorService>()
             ;
     }).Build();
 
