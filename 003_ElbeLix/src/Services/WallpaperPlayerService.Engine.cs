@@ -35,6 +35,26 @@ public partial class WallpaperPlayerService : IWallpaperPlayerDelegate
     private static string AppVersion => PackageUtils.VersionName;
 
     /// <summary>
+    /// The engine preload at start (not awaited by the controller): GPU support, the power mode,
+    /// then the player's configs and process.
+    /// </summary>
+    public async Task PreloadWallpaperEngineAsync()
+    {
+        try
+        {
+            await CheckSupporVulkanVersion();
+            await CheckPowerSavingModeAsync();
+            await EnsureEnginePlayerAsync();
+            await StartInitializeAsync();
+            await PersistStateAndReportAsync();
+        }
+        catch (Exception e)
+        {
+            Log.Error(e, "PreloadWallpaperEngineAsync failed");
+        }
+    }
+
+    /// <summary>
     /// Starts the player process once (the start semaphore keeps a single start at a time), then
     /// connects the engine RPC and marks the player ready.
     /// </summary>

@@ -51,6 +51,9 @@ using WallpaperRender.Wallpapers;
 
 namespace a;
 
+using App = ElbeLix.App;
+using NetworkHelper = ElbeLix.Utils.NetworkHelper;
+
 /// <summary>
 /// Background-service controller. It drives startup (A, then a), second-launch handling (B),
 /// shutdown (h, then j), wallpaper restore and retry, usage and playback reporting, and event-bus
@@ -1257,7 +1260,7 @@ internal class ax : ISentryEventExceptionProcessor
         }
         if (text == wr.agv.bH())
         {
-            Common.Helpers.ProcessHelper.OpenUrl(wr.agv.bh());
+            System.Diagnostics.Process.Start(new ProcessStartInfo(wr.agv.bh()) { UseShellExecute = true });
             return;
         }
         if (text == wr.agv.bI())
@@ -1649,7 +1652,7 @@ internal class ax : ISentryEventExceptionProcessor
     /// </summary>
     private void OnEnginePlayerUpgradeInformationChanged(object? sender, EnginePlayerUpgradeInformation information)
     {
-        if (information.UpgradeStatus == EnginePlayerUpgradeInformation.EnginePlayerUpgradeStatus.Completed)
+        if (information.UpgradeStatus == EnginePlayerUpgradeInformation.EnginePlayerUpgradeStatus.Success)
         {
             Log.Information(wr.agv.bu());
             RegistryHelper.RemoveOnceFlagOnOverwriteInstall();

@@ -8,7 +8,7 @@ namespace wr
     /// </summary>
     internal static class agv
     {
-        private static readonly string[] StringCache = new string[395];
+        private static readonly string[] StringCache = new string[396];
         public static string aa() => StringCache[0] ?? LoadString(0, nameof(aa));
         public static string aB() => StringCache[1] ?? LoadString(1, nameof(aB));
         public static string ac() => StringCache[2] ?? LoadString(2, nameof(ac));
@@ -404,6 +404,7 @@ namespace wr
         public static string Wm() => StringCache[392] ?? LoadString(392, nameof(Wm));
         public static string WN() => StringCache[393] ?? LoadString(393, nameof(WN));
         public static string Wn() => StringCache[394] ?? LoadString(394, nameof(Wn));
+        public static string @as() => StringCache[395] ?? LoadString(395, nameof(@as));
 
         /// <summary>
         /// Loads entry <paramref name="index"/> into its cache slot. The table data is not in this
