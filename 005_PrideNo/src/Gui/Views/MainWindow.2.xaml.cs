@@ -1,4 +1,5 @@
 using CommunityToolkit.WinUI.Animations;
+using PrideNo.Extensions;
 using PrideNo.Gui.UserControls;
 using PrideNo.Gui.ViewModels;
 using PrideNo.Gui.Views.Pages;
@@ -123,8 +124,8 @@ namespace PrideNo.Gui.Views
 
         public void ClosePreviewWindow()
         {
-            if (apd is not null)
-                apd.Close();
+            if (previewWindow is not null)
+                previewWindow.Close();
         }
 
         /// <summary>
@@ -141,20 +142,20 @@ namespace PrideNo.Gui.Views
 
                 Log.Debug(UiAssets.UI_0130);
 
-                if (apd != null)
+                if (previewWindow != null)
                 {
-                    await DispatcherQueue.EnqueueAsync(apd.StartWindTransition);
+                    await DispatcherQueue.EnqueueAsync(previewWindow.StartWindTransition);
 
-                    apd.Close();
+                    previewWindow.Close();
                 }
 
-                apd = new PreviewWindow(applyedWallpaper, leftCount);
+                previewWindow = new PreviewWindow(applyedWallpaper, leftCount);
 
-                apd.Closed += PreviewWindow_Closed;
+                previewWindow.Closed += PreviewWindow_Closed;
 
                 await DispatcherQueue.EnqueueAsync(() =>
                 {
-                    apd.Activate();
+                    previewWindow.Activate();
                 });
             }
             finally
@@ -240,7 +241,7 @@ namespace PrideNo.Gui.Views
 
         public int GetMainFrameWidth()
         {
-            return (int)apw.ActualWidth;
+            return (int)AbkframeNav.ActualWidth;
         }
 
         private void UpgradeButton_OnTapped(object sender, TappedRoutedEventArgs e)
@@ -261,23 +262,23 @@ namespace PrideNo.Gui.Views
 
         internal void GotoHomePage(string? id = null)
         {
-            NavigateTo(typeof(IndexPage), id);
+            NavigateToPage(typeof(IndexPage), id);
         }
 
         public void GotoWebViewPage(string url)
         {
-            NavigateTo(typeof(WebViewPage), url);
+            NavigateToPage(typeof(WebViewPage), url);
         }
 
 
         public void GotoAppSettingsPage(Dictionary<string, string> dict = null)
         {
-            NavigateTo(typeof(AppSettingsPage), dict);
+            NavigateToPage(typeof(AppSettingsPage), dict);
         }
 
         public void GotoWallpaperDetail(string id, Dictionary<string, string> query = null)
         {
-            NavigateTo(typeof(WallpaperDetailPage), new WallpaperDetailPage.DetailParam(id, query));
+            NavigateToPage(typeof(WallpaperDetailPage), new WallpaperDetailPage.DetailParam(id, query));
         }
 
         /// <summary>
@@ -287,21 +288,21 @@ namespace PrideNo.Gui.Views
         /// </summary>
         public void GotoMinePage(string? subpage = null)
         {
-            var last = apw.BackStack.FirstOrDefault();
+            var last = AbkframeNav.BackStack.FirstOrDefault();
 
             if (last is not null && last.SourcePageType == typeof(MinePage) && last.Parameter == subpage)
             {
-                apw.GoBack();
+                AbkframeNav.GoBack();
 
                 return;
             }
 
-            NavigateTo(typeof(MinePage), subpage);
+            NavigateToPage(typeof(MinePage), subpage);
         }
 
         public void GotoMineUpdatePage()
         {
-            NavigateTo(typeof(Pages.Mine.MineUpdatePage), null);
+            NavigateToPage(typeof(Pages.Mine.MineUpdatePage), null);
         }
 
         public void GotoGuestsPage(string userId)
@@ -314,7 +315,7 @@ namespace PrideNo.Gui.Views
                 return;
             }
 
-            NavigateTo(typeof(GuestsPage), userId);
+            NavigateToPage(typeof(GuestsPage), userId);
         }
 
         public async void GotoProductionPage(Dictionary<string, string> dict = null)
@@ -342,32 +343,32 @@ namespace PrideNo.Gui.Views
                 }
             }
 
-            NavigateTo(typeof(ProductionPage), new ScrollParam(dict, y));
+            NavigateToPage(typeof(ProductionPage), new ScrollParam(dict, y));
         }
 
         public void GotoDraftPage()
         {
-            NavigateTo(typeof(DraftPage), null);
+            NavigateToPage(typeof(DraftPage), null);
         }
 
         public void GotoWalletPage(Dictionary<string, string> dict)
         {
-            NavigateTo(typeof(WalletPage), dict);
+            NavigateToPage(typeof(WalletPage), dict);
         }
 
         public void GotoCreatorPage()
         {
-            NavigateTo(typeof(CreatorPage), null);
+            NavigateToPage(typeof(CreatorPage), null);
         }
 
         public void GotoFeedbackPage(string url)
         {
-            NavigateTo(typeof(FeedbackPage), url);
+            NavigateToPage(typeof(FeedbackPage), url);
         }
 
         public void GotoActivityPage(string url)
         {
-            NavigateTo(typeof(ActivityPage), url);
+            NavigateToPage(typeof(ActivityPage), url);
         }
 
         private void FirstIcon_PointerEntered(object sender, PointerRoutedEventArgs e)
@@ -732,11 +733,11 @@ namespace PrideNo.Gui.Views
                 sensors.Track(TrackEventNames.WallpaperUpgradeDialogShow, TrackViewNames.Plugin, dict);
 
                 // One upgrade control is reused across notifications and only its PluginInfo is
-                // replaced. The window's XamlRoot is used when apw has no content yet.
+                // replaced. The window's XamlRoot is used when AbkframeNav has no content yet.
                 _pluginUpgradeDialog ??= new PluginUpgradeControl();
                 _pluginUpgradeDialog.PluginInfo = e;
 
-                var xamlRoot = apw.Content is null ? XamlRoot : apw.Content.XamlRoot;
+                var xamlRoot = AbkframeNav.Content is null ? XamlRoot : AbkframeNav.Content.XamlRoot;
 
                 var dialog = new RedirectedDialog(xamlRoot)
                 {

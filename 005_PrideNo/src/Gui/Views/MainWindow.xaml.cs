@@ -38,7 +38,6 @@ using Microsoft.UI.Xaml.Media;
 using Sentry;
 using CommunityToolkit.Mvvm.Messaging;
 using Exception = System.Exception;
-using PrideNo.ViewModels;
 using Serilog;
 using Common.Rpc.Models;
 using Common.Services;
@@ -470,7 +469,7 @@ public sealed partial class MainWindow : Window
 
     private void WPBOnClick(object sender, System.EventArgs e)
     {
-        NavigatePage(typeof(IndexPage), null);
+        NavigateToPage(typeof(IndexPage), null);
     }
 
     private void TopDarkOverlayOnLoaded(object sender, RoutedEventArgs e)
@@ -730,7 +729,7 @@ public sealed partial class MainWindow : Window
                 }
                 else
                 {
-                    this.NavigatePage(typeof(SearchResultPage1), KeywordFixed);
+                    this.NavigateToPage(typeof(SearchResultPage1), KeywordFixed);
                 }
             }
 
