@@ -32,6 +32,7 @@ using System.Net.Http;
 using System.Web;
 using WallpaperRender.Interface;
 using WallpaperRender.Models;
+using WallpaperRender.MsgWindows;
 using static PrideNo.App;
 using DispatcherTimer = System.Windows.Threading.DispatcherTimer;
 
@@ -798,7 +799,7 @@ internal class AppLifeCycle : ISentryEventExceptionProcessor
         GetService<ProcessMonitorService>().InitWallpaperProcess();
         try
         {
-            IDDWallpaperCommonService service = await GetService<RpcClientPool>().ConnectToAsync<IDDWallpaperCommonService>("WallpaperCommonService");
+            IGarneVioCommonService service = await GetService<RpcClientPool>().ConnectToAsync<IGarneVioCommonService>("WallpaperCommonService");
             if (service != null)
             {
                 Log.Debug("Notify wallpaper process that UI started");
@@ -825,7 +826,7 @@ internal class AppLifeCycle : ISentryEventExceptionProcessor
         try
         {
             Log.Debug("Forward event: {Name}", evt.GetType().Name);
-            IDDWallpaperCommonService service = await GetService<RpcClientPool>().ConnectToAsync<IDDWallpaperCommonService>("WallpaperCommonService");
+            IGarneVioCommonService service = await GetService<RpcClientPool>().ConnectToAsync<IGarneVioCommonService>("WallpaperCommonService");
             if (service == null)
             {
                 return;

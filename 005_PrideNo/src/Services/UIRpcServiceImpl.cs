@@ -159,7 +159,7 @@ namespace PrideNo.Services
         {
             // The order matters: the connection to the wallpaper process comes first, then the
             // client is preloaded, and only then does process monitoring start.
-            await App.GetService<RpcClientPool>().ConnectToAsync<IDDWallpaperCommonService>("evsaria-wallpaper"); // 连接壁纸进程的rpc服务器端
+            await App.GetService<RpcClientPool>().ConnectToAsync<IGarneVioCommonService>("evsaria-wallpaper"); // 连接壁纸进程的rpc服务器端
             await App.GetService<WallpaperServiceClient>().GetClient(); // 预加载WallpaperService客户端
             App.GetService<ProcessMonitorService>().InitWallpaperProcess();// 壁纸引擎进程
         }

@@ -46,7 +46,7 @@ public class UpgradeService
             try
             {
                 var client = await App.GetService<RpcClientPool>()
-                    .ConnectToAsync<IDDWallpaperCommonService>(KeyUtils.GetStaticStr());
+                    .ConnectToAsync<IGarneVioCommonService>(KeyUtils.GetStaticStr());
                 // The call is bounded to 10 seconds. A null client skips the request but still
                 // returns true, while a throw or timeout returns false.
                 if (client != null) await client.CheckUpgrade().WithTimeoutAsync(TimeSpan.FromSeconds(10));

@@ -19,7 +19,7 @@ namespace PrideNo.Services;
 /// </summary>
 public class UserInfoProvider : UserInfoReaderImpl, IUserInfoReader
 {
-    private static string UserInfoPath => Path.Combine(DirectoryHelper.WriteLocation(WriteLocationType.Config), C.UserInfoJson);
+    private static string UserInfoPath => Path.Combine(DirectoryHelper.WriteLocation(WriteLocationType.Config), Common.Helpers.C.UserInfoJson);
     private static string HistoryPath => Path.Combine(DirectoryHelper.WriteLocation(WriteLocationType.Config), "history.json");
 
     public string[] Keywords

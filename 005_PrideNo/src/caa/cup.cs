@@ -8,7 +8,7 @@ namespace caa
     /// </summary>
     internal static class cup
     {
-        private static readonly string[] cell = new string[64];
+        private static readonly string[] cell = new string[67];
 
         private static string Load(int index, string key)
         {
@@ -81,5 +81,8 @@ namespace caa
         public static string zQ() => cell[61] ?? Load(61, nameof(zQ));
         public static string zp() => cell[62] ?? Load(62, nameof(zp));
         public static string zy() => cell[63] ?? Load(63, nameof(zy));
+        public static string eh() => cell[64] ?? Load(64, nameof(eh));
+        public static string eI() => cell[65] ?? Load(65, nameof(eI));
+        public static string YT() => cell[66] ?? Load(66, nameof(YT));
     }
 }

@@ -182,7 +182,7 @@ public sealed partial class MainWindow : Window
             try
             {
                 // 安装使用新插件
-                IDDWallpaperCommonService? CommonService = await App.GetService<RpcClientPool>().ConnectToAsync<IDDWallpaperCommonService>("DdwpCommonRpcService");
+                IGarneVioCommonService? CommonService = await App.GetService<RpcClientPool>().ConnectToAsync<IGarneVioCommonService>("DdwpCommonRpcService");
                 if (CommonService != null)
                 {
                     // Unsubscribing before subscribing keeps a single handler when the pooled

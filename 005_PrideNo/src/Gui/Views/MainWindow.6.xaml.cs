@@ -74,7 +74,7 @@ public sealed partial class MainWindow : Window
 
     private async void CleanUpOptimizeMemory()
     {
-        var elbeLixManagementService = await App.GetService<RpcClientPool>().ConnectToAsync<IDDWallpaperCommonService>();
+        var elbeLixManagementService = await App.GetService<RpcClientPool>().ConnectToAsync<IGarneVioCommonService>();
         // Unsubscribes only when a connection is obtained; with none, the handler stays as it was.
         if (elbeLixManagementService != null)
             elbeLixManagementService.PluginUpgradeProgressChanged -= OnPluginUpgradeProgressChanged;

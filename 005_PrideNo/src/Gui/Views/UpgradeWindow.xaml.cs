@@ -124,7 +124,7 @@ namespace PrideNo.Gui.Views;
                         // Normal upgrade: asks the common service to check for an update; a null
                         // client or any failure is only logged and the window still closes.
                         var client = await App.GetService <RpcClientPool>()
-                            .ConnectToAsync<IDDWallpaperCommonService>(EndpointHelper.GetDDWallpaperCommonPipeServer());
+                            .ConnectToAsync<IGarneVioCommonService>(EndpointHelper.GetDDWallpaperCommonPipeServer());
                         if (client != null)
                         {
                             await client.CheckUpgrade().WithTimeoutAsync(TimeSpan.FromSeconds(10));
