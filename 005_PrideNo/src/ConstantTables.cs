@@ -119,7 +119,9 @@ namespace PrideNo
 
     internal static class ErrorEvents
     {
-        public const string Render_Level_Engine_Env = "ErrorEvents.Render_Level_Engine_Env";
+        // An error code (EngineClient.PostClientErrorAsync's errorCode); the server's code is not in
+        // the repository: a placeholder, the entry's index in this table.
+        public const int Render_Level_Engine_Env = 1;
     }
 
     internal static class DataBurryPoints

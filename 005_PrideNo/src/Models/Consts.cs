@@ -13,4 +13,9 @@ public static class Consts
     public const string OUTPUT_1K = "1K";
     public const string OUTPUT_PERFORMANCE = "performance";
     public const string OUTPUT_ORIGIN = "original";
+
+    // Review task file names (ReviewService); the real names are not in the repository:
+    // placeholders made from their own keys.
+    public const string WallpaperFileSuffix = "Consts.WallpaperFileSuffix";
+    public const string ReviewResultFileName = "Consts.ReviewResultFileName";
 }
