@@ -6,6 +6,7 @@ using Common.Rpc.Interfaces;
 using Common.Rpc.Models;
 using Common.Services;
 using Common.Utils;
+using Lang = Common.UI.Lang;
 using PrideNo.Gui.Views;
 using PrideNo.Gui.Views.Pages;
 using PrideNo.Helpers;
