@@ -292,4 +292,22 @@ namespace PrideNo
         public const string SET_WALLPAPER = "SharedConstants.SET_WALLPAPER";
     }
 
+    internal static class UiConst
+    {
+        public const string TestWallpaperId = "UiConst.TestWallpaperId";
+        public const string AutoDownloadWallpaperTitle = "UiConst.AutoDownloadWallpaperTitle";
+    }
+
+    internal static class CommonConstants
+    {
+        public const string WebFirstpage = "CommonConstants.WebFirstpage";
+    }
+
+    // The pipe name the server process serves its common service on is hidden in the server's own
+    // table: a placeholder made from the method's name.
+    internal static class EndpointHelper
+    {
+        public static string GetDDWallpaperCommonPipeServer() => "EndpointHelper.GetDDWallpaperCommonPipeServer";
+    }
+
 }

@@ -1,4 +1,5 @@
 using PrideNo.Gui.Views.Pages;
+using PrideNo.Gui.Views.Pages.Web;
 using System;
 
 namespace PrideNo.Helpers;
