@@ -85,4 +85,36 @@ public sealed partial class MainWindow
     {
         return Task.FromResult(DumpPage());
     }
+    /// <summary>The type of the page the main frame shows.</summary>
+    public Type CurrentPageType => AbkframeNav.CurrentSourcePageType;
+
+    /// <summary>
+    /// Shows the login page in a dialog with the given tip; the answer is whether the user is
+    /// signed in once the dialog closes.
+    /// </summary>
+    public async Task<bool> ShowLoginDialogAsync(string tipsText)
+    {
+        var frame = new Frame();
+        frame.Navigate(typeof(PrideNo.Gui.Views.Pages.LoginPage), tipsText);
+        var dialog = new ContentDialog
+        {
+            XamlRoot = Content.XamlRoot,
+            Content = frame,
+            CloseButtonText = Common.UI.Lang.MainWindow_TextOk,
+        };
+        await dialog.ShowAsync();
+        return PrideNo.Helpers.LoginHelper.IsLogin();
+    }
+
+    private Task EnsureWindowIsVisible()
+    {
+        AppWindow.Show();
+        return Task.CompletedTask;
+    }
+
+    private Task EnsureWindowIsInFrontGround()
+    {
+        PrideNo.Utils.UIExtensions.ActivateAndShowForeground(this);
+        return Task.CompletedTask;
+    }
 }
