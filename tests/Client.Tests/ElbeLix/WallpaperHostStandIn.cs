@@ -1,0 +1,114 @@
+using System.Diagnostics;
+using System.Drawing;
+using System.Runtime.CompilerServices;
+using global::Common.Consts;
+using global::Common.Interface;
+using global::Common.Models;
+using global::ElbeLix.Services;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using WallpaperRender.Interface;
+using WallpaperRender.Models;
+
+namespace Client.Tests.ElbeLix;
+
+/// <summary>
+/// Stands in for 010's Windows-only desktop: the displays (010's DisplayService reads them through
+/// WinForms) and a wallpaper window attached to the desktop. The server's container is built once per
+/// test process, so the display stand-in is added while that host is being built, through the
+/// generic host's own "HostBuilding" diagnostic event (the hook test hosts use); production code is
+/// unchanged.
+/// </summary>
+internal static class WallpaperHostStandIn
+{
+    [ModuleInitializer]
+    internal static void ListenForHostBuilding()
+    {
+        DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(listener =>
+        {
+            if (listener.Name == "Microsoft.Extensions.Hosting")
+            {
+                listener.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
+                {
+                    if (e.Key == "HostBuilding" && e.Value is IHostBuilder builder)
+                    {
+                        builder.ConfigureServices(services =>
+                        {
+                            // Only the server's host (the one that registers the engine player).
+                            if (services.Any(d => d.ServiceType == typeof(WallpaperPlayerService)))
+                            {
+                                services.AddSingleton<IDisplayService, DisplayStandIn>();
+                            }
+                        });
+                    }
+                }));
+            }
+        }));
+    }
+
+    private sealed class Observer<T>(Action<T> onNext) : IObserver<T>
+    {
+        public void OnNext(T value) => onNext(value);
+        public void OnError(Exception error) { }
+        public void OnCompleted() { }
+    }
+}
+
+/// <summary>
+/// One primary display, no changes.
+/// </summary>
+internal sealed class DisplayStandIn : IDisplayService
+{
+    public List<IDisplayMonitor> DisplayMonitors { get; } = new();
+    public IDisplayMonitor PrimaryDisplayMonitor => DisplayMonitors.FirstOrDefault();
+    public Rectangle VirtualScreenBounds => new(0, 0, 1920, 1080);
+#pragma warning disable CS0067
+    public event EventHandler<DisplayChangedArgs> DisplayUpdated;
+    public event EventHandler TaskbarUpdated;
+#pragma warning restore CS0067
+    public bool IsMultiScreen() => false;
+    public IDisplayMonitor GetDisplayMonitorFromPoint(Point point) => PrimaryDisplayMonitor;
+    public int GetWindowWidth() => 1920;
+    public int GetWindowHeight() => 1080;
+}
+
+/// <summary>
+/// A wallpaper window as if attached to the desktop: records being terminated.
+/// </summary>
+internal sealed class WallpaperWindowStandIn(IWallpaperModel model) : IWallpaper
+{
+    public bool Terminated { get; private set; }
+#pragma warning disable CS0067
+    public event EventHandler<Exception> WallpaperError;
+    public event EventHandler WallpaperStatusChanged;
+#pragma warning restore CS0067
+    public bool IsExited => Terminated;
+    public bool IsLoaded => true;
+    public bool IsPaused => false;
+    public bool IsPausedByImageMode => false;
+    public WallpaperType Category => Model.WallpaperInfo.Type;
+    public IWallpaperModel Model { get; } = model;
+    public nint Handle => 0;
+    public List<nint> MirrorHandles { get; } = new();
+    public nint InputHandle => 0;
+    public Process Proc => null;
+    public bool IsRestart { get; set; }
+    public bool IsSupportQuality => false;
+    public long CreateTime { get; set; }
+    public IDisplayMonitor Screen { get; set; }
+    public Task<int> RestartAsync() => Task.FromResult(0);
+    public Task<int> ShowAsync(bool silent = true) => Task.FromResult(0);
+    public void Pause(bool pauseImageMode = false) { }
+    public void Play() { }
+    public void Stop() { }
+    public Task Close() => Terminate();
+    public Task Terminate()
+    {
+        Terminated = true;
+        return Task.CompletedTask;
+    }
+    public void SetVolume(int volume) { }
+    public void SetMute(bool mute) { }
+    public void SetPlaybackPos(float pos, PlaybackPosType type) { }
+    public Task<string> ScreenCapture(string dir) => Task.FromResult<string>(null);
+}

@@ -1,0 +1,66 @@
+using global::Common.Consts;
+using global::Common.Rpc;
+using global::Common.Rpc.Interfaces;
+using global::ElbeLix.Rpc;
+using WallpaperRender.Interface;
+using WallpaperRender.Models;
+using Xunit;
+using ElbeLixApp = global::ElbeLix.App;
+
+namespace Client.Tests.ElbeLix;
+
+/// <summary>
+/// The wallpaper RPC server, served as ax serves it, answering a client from Common's
+/// RpcClientPool over its named pipe; 010's WallpaperService is the real one, the displays and the
+/// desktop-attached window are stand-ins (WallpaperHostStandIn.cs).
+/// </summary>
+[Collection("ElbeLix")]
+public class WallpaperRpcTests
+{
+    [Fact]
+    public async Task WallpaperServerAnswersOverItsPipe()
+    {
+        lock (typeof(PushTests))
+        {
+            if (ElbeLixApp.Current == null) _ = new ElbeLixApp(0, null, () => { });
+        }
+        var pipe = "elbelix-tests-wallpaper-" + Guid.NewGuid().ToString("N");
+        new StreamJsonRpcServer<WallpaperRpcService>().StartRpcServer(pipe, new WallpaperRpcService());
+        var folder = Path.Combine(Path.GetTempPath(), "elbelix-wallpaper-" + Guid.NewGuid().ToString("N"));
+        var window = new WallpaperWindowStandIn(new WallpaperModel(new WallpaperInfoModel { Id = "w1", Title = "w1-window", Type = WallpaperType.video })
+        {
+            FilePath = Path.Combine(folder, "w1.mp4")
+        });
+        var host = ElbeLixApp.GetService<IWallpaperService>();
+        host.Wallpapers.Add(window);
+        try
+        {
+            var pool = ElbeLixApp.GetService<RpcClientPool>();
+            IWallpaperRpcService client = null;
+            for (var i = 0; i < 50 && client == null; i++)
+            {
+                client = await pool.ConnectToAsync<IWallpaperRpcService>(pipe);
+                if (client == null) await Task.Delay(100);
+            }
+            Assert.NotNull(client);
+
+            var used = Assert.Single(await client.GetUsedWallpapers());
+            Assert.Equal("w1", used.ApplyedId);
+            Assert.Equal("w1-window", used.Window);
+            Assert.Equal(folder, used.WallpaperDir);
+
+            // Asked of the engine player through WallpaperPlayerService; no player runs here.
+            Assert.False(await client.IsUseAlbumCover(used));
+
+            // Closing by id and window reaches the desktop host, which ends the window.
+            await client.CloseWallpaperAsync(used);
+            Assert.True(window.Terminated);
+            Assert.Empty(await client.GetUsedWallpapers());
+        }
+        finally
+        {
+            host.Wallpapers.Remove(window);
+            StreamJsonRpcServer<WallpaperRpcService>.StopRpcServer();
+        }
+    }
+}
