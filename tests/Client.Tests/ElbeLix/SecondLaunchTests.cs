@@ -1,0 +1,89 @@
+using System.Reflection;
+using global::Common.Helpers;
+using global::Common.Models;
+using global::Common.Rpc;
+using global::Common.Rpc.Interfaces;
+using global::Common.Rpc.Models;
+using global::Common.Rpc.RpcErrors;
+using global::Common.Services;
+using Xunit;
+using ElbeLixApp = global::ElbeLix.App;
+
+namespace Client.Tests.ElbeLix;
+
+/// <summary>
+/// Stands in for the UI process on its pipe: records the deep links it is sent.
+/// </summary>
+public class UiProcessStandIn : IUIRpcService
+{
+    public readonly TaskCompletionSource<string> DeepLink = new(TaskCreationOptions.RunContinuationsAsynchronously);
+
+#pragma warning disable CS0067
+    public event EventHandler<UserLoginInfo> TokenChanged;
+#pragma warning restore CS0067
+
+    public Task NavigateToPageByDeepLink(string link)
+    {
+        DeepLink.TrySetResult(link);
+        return Task.CompletedTask;
+    }
+
+    public Task<UserLoginInfo> GetUserLoginInfo() => Task.FromResult<UserLoginInfo>(null);
+    public Task UserPropertiesDataReady(string window, string pkg, string id) => Task.CompletedTask;
+    public Task UserPropertiesUiReady(string window, string pkg, string id) => Task.CompletedTask;
+    public Task SilentUpgradeReady(UpgradeInformation info) => Task.CompletedTask;
+    public Task PluginSilentUpgradeReady(PluginUpgradeInformation info) => Task.CompletedTask;
+    public Task WallpaperProcessStart() => Task.CompletedTask;
+    public Task ForwardToInnerEventBus(string type, object e) => Task.CompletedTask;
+    public Task ActivateMainWindow() => Task.CompletedTask;
+    public Task ExitApplication() => Task.CompletedTask;
+    public Task ErrorNotification(RpcErrorCode errCode) => Task.CompletedTask;
+    public Task ShowBatteryDialog() => Task.CompletedTask;
+    public Task NotifyWallpaperCarousel(NotifyWallpaperCarouselEvent ev) => Task.CompletedTask;
+    public Task ShowCommonToast(ApplyErrorLevel level, string message) => Task.CompletedTask;
+}
+
+/// <summary>
+/// A second launch's command line handed to the running instance (App.OnInstanceInvoked) reaching
+/// the controller's B, which routes the new deep link to the UI process.
+/// </summary>
+[Collection("ElbeLix")]
+public class SecondLaunchTests
+{
+    /// <summary>
+    /// A hidden-string accessor of Common (internal); with no table data it yields its placeholder.
+    /// </summary>
+    private static string Hidden(string table, string accessor)
+    {
+        return (string)typeof(CmdArgs).Assembly.GetType(table, true)!
+            .GetMethod(accessor, BindingFlags.Public | BindingFlags.Static)!.Invoke(null, null);
+    }
+
+    [Fact]
+    public async Task SecondLaunchRoutesItsDeepLinkThroughTheController()
+    {
+        lock (typeof(PushTests))
+        {
+            if (ElbeLixApp.Current == null) _ = new ElbeLixApp(0, null, () => { });
+        }
+        var app = ElbeLixApp.Current;
+        var ui = new UiProcessStandIn();
+        new StreamJsonRpcServer<UiProcessStandIn>().StartRpcServer(global::wr.agv.kI(), ui);
+        // App.Start creates the controller and then runs its Windows-only start stages (A, a); here
+        // the controller is created the same way and set where App.Start keeps it, without those stages.
+        var controller = typeof(ElbeLixApp).GetField("_controller", BindingFlags.NonPublic | BindingFlags.Instance)!;
+        controller.SetValue(app, new global::a.ax(0));
+        try
+        {
+            var link = Hidden("Resources.StringTable", "StringAt496") + "wallpaper/" + Guid.NewGuid().ToString("N");
+            app.OnInstanceInvoked(["--" + Hidden("la.pa", "cE") + "=" + link]);
+
+            Assert.Equal(link, await ui.DeepLink.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+        }
+        finally
+        {
+            controller.SetValue(app, null);
+            StreamJsonRpcServer<UiProcessStandIn>.StopRpcServer();
+        }
+    }
+}
