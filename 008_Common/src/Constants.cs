@@ -20,6 +20,10 @@ public static class Constants
     public static string WebviewVirtualHost { get; private set; } = la.pa.aC();
     public const string WebviewVirtualHostDefault = "appassets.example";
     public const string WebviewVirtualHostTemp = "appassets.temp.example";
+    /// <summary>
+    /// Host the UI maps to a local folder in its web views; the real name is not in the repository.
+    /// </summary>
+    public const string LocalhostUdwHost = "udw.localhost.example";
 
     /// <summary>
     /// A blank or whitespace host resets to the built-in value, and any other host is trimmed

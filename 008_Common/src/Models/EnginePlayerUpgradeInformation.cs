@@ -56,7 +56,11 @@ namespace Common.Models
             UnauthorizedAccessPath,
             ExtractError,
             SceneRunningError,
-            UnknownError
+            UnknownError,
+            Canceled,
+            DefenderSandbox,
+            FileSystemWatcherPermissions,
+            Unknown = UnknownError
         }
 
         public enum EnginePlayerUpgradeStatus
@@ -65,7 +69,8 @@ namespace Common.Models
             InProgress,
             Success,
             Canceled,
-            Failed
+            Failed,
+            Upgrading = InProgress
         }
     }
 }

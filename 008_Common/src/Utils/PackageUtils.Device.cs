@@ -22,6 +22,15 @@ public static partial class PackageUtils
             .OfType<System.Reflection.AssemblyMetadataAttribute>()
             .FirstOrDefault(a => a.Key == nameof(AppChannel))?.Value ?? "default";
 
+    /// <summary>
+    /// Package name the upgrade check sends, from the entry assembly's "UpgradePackageName" metadata;
+    /// the assembly name without it.
+    /// </summary>
+    public static string UpgradePackageName { get; } =
+        EntryAssembly.GetCustomAttributes(typeof(System.Reflection.AssemblyMetadataAttribute), false)
+            .OfType<System.Reflection.AssemblyMetadataAttribute>()
+            .FirstOrDefault(a => a.Key == nameof(UpgradePackageName))?.Value ?? EntryAssembly.GetName().Name;
+
     public static string GetUserAgent()
     {
         return $"{EntryAssembly.GetName().Name}/{VersionName} ({RuntimeInformation.OSDescription.Trim()}; {RuntimeInformation.OSArchitecture})";
