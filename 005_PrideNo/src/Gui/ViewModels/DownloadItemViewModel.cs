@@ -87,14 +87,14 @@ public partial class DownloadItemViewModel : ObservableObject
     }
 
     /// <summary>
-    /// A finished download is reported finished again; otherwise it starts over.
+    /// Continues an unfinished download (it starts over); a finished one has nothing left to do,
+    /// even after its owner moved the file away.
     /// </summary>
     [RelayCommand]
     private async Task Resume()
     {
-        if (Status == 100 && File.Exists(FilePath))
+        if (Status == 100)
         {
-            FinishedHandler?.Invoke(this, this);
             return;
         }
         await Download();
