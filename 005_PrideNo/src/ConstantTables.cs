@@ -119,7 +119,9 @@ namespace PrideNo
 
     internal static class ErrorEvents
     {
-        public const string Render_Level_Engine_Env = "ErrorEvents.Render_Level_Engine_Env";
+        // An error code (EngineClient.PostClientErrorAsync's errorCode); the server's code is not in
+        // the repository: a placeholder, the entry's index in this table.
+        public const int Render_Level_Engine_Env = 1;
     }
 
     internal static class DataBurryPoints
@@ -288,6 +290,24 @@ namespace PrideNo
             public const string ShowEditor = "SharedConstants.FromSatelliteAppToShellIpcCommand.ShowEditor";
         }
         public const string SET_WALLPAPER = "SharedConstants.SET_WALLPAPER";
+    }
+
+    internal static class UiConst
+    {
+        public const string TestWallpaperId = "UiConst.TestWallpaperId";
+        public const string AutoDownloadWallpaperTitle = "UiConst.AutoDownloadWallpaperTitle";
+    }
+
+    internal static class CommonConstants
+    {
+        public const string WebFirstpage = "CommonConstants.WebFirstpage";
+    }
+
+    // The pipe name the server process serves its common service on is hidden in the server's own
+    // table: a placeholder made from the method's name.
+    internal static class EndpointHelper
+    {
+        public static string GetDDWallpaperCommonPipeServer() => "EndpointHelper.GetDDWallpaperCommonPipeServer";
     }
 
 }

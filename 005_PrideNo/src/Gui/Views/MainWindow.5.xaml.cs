@@ -6,6 +6,7 @@ using Common.Rpc.Interfaces;
 using Common.Rpc.Models;
 using Common.Services;
 using Common.Utils;
+using Lang = Common.UI.Lang;
 using PrideNo.Gui.Views;
 using PrideNo.Gui.Views.Pages;
 using PrideNo.Helpers;
@@ -182,7 +183,7 @@ public sealed partial class MainWindow : Window
             try
             {
                 // 安装使用新插件
-                IDDWallpaperCommonService? CommonService = await App.GetService<RpcClientPool>().ConnectToAsync<IDDWallpaperCommonService>("DdwpCommonRpcService");
+                IGarneVioCommonService? CommonService = await App.GetService<RpcClientPool>().ConnectToAsync<IGarneVioCommonService>("DdwpCommonRpcService");
                 if (CommonService != null)
                 {
                     // Unsubscribing before subscribing keeps a single handler when the pooled
