@@ -48,7 +48,7 @@ public class ReaderTests
     [Fact]
     public void UserInfoReaderReadsTheUserFile()
     {
-        File.WriteAllText(ConfigFile(C.UserInfoJson), "{\"IsVip\":true,\"Nickname\":\"neo\",\"VerifiedAuthor\":true,\"CumulativePayment\":128,\"Wallpapers\":4,\"FirstOrderTime\":\"2024-05-01T08:00:00\"}");
+        File.WriteAllText(ConfigFile(global::Common.Helpers.C.UserInfoJson), "{\"IsVip\":true,\"Nickname\":\"neo\",\"VerifiedAuthor\":true,\"CumulativePayment\":128,\"Wallpapers\":4,\"FirstOrderTime\":\"2024-05-01T08:00:00\"}");
 
         var reader = new UserInfoReaderImpl();
         var me = reader.GetMeUserInfo();
@@ -63,7 +63,7 @@ public class ReaderTests
     [Fact]
     public void BehaviorReaderReadsFlagsAndKeepsTheNewestIdsWithinTheLimit()
     {
-        File.WriteAllText(ConfigFile(C.BehaviorRecordsJson), "{\"HasAppLastCrashed\":true,\"HasShownUpgradeVersion\":3,\"GameBindTipsNeverNotifyWallpaperIds\":\"a,,b\"}");
+        File.WriteAllText(ConfigFile(global::Common.Helpers.C.BehaviorRecordsJson), "{\"HasAppLastCrashed\":true,\"HasShownUpgradeVersion\":3,\"GameBindTipsNeverNotifyWallpaperIds\":\"a,,b\"}");
         var reader = new UserBehaviorReaderImpl();
         var changes = 0;
         reader.ChangedHandler += (_, _) => changes++;
@@ -77,7 +77,7 @@ public class ReaderTests
 
         Assert.Equal(new[] { "b", "c" }, reader.GetGameBindTipsNeverNotifyWallpaperIds());
         Assert.Equal(1, changes);
-        var saved = JObject.Parse(File.ReadAllText(ConfigFile(C.BehaviorRecordsJson)));
+        var saved = JObject.Parse(File.ReadAllText(ConfigFile(global::Common.Helpers.C.BehaviorRecordsJson)));
         Assert.Equal("b,c", (string)saved["GameBindTipsNeverNotifyWallpaperIds"]);
         Assert.False((bool)saved["HasAppLastCrashed"]);
         Assert.False(new UserBehaviorReaderImpl().HasAppLastCrashed);
