@@ -14,7 +14,7 @@ public static class UIElementHelper
     /// Depth-first search for a descendant whose type is exactly T, so subclasses do not match, and
     /// whose Name equals name.
     /// </summary>
-    public static T? GetFrameworkElementByName<T>(FrameworkElement referenceElement, string name)
+    public static T? GetFrameworkElementByName<T>(this FrameworkElement referenceElement, string name)
         where T : FrameworkElement
     {
         FrameworkElement child = null;
