@@ -21,3 +21,13 @@ public class ExtractActionEvent(string id, ExtractAction action)
 
     public ExtractAction Action { get; } = action;
 }
+
+/// <summary>
+/// Posted on the event bus with a wallpaper's download progress in percent (WallpaperDetailViewModel).
+/// </summary>
+public class DownloadDownloadingEvent(string id, int progress)
+{
+    public string Id { get; } = id;
+
+    public int Progress { get; } = progress;
+}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Threading.Tasks;
 using Common.Extensions;
 using Common.Models;
@@ -80,5 +81,53 @@ public partial class WallpaperDetailViewModel
     {
         mbAddToCarouselWhenDownloaded = true;
         await DownloadCurrentWallpaper(info);
+    }
+
+    /// <summary>
+    /// Lock-screen apply (the legacy BackendApiHandler.ApplyDesklockWallpaperAsync): downloads the
+    /// package and, once done, DownloadAndExtract sets it as the lock screen (.5).
+    /// </summary>
+    private async Task<ApplyResult> SetLockScreenWallpaperAsync(WallpaperInfo info)
+    {
+        mbSetLockscreenWhenDownloaded = true;
+        await DownloadCurrentWallpaper(info);
+        return ApplyResult.MakeSuccess();
+    }
+
+    /// <summary>
+    /// Carousel apply (the legacy BackendApiHandler.ApplyCarouselAsync): AddToCarouselAsync.
+    /// </summary>
+    private async Task<ApplyResult> AddToCarouselResultAsync()
+    {
+        await AddToCarouselAsync();
+        return ApplyResult.MakeSuccess();
+    }
+
+    /// <summary>
+    /// Shows the wallpaper's properties the way an apply does (OnSetWallpaper, .7): a wallpaper in
+    /// use opens its property window (W_PropertyConfig, counted as done), otherwise it is applied.
+    /// </summary>
+    private async Task<(ErrorCode, string)> ShowProperty()
+    {
+        var info = (await App.GetService<PrideNo.Net.EngineClient>().GetWallpaper(Id)).Data;
+        var res = await OnSetWallpaper(info);
+        return (res.Success || res.ErrorType == ErrorCode.W_PropertyConfig ? ErrorCode.SUCCESS : res.ErrorType, res.ErrMsg);
+    }
+}
+
+/// <summary>
+/// Where a wallpaper's downloaded package is kept: the file DownloadManagerViewModel moved into
+/// the package folder, or, before it is there, that folder's id-and-MD5 name.
+/// </summary>
+internal static class WallpaperInfoStorageExtensions
+{
+    public static string GetStoragePath(this WallpaperInfo info)
+    {
+        if (App.GetService<DownloadManagerViewModel>().CheckWallpaperDownload(info.Id, info.FileMD5, out var path))
+        {
+            return path;
+        }
+        var folder = WallpaperDirHelper.GetPackageFolder(info.Id, info.FileMD5);
+        return Path.Combine(folder, Path.GetFileName(folder));
     }
 }

@@ -21,6 +21,7 @@ using Newtonsoft.Json;
 using Serilog;
 using PrideNo.Helpers;
 using Common.Consts;
+using Common.Services;
 
 namespace PrideNo.Gui.ViewModels;
 
@@ -177,7 +178,7 @@ public partial class WallpaperDetailViewModel
     [RelayCommand()]
     private async Task OnClickRightSettingDesklock()
     {
-        var s = HistoryWallpaperHelper.GetWallpaperInfoById(this.Id);
+        var s = (await App.GetService<PrideNo.Net.EngineClient>().GetWallpaper(Id)).Data;
         // s can be null here. CanExtractWallpaper returns true for null, so the preview call then
         // receives a null info.
         if (!CanExtractWallpaper(s))
@@ -186,7 +187,7 @@ public partial class WallpaperDetailViewModel
         }
 
         var result = await this.ShowWallpaperDectopPreviewAsync(s);
-        await App.GetService<MainWindow>().ShowResultMessageDialog(result.Message, result.Status, "提示");
+        await App.GetService<MainWindow>().ShowResultMessageDialog(result.ErrMsg, result.ErrorType, "提示");
     }
 
     [RelayCommand()]
@@ -204,14 +205,14 @@ public partial class WallpaperDetailViewModel
     [RelayCommand()]
     private async Task OnClickRightSettingDesktop()
     {
-        var s = HistoryWallpaperHelper.GetWallpaperInfoById(this.Id);
+        var s = (await App.GetService<PrideNo.Net.EngineClient>().GetWallpaper(Id)).Data;
         if (!CanExtractWallpaper(s))
         {
             return;
         }
 
         var result = await this.ShowWallpaperDectopPreviewAsync(s);
-        await App.GetService<MainWindow>().ShowResultMessageDialog(result.Message, result.Status, "提示");
+        await App.GetService<MainWindow>().ShowResultMessageDialog(result.ErrMsg, result.ErrorType, "提示");
     }
 
     [RelayCommand()]
@@ -228,12 +229,12 @@ public partial class WallpaperDetailViewModel
     public async Task<ApplyResult> StartWallpaperPreview(WallpaperInfo info)
     {
         var pkgPath = info.GetStoragePath();
-        var extractDir = WallpaperDirHelper.GetExtractedFileDir(pkgPath);
+        var extractDir = WallpaperDirHelper.GetWallpaperExtractDir();
         // Extraction is skipped when the extract directory already exists. A half-extracted
         // directory left by an earlier failure is therefore treated as complete.
         if (!Directory.Exists(extractDir))
         {
-            await App.GetService<BackendApiHandler>().ExtractBgPkgAsync(pkgPath, extractDir);
+            await App.GetService<WallpaperPackageService>().ExtractCustomPackageAsync(pkgPath, extractDir, EncryptKey);
         }
 
         return await ShowWallpaperPreviewAsync(info);
@@ -241,28 +242,28 @@ public partial class WallpaperDetailViewModel
 
     public async Task<ApplyResult> ShowWallpaperPreviewAsync(WallpaperInfo info)
     {
-        return ApplyResult.UnSupport;
+        return ApplyResult.MakeInformation(ErrorCode.FORMAT_NOT_SUPPORT);
     }
 
     [RelayCommand()]
     private async Task OnClickRightSendToPhone()
     {
-        var res = await this.ShowWallpaperPreviewAsync(HistoryWallpaperHelper.GetWallpaperInfoById(this.Id));
-        await App.GetService<MainWindow>().ShowResultMessageDialog(res.Message, res.Status, "提示");
+        var res = await this.ShowWallpaperPreviewAsync((await App.GetService<PrideNo.Net.EngineClient>().GetWallpaper(Id)).Data);
+        await App.GetService<MainWindow>().ShowResultMessageDialog(res.ErrMsg, res.ErrorType, "提示");
     }
 
     public async Task StartCancelDownloadAsync(bool track = false)
     {
-        var info = HistoryWallpaperHelper.GetWallpaperInfoById(Id);
+        var info = (await App.GetService<PrideNo.Net.EngineClient>().GetWallpaper(Id)).Data;
         // The cancel is sent to the backend's current download. It is not tied to this Id.
-        await App.GetService<BackendApiHandler>().CancelCurrentDownload();
+        await StopAndDeleteDownloading();
         if (track && info != null)
             await DoShowWallpaperPropertyAsync(track);
     }
 
     public async Task StartCancelCarouselDownloadAsync(bool track = false)
     {
-        var info = HistoryWallpaperHelper.GetWallpaperInfoById(Id);
+        var info = (await App.GetService<PrideNo.Net.EngineClient>().GetWallpaper(Id)).Data;
 
         // Removes the carousel resources for this Id and its CarouselIds. info may be null, and
         // then null ids are passed on.
@@ -306,12 +307,12 @@ public partial class WallpaperDetailViewModel
             (var status, var message) = await this.ShowProperty();
             // UnSupport is treated as "not available locally", so a download is started and no
             // error dialog is shown. Any other non-success status is shown to the user.
-            if (status == ApplyResult.UnSupport)
+            if (status == ErrorCode.FORMAT_NOT_SUPPORT)
             {
                 Log.Information("[USERACTION] 因不支持壁纸，将尝试下载");
                 DownloadIfNotExists();
             }
-            else if (status != ApplyResult.Success)
+            else if (status != ErrorCode.SUCCESS)
                 await App.GetService<MainWindow>()
                     .ShowResultMessageDialog(message, status, this.Entrance, async: false);
             else
@@ -331,11 +332,11 @@ public partial class WallpaperDetailViewModel
     public async void DownloadIfNotExists()
     {
         var res = await StartDonwloadAsync();
-        if (res.IsSuccess)
-            await App.GetService<MainWindow>().ShowResultMessageDialog("启动下载成功", res.Status,
+        if (res.Success)
+            await App.GetService<MainWindow>().ShowResultMessageDialog("启动下载成功", res.ErrorType,
                 this.Entrance, async: false);
         else
-            await App.GetService<MainWindow>().ShowResultMessageDialog(res.Message, ApplyResult.Failed,
+            await App.GetService<MainWindow>().ShowResultMessageDialog(res.ErrMsg, ApplyResult.MakeInformation(ErrorCode.Failed),
                 this.Entrance, async: false);
     }
 
@@ -345,12 +346,12 @@ public partial class WallpaperDetailViewModel
     /// <returns></returns>
     private async Task<bool> UpdateWallpaperInfo()
     {
-        var res = await ApplyWallpaperImplement(HistoryWallpaperHelper.GetWallpaperInfoById(this.Id));
-        var msg = $"更新壁纸信息...{res.Status.ToString()}...{res.Message}";
+        var res = await ApplyWallpaperImplement((await App.GetService<PrideNo.Net.EngineClient>().GetWallpaper(Id)).Data);
+        var msg = $"更新壁纸信息...{res.ErrorType.ToString()}...{res.ErrMsg}";
         Log.Information(msg);
         App.GetService<MainWindow>().ShowResultMessageDialog(
             msg, null, this.Entrance, async: false);
-        if (res.IsSuccess)
+        if (res.Success)
         {
             IsInUse = true;
         }
@@ -360,7 +361,7 @@ public partial class WallpaperDetailViewModel
 
     private async Task<ApplyResult> StartDonwloadAsync()
     {
-        var info = HistoryWallpaperHelper.GetWallpaperInfoById(this.Id);
+        var info = (await App.GetService<PrideNo.Net.EngineClient>().GetWallpaper(Id)).Data;
         if (info != null)
         {
             var storagePath = info.GetStoragePath();
@@ -368,31 +369,30 @@ public partial class WallpaperDetailViewModel
             // Success without any write or space checks.
             if (File.Exists(storagePath))
             {
-                Log.Information($"[WallpaperDetailViewModel] 检测到壁纸文件已存在：{info.name}，跳过下载");
-                return ApplyResult.Success;
+                Log.Information($"[WallpaperDetailViewModel] 检测到壁纸文件已存在：{info.Name}，跳过下载");
+                return ApplyResult.MakeSuccess();
             }
         }
 
         // The download start is reported as Success whether or not the checks inside
         // _StartDonwloadAsync stopped it.
-        await _StartDonwloadAsync(this.Id, info?.type, default, this.Entrance, info);
-        return ApplyResult.Success;
+        await _StartDonwloadAsync(this.Id, info?.Format.ToString(), default, this.Entrance, info);
+        return ApplyResult.MakeSuccess();
     }
 
     private async Task<ApplyResult> ApplyDesktopWallpaper(WallpaperInfo s)
     {
         var res =
-            await App.GetService<BackendApiHandler>().ApplyDesktopWallpaper(Id, s);
-        Log.Information("[USERACTION]" + res.Message);
-        return res.Success ? ApplyResult.Success : ApplyResult.Failed;
+            await SetWallpaperToDesktopAsync(s);
+        Log.Information("[USERACTION]" + res.ErrMsg);
+        return res.Success ? ApplyResult.MakeSuccess() : ApplyResult.MakeInformation(ErrorCode.Failed);
     }
 
     private async Task<ApplyResult> ApplyDesklockWallpaper(WallpaperInfo s)
     {
-        var res = await App.GetService<BackendApiHandler>()
-            .ApplyDesklockWallpaperAsync(Id, s);
-        Log.Information("[USERACTION]" + res.Message);
-        return res.Success ? ApplyResult.Success : ApplyResult.Failed;
+        var res = await SetLockScreenWallpaperAsync(s);
+        Log.Information("[USERACTION]" + res.ErrMsg);
+        return res.Success ? ApplyResult.MakeSuccess() : ApplyResult.MakeInformation(ErrorCode.Failed);
     }
 
     /// <summary>
@@ -402,18 +402,17 @@ public partial class WallpaperDetailViewModel
     /// <returns></returns>
     private async Task<ApplyResult> ShowWallpaperDectopPreviewAsync(WallpaperInfo info)
     {
-        var res = await App.GetService<BackendApiHandler>().ShowWallpaperDectopPreviewAsync(Id, info);
-        Log.Information("[USERACTION]" + res.Message);
-        return res.Success ? ApplyResult.Success : ApplyResult.Failed;
+        var res = await PreCheckAndDownloadWallpaper(info);
+        Log.Information("[USERACTION]" + res.ErrMsg);
+        return res.Success ? ApplyResult.MakeSuccess() : ApplyResult.MakeInformation(ErrorCode.Failed);
     }
 
     private async Task<ApplyResult> ApplyCarouselWallpaper(WallpaperInfo info)
     {
         var res =
-            await App.GetService<BackendApiHandler>()
-                .ApplyCarouselAsync(Id, info);
-        Log.Information("[USERACTION]" + res.Message);
-        return res.Success ? ApplyResult.Success : ApplyResult.UnSupport;
+            await AddToCarouselResultAsync();
+        Log.Information("[USERACTION]" + res.ErrMsg);
+        return res.Success ? ApplyResult.MakeSuccess() : ApplyResult.MakeInformation(ErrorCode.FORMAT_NOT_SUPPORT);
     }
 
     /// <summary>
@@ -424,9 +423,9 @@ public partial class WallpaperDetailViewModel
     private async Task<ApplyResult> ApplyWallpaperImplement(WallpaperInfo s)
     {
         Log.Information("[USERACTION] 应用壁纸" + this.Id);
-        var info = HistoryWallpaperHelper.GetWallpaperInfoById(this.Id);
+        var info = (await App.GetService<PrideNo.Net.EngineClient>().GetWallpaper(Id)).Data;
         // info is not null-checked. An unknown Id throws here.
-        switch (info.type)
+        switch (info.Format.ToString())
         {
             case (nameof(WallpaperType.PkgWallpaper)):
             case (nameof(WallpaperType.VideoWallpaper)):
@@ -443,19 +442,17 @@ public partial class WallpaperDetailViewModel
                 // Package and video wallpapers always go through all three targets in order:
                 // desktop, lock screen, carousel. The ExtendFisrt flags and the pc flag are not
                 // consulted.
-                var results = new List<BaseResponse>();
+                var results = new List<ApplyResult>();
                 {
                     var res1 =
-                        await App.GetService<BackendApiHandler>().ApplyDesktopWallpaper(Id, info);
-                    res1.Message = "设置桌面壁纸：" + res1.Message;
+                        await SetWallpaperToDesktopAsync(info);
+                    res1.ErrMsg = "设置桌面壁纸：" + res1.ErrMsg;
                     var res2 =
-                        await App.GetService<BackendApiHandler>()
-                            .ApplyDesklockWallpaperAsync(Id, info);
-                    res2.Message = "设置锁屏壁纸：" + res2.Message;
+                        await SetLockScreenWallpaperAsync(info);
+                    res2.ErrMsg = "设置锁屏壁纸：" + res2.ErrMsg;
                     var res3 =
-                        await App.GetService<BackendApiHandler>()
-                            .ApplyCarouselAsync(Id, info);
-                    res3.Message = "设置走马灯壁纸：" + res3.Message;
+                        await AddToCarouselResultAsync();
+                    res3.ErrMsg = "设置走马灯壁纸：" + res3.ErrMsg;
                     results.Add(res1);
                     results.Add(res2);
                     results.Add(res3);
@@ -467,13 +464,13 @@ public partial class WallpaperDetailViewModel
                         // Successful messages are joined together. Each failed one is prefixed
                         // with "，其中". The overall status is still Success even if every call
                         // failed.
-                        message += r.Success ? r.Message : ("，其中" + r.Message);
+                        message += r.Success ? r.ErrMsg : ("，其中" + r.ErrMsg);
                     }
 
                     return new ApplyResult()
                     {
-                        message = message,
-                        status = ApplyResult.Success
+                        ErrMsg = message,
+                        Success = true
                     };
                 }
             }
@@ -486,33 +483,33 @@ public partial class WallpaperDetailViewModel
                     info.ExtendFisrt.desklock = 1;
                 }
 
-                List<BaseResponse> results = new List<BaseResponse>();
+                List<ApplyResult> results = new List<ApplyResult>();
 
                 // HTML and picture wallpapers are applied only to targets whose flag is 1, and
                 // only when pc is 1. With pc not 1, nothing is applied and the result is still
                 // Success with an empty list.
                 if (info.ExtendFisrt.desktop == 1 && info.ExtendFisrt.pc == 1)
                 {
-                    results.Add(await App.GetService<BackendApiHandler>().ApplyDesktopWallpaper(Id, info));
+                    results.Add(await SetWallpaperToDesktopAsync(info));
                 }
 
                 if (info.ExtendFisrt.desklock == 1 && info.ExtendFisrt.pc == 1)
                 {
                     results.Add(
-                        await App.GetService<BackendApiHandler>().ApplyDesklockWallpaperAsync(Id, info));
+                        await SetLockScreenWallpaperAsync(info));
                 }
 
                 if (info.ExtendFisrt.carousel == 1 && info.ExtendFisrt.pc == 1)
                 {
-                    results.Add(await App.GetService<BackendApiHandler>().ApplyCarouselAsync(Id, info));
+                    results.Add(await AddToCarouselResultAsync());
                 }
 
                 {
                     return new ApplyResult()
                     {
-                        message = "启用了：" + string.Join(";",
-                            results.Where(o => o.Success).Select(o => o.Message)),
-                        status = ApplyResult.Success
+                        ErrMsg = "启用了：" + string.Join(";",
+                            results.Where(o => o.Success).Select(o => o.ErrMsg)),
+                        Success = true
                     };
                 }
             }
@@ -520,7 +517,7 @@ public partial class WallpaperDetailViewModel
                 // status is not set here, so it keeps the ApplyResult default.
                 return new ApplyResult()
                 {
-                    message = "[USERACTION]不支持该壁纸"
+                    ErrMsg = "[USERACTION]不支持该壁纸"
                 };
         }
     }
@@ -639,7 +636,7 @@ public partial class WallpaperDetailViewModel
         }
 
         var wallpperFromPage =
-            HistoryWallpaperHelper.GetWallpaperInfoById(Id);
+            (await App.GetService<PrideNo.Net.EngineClient>().GetWallpaper(Id)).Data;
         if (wallpperFromPage == null)
         {
             return;
@@ -666,22 +663,22 @@ public partial class WallpaperDetailViewModel
         if (filepath == "")
         {
             //没有下载过此次壁纸
-            if (WallpaperDirHelper.CheckIfDownloaded(wallpperFromPage.FileMD5,
-                    wallpaperDir))
+            if (App.GetService<DownloadManagerViewModel>().CheckWallpaperDownload(Id, wallpperFromPage.FileMD5,
+                    out _))
             {
                 Log.Information("[USERACTION]壁纸文件已存在，直接进入应用壁纸的步骤");
             }
             else
             {
-                var result1 = await WallpaperDirHelper.StartDownloadWallpaper(wallpperFromPage);
+                await DownloadCurrentWallpaper(wallpperFromPage);
                 return;
             }
         }
         else
         {
             //下载过此次壁纸
-            if (WallpaperDirHelper.CheckIfDownloaded(wallpperFromPage.FileMD5,
-                    wallpaperDir))
+            if (App.GetService<DownloadManagerViewModel>().CheckWallpaperDownload(Id, wallpperFromPage.FileMD5,
+                    out _))
             {
                 Log.Information("[USERACTION]检测到曾经下载过此次壁纸，进行预览");
             }
@@ -694,11 +691,11 @@ public partial class WallpaperDetailViewModel
                 File.Create(pkg_with_parts).Close();
                 if (File.Exists(pkg_with_parts))
                 {
-                    var result = await WallpaperDirHelper.StartDownloadWallpaper(wallpperFromPage);
+                    await DownloadCurrentWallpaper(wallpperFromPage);
                 }
                 else
                 {
-                    var result = await WallpaperDirHelper.StartDownloadWallpaper(wallpperFromPage);
+                    await DownloadCurrentWallpaper(wallpperFromPage);
                 }
             }
         }
@@ -730,7 +727,7 @@ public partial class WallpaperDetailViewModel
     private async Task OnClickOpenFile()
     {
         // Throws if this Id has no history entry.
-        var f = HistoryWallpaperHelper.GetWallpaperInfoById(Id).GetStoragePath();
+        var f = (await App.GetService<PrideNo.Net.EngineClient>().GetWallpaper(Id)).Data.GetStoragePath();
         FileExtensions.OpenFolderAndSelectFile(f);
     }
 
