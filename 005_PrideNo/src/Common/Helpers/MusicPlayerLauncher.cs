@@ -6,8 +6,9 @@ namespace Common.Helpers;
 /// Plain stand-in for the launcher of the companion music player, an outside program PrideNo starts
 /// and signals (shown, bound after login, minimized/restored with the main window). Neither the
 /// player nor the way it is reached is in the repository, so each request is only logged.
+/// Internal to PrideNo: ElbeLix has its own MusicPlayerLauncher and imports Common.Helpers.
 /// </summary>
-public static class MusicPlayerLauncher
+internal static class MusicPlayerLauncher
 {
     public static void LaunchAndShow(string entrance)
     {
