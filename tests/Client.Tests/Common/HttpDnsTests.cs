@@ -32,7 +32,7 @@ public class HttpDnsTests
     [Fact]
     public void PickRandomIpChoosesAmongTheFirstThree()
     {
-        string[] ips = ["10.0.0.1", "10.0.0.2", "10.0.0.3", "10.0.0.4", "10.0.0.5"];
+        string[] ips = ["127.0.1.1", "127.0.1.2", "127.0.1.3", "127.0.1.4", "127.0.1.5"];
 
         var picks = Enumerable.Range(0, 200).Select(_ => HttpDnsManager.PickRandomIp(ips)).ToHashSet();
 
