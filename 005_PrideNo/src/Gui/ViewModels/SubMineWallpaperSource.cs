@@ -11,6 +11,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using PrideNo.Models;
 using PrideNo.Net;
+using PrideNo.Helpers;
+using static PrideNo.Gui.ViewModels.LangNames;
 
 namespace PrideNo.Gui.ViewModels
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Common.Extensions;
 
@@ -11,5 +12,22 @@ internal static class ViewModelExtensions
     public static void AddRange<T>(this HashSet<T> set, IEnumerable<T> items)
     {
         foreach (var item in items) set.Add(item);
+    }
+
+    /// <summary>
+    /// The number of items; 0 for a null sequence (the log lines count lists the server may omit).
+    /// </summary>
+    public static int CountOrZero<T>(this IEnumerable<T>? source)
+    {
+        return source?.Count() ?? 0;
+    }
+
+    /// <summary>
+    /// True for a null or empty sequence (LangExtensions has it for collections only; the query
+    /// filters of SuggestionViewModel are lazy sequences).
+    /// </summary>
+    public static bool IsNullOrEmpty<T>(this IEnumerable<T>? source)
+    {
+        return source == null || !source.Any();
     }
 }

@@ -28,7 +28,7 @@ public partial class WallpaperDetailViewModel
             wallpaperInfo = res.Data;
             var downLoadurl = wallpaperInfo.FileUrl;
             string serverMd5 = wallpaperInfo.FileMD5;
-            string fileFormat = wallpaperInfo.Format;
+            string fileFormat = wallpaperInfo.Format.ToString();
 
             var downloadManger = App.GetService<DownloadManagerViewModel>();
             // The stored file is checked against the server MD5, so a stale or altered local copy
