@@ -117,4 +117,13 @@ public sealed partial class MainWindow
         PrideNo.Utils.UIExtensions.ActivateAndShowForeground(this);
         return Task.CompletedTask;
     }
+    /// <summary>A rectangle in view units turned into physical pixels at the given scale.</summary>
+    private static RectInt32 InitRectInt32(Windows.Foundation.Rect rect, double scaling)
+    {
+        return new RectInt32(
+            (int)Math.Round(rect.X * scaling),
+            (int)Math.Round(rect.Y * scaling),
+            (int)Math.Round(rect.Width * scaling),
+            (int)Math.Round(rect.Height * scaling));
+    }
 }
