@@ -336,7 +336,7 @@ public partial class WallpaperDetailViewModel
             await App.GetService<MainWindow>().ShowResultMessageDialog("启动下载成功", res.ErrorType,
                 this.Entrance, async: false);
         else
-            await App.GetService<MainWindow>().ShowResultMessageDialog(res.ErrMsg, ApplyResult.MakeInformation(ErrorCode.Failed),
+            await App.GetService<MainWindow>().ShowResultMessageDialog(res.ErrMsg, ErrorCode.Failed,
                 this.Entrance, async: false);
     }
 
