@@ -30,4 +30,12 @@ internal static class ViewModelExtensions
     {
         return source == null || !source.Any();
     }
+
+    /// <summary>
+    /// The values joined with commas (GuestProductionViewModel's tag list: "多个逗号分割").
+    /// </summary>
+    public static string Join(this IEnumerable<string> values)
+    {
+        return values.Join(",");
+    }
 }
