@@ -1,28 +1,8 @@
-using System;
-using Microsoft.UI.Xaml.Controls;
-using Microsoft.UI.Xaml.Navigation;
-
 namespace PrideNo.Gui.Views.Pages;
 
 /// <summary>
 /// The creator centre.
 /// </summary>
-public sealed partial class CreatorPage : Page
+public sealed partial class CreatorPage : WebLinkPage
 {
-    private readonly WebView2 webview = new();
-
-    public CreatorPage()
-    {
-        Content = webview;
-        Unloaded += (_, _) => webview.Close();
-    }
-
-    protected override void OnNavigatedTo(NavigationEventArgs e)
-    {
-        if (e.Parameter is string url && Uri.TryCreate(url, UriKind.Absolute, out var uri))
-        {
-            webview.Source = uri;
-        }
-        base.OnNavigatedTo(e);
-    }
 }
