@@ -250,7 +250,7 @@ public sealed partial class MainWindow : Window
             if (TitleBarInDetailGrid.Visibility == WindowsVisibility.Collapsed)
             {
                 // 计算各区域矩形，并转换为物理像素坐标
-                var logicalRect1 = ((FrameworkElement)GoBackButton).TransformToVisual(null).TransformBounds(new Rect(0, 0, GoBackButton.ActualWidth, GoBackButton.ActualHeight));
+                var logicalRect1 = ((FrameworkElement)AbkBackBtn).TransformToVisual(null).TransformBounds(new Rect(0, 0, AbkBackBtn.ActualWidth, AbkBackBtn.ActualHeight));
                 RectInt32 backRect = InitRectInt32(logicalRect1, scaling);
                 var logicalRect2 = ((FrameworkElement)MyDownloadsButton).TransformToVisual(null).TransformBounds(new Rect(0, 0, MyDownloadsButton.ActualWidth, MyDownloadsButton.ActualHeight));
                 RectInt32 downloadRect = InitRectInt32(logicalRect2, scaling);
@@ -261,7 +261,7 @@ public sealed partial class MainWindow : Window
 
                 // 将矩形添加到列表中，只添加可见的区域
                 var rectList = new List<RectInt32>();
-                if (GoBackButton.Visibility == WindowsVisibility.Visible)
+                if (AbkBackBtn.Visibility == WindowsVisibility.Visible)
                 {
                     rectList.Add(backRect);
                 }

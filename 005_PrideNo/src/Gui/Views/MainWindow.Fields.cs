@@ -126,4 +126,16 @@ public sealed partial class MainWindow
             (int)Math.Round(rect.Width * scaling),
             (int)Math.Round(rect.Height * scaling));
     }
+
+    /// <summary>Set once the lock-screen wallpaper and the start are done (StartCompletedAsync waits for it).</summary>
+    private readonly TaskCompletionSource<bool> apl = new();
+
+    /// <summary>The main window's toast host: the App's main toast view model.</summary>
+    private PrideNo.Gui.ViewModels.ToastViewModel ToastHost => App.MainToastViewModel;
+
+    /// <summary>Shows or hides the title bar's back button.</summary>
+    private void ShowBackBtn(bool show)
+    {
+        AbkBackBtn.Visibility = show ? Visibility.Visible : Visibility.Collapsed;
+    }
 }
