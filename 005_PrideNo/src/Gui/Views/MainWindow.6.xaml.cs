@@ -50,7 +50,7 @@ public sealed partial class MainWindow : Window
         {
             try
             {
-                var client = await App.GetService<RpcClientPool>().ConnectToAsync<IWallpaperRpcService>();
+                var client = await App.GetService<RpcClientPool>().ConnectToAsync<IWallpaperRpcService>(Common.Rpc.Constants.WallpaperServiceNamePipeName);
                 // Null client means no connection was made; the lock-screen call is then skipped.
                 // The ten-second timeout keeps the call from hanging.
                 if (client != null) await client.SetWallpaperLockScreenAsync(currentApplied).WithTimeoutAsync(TimeSpan.FromSeconds(10));
@@ -74,7 +74,7 @@ public sealed partial class MainWindow : Window
 
     private async void CleanUpOptimizeMemory()
     {
-        var elbeLixManagementService = await App.GetService<RpcClientPool>().ConnectToAsync<IGarneVioCommonService>();
+        var elbeLixManagementService = await App.GetService<RpcClientPool>().ConnectToAsync<IGarneVioCommonService>(EndpointHelper.GetDDWallpaperCommonPipeServer());
         // Unsubscribes only when a connection is obtained; with none, the handler stays as it was.
         if (elbeLixManagementService != null)
             elbeLixManagementService.PluginUpgradeProgressChanged -= OnPluginUpgradeProgressChanged;

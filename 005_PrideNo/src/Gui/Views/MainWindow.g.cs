@@ -55,6 +55,8 @@ public sealed partial class MainWindow
     private Button LoginButton2;
     private Grid TitleBarInDetailGrid;
     private TextBox SearchResultTextInput;
+    private InfoBar applyMainNotification;
+    private InfoBar applyQuickNotification;
     private bool _contentLoaded;
 
     /// <summary>
@@ -112,6 +114,8 @@ public sealed partial class MainWindow
         LoginButton2 = Find<Button>(nameof(LoginButton2));
         TitleBarInDetailGrid = Find<Grid>(nameof(TitleBarInDetailGrid));
         SearchResultTextInput = Find<TextBox>(nameof(SearchResultTextInput));
+        applyMainNotification = Find<InfoBar>(nameof(applyMainNotification));
+        applyQuickNotification = Find<InfoBar>(nameof(applyQuickNotification));
 
         Closed += OnClosed;
         Activated += OnActivated;
@@ -146,6 +150,8 @@ public sealed partial class MainWindow
         ActivityEntranceBtn.Click += (s, _) => ActivityEntranceBtnClick(s, EventArgs.Empty);
         SearchResultTextInput.SizeChanged += SearchResultTextInputSizeChanged;
         SearchResultTextInput.SelectionChanged += SearchResultTextInputSelectionChanged;
+        applyMainNotification.Loaded += InfoBar_OnLoaded;
+        applyMainNotification.Unloaded += InfoBar_OnUnloaded;
 
         HistoryGridView.ItemsSource = model.HistoryKeywords;
     }
