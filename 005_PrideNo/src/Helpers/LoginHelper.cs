@@ -133,4 +133,10 @@ public static class LoginHelper
     public static string? getLoginToken() => App.GetService<UserViewModel>().TokenInfo?.Token;
 
     public static void Logout() => App.GetService<UserViewModel>().Logout();
+
+    /// <summary>
+    /// The scene WallpaperDetailViewModel.9 sends with GetWallpaper. Its value is not in the code:
+    /// empty, so the request carries no scene (the same URL as GetWallpaper(id)).
+    /// </summary>
+    public static string GetCookieStr() => string.Empty;
 }

@@ -144,6 +144,12 @@ public class WallpaperInfo
 
     public bool FromUU;
 
+    /// <summary>Targets the wallpaper is turned on for (1 = on).</summary>
+    public WallpaperExtendFirst ExtendFisrt = new();
+
+    /// <summary>Ids of the carousel entries this wallpaper added.</summary>
+    public List<string> CarouselIds;
+
     /// <summary>
     /// An empty cache means the value is not resolved yet. If even the flat fields are empty, each
     /// later read resolves again.
@@ -393,6 +399,14 @@ public class WallpaperInfo
 /// <summary>
 /// One string per resolution; the same shape serves for both urls and checksums.
 /// </summary>
+public class WallpaperExtendFirst
+{
+    public int carousel;
+    public int desktop;
+    public int desklock;
+    public int pc;
+}
+
 public class ResolutionData
 {
     [JsonProperty("4K+")]

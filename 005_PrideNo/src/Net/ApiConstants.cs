@@ -10,6 +10,10 @@ namespace PrideNo.Net
     {
         public const string ClientType_EngineClient = "EngineClient";
         public const string WallpaperDefaultCategoryId = "0";
+        /// <summary>Avatar shown when a user has none: blank (no default art in the repo).</summary>
+        public const string DEFAULT_AVATAR = "";
+        /// <summary>Name shown when no user is signed in; the text is not in the code, placeholder from its name.</summary>
+        public const string DEFAULT_DISPLAY_NAME = nameof(DEFAULT_DISPLAY_NAME);
         /// <summary>The review upload server: the configured server.</summary>
         public static string ReviewServerHost => AppEnviroments.LogicApi;
 

@@ -82,7 +82,7 @@ public partial class LocalWallpaperItemViewModel
         if (wpType == WallpaperType.EvsariaBiaoZhun)
         {
             WallpaperType wpSubType;
-            _ = Enum.TryParse<WallpaperType>(WallpaperInfo.SYLANOType, out wpSubType);
+            _ = Enum.TryParse<WallpaperType>(WallpaperInfo.DDBZType, out wpSubType);
             if (wpSubType.IsSceneWallpaperType())
             {
                 return true;
@@ -162,8 +162,8 @@ public partial class LocalWallpaperItemViewModel
             if (wpType == WallpaperType.EvsariaBiaoZhun)
             {
                 WallpaperType sylaNoType;
-                _ = Enum.TryParse<WallpaperType>(WallpaperInfo.SYLANOType, out sylaNoType);
-                result = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(WallpaperInfo.SYLANOId, sylaNoType,
+                _ = Enum.TryParse<WallpaperType>(WallpaperInfo.DDBZType, out sylaNoType);
+                result = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(WallpaperInfo.DDBZId, sylaNoType,
                     FilePath, false, sylaNoType.IsSceneWallpaperType(), null, showProperty: false);
                 if (result != null)
                 {
@@ -272,7 +272,7 @@ public partial class LocalWallpaperItemViewModel
         _ = Enum.TryParse<WallpaperType>(WallpaperInfo.Type, out wpType);
         if (wpType == WallpaperType.EvsariaBiaoZhun)
         {
-            Enum.TryParse<WallpaperType>(WallpaperInfo.SYLANOType, out var sylaNoType);
+            Enum.TryParse<WallpaperType>(WallpaperInfo.DDBZType, out var sylaNoType);
             if (sylaNoType.IsSceneWallpaperType())
             {
                 // This flag lets only one properties request run at a time; a second click shows a
@@ -292,7 +292,7 @@ public partial class LocalWallpaperItemViewModel
                         {
                             // The query is bounded at 2 seconds and yields null on timeout, which
                             // is handled like an empty list.
-                            var usedWps = await rpcClient.GetUsedWallpapersById(WallpaperInfo.SYLANOId).WithTimeoutAsync(TimeSpan.FromSeconds(2), null);
+                            var usedWps = await rpcClient.GetUsedWallpapersById(WallpaperInfo.DDBZId).WithTimeoutAsync(TimeSpan.FromSeconds(2), null);
                             if (!usedWps.IsNullOrEmpty())
                             {
                                 // If the wallpaper is already running, its first running instance
@@ -304,7 +304,7 @@ public partial class LocalWallpaperItemViewModel
                                 // The wallpaper is not running, or the RPC connection failed in
                                 // the branch below, so it is applied first with the final argument
                                 // set to true.
-                                result = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(WallpaperInfo.SYLANOId,
+                                result = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(WallpaperInfo.DDBZId,
                               sylaNoType, FilePath, false, sylaNoType.IsSceneWallpaperType(), null, true);
                                 if (result != null)
                                 {
@@ -314,7 +314,7 @@ public partial class LocalWallpaperItemViewModel
                         }
                         else
                         {
-                            result = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(WallpaperInfo.SYLANOId,
+                            result = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(WallpaperInfo.DDBZId,
                                 sylaNoType, FilePath, false, sylaNoType.IsSceneWallpaperType(), null, true);
                             if (result != null)
                             {
@@ -406,8 +406,8 @@ public partial class LocalWallpaperItemViewModel
         {
             // The parse result is ignored, so an unparseable sub-type passes the enum's default
             // value on.
-            Enum.TryParse<WallpaperType>(WallpaperInfo.SYLANOType, out var sylaNoType);
-            await WallpaperSetHelper.DoSetPackageScreenSaver(WallpaperInfo.SYLANOId, sylaNoType,
+            Enum.TryParse<WallpaperType>(WallpaperInfo.DDBZType, out var sylaNoType);
+            await WallpaperSetHelper.DoSetPackageScreenSaver(WallpaperInfo.DDBZId, sylaNoType,
                 FilePath);
         }
         else

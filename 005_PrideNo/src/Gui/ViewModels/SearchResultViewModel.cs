@@ -545,7 +545,7 @@ public partial class SearchResultViewModel
                 {
                     // Users without an avatar get the default one, so the view never receives an
                     // empty avatar.
-                    var rawAvatar = p.Avatar.NullOrEmptyDefault(NetConst.DefaultAvatar);
+                    var rawAvatar = p.Avatar.NullOrEmptyDefault(Constants.DEFAULT_AVATAR);
                     searchUserResultList.Add(new SearchUserResultViewModel(p.Id, p.Nickname, rawAvatar,
                         p.Intro, p.Wallpapers, p.WallpapersDisplay));
                 });
@@ -585,7 +585,7 @@ public partial class SearchResultViewModel
             PreUserpage = page;
             ret.Data.Records?.ForEach(p =>
             {
-                var rawAvatar = p.Avatar.NullOrEmptyDefault(NetConst.DefaultAvatar);
+                var rawAvatar = p.Avatar.NullOrEmptyDefault(Constants.DEFAULT_AVATAR);
                 tmp.Add(new SearchUserResultViewModel(p.Id, p.Nickname, rawAvatar,
                     p.Intro, p.Wallpapers, p.WallpapersDisplay));
             });
