@@ -298,17 +298,17 @@ public static class WallpaperSetHelper
         {
             if (fromUU)
             {
-                var task = (vm.UUStartWallpaperDesktopCommand?.ExecuteAsync(null));
+                var task = (vm.ApplyCurrentWallpaperCommand?.ExecuteAsync(null));
                 if (task != null) await task;
             }
             else if (preview)
             {
-                var task = (vm.StartWallpaperPreviewCommand?.ExecuteAsync(null));
+                var task = (vm.PreviewCommand?.ExecuteAsync(null));
                 if (task != null) await task;
             }
             else
             {
-                var task = (vm.StartWallpaperDesktopCommand?.ExecuteAsync(null));
+                var task = (vm.ApplyCurrentWallpaperCommand?.ExecuteAsync(null));
                 if (task != null) await task;
             }
         }

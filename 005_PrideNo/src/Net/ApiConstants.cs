@@ -14,6 +14,30 @@ namespace PrideNo.Net
         public const string DEFAULT_AVATAR = "";
         /// <summary>Name shown when no user is signed in; the text is not in the code, placeholder from its name.</summary>
         public const string DEFAULT_DISPLAY_NAME = nameof(DEFAULT_DISPLAY_NAME);
+
+        /// <summary>Item texts and cover placeholders (WallpaperItemViewModel); no art in the repo: blank.</summary>
+        public static class Common
+        {
+            public const string Empty = "";
+            public const string SizePHolder304x236 = "";
+            public const string SizePHolder203x114 = "";
+        }
+
+        /// <summary>The server's status kinds/codes; not in the code: placeholders from their names.</summary>
+        public static class WallpaperStatus
+        {
+            public static class Type
+            {
+                public const string Flag = "WallpaperStatus.Type.Flag";
+            }
+        }
+
+        /// <summary>The server's package states of a wallpaper; not in the code: placeholders from their names.</summary>
+        public static class WallpaperInagess
+        {
+            public const string Downloaded = "WallpaperInagess.Downloaded";
+            public const string Updateable = "WallpaperInagess.Updateable";
+        }
         /// <summary>The review upload server: the configured server.</summary>
         public static string ReviewServerHost => AppEnviroments.LogicApi;
 

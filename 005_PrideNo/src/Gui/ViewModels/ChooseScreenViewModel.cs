@@ -9,6 +9,7 @@ using Windows.Graphics;
 using Common.Display;
 using Common.Consts;
 using WallpaperRender.Agent;
+using Lang = Common.UI.Lang;
 
 namespace PrideNo.Gui.ViewModels
 {

@@ -4,6 +4,7 @@ using Common.Extensions;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.ComponentModel;
 using PrideNo.Utils;
+using PrideNo.Net;
 
 namespace PrideNo.Gui.ViewModels;
 

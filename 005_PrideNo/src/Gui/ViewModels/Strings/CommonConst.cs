@@ -1,0 +1,20 @@
+namespace PrideNo.Gui.ViewModels;
+
+/// <summary>
+/// Hidden strings: the remote-setting group of the client settings (WallpaperDetailViewModel.9). The table's data is not in the first commit: each entry reads its
+/// cache slot and otherwise loads itself, which, with no data present, is a placeholder made from
+/// the entry's own name (distinct and stable).
+/// </summary>
+internal static class CommonConst
+{
+    private static readonly string[] cell = new string[1];
+
+    private static string Load(int index, string key)
+    {
+        string value = "CommonConst." + key;
+        cell[index] = value;
+        return value;
+    }
+
+    public static string GroupClientSetting => cell[0] ?? Load(0, nameof(GroupClientSetting));
+}
