@@ -18,7 +18,7 @@ public static class UIExtensions
     /// the close button (hidden when hideConfirmBtn); a null text leaves its button out.
     /// </summary>
     public static Task<ContentDialogResult> ShowMessageDialogAsync(this Window window, string title, string content,
-        bool hideCloseBtn, string cancelText, bool hideConfirmBtn, string confirmText, string closeText, int width)
+        bool hideCloseBtn, string cancelText, bool hideConfirmBtn, string confirmText, string closeText, int width = 0)
     {
         var dialog = NewDialog(window, title, width);
         dialog.Content = new TextBlock { Text = content ?? string.Empty, TextWrapping = TextWrapping.Wrap };
@@ -27,6 +27,20 @@ public static class UIExtensions
         if (!hideConfirmBtn && confirmText != null) dialog.CloseButtonText = confirmText;
         if (hideCloseBtn && dialog.CloseButtonText == null && dialog.SecondaryButtonText == null && dialog.PrimaryButtonText == null)
             dialog.CloseButtonText = title;
+        return dialog.SafeShowAsync();
+    }
+
+    /// <summary>
+    /// A text dialog with a "know" button (primary, shown when showKnow) and a cancel button
+    /// (secondary); a null text leaves its button out.
+    /// </summary>
+    public static Task<ContentDialogResult> ShowMessageDialogAsync(this Window window, string title, string content,
+        bool showKnow, string knowText = null, string cancelText = null)
+    {
+        var dialog = NewDialog(window, title, 0);
+        dialog.Content = new TextBlock { Text = content ?? string.Empty, TextWrapping = TextWrapping.Wrap };
+        if (showKnow && knowText != null) dialog.PrimaryButtonText = knowText;
+        if (cancelText != null) dialog.SecondaryButtonText = cancelText;
         return dialog.SafeShowAsync();
     }
 
@@ -112,7 +126,8 @@ public static class UIExtensions
             Title = title,
             DefaultButton = ContentDialogButton.Primary,
         };
-        dialog.Resources["ContentDialogMaxWidth"] = (double)width;
+        if (width > 0)
+            dialog.Resources["ContentDialogMaxWidth"] = (double)width;
         return dialog;
     }
 
