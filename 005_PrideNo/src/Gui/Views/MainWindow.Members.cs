@@ -1,4 +1,5 @@
 using System;
+using Microsoft.UI.Dispatching;
 using Microsoft.UI.Input;
 using Microsoft.UI.Xaml;
 using PrideNo.Gui.Views.Pages;
@@ -64,4 +65,9 @@ public sealed partial class MainWindow
         TopSearchTextInput.Text = string.Empty;
         SearchResultTextInput.Text = string.Empty;
     }
+
+    /// <summary>The window's XAML side: its root element, its content and its UI-thread dispatcher.</summary>
+    private XamlParts Xaml => new(AbkRootGrid, Content, DispatcherQueue);
+
+    private sealed record XamlParts(FrameworkElement Root, UIElement Content, DispatcherQueue Dispatcher);
 }
