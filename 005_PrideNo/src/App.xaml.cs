@@ -378,6 +378,9 @@ namespace PrideNo
 
         public static PrideNo.Gui.ViewModels.ToastViewModel MainToastViewModel { get; } = new PrideNo.Gui.ViewModels.ToastViewModel();
 
+        /// <summary>The version a sideloaded build shows in the main window's title.</summary>
+        public static string DevVersion => Common.Utils.PackageUtils.DevVersionName;
+
         public static bool IsFristOpenAfterBoot()
         {
             long bootTime = TimeUtils.GetBootTime();
