@@ -27,10 +27,11 @@ public interface ISettingsModel
     int AudioPlayerSelected { get; set; }
     string SaveDir { get; set; }
     List<string> SaveDirHistory { get; set; }
-    bool LockScreenPause { get; set; }
-    bool BatteryPause { get; set; }
-    bool AppFocusPause { get; set; }
-    bool AppAudioFocusPause { get; set; }
+    AppRulesEnum LockScreenPause { get; set; }
+    AppRulesEnum BatteryPause { get; set; }
+    AppRulesEnum AppFocusPause { get; set; }
+    AppRulesEnum AppAudioFocusPause { get; set; }
+    AppRulesEnum AppFullscreenPause { get; set; }
     bool IsVideoBackgroundProcess { get; set; }
     bool? IsCloseNewbieGuide { get; set; }
     bool AlwaysShowProperties { get; set; }

@@ -27,10 +27,11 @@ public class SettingsModel : ISettingsModel
     public int AudioPlayerSelected { get; set; }
     public string SaveDir { get; set; }
     public List<string> SaveDirHistory { get; set; } = new List<string>();
-    public bool LockScreenPause { get; set; }
-    public bool BatteryPause { get; set; }
-    public bool AppFocusPause { get; set; }
-    public bool AppAudioFocusPause { get; set; }
+    public AppRulesEnum LockScreenPause { get; set; }
+    public AppRulesEnum BatteryPause { get; set; }
+    public AppRulesEnum AppFocusPause { get; set; }
+    public AppRulesEnum AppAudioFocusPause { get; set; }
+    public AppRulesEnum AppFullscreenPause { get; set; }
     public bool IsVideoBackgroundProcess { get; set; }
     public bool? IsCloseNewbieGuide { get; set; }
     public bool AlwaysShowProperties { get; set; }
