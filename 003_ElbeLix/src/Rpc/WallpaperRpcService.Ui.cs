@@ -19,6 +19,14 @@ public partial class WallpaperRpcService : IWallpaperRpcService
         return App.GetService<WallpaperPlayerService>().IsUseAlbumCover(applyedWallpaper.Window);
     }
 
+    /// <summary>
+    /// Has the engine capture a frame of the shown wallpaper into dir (by window); the captured file's path.
+    /// </summary>
+    public Task<string?> CaptureWallpaperFrame(ApplyedInformation applyedWallpaper, string dir)
+    {
+        return App.GetService<WallpaperPlayerService>().CaptureFrame(applyedWallpaper.Window, dir);
+    }
+
     public Task<WallpaperCarouselResp> WallpaperCarouselOperation(WallpaperCarouselReq req)
     {
         return WallpaperCarouselAsync(req);

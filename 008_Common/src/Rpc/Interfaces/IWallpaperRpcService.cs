@@ -45,6 +45,8 @@ public interface IWallpaperRpcService
 
     Task<bool> IsUseAlbumCover(ApplyedInformation applyedWallpaper);
 
+    Task<string?> CaptureWallpaperFrame(ApplyedInformation applyedWallpaper, string dir);
+
     Task<WallpaperCarouselResp> WallpaperCarouselOperation(WallpaperCarouselReq req);
 
     Task SetWebWallpaperFps(int fps);
