@@ -212,6 +212,31 @@ public static class Constants
 
     public const string AppProcessMutex = "ElbeLixMutex";
     public const string UIProcessMutex = "PrideNoMutex";
+    /// <summary>
+    /// Settings key, file names, response key and report event/argument names the UI uses; their real
+    /// values are not in the repository, so each stands under its own name.
+    /// </summary>
+    public const string HtmlWallpaperApplyCacheKey = "HtmlWallpaperApplyCacheKey";
+    public const string WallpaperAttach = "WallpaperAttach";
+    public const string WallpaperPackageConfig = "WallpaperPackageConfig";
+    public const string RespIsBan = "RespIsBan";
+    public const string ARG_ApplyApi = "ARG_ApplyApi";
+    public const string ARG_ApplyManual = "ARG_ApplyManual";
+    public const string ARG_ClientErrorContentAppendPrefix = "ARG_ClientErrorContentAppendPrefix";
+    public const string ARG_ClientErrorContentDetail = "ARG_ClientErrorContentDetail";
+    public const string ARG_Detail = "ARG_Detail";
+    public const string ARG_FromDetail = "ARG_FromDetail";
+    public const string ARG_NetworkPingResult = "ARG_NetworkPingResult";
+    public const string ARG_Unknown = "ARG_Unknown";
+    public const string EvtWallpaperApply = "EvtWallpaperApply";
+    public const string EvtWallpaperApplyClick = "EvtWallpaperApplyClick";
+    public const string EvtWallpaperApplyError = "EvtWallpaperApplyError";
+    public const string EvtWallpaperApplyExpired = "EvtWallpaperApplyExpired";
+    public const string EvtWallpaperApplyFailed = "EvtWallpaperApplyFailed";
+    public const string EvtWallpaperApplyStart = "EvtWallpaperApplyStart";
+    public const string EvtWallpaperApplySuccess = "EvtWallpaperApplySuccess";
+    public const string EvtWallpaperClose = "EvtWallpaperClose";
+
     public const string TencentDesktopCheckMutex = "Global\\{BDC67C7C-11DD-461C-806A-463A6ED5CEED}";
 
     public const string InnoInstallPathRegistryKeyName = "InstallLocation";

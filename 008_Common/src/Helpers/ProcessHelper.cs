@@ -64,6 +64,32 @@ public static class ProcessHelper
     }
 
     /// <summary>
+    /// Whether a process with the given name (".exe" optional) is running.
+    /// </summary>
+    public static bool ProcessExists(string processName)
+    {
+        var processes = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(processName));
+        foreach (var process in processes)
+        {
+            process.Dispose();
+        }
+        return processes.Length > 0;
+    }
+
+    /// <summary>
+    /// Whether Tencent's desktop (DeskGo) is running: it holds Constants.TencentDesktopCheckMutex.
+    /// </summary>
+    public static bool ChecKTencentDesktopGo()
+    {
+        if (!Mutex.TryOpenExisting(Constants.TencentDesktopCheckMutex, out var mutex))
+        {
+            return false;
+        }
+        mutex.Dispose();
+        return true;
+    }
+
+    /// <summary>
     /// Starts the program with the arguments in its own folder; the new process id, or -1 when it
     /// could not be started.
     /// </summary>

@@ -94,6 +94,15 @@ namespace Common.Helpers
         // 分享气泡是否已经弹过
         public const string ShareBubbleShown  = "EVSARIA-share-bubble-shown";
 
+        // The value names below are not in the repository; each stands under its own name.
+        public const string REG_START_UP_STATUS = "REG_START_UP_STATUS";
+        public const string REG_AUTO_START_STATUS = "REG_AUTO_START_STATUS";
+        public const string EXT_REG_DEVICE_RENDER_SUPPORT = "EXT_REG_DEVICE_RENDER_SUPPORT";
+        public const string EXT_RED_DEVICE_RENDER_DX_SUPPORT = "EXT_RED_DEVICE_RENDER_DX_SUPPORT";
+        public const string EXT_RER_DEVICE_RENDER_MIN_PATCH = "EXT_RER_DEVICE_RENDER_MIN_PATCH";
+        public const string EXT_REG_HARDWARE_ACCESS_MODE = "EXT_REG_HARDWARE_ACCESS_MODE";
+        public const string registryKeyNetworkTemplate = "registryKeyNetworkTemplate";
+
         private const string ElbeLix_RegistryData_Path = "SOFTWARE\\Zenvalor\\ElbeLix\\Data";
 
         // 热点阅兵期间的停止升级的key;

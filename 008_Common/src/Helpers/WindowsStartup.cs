@@ -13,6 +13,15 @@ namespace Common.Helpers
 {
     public static class WindowsStartup
     {
+        /// <summary>
+        /// The Run value this client registers under (see SetAutoStartInTaskScheduler).
+        /// </summary>
+        public const string REG_NAME_START_UP = "SCRCPYTool";
+        /// <summary>
+        /// The client's service name; the real name is not in the repository.
+        /// </summary>
+        public const string REG_NAME_SERVICE = "REG_NAME_SERVICE";
+
         public static async Task SetAutoStart(bool autoStart)
         {
             // The setting is applied synchronously, so the returned task has already completed.
