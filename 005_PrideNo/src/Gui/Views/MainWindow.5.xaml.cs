@@ -28,6 +28,7 @@ using Windows.UI.Core;
 using Windows.UI.Popups;
 using WinRT.Interop;
 using WinUIEx;
+using Monitor = Common.Helpers.Monitor;
 using static PrideNo.Services.MainRouterService;
 using Point = Windows.Foundation.Point;
 
