@@ -20,9 +20,10 @@ public class NotificationTests : IDisposable
 
     public void Dispose()
     {
-        foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+        // Backwards by index: a closing card leaves OpenForms while this runs.
+        for (var i = Application.OpenForms.Count - 1; i >= 0; i--)
         {
-            if (form is HNotificationForm) form.Dispose();
+            if (i < Application.OpenForms.Count && Application.OpenForms[i] is HNotificationForm form) form.Dispose();
         }
         foreach (Form form in _forms) form.Dispose();
     }
