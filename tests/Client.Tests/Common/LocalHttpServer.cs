@@ -1,25 +1,31 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Net.WebSockets;
 
 namespace Client.Tests.Common;
 
 /// <summary>
-/// A bounded HTTP listener on 127.0.0.1 for the Common tests: answers with the handler, records
-/// each request path, and stops on Dispose or after 60 seconds at the latest.
+/// A bounded HTTP listener on 127.0.0.1 for the tests: answers each request (in its own task) with the
+/// handler, hands WebSocket requests to the WebSocket handler when there is one, records each request
+/// path, and stops on Dispose or after its lifetime (60 seconds unless given).
 /// </summary>
 public sealed class LocalHttpServer : IDisposable
 {
     private readonly HttpListener _listener = new();
-    private readonly CancellationTokenSource _lifetime = new(TimeSpan.FromSeconds(60));
+    private readonly CancellationTokenSource _lifetime;
     private readonly Func<HttpListenerRequest, (int Status, byte[] Body)> _handler;
+    private readonly Func<WebSocket, Task> _webSocketHandler;
 
     public int Port { get; }
     public string BaseUrl => $"http://127.0.0.1:{Port}/";
     public List<string> Requests { get; } = new();
 
-    public LocalHttpServer(Func<HttpListenerRequest, (int Status, byte[] Body)> handler)
+    public LocalHttpServer(Func<HttpListenerRequest, (int Status, byte[] Body)> handler,
+        Func<WebSocket, Task> webSocketHandler = null, TimeSpan? lifetime = null)
     {
         _handler = handler;
+        _webSocketHandler = webSocketHandler;
+        _lifetime = new CancellationTokenSource(lifetime ?? TimeSpan.FromSeconds(60));
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         Port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -45,15 +51,36 @@ public sealed class LocalHttpServer : IDisposable
             {
                 return;
             }
-            lock (Requests)
+            _ = Task.Run(() => HandleAsync(context));
+        }
+    }
+
+    private async Task HandleAsync(HttpListenerContext context)
+    {
+        lock (Requests)
+        {
+            Requests.Add(context.Request.Url!.PathAndQuery);
+        }
+        try
+        {
+            if (_webSocketHandler != null && context.Request.IsWebSocketRequest)
             {
-                Requests.Add(context.Request.Url!.PathAndQuery);
+                var ws = await context.AcceptWebSocketAsync(null);
+                await _webSocketHandler(ws.WebSocket);
+                return;
             }
             var (status, body) = _handler(context.Request);
             context.Response.StatusCode = status;
             context.Response.ContentLength64 = body.Length;
-            await context.Response.OutputStream.WriteAsync(body);
+            if (context.Request.HttpMethod != "HEAD")
+            {
+                await context.Response.OutputStream.WriteAsync(body);
+            }
             context.Response.Close();
+        }
+        catch (Exception)
+        {
+            try { context.Response.Abort(); } catch (Exception) { }
         }
     }
 

@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Sockets;
 using System.Net.WebSockets;
 using Client.Tests.Common;
 using Newtonsoft.Json;
@@ -14,82 +13,18 @@ namespace Client.Tests.ElbeLix;
 /// </summary>
 internal static class ElbeLixServer
 {
-    private static readonly Lazy<Listener> Server = new(Start);
+    private static readonly Lazy<LocalHttpServer> Server = new(Start);
 
     public static Func<HttpListenerRequest, (int Status, byte[] Body)> Handler { get; set; } =
         _ => LocalHttpServer.Text(404, "{}");
 
     public static Func<WebSocket, Task> WebSocketHandler { get; set; } = _ => Task.CompletedTask;
 
-    public static Listener Instance => Server.Value;
+    public static LocalHttpServer Instance => Server.Value;
 
-    public sealed class Listener
+    private static LocalHttpServer Start()
     {
-        private readonly HttpListener _listener = new();
-        private readonly CancellationTokenSource _lifetime = new(TimeSpan.FromMinutes(2));
-
-        public int Port { get; }
-        public string BaseUrl => $"http://127.0.0.1:{Port}/";
-        public List<string> Requests { get; } = new();
-
-        public Listener()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            _listener.Prefixes.Add(BaseUrl);
-            _listener.Start();
-            _lifetime.Token.Register(() => { try { _listener.Stop(); } catch (ObjectDisposedException) { } });
-            _ = Task.Run(ServeAsync);
-        }
-
-        private async Task ServeAsync()
-        {
-            while (!_lifetime.IsCancellationRequested)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await _listener.GetContextAsync();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                _ = Task.Run(() => HandleAsync(context));
-            }
-        }
-
-        private async Task HandleAsync(HttpListenerContext context)
-        {
-            lock (Requests)
-            {
-                Requests.Add(context.Request.Url!.PathAndQuery);
-            }
-            try
-            {
-                if (context.Request.IsWebSocketRequest)
-                {
-                    var ws = await context.AcceptWebSocketAsync(null);
-                    await WebSocketHandler(ws.WebSocket);
-                    return;
-                }
-                var (status, body) = Handler(context.Request);
-                context.Response.StatusCode = status;
-                await context.Response.OutputStream.WriteAsync(body);
-                context.Response.Close();
-            }
-            catch (Exception)
-            {
-                try { context.Response.Abort(); } catch (Exception) { }
-            }
-        }
-    }
-
-    private static Listener Start()
-    {
-        var server = new Listener();
+        var server = new LocalHttpServer(request => Handler(request), ws => WebSocketHandler(ws), TimeSpan.FromMinutes(2));
         EnvironmentFile.Write(JsonConvert.SerializeObject(new
         {
             SelectedEnv = "Custom",
