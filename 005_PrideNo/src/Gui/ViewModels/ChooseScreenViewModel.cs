@@ -8,7 +8,7 @@ using Common;
 using Windows.Graphics;
 using Common.Display;
 using Common.Consts;
-using WallpaperRender.Agent;
+//TRIAL using WallpaperRender.Agent;
 using Lang = Common.UI.Lang;
 
 namespace PrideNo.Gui.ViewModels
