@@ -52,9 +52,7 @@ public partial class PushService
             // below and drops only this message.
             var jsonObject = JObject.Parse(msg);
 
-            // The op is read by the C# member name ReqOp, not the "req_op" name set in the JSON
-            // attribute.
-            var opValue = jsonObject.Value<string>(nameof(ResultPushData.ReqOp));
+            var opValue = jsonObject.Value<string>("op");
             var dataValue = jsonObject["data"].ToString();
 
             OpMessageHandler(opValue, dataValue);

@@ -1,0 +1,91 @@
+using Client.Tests.Common;
+using global::Common.Interface;
+using PrideNo.Gui.ViewModels;
+using PrideNo.Net;
+using PrideNo.Services;
+using Xunit;
+using PrideNoApp = global::PrideNo.App;
+
+namespace Client.Tests.PrideNo;
+
+/// <summary>
+/// App's EngineClient (built by App's host on the configured API server, with App's error handler)
+/// against the local server.
+/// </summary>
+public class EngineClientTests
+{
+    [Fact]
+    public async Task SearchIsSentWithItsQuery_AndTheListIsParsedIntoItsModel()
+    {
+        PrideNoServer.Use();
+        string query = null;
+        PrideNoServer.Handler = request =>
+        {
+            if (!request.Url!.AbsolutePath.EndsWith("/GetWallpapersSearch")) return PrideNoServer.Default(request);
+            query = request.Url.Query;
+            return LocalHttpServer.Text(200,
+                "{\"records\":[{\"_id\":\"w1\",\"name\":\"Sea\",\"free\":true},{\"_id\":\"w2\",\"name\":\"Sky\",\"free\":false}],\"total\":41}");
+        };
+        try
+        {
+            var resp = await PrideNoApp.GetService<EngineClient>().GetWallpapersBySearch("sea", 2, 20);
+
+            Assert.True(resp.IsSuccess);
+            Assert.Equal("?keyword=sea&page=2&page_size=20", query);
+            Assert.Equal(41, resp.Data.Total);
+            Assert.Equal(new[] { "w1", "w2" }, resp.Data.Records.Select(r => r.Id));
+            Assert.Equal("Sky", resp.Data.Records[1].Name);
+            Assert.True(resp.Data.Records[0].Free);
+        }
+        finally
+        {
+            PrideNoServer.Handler = PrideNoServer.Default;
+        }
+    }
+
+    [Fact]
+    public async Task TokenInvalidAnswer_SignsTheUserOut()
+    {
+        await PrideNoServer.SignInAsync("user-ti", "token-ti");
+        var user = PrideNoApp.GetService<UserViewModel>();
+        Assert.True(user.IsLogin);
+        PrideNoServer.Handler = request => request.Url!.AbsolutePath.EndsWith("/UsersMe")
+            ? LocalHttpServer.Text(401, "{\"Code\":40101,\"Message\":\"token invalid\"}")
+            : PrideNoServer.Default(request);
+        try
+        {
+            var resp = await PrideNoApp.GetService<EngineClient>().GetUsersMe();
+
+            Assert.Equal(40101, resp.ErrCode);
+            Assert.False(user.IsLogin);
+            Assert.Null(user.TokenInfo);
+            Assert.True(string.IsNullOrEmpty(PrideNoApp.GetService<IUserTokenReader>().GetToken()));
+        }
+        finally
+        {
+            PrideNoServer.Handler = PrideNoServer.Default;
+        }
+    }
+
+    [Fact]
+    public async Task AFailedErrorReport_IsNotReportedAgain()
+    {
+        PrideNoServer.Use();
+        var before = PrideNoServer.Count("/PostClientErrorAsync");
+        // The server is down: every request, the error report included, is answered with an error.
+        PrideNoServer.Handler = _ => LocalHttpServer.Text(500, "{\"Code\":50001,\"Message\":\"down\"}");
+        try
+        {
+            var resp = await PrideNoApp.GetService<EngineClient>().GetWallpaperCategories();
+            Assert.Equal(50001, resp.ErrCode);
+            await Task.Delay(3000);
+        }
+        finally
+        {
+            PrideNoServer.Handler = PrideNoServer.Default;
+        }
+
+        // The failed request is reported once; the failing report itself is not reported again.
+        Assert.Equal(1, PrideNoServer.Count("/PostClientErrorAsync") - before);
+    }
+}

@@ -1,0 +1,62 @@
+using Client.Tests.Common;
+using global::Common.Consts;
+using global::Common.Models;
+using PrideNo.Helpers;
+using Xunit;
+using static PrideNo.Helpers.WallpaperSetHelper;
+
+namespace Client.Tests.PrideNo;
+
+/// <summary>
+/// Applying a package wallpaper up to the server's per-wallpaper key: the server's refusal is
+/// mapped to its ErrorCode, and the helper's one-apply-at-a-time guard. (No key is ever granted
+/// here; the extract and apply steps need the wallpaper process and Windows.)
+/// </summary>
+public class WallpaperSetHelperTests
+{
+    [Fact]
+    public async Task KeyRefusedForTheFreeLimit_GivesWallpaperLimitReached_AndFreesTheHelper()
+    {
+        await PrideNoServer.SignInAsync("user-apply", "token-apply");
+        string keyQuery = null;
+        PrideNoServer.Handler = request =>
+        {
+            if (!request.Url!.AbsolutePath.EndsWith("/EncryptionKey/w-limit")) return PrideNoServer.Default(request);
+            keyQuery = request.Url.Query;
+            return LocalHttpServer.Text(429, "{\"Code\":42901,\"Message\":\"limit reached\"}");
+        };
+        try
+        {
+            var result = await DoSetPackageWallpaperWithExceptionRetry("w-limit", WallpaperType.Pkg, "/nonexistent/w-limit.pkg",
+                preview: false, propertyConfiguable: false, extArgs: null);
+
+            Assert.Equal(ErrorCode.WallpaperLimitReached, result.ErrorType);
+            Assert.Contains("player_version=", keyQuery);
+            Assert.Equal(WallpaperSetStatus.Idle, _currentStatus);
+        }
+        finally
+        {
+            PrideNoServer.Handler = PrideNoServer.Default;
+        }
+    }
+
+    [Fact]
+    public async Task ApplyWhileAnotherRuns_IsRejected_WithoutAskingForAKeyOrFreeingTheRunningOne()
+    {
+        PrideNoServer.Use();
+        _currentStatus = WallpaperSetStatus.SetPreviewInProgress;
+        try
+        {
+            var result = await DoSetPackageWallpaperWithExceptionRetry("w-busy", WallpaperType.Pkg, "/nonexistent/w-busy.pkg",
+                preview: false, propertyConfiguable: false, extArgs: null);
+
+            Assert.Equal(ErrorCode.CanNotStartSetWallpapler, result.ErrorType);
+            Assert.Equal(WallpaperSetStatus.SetPreviewInProgress, _currentStatus);
+            Assert.Equal(0, PrideNoServer.Count("/EncryptionKey/w-busy"));
+        }
+        finally
+        {
+            _currentStatus = WallpaperSetStatus.Idle;
+        }
+    }
+}
