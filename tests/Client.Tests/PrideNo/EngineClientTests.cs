@@ -71,9 +71,15 @@ public class EngineClientTests
     public async Task AFailedErrorReport_IsNotReportedAgain()
     {
         PrideNoServer.Use();
-        var before = PrideNoServer.Count("/PostClientErrorAsync");
+        var reports = 0;
         // The server is down: every request, the error report included, is answered with an error.
-        PrideNoServer.Handler = _ => LocalHttpServer.Text(500, "{\"Code\":50001,\"Message\":\"down\"}");
+        PrideNoServer.Handler = request =>
+        {
+            if (request.Url!.AbsolutePath.EndsWith("/PostClientErrorAsync")
+                && new StreamReader(request.InputStream).ReadToEnd().Contains("50001"))
+                Interlocked.Increment(ref reports);
+            return LocalHttpServer.Text(500, "{\"Code\":50001,\"Message\":\"down\"}");
+        };
         try
         {
             var resp = await PrideNoApp.GetService<EngineClient>().GetWallpaperCategories();
@@ -86,6 +92,6 @@ public class EngineClientTests
         }
 
         // The failed request is reported once; the failing report itself is not reported again.
-        Assert.Equal(1, PrideNoServer.Count("/PostClientErrorAsync") - before);
+        Assert.Equal(1, reports);
     }
 }
