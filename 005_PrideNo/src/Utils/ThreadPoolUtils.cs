@@ -36,6 +36,13 @@ public class ThreadPoolUtils
         _ = _mDispatcher.EnqueueAsync(action, Microsoft.UI.Dispatching.DispatcherQueuePriority.Low);
     }
 
+    /// <summary>Runs the action at idle priority once delayMs milliseconds have passed.</summary>
+    public static void RunInUiThreadIdle(int delayMs, Func<Task> action)
+    {
+        if (_mDispatcher is null) { return; }
+        _ = Task.Delay(delayMs).ContinueWith(_ => _mDispatcher?.TryEnqueue(Microsoft.UI.Dispatching.DispatcherQueuePriority.Low, () => _ = action()));
+    }
+
     public static void TryRunInUiThreadIdle(Microsoft.UI.Dispatching.DispatcherQueueHandler handler)
     {
         if (_mDispatcher is null) { return; }

@@ -35,11 +35,11 @@ public static class UIExtensions
     /// (secondary); a null text leaves its button out.
     /// </summary>
     public static Task<ContentDialogResult> ShowMessageDialogAsync(this Window window, string title, string content,
-        bool showKnow, string knowText = null, string cancelText = null)
+        bool showKnow, string primaryButtonText = null, string cancelText = null)
     {
         var dialog = NewDialog(window, title, 0);
         dialog.Content = new TextBlock { Text = content ?? string.Empty, TextWrapping = TextWrapping.Wrap };
-        if (showKnow && knowText != null) dialog.PrimaryButtonText = knowText;
+        if (showKnow && primaryButtonText != null) dialog.PrimaryButtonText = primaryButtonText;
         if (cancelText != null) dialog.SecondaryButtonText = cancelText;
         return dialog.SafeShowAsync();
     }
@@ -105,12 +105,19 @@ public static class UIExtensions
     }
 
     /// <summary>Activates the window and brings it in front of other applications' windows.</summary>
-    public static void ActivateAndShowForeground(this Window window)
+    public static Task ActivateAndShowForeground(this Window window)
     {
         window.Activate();
         var hwnd = WinRT.Interop.WindowNative.GetWindowHandle(window);
         ShowWindow(hwnd, SW_RESTORE);
         SetForegroundWindow(hwnd);
+        return Task.CompletedTask;
+    }
+
+    /// <summary>Whether the element has focus; with a state given, whether it has focus in that state.</summary>
+    public static bool IsFocused(this UIElement element, FocusState? state = null)
+    {
+        return element.FocusState != FocusState.Unfocused && (state is null || element.FocusState == state);
     }
 
     public static void Collapse(this UIElement element)

@@ -13,6 +13,11 @@ public static partial class LangExtensions
         return string.IsNullOrEmpty(value);
     }
 
+    public static bool IsNullOrWhiteSpace(this string value)
+    {
+        return string.IsNullOrWhiteSpace(value);
+    }
+
     public static bool IsNullOrEmpty<T>(this ICollection<T> collection)
     {
         return collection == null || collection.Count == 0;

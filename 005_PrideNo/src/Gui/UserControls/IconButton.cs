@@ -10,6 +10,7 @@ namespace PrideNo.Gui.UserControls;
 public sealed partial class IconButton : Button
 {
     private readonly FontIcon icon = new();
+    private readonly Image bigIcon = new() { Width = 24, Height = 24, Visibility = Visibility.Collapsed };
     private readonly TextBlock text = new() { VerticalAlignment = VerticalAlignment.Center };
     private readonly FontIcon close = new() { Glyph = "\uE711", Visibility = Visibility.Collapsed };
     private string normalIcon;
@@ -18,6 +19,7 @@ public sealed partial class IconButton : Button
     public IconButton()
     {
         var panel = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 4 };
+        panel.Children.Add(bigIcon);
         panel.Children.Add(icon);
         panel.Children.Add(text);
         panel.Children.Add(close);
@@ -57,6 +59,17 @@ public sealed partial class IconButton : Button
         {
             isLightGrey = value;
             Opacity = value ? 0.6 : 1;
+        }
+    }
+
+    /// <summary>An image (link or file) shown before the text in place of nothing; empty hides it.</summary>
+    public string BigIconImageSource
+    {
+        get => (bigIcon.Source as Microsoft.UI.Xaml.Media.Imaging.BitmapImage)?.UriSource?.ToString();
+        set
+        {
+            bigIcon.Source = string.IsNullOrEmpty(value) ? null : new Microsoft.UI.Xaml.Media.Imaging.BitmapImage(new System.Uri(value));
+            bigIcon.Visibility = bigIcon.Source is null ? Visibility.Collapsed : Visibility.Visible;
         }
     }
 }

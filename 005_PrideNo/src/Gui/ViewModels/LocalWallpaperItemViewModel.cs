@@ -109,7 +109,7 @@ public partial class LocalWallpaperItemViewModel
         if (await WallpaperDetailViewModel.CheckCarouselStatus())
         {
             ContentDialogResult msgResult = await App.GetService<MainWindow>().ShowMessageDialogAsync(CommonlibLang.启动旁观提示标题, CommonlibLang.启动旁观提示消息, showKnow: true,
-                knowText: CommonlibLang.启动旁观再看看,
+                primaryButtonText: CommonlibLang.启动旁观再看看,
                 cancelText: CommonlibLang.启动旁观我知道了);
 
             if (msgResult == ContentDialogResult.Secondary)

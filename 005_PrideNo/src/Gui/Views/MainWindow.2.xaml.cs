@@ -46,18 +46,18 @@ namespace PrideNo.Gui.Views
         /// when the window is first created.
         /// </summary>
         public void ShowPropertiesConfigWindow(ApplyedInformation applyedWallpaper, string title,
-            bool configurable = false, bool fromEditor = false, bool auto = false)
+            bool fromUiReady = false, bool fromEditor = false, bool auto = false)
         {
             if (apc != null)
             {
-                apc.UpdateWallpaper(applyedWallpaper, configurable, fromEditor);
+                apc.UpdateWallpaper(applyedWallpaper, fromUiReady, fromEditor);
 
                 apc.ActivateAndShowForeground();
 
                 return;
             }
 
-            apc = new PropertiesConfigWindow(applyedWallpaper, title, configurable, fromEditor, auto);
+            apc = new PropertiesConfigWindow(applyedWallpaper, title, fromUiReady, fromEditor, auto);
 
             apc.Title = UiAssets.UI_0017;
             apc.SetIcon(UiAssets.MainIconPath);
@@ -308,7 +308,7 @@ namespace PrideNo.Gui.Views
         public void GotoGuestsPage(string userId)
         {
             // Opening your own profile goes to your Mine subpage instead of the guests page.
-            if (userId == AccountService.GetCurrentUser().UserId)
+            if (userId == GetCurrentUser().UserId)
             {
                 GotoMinePage(UiAssets.UI_0120);
 
@@ -327,6 +327,7 @@ namespace PrideNo.Gui.Views
                 dict.TryGetValue(UiAssets.UI_0133, out var wallpaperId);
                 dict.TryGetValue(UiAssets.UI_0134, out var index);
 
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
                 if (wallpaperId is not null && index is not null)
                 {
                     var result = await Api.FetchProductionIndex(wallpaperId);
@@ -341,6 +342,7 @@ namespace PrideNo.Gui.Views
                         y = (indexNum - indexNumLocal - 2) * 160 * 3 * 1.3333333333333333;
                     }
                 }
+#endif
             }
 
             NavigateToPage(typeof(ProductionPage), new ScrollParam(dict, y));
@@ -375,10 +377,12 @@ namespace PrideNo.Gui.Views
         {
             aQG.Visibility = Visibility.Collapsed;
             aQg.Visibility = Visibility.Visible;
-
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's plugin host, shell IPC and animations: their types exist in no part (README)
             AnimateFirstIcon(true);
+#endif
         }
 
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's plugin host, shell IPC and animations: their types exist in no part (README)
         private void Page_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             Log.Debug(UiAssets.UI_0135, e.NewSize.Width, e.NewSize.Height);
@@ -386,6 +390,7 @@ namespace PrideNo.Gui.Views
             aps.syncSize(e.NewSize.Width);
         }
 
+#endif
         private void EditorButton_Click(object sender, EventArgs e)
         {
             var sensors = App.GetService<SensorsReporter>();
@@ -401,6 +406,7 @@ namespace PrideNo.Gui.Views
         /// </summary>
         public async Task LaunchEditor(string? args = null)
         {
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's plugin host, shell IPC and animations: their types exist in no part (README)
             if (App.UltraMode)
             {
                 await ShellIpcHelper.SendIpcCommand(SharedConstants.FromSatelliteAppToShellIpcCommand.ShowEditor,
@@ -410,8 +416,12 @@ namespace PrideNo.Gui.Views
             }
 
             _ = LaunchPlugin(PluginManager.Instance.EditorPluginInfo, forceLaunch: true, args);
+#else
+            _ = TryLaunchPlugin(EditorPluginInfo, false, args, true);
+#endif
         }
 
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's plugin host, shell IPC and animations: their types exist in no part (README)
         /// <summary>
         /// Runs every requirement check before choosing how to apply the wallpaper. The finally
         /// block runs even after the early return for a cancelled check, and even when a check
@@ -773,20 +783,24 @@ namespace PrideNo.Gui.Views
             }
         }
 
+#endif
+
         private void SecondIcon_PointerEntered(object sender, PointerRoutedEventArgs e)
         {
             aQh.Visibility = Visibility.Collapsed;
             aQI.Visibility = Visibility.Visible;
-
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's plugin host, shell IPC and animations: their types exist in no part (README)
             AnimateSecondIcon(true);
+#endif
         }
 
         private void SecondIcon_PointerExited(object sender, PointerRoutedEventArgs e)
         {
             aQh.Visibility = Visibility.Visible;
             aQI.Visibility = Visibility.Collapsed;
-
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's plugin host, shell IPC and animations: their types exist in no part (README)
             AnimateSecondIcon(false);
+#endif
         }
 
         private void InfoBar_OnUnloaded(object sender, RoutedEventArgs e)
@@ -803,7 +817,9 @@ namespace PrideNo.Gui.Views
                 // The handler unhooks itself so that a later unload of the same InfoBar does not
                 // fire it again.
                 infoBar.Unloaded -= InfoBar_OnUnloaded;
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's plugin host, shell IPC and animations: their types exist in no part (README)
                 apL.Loaded = false;
+#endif
             }
             catch (Exception exception)
             {
@@ -814,8 +830,9 @@ namespace PrideNo.Gui.Views
         private void InfoBar_OnLoaded(object sender, RoutedEventArgs e)
         {
             Log.Information(UiAssets.UI_0156);
-
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's plugin host, shell IPC and animations: their types exist in no part (README)
             apL.Loaded = true;
+#endif
         }
 
         public async Task ActivateMainWindow()

@@ -35,6 +35,7 @@ using Windows.System;
 using System.Runtime.InteropServices;
 using System.Collections;
 using System.Windows.Input;
+using MicaBackdrop = Microsoft.UI.Xaml.Media.MicaBackdrop;
 
 // To learn more about WinUI, the WinUI project structure,
 // and more about our project templates, see: http://aka.ms/winui-project-info.
@@ -76,7 +77,9 @@ public sealed partial class MainWindow : Window
         if (LoginHelper.IsLogin()) PluginUpgradeHandle();
 
         //移除ComoBox系统自带边框
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's search box, topic bus, settings store and clipboard monitor: their types exist in no part (README)
         autoSuggestBox.Resources["TextControlBorderThemeThickness"] = 0;
+#endif
 
         //延时检测搜索引擎
         Xaml.Root.Loaded += (_, _) => { CheckEngineStatus(); };
@@ -105,9 +108,11 @@ public sealed partial class MainWindow : Window
 
         // Width and height come from the logic settings file and fall back to 0 when missing; the
         // position is always passed as 0,0.
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's search box, topic bus, settings store and clipboard monitor: their types exist in no part (README)
         MoveAndResize((int)App.GetService<ISettings>().GetValue(SettingsFileNames.LogicSettingsJson, "MainWindowWidth", 0d),
                         (int)App.GetService<ISettings>().GetValue(SettingsFileNames.LogicSettingsJson, "MainWindowHeight", 0d),
                         0, 0);
+#endif
 
         // The presenter is only an OverlappedPresenter for normal windows; any other presenter
         // skips the resize and maximize locks.
@@ -129,12 +134,15 @@ public sealed partial class MainWindow : Window
         SystemBackdrop = new MicaBackdrop { Kind = MicaKind.BaseAlt };
 
         //启动剪切板监视
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's search box, topic bus, settings store and clipboard monitor: their types exist in no part (README)
         _clipboardContentTask = ClipboardMonitorHelper.MonitorClipboardContentAsync(1000);
+#endif
 
         AppWindow.Closing += AppWindow_Closing;
 
         // Login navigation can be requested from any thread, so the window is shown and navigation
         // is queued on the UI dispatcher.
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's search box, topic bus, settings store and clipboard monitor: their types exist in no part (README)
         App.GetService<EventBusService>().SubscribeEvent(this, EventTopics.NavigateToLogin, (_, o) =>
         {
             if (o is not NavigateToLoginEvent loginEvent)
@@ -151,6 +159,7 @@ public sealed partial class MainWindow : Window
                     AbkframeNav.Navigate(typeof(LoginPage), loginEvent.LoginTip);
                 });
         });
+#endif
     }
 
     /// <summary>
@@ -271,7 +280,9 @@ public sealed partial class MainWindow : Window
     {
         // Monitoring is stopped before waiting on the task; waiting first would block, since the
         // monitoring loop only ends after StopMonitoring.
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's search box, topic bus, settings store and clipboard monitor: their types exist in no part (README)
         ClipboardMonitorHelper.StopMonitoring();
+#endif
 
         if (_clipboardContentTask != null)
         {
@@ -281,7 +292,7 @@ public sealed partial class MainWindow : Window
         }
 
         if (App.GetService<EventBusService>() is { } busService)
-            busService.UnsubscribeAllEvents(this);
+            busService.Unregister(this);
     }
 
     /// <summary>
@@ -291,7 +302,7 @@ public sealed partial class MainWindow : Window
     {
         // The handler is added on every call and never removed, so calling this again would update
         // the view model more than once per event.
-        App.GetService<PluginsUpgradeService>().UpdateProgressEvent += (_, information) =>
+        PluginUpgradeProgressChanged += (_, information) =>
         {
             var viewModel = App.GetService<PluginUpgradeViewModel>();
 
@@ -333,6 +344,7 @@ public sealed partial class MainWindow : Window
         };
     }
 
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's search box, topic bus, settings store and clipboard monitor: their types exist in no part (README)
     /// <summary>
     /// 热词点击
     /// </summary>
@@ -370,9 +382,11 @@ public sealed partial class MainWindow : Window
         });
     }
 
+#endif
+
     private void RootGrid_OnKeyDown(object? sender, KeyRoutedEventArgs e)
     {
-        var ctrl = (Microsoft.UI.Input.KeyboardHelper.GetKeyState(VirtualKey.Control) & Windows.UI.Core.CoreVirtualKeyStates.Down) != 0;
+        var ctrl = (Microsoft.UI.Input.InputKeyboardSource.GetKeyStateForCurrentThread(VirtualKey.Control) & Windows.UI.Core.CoreVirtualKeyStates.Down) != 0;
 
         // Enter or Space inside a list runs the selected hot keyword as a search instead of
         // activating the list item.
@@ -387,9 +401,11 @@ public sealed partial class MainWindow : Window
             if (listView.SelectedItem is not HotKeywordViewModel hotKeyword)
                 return;
 
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's search box, topic bus, settings store and clipboard monitor: their types exist in no part (README)
             autoSuggestBox.Focus(FocusState.Programmatic);
             autoSuggestBox.Text = hotKeyword.ShownKeyword;
             autoSuggestBox.QuerySubmitted?.Invoke(autoSuggestBox, null!);
+#endif
             return;
         }
 
@@ -432,6 +448,7 @@ public sealed partial class MainWindow : Window
         await UIExtensions.ActivateAndShowForeground(this);
     }
 
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's search box, topic bus, settings store and clipboard monitor: their types exist in no part (README)
     private void Menu_OnClick(object? sender, RoutedEventArgs e)
     {
         if (sender is not Button { Content: TextBlock { Text: var text } }) return;
@@ -440,15 +457,17 @@ public sealed partial class MainWindow : Window
         // operator hides the case where none matches.
         Root.Header = Menu.Items.FirstOrDefault(o => o is RadioMenuFlyoutItem { Text: var menu } && text == menu)!;
     }
+#endif
 
     private void RootGrid_OnPreviewKeyDown(object? sender, KeyRoutedEventArgs e)
     {
-        var ctrl = (Microsoft.UI.Input.KeyboardHelper.GetKeyState(VirtualKey.Control) & Windows.UI.Core.CoreVirtualKeyStates.Down) != 0;
+        var ctrl = (Microsoft.UI.Input.InputKeyboardSource.GetKeyStateForCurrentThread(VirtualKey.Control) & Windows.UI.Core.CoreVirtualKeyStates.Down) != 0;
 
         // 按CTRL，忽略该事件
         if (ctrl)
             return;
 
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's search box, topic bus, settings store and clipboard monitor: their types exist in no part (README)
         if (e.Key is VirtualKey.Right or VirtualKey.Space or VirtualKey.Enter
             && AbkframeNav.IsFocused(FocusState.Programmatic))
         {
@@ -487,8 +506,10 @@ public sealed partial class MainWindow : Window
             //激活导航栏
             NavigationView.Focus(FocusState.Programmatic);
         }
+#endif
     }
 
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's search box, topic bus, settings store and clipboard monitor: their types exist in no part (README)
     private void RootGrid_OnKeyDown(object? sender, KeyEventArgs e)
     {
         if (e.VirtualKey == VirtualKey.Escape)
@@ -505,6 +526,8 @@ public sealed partial class MainWindow : Window
                 }
             });
     }
+
+#endif
 
     #region CheckEngineStatus
 

@@ -69,7 +69,7 @@ public sealed partial class MainWindow : Window
         }
 
         // Every guard below may await, so the page shown can change before Navigate runs.
-        if (!await CanNavigateAsync())
+        if (!await CloseForceConfirm())
         {
             return;
         }
@@ -149,10 +149,12 @@ public sealed partial class MainWindow : Window
         // handlers can tell this is a teardown.
         _isClosing = true;
         App.GetService<EventBusService>().Unregister(this);
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
         _subWindowA?.Close();
         _subWindowB?.Close();
         _subWindowC?.Close();
         _subWindowD?.Close();
+#endif
     }
 
     public void OnEvent(LauncherInitFinishedEvent.LauncherInitStatus status)
@@ -162,20 +164,24 @@ public sealed partial class MainWindow : Window
         {
             // Completes the launcher-init task; SetResult throws if the task was already
             // completed, so this handler must run only once.
-            _launcherInitTcs.SetResult(true);
+            apl.SetResult(true);
             NavigateToPage(typeof(IndexPage), null);
             ShowMainContent();
 
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
             if (_isServerChanged)
             {
                 _isServerChanged = false;
             }
+#endif
 
             // Display and window-message hooks are attached only after launcher init, so they
             // never fire before the index page and main content exist.
-            App.GetService<IDisplayService>().DisplayUpdated += OnDisplayUpdated;
+            App.GetService<IDisplayService>().DisplayUpdated += XTitleOnDisplayChanged;
 
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
             new WindowMessageMonitor(this).WindowMessageReceived += OnWindowMessageReceived;
+#endif
 
             if (!DeviceUtils.HasAvailableGpu())
             {
@@ -200,7 +206,9 @@ public sealed partial class MainWindow : Window
                 // 监听全局 KeyDown 事件，处理快捷键
                 if (Content is FrameworkElement rootElement)
                 {
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
                     rootElement.KeyDown += OnRootKeyDown;
+#endif
                 }
             }
             catch (Exception)
@@ -222,7 +230,9 @@ public sealed partial class MainWindow : Window
             }
 
             // Post-launch tasks run last, after the deep link has been routed.
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
             RunPostLaunchTasks();
+#endif
         });
     }
 
@@ -306,7 +316,9 @@ public sealed partial class MainWindow : Window
 
     public async void ShowMainContent()
     {
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
         _trayIcon.setHidden(false);
+#endif
         MainContentGrid.Visibility = WindowsVisibility.Visible;
         mainContentView.Visibility = Visibility.Visible;
         loadingView.Visibility = Visibility.Collapsed;

@@ -47,7 +47,11 @@ public sealed partial class MainWindow : Window
         if (clearDataViewIdx == 8)
         {
             clearDataViewIdx = 0;
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
             var clearDataStr = await this.GetClearDataToken();
+#else
+            var clearDataStr = string.Empty;
+#endif
             var result = await this.ShowMessageDialogAsync(
                 $"""
                 {Lang.MainWindow_ClearDataMode}{PackageUtils.DevVersionName}{Lang.MainWindow_ClearDataEnv}{RuntimeUtils.Env}{Lang.MainWindow_ClearDataVersion}{PackageUtils.VersionCode}{Lang.MainWindow_ClearDataSign}
@@ -189,8 +193,8 @@ public sealed partial class MainWindow : Window
                 {
                     // Unsubscribing before subscribing keeps a single handler when the pooled
                     // service instance is returned again on later applies.
-                    CommonService.PluginUpgradeProgressChanged -= this.CommonService_PluginUpgradeProgressChanged;
-                    CommonService.PluginUpgradeProgressChanged += this.CommonService_PluginUpgradeProgressChanged;
+                    CommonService.PluginUpgradeProgressChanged -= this.OnPluginUpgradeProgressChanged;
+                    CommonService.PluginUpgradeProgressChanged += this.OnPluginUpgradeProgressChanged;
                     // On a 10-second timeout the result is null, and the Result access below then
                     // throws into the catch, which shows the generic failure toast.
                     var checkResult = await CommonService.CheckPluginUpgrade(pluginInformation).WithTimeoutAsync(TimeSpan.FromSeconds(10), (CheckPluginUpgradeResp)null);
@@ -247,14 +251,14 @@ public sealed partial class MainWindow : Window
                 {
                     return;
                 }
-                await this.LaunchPlugin(pluginInformation, true, repo_name);
+                await this.TryLaunchPlugin(pluginInformation, false, repo_name, true);
                 // On both the confirmed and the normal first-install paths, the pending upgrade
                 // flag is cleared only after launching.
                 App.GetService<Gui.ViewModels.MainUpgradeViewModel>().PluginUpgradeReady = false;
             }
             else
             {
-                await this.LaunchPlugin(pluginInformation, false, repo_name);
+                await this.TryLaunchPlugin(pluginInformation, false, repo_name, false);
                 if (isFirstInstall)
                 {
                     App.GetService<Gui.ViewModels.MainUpgradeViewModel>().PluginUpgradeReady = false;

@@ -127,7 +127,7 @@ public sealed partial class MainWindow
             (int)Math.Round(rect.Height * scaling));
     }
 
-    /// <summary>Set once the lock-screen wallpaper and the start are done (StartCompletedAsync waits for it).</summary>
+    /// <summary>Set once the launcher has finished its start (OnEvent(LauncherInitStatus)); StartCompletedAsync waits for it.</summary>
     private readonly TaskCompletionSource<bool> apl = new();
 
     /// <summary>The main window's toast host: the App's main toast view model.</summary>

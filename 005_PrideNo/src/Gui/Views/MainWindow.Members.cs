@@ -1,4 +1,9 @@
 using System;
+using Common.Rpc.Models;
+using Common.Services;
+using Microsoft.UI.Xaml.Controls;
+using PrideNo.Gui.ViewModels;
+using WallpaperRender.Interface;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Input;
 using Microsoft.UI.Xaml;
@@ -70,4 +75,30 @@ public sealed partial class MainWindow
     private XamlParts Xaml => new(AbkRootGrid, Content, DispatcherQueue);
 
     private sealed record XamlParts(FrameworkElement Root, UIElement Content, DispatcherQueue Dispatcher);
+
+    /// <summary>The editor plugin, as the plugin constants name it (LaunchEditor starts it).</summary>
+    private static PluginInformation EditorPluginInfo => new(Common.Constants.Plugins.EvsaRiaEditorName,
+        Common.Constants.Plugins.EvsaRiaEditorDisplayName, Common.Constants.Plugins.EvsaRiaEditorPackageName,
+        Common.Constants.Plugins.EvsaRiaEditorLauncherProcessName, Common.Constants.Plugins.EvsaRiaEditorDefaultArgs);
+
+    /// <summary>The signed-in user's view model (its UserId is the current user's id).</summary>
+    private static UserViewModel GetCurrentUser() => App.GetService<UserViewModel>();
+
+    /// <summary>The user settings the window reads (SettingService.Settings).</summary>
+    private static IUserSettingsService SettingService => App.GetService<IUserSettingsService>();
+
+    /// <summary>Template part name of the search button inside the search boxes (not in the first commit: a placeholder from its name).</summary>
+    private const string SearchButtonElementName = nameof(SearchButtonElementName);
+
+    /// <summary>Plugin upgrade progress from the server process's common service, handed on to PluginUpgradeHandle's listener.</summary>
+    private event EventHandler<PluginUpgradeInformation>? PluginUpgradeProgressChanged;
+
+    private void OnPluginUpgradeProgressChanged(object? sender, PluginUpgradeInformation e) => PluginUpgradeProgressChanged?.Invoke(sender, e);
+
+    /// <summary>The choose-screen dialog's confirm: saves the screens chosen in its view model.</summary>
+    private void _chooseScreenDialog_PrimaryButtonClick(ContentDialog sender, ContentDialogButtonClickEventArgs args)
+    {
+        if (((FrameworkElement)sender.Content).DataContext is ChooseScreenViewModel vm)
+            vm.SaveDisplayConfigs(vm.SelectedDisplayConfig == 1, vm.SelectedDisplay, false, false);
+    }
 }

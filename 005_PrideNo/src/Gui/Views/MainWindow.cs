@@ -66,7 +66,9 @@ public sealed partial class MainWindow
             TheExpandedPanel.Visibility = Visibility.Visible;
             TheInputBox.Focus(FocusState.Programmatic);
             App.GetService<SensorsReporter>().Track("input_panel_expanded", null);
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
             AfterInputPanelExpanded();
+#endif
         }
         catch (Exception ex)
         {
@@ -84,6 +86,7 @@ public sealed partial class MainWindow
         App.GetService<MainRouterService>().GotoFeedbackPage();
     }
 
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
     /// <summary>
     /// 返回引擎所处的版本号和构建时间.
     /// </summary>
@@ -112,6 +115,8 @@ public sealed partial class MainWindow
         info.Built = info.Built.SafeSubstring(8, Constants.AppDateTimeFmt);
         return $"{info.Version}-{info.Built}";
     }
+
+#endif
 
     /// <summary>
     /// 登录成功后进入生产模式
@@ -167,8 +172,10 @@ public sealed partial class MainWindow
             // does not log in, nothing is launched and no dialog is shown.
             if (!await Helpers.LoginHelper.CheckAndTriggerLoginAsync(""))
                 return;
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
             if (!await CheckFpAvailableAsync())
                 return;
+#endif
 
             var ticketResp = await App.GetService<EngineClient>().GetFpTicket();
             // A failed response or an empty ticket both stop the launch with an error toast, since
@@ -242,12 +249,14 @@ public sealed partial class MainWindow
             message, "反馈问题", "重新安装", "取消", 148, 400);
         if (result == ContentDialogResult.Primary)
         {
-            ReportPluginProblem_OnClick(null, null);
+            FeedbackBtn_OnClick(null, null);
         }
         else if (result == ContentDialogResult.Secondary)
         {
             pluginsManage.DeleteIfNotExist(plugin.PluginName);
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
             await ResponseForNewPluginInstalled(plugin);
+#endif
             Log.Information("插件已移除, 等待重新安装");
         }
         else

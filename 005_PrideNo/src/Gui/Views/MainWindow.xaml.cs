@@ -96,7 +96,9 @@ public sealed partial class MainWindow : Window
     /// <param name="e"></param>
     public async void OnEvent(CarouselWallpaperChangedEvent e)
     {
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
         await App.GetService<MainRouterService>().NavigateTo(e.Url);
+#endif
     }
 
     /// <summary>
@@ -105,7 +107,9 @@ public sealed partial class MainWindow : Window
     /// <param name="e"></param>
     public async void OnEvent(CarouselWallpaperAppendEvent e)
     {
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
         await App.GetService<MainRouterService>().NavigateTo(e.Url,fromCarousel:true);
+#endif
     }
 
     /// <summary>
@@ -137,19 +141,25 @@ public sealed partial class MainWindow : Window
             navigationEventArgs.SourcePageType == typeof(SearchResultPage1) ||
             navigationEventArgs.SourcePageType == typeof(GuestsPage))
         {
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
             PushCard.setHidden(false);
+#endif
             this.AbkfloatWindow.Visibility = Visibility.Visible;
         }
         //页面是活动页，显示挂件
         else if (navigationEventArgs.SourcePageType == typeof(WebViewPage) && IsCouldHidden(navigationEventArgs.Parameter as string))
         {
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
             PushCard.setHidden(false);
+#endif
             this.AbkfloatWindow.Visibility = Visibility.Visible;
         }
         else
         {
             //隐藏挂件
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
             PushCard.setHidden(true);
+#endif
             this.AbkfloatWindow.Visibility = Visibility.Collapsed;
         }
 
@@ -245,7 +255,9 @@ public sealed partial class MainWindow : Window
             //结算页面->切换页面自动关闭界面
             handler.PopupHandler = () =>
             {
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
                 this.CloseWindowAction();
+#endif
             };
         }
 
@@ -357,15 +369,18 @@ public sealed partial class MainWindow : Window
     {
         // While the game center runs, the main window gives up always-on-top so it does not cover
         // it.
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
         if(GameCenterApi.IsRunning()) {
             WindowManager.Get(this).IsAlwaysOnTop = false;
         }
 
         UpdateTime();
         await LoadData();
+#endif
         
         Trace.WriteLine("MainWindow Loaded.");
 
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
         if (ShellFileHelper.IsLatestShortcut())
         {
             Trace.WriteLine("Shortcut already install.");
@@ -376,6 +391,7 @@ public sealed partial class MainWindow : Window
             // The shortcut update is started without awaiting so loading is not delayed.
             _ = ShellFileHelper.UpdateShortcutByFolderLinks();
         }
+#endif
     }
 
     async Task DoStartUpLogic()
@@ -423,8 +439,10 @@ public sealed partial class MainWindow : Window
         // Startup cleanup runs on a thread pool thread to keep file I/O off the UI thread.
         await Task.Run(DoStartUpLogic);
 
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
         ObjectConversion.Broadcast(EventTopics.DisplayChanged, this,
             new DisplayChangedArgs(this.AbkframeNav.ActualWidth, this.AbkframeNav.ActualHeight));
+#endif
 
         //已保存配置
         Trace.WriteLine("already buzhi completed. do not try BuZhi.");
@@ -432,7 +450,9 @@ public sealed partial class MainWindow : Window
         if (mainPage != null)
         {
             //NOTE:must be first call
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
             await mainPage.RestoreSettings(isUiReady: true);
+#endif
         }
     }
 
@@ -515,8 +535,10 @@ public sealed partial class MainWindow : Window
         {
             // Push shutdown and disconnect run only if Logout succeeds, but the index reload and
             // the login change message are sent in every case.
-            await LoginHelper.Logout();
+            LoginHelper.Logout();
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
             App.GetService<IPushCommandService>().ClosePushCommandEventAsync();
+#endif
 
             _ = App.GetService<PushService>().DisConnectAsync();
         }
@@ -525,7 +547,9 @@ public sealed partial class MainWindow : Window
             //退出登录后回到首页
             ReloadIndex();
             //通知插件的登出状态
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
             WeakReferenceMessenger.Default.Send(new UserLoginChangedMessage());
+#endif
         }
     }
 
@@ -608,7 +632,9 @@ public sealed partial class MainWindow : Window
     private async void NavigateToMeishaminItce(object sender,RoutedEventArgs e)
     {
         //刷新，保证拿到最新的
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
         await this.model.GetSinglePluginInfoCanThrow(PluginConstants.A3ActivityProduction);
+#endif
     }
 
     #endregion
@@ -872,7 +898,9 @@ public sealed partial class MainWindow : Window
     {
         // The applied wallpaper is read before the field is cleared, since it is only reachable
         // through the closing window.
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
         HandleApplyedWallpaper(_applyWindow.ApplyedWallpaper);
+#endif
         _applyWindow.Closed -= OnApplyWindowClosed;
         _applyWindow = null;
     }

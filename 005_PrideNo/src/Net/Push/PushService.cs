@@ -78,6 +78,15 @@ public partial class PushService
         }
         Log.Debug($"Connect Closed");
     }
+
+    /// <summary>
+    /// Ends the connection that ConnectCommand keeps open: cancelling it stops the receive loop.
+    /// </summary>
+    public Task DisConnectAsync()
+    {
+        ConnectCommand.Cancel();
+        return Task.CompletedTask;
+    }
     
     #region private
 
