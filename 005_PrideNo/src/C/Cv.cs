@@ -124,7 +124,7 @@ class Cv : Microsoft.UI.Xaml.Controls.Grid
             player = new AnimatedVisualPlayer()
             {
                 AutoPlay = true,
-                Source = new Cj()
+                Source = new createDesktopWindowCompositionTargetForWindow()
             };
             player.Width = 283;
             player.Height = 235;

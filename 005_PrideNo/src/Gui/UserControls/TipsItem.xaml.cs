@@ -103,7 +103,7 @@ namespace PrideNo.Gui.UserControls
                     IdWhenClick = docAsync.Data.ID;
                     //保存免费壁纸粒表状态，在"桌面，屏保"界面使用
                     App.GetService<EventBusService>().PostEvent(new AutoWallpaperEvent(true));
-                    await detailViewModel.AutoWallpaperDesktopCommand.ExecuteAsync(null);
+                    await detailViewModel.NextWallpaper();
 
                 }
             }

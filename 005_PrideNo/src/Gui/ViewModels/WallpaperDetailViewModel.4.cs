@@ -83,7 +83,7 @@ public partial class WallpaperDetailViewModel
         {
             var applyResult = Common.Models.ApplyResult.MakeInformation(ErrorCode.VIDEO_WALLPAPERENGINE_DOWNLOAD_CANCEL, wallpaperId);
             var eventApply = auto == true ? Common.Rpc.ErrorReportEvent.AutoWallpaperApply : Common.Rpc.ErrorReportEvent.HandleWallpaperApply;
-            App.GetService<PrideNo.Net.EngineClient>().PostClientErrorAsync((int)applyResult.ErrorType, applyResult.ErrMsg, extra.JsonStringify(), Common.Version.ENGINE_VERSION + eventApply);
+            App.GetService<PrideNo.Net.EngineClient>().PostClientErrorAsync((int)applyResult.ErrorType, applyResult.ErrMsg, extra.JsonStringify(), Common.Utils.PackageUtils.GetEnginePlayerVersion() + eventApply);
         }
     }
 }
