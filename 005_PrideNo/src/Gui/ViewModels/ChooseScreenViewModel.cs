@@ -8,7 +8,7 @@ using Common;
 using Windows.Graphics;
 using Common.Display;
 using Common.Consts;
-//TRIAL using WallpaperRender.Agent;
+using WallpaperRender.Agent;
 using Lang = Common.UI.Lang;
 
 namespace PrideNo.Gui.ViewModels
@@ -138,7 +138,7 @@ namespace PrideNo.Gui.ViewModels
         public async void SaveDisplayConfigs(bool displayMutlScreen, int selectedIndex, bool autoSetLockScreen, bool autoSetScreenSaver)
         {
             // selectedIndex must be a valid position in DisplayMonitors, or the indexer throws.
-            App.GetService<IUserSettingsService>().Settings.SelectedDisplay = App.GetService<IDisplayService>().DisplayMonitors[selectedIndex];
+            App.GetService<IUserSettingsService>().Settings.SelectedDisplay = App.GetService<IDisplayService>().DisplayMonitors[selectedIndex] as DisplayMonitor;
 
             if (displayMutlScreen)
             {
@@ -162,7 +162,7 @@ namespace PrideNo.Gui.ViewModels
 
                 // Thumbnails are rebuilt one at a time, all with the same origin-based rectangle
                 // sized to the window.
-                foreach (var fileItem in App.GetService<IUserSettingsService>().Settings.WallpaperItemCollection)
+                foreach (var fileItem in App.GetService<IUserSettingsService>().WallpaperLayout)
                 {
                     await App.GetService<IConfigService>().CacheWallpaperThumbnail(fileItem.ToUnifiedFormat(), rect);
                 }
