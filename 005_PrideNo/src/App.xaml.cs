@@ -355,6 +355,9 @@ namespace PrideNo
                 AddSingleton<IUserSettingsService, UserSettingsService>().
                 //加入用于接受系统通知
                 AddSingleton<IDisplayService, DisplayService>().
+                AddSingleton<IConfigService, ConfigService>().
+                AddSingleton<ILockscreenService, LockscreenService>().
+                AddSingleton<IScreenSaverService, ScreenSaverService>().
                 AddSingleton<WndProcMsgWindow>().
                 AddSingleton<WebviewManagerService>().
                 AddSingleton<DatabaseService>().
