@@ -430,9 +430,9 @@ internal class AppLifeCycle : ISentryEventExceptionProcessor
 
     private bool CheckDuplicateStart(bool restart)
     {
-        if (!SingleInstance.InitializeAsFirstInstance<ISingleInstance>(Application.Current as ISingleInstance, "WallpaperUI_SingleInstance", restart))
+        if (!SingleInstance.InitializeAsFirstInstance<ISingleInstance>(Application.Current as ISingleInstance, Common.Constants.UIProcessSingletonKey, restart))
         {
-            Log.Information("Another instance is running: {Name}", "WallpaperUI_SingleInstance");
+            Log.Information("Another instance is running: {Name}", Common.Constants.UIProcessSingletonKey);
             // On restart the old instance may still hold the name, so launching continues instead
             // of exiting.
             if (!restart)
@@ -447,7 +447,7 @@ internal class AppLifeCycle : ISentryEventExceptionProcessor
 
     private static void CleanupSingleInstance()
     {
-        Log.Information("Cleanup single instance: {Name}", "WallpaperUI_SingleInstance");
+        Log.Information("Cleanup single instance: {Name}", Common.Constants.UIProcessSingletonKey);
         SingleInstance.Cleanup();
     }
 
