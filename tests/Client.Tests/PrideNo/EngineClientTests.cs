@@ -1,5 +1,7 @@
 using Client.Tests.Common;
 using global::Common.Interface;
+using Newtonsoft.Json.Linq;
+using PrideNo.Helpers;
 using PrideNo.Gui.ViewModels;
 using PrideNo.Net;
 using PrideNo.Services;
@@ -63,6 +65,59 @@ public class EngineClientTests
         }
         finally
         {
+            PrideNoServer.Handler = PrideNoServer.Default;
+        }
+    }
+
+    [Fact]
+    public async Task VisitorTokenInvalidAnswer_LogsInAsAVisitorAgain()
+    {
+        PrideNoServer.Use();
+        var user = PrideNoApp.GetService<UserViewModel>();
+        LoginHelper.Logout();
+        var settings = PrideNoApp.GetService<LogicSettingService>();
+        var group = "{\"" + LogicSettingKV.Group + "\":{\"" + LogicSettingKV.ENABLE_VISITOR + "\":\"1\"}}";
+        string deviceSent = null;
+        var rejected = 0;
+        PrideNoServer.Handler = request =>
+        {
+            var path = request.Url!.AbsolutePath;
+            if (path.EndsWith("/GetCustomizeSettings")) return LocalHttpServer.Text(200, group);
+            if (path.EndsWith("/GetVisitorSetting") && request.Headers["Authorization"] == "Bearer vtoken-old")
+            {
+                Interlocked.Increment(ref rejected);
+                return LocalHttpServer.Text(401, "{\"Code\":40102,\"Message\":\"visitor token invalid\"}");
+            }
+            if (path.EndsWith("/VisitorLogin"))
+            {
+                deviceSent = (string)JObject.Parse(new StreamReader(request.InputStream).ReadToEnd())["device_id"];
+                return LocalHttpServer.Text(200, "{\"visitor_id\":\"visitor-new\",\"token\":\"vtoken-new\"}");
+            }
+            return PrideNoServer.Default(request);
+        };
+        var tokens = PrideNoApp.GetService<IUserTokenReader, UserTokenProvider>();
+        try
+        {
+            await settings.SyncGroups(LogicSettingKV.Group);
+            tokens.UpdateVisitorInfo("visitor-old", "vtoken-old");
+
+            // Becoming a visitor fetches the visitor's settings, which the server refuses for the old token.
+            user.RefreshVisitorInfo(false);
+
+            for (var i = 0; i < 50 && tokens.GetVisitorToken() != "vtoken-new"; i++) await Task.Delay(100);
+            Assert.Equal(1, rejected);
+            Assert.Equal("vtoken-new", tokens.GetVisitorToken());
+            Assert.True(user.IsVisitor);
+            Assert.Equal("visitor-new", user.VisitorInfo.VisitorId);
+            Assert.Equal(tokens.GetDeviceId(), deviceSent);
+        }
+        finally
+        {
+            // Visitor login off again for the other tests.
+            PrideNoServer.Handler = request => request.Url!.AbsolutePath.EndsWith("/GetCustomizeSettings")
+                ? LocalHttpServer.Text(200, "{}")
+                : PrideNoServer.Default(request);
+            await settings.SyncGroups(LogicSettingKV.Group);
             PrideNoServer.Handler = PrideNoServer.Default;
         }
     }

@@ -22,8 +22,10 @@ public class PushServiceTests
         PrideNoServer.Use();
         var clientMessages = new List<JObject>();
         var closed = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        var connections = 0;
         PrideNoServer.WebSocketHandler = async ws =>
         {
+            if (Interlocked.Increment(ref connections) > 1) return;
             var buffer = new byte[8192];
             using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(20));
             try
@@ -68,9 +70,12 @@ public class PushServiceTests
             Assert.Equal("user-push", (string)auth["data"]!["uid"]);
             Assert.Equal("token-push", (string)auth["data"]!["token"]);
 
-            // Cancelling the command (as Logout does) closes the connection.
+            // Cancelling the command (as Logout does) closes the connection, and it is not opened again.
             push.ConnectCommand.Cancel();
             await closed.Task.WaitAsync(TimeSpan.FromSeconds(10));
+            for (var i = 0; i < 50 && push.ConnectCommand.IsRunning; i++) await Task.Delay(100);
+            Assert.False(push.ConnectCommand.IsRunning);
+            Assert.Equal(1, connections);
         }
         finally
         {
