@@ -16,11 +16,17 @@ namespace Client.Tests.PrideNo;
 /// </summary>
 public class PushServiceTests
 {
-    [Fact]
-    public async Task SignInAuthenticatesOnThePushServer_AndAPushReachesTheHandlerWithItsKindAndData()
+    private sealed record PushRun(string Op, string Data, JObject Auth, int Connections);
+
+    /// <summary>
+    /// Signs in, serves the push connection it opens (sends <paramref name="pushText"/> after the auth
+    /// message), takes what the handler is given, then cancels the connection as Logout does and
+    /// waits for it to close.
+    /// </summary>
+    private static async Task<PushRun> RunPushAsync(string pushText)
     {
         PrideNoServer.Use();
-        var clientMessages = new List<JObject>();
+        JObject authMessage = null;
         var closed = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
         var connections = 0;
         PrideNoServer.WebSocketHandler = async ws =>
@@ -31,9 +37,8 @@ public class PushServiceTests
             try
             {
                 var auth = await ws.ReceiveAsync(buffer, timeout.Token);
-                lock (clientMessages) clientMessages.Add(JObject.Parse(Encoding.UTF8.GetString(buffer, 0, auth.Count)));
-                var push = "{\"op\":\"result\",\"data\":{\"req_op\":\"user_logs_upload\",\"debug\":true}}";
-                await ws.SendAsync(Encoding.UTF8.GetBytes(push), WebSocketMessageType.Text, true, timeout.Token);
+                authMessage = JObject.Parse(Encoding.UTF8.GetString(buffer, 0, auth.Count));
+                await ws.SendAsync(Encoding.UTF8.GetBytes(pushText), WebSocketMessageType.Text, true, timeout.Token);
                 while (ws.State == WebSocketState.Open)
                 {
                     if ((await ws.ReceiveAsync(buffer, timeout.Token)).MessageType == WebSocketMessageType.Close) break;
@@ -62,20 +67,11 @@ public class PushServiceTests
             await PrideNoServer.SignInAsync("user-push", "token-push", keepPush: true);
 
             var (op, data) = await handled.Task.WaitAsync(TimeSpan.FromSeconds(15));
-            Assert.Equal(PushOperations.RESULT, op);
-            Assert.Equal("user_logs_upload", (string)JObject.Parse(data)["req_op"]);
-
-            var auth = clientMessages.Single();
-            Assert.Equal("auth", (string)auth["op"]);
-            Assert.Equal("user-push", (string)auth["data"]!["uid"]);
-            Assert.Equal("token-push", (string)auth["data"]!["token"]);
-
-            // Cancelling the command (as Logout does) closes the connection, and it is not opened again.
             push.ConnectCommand.Cancel();
             await closed.Task.WaitAsync(TimeSpan.FromSeconds(10));
             for (var i = 0; i < 50 && push.ConnectCommand.IsRunning; i++) await Task.Delay(100);
             Assert.False(push.ConnectCommand.IsRunning);
-            Assert.Equal(1, connections);
+            return new PushRun(op, data, authMessage, connections);
         }
         finally
         {
@@ -83,5 +79,35 @@ public class PushServiceTests
             push.OpMessageHandler = handle;
             PrideNoServer.WebSocketHandler = PrideNoServer.IdlePush;
         }
+    }
+
+    [Fact]
+    public async Task SignInAuthenticatesOnThePushServer_AndAPushReachesTheHandlerWithItsKindAndData()
+    {
+        var run = await RunPushAsync("{\"op\":\"result\",\"data\":{\"req_op\":\"user_logs_upload\",\"debug\":true}}");
+
+        Assert.Equal(PushOperations.RESULT, run.Op);
+        Assert.Equal("user_logs_upload", (string)JObject.Parse(run.Data)["req_op"]);
+        Assert.Equal("auth", (string)run.Auth["op"]);
+        Assert.Equal("user-push", (string)run.Auth["data"]!["uid"]);
+        Assert.Equal("token-push", (string)run.Auth["data"]!["token"]);
+        // Cancelling the command (as Logout does) closed the connection, and it was not opened again.
+        Assert.Equal(1, run.Connections);
+    }
+
+    // Fails (characters cut at each 1 KB read become U+FFFD) until PushService's mend: /work/notes-out/t8.md, mend 2.
+    [Fact(Skip = "PushService decodes each 1 KB read apart: mend wanted in notes-out/t8.md")]
+    public async Task APushLongerThanOneRead_KeepsItsNonAsciiTextWhole()
+    {
+        // About 3 KB of three-byte characters: the client reads 1 KB at a time, so reads end inside characters.
+        var text = string.Concat(Enumerable.Repeat("壁纸处理失败", 170));
+        var run = await RunPushAsync(new JObject
+        {
+            ["op"] = PushOperations.HARMONIZATION,
+            ["data"] = new JObject { ["wallpaper_id"] = "w-h", ["status"] = "failed", ["error"] = text },
+        }.ToString(Newtonsoft.Json.Formatting.None));
+
+        Assert.Equal(PushOperations.HARMONIZATION, run.Op);
+        Assert.Equal(text, JObject.Parse(run.Data).Value<string>("error"));
     }
 }
