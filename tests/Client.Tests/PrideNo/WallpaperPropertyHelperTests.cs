@@ -26,4 +26,17 @@ public class WallpaperPropertyHelperTests
         WallpaperPropertyHelper.Disconnect(window);
         Assert.False(await WallpaperPropertyHelper.IsUIReady(window));
     }
+
+    // Fails until WallpaperPropertyHelper adds a window once: /work/notes-out/t8.md, mend 3.
+    [Fact(Skip = "WallpaperPropertyHelper lists keep repeats: mend wanted in notes-out/t8.md")]
+    public async Task AWindowSignalledUiReadyTwice_IsNoLongerUiReadyOnceItsDataIsReloaded()
+    {
+        var window = "window-" + Guid.NewGuid().ToString("N");
+        WallpaperPropertyHelper.SetUIReady(window);
+        WallpaperPropertyHelper.SetUIReady(window);
+
+        WallpaperPropertyHelper.SetDataReady(window);
+
+        Assert.False(await WallpaperPropertyHelper.IsUIReady(window));
+    }
 }
