@@ -4,7 +4,7 @@ using System.Reflection.Metadata.Ecma335;
 using System.Reflection.PortableExecutable;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
-using App = global::PrideNo.App;
+using UiApp = global::PrideNo.App;
 
 namespace Client.Tests.PrideNoApp;
 
@@ -22,12 +22,19 @@ public class ServiceContainerTests
     /// </summary>
     private static readonly HashSet<Type> NotBuiltHere =
     [
+        // DisplayService (010) reads the screens through WinForms' Screen in its constructor.
+        typeof(global::Common.Interface.IDisplayService),
+        // These read IDisplayService while they are built: EngineClient (DeviceInfoHelper.DisplayWidth for
+        // its resolution header), AppSettingsViewModel (RefreshSettings), WallpaperService (a constructor argument).
+        typeof(global::PrideNo.Net.EngineClient),
+        typeof(global::PrideNo.Gui.ViewModels.AppSettingsViewModel),
+        typeof(global::WallpaperRender.Interface.IWallpaperService),
     ];
 
     private static IEnumerable<MethodInfo> GetServiceCalls()
     {
-        var module = typeof(App).Module;
-        using var pe = new PEReader(File.OpenRead(typeof(App).Assembly.Location));
+        var module = typeof(UiApp).Module;
+        using var pe = new PEReader(File.OpenRead(typeof(UiApp).Assembly.Location));
         var rows = pe.GetMetadataReader().GetTableRowCount(TableIndex.MethodSpec);
         for (var row = 1; row <= rows; row++)
         {
@@ -40,7 +47,7 @@ public class ServiceContainerTests
             {
                 continue; // an instantiation over an open type parameter (App's own GetService<I, T> body)
             }
-            if (method is MethodInfo info && info.DeclaringType == typeof(App) && info.Name == nameof(App.GetService)
+            if (method is MethodInfo info && info.DeclaringType == typeof(UiApp) && info.Name == nameof(UiApp.GetService)
                 && !info.ContainsGenericParameters)
             {
                 yield return info;
@@ -56,7 +63,7 @@ public class ServiceContainerTests
     {
         var calls = GetServiceCalls().ToList();
         Assert.NotEmpty(calls);
-        var registered = App.GetService<IServiceProviderIsService>();
+        var registered = UiApp.GetService<IServiceProviderIsService>();
         var failures = new List<string>();
         foreach (var call in calls)
         {
@@ -79,6 +86,6 @@ public class ServiceContainerTests
                 failures.Add($"{call}: {e.InnerException!.GetType().Name}: {e.InnerException.Message}");
             }
         }
-        Assert.Empty(failures);
+        Assert.True(failures.Count == 0, string.Join("\n", failures));
     }
 }

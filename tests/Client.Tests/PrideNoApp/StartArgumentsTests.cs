@@ -47,15 +47,15 @@ public class StartArgumentsTests
     {
         const string link = "wallpaperui://detail?id=42&from=share";
         // ILaunchActivatedEventArgs.Arguments: one string, quoted values kept whole.
-        var handedOver = $"{Arg("cE")}=\"{link}\" {Arg("ce")}=\"Desktop Shortcut\"";
+        var handedOver = $"{Arg("cE")}=\"{link}\" {Arg("cG")}";
 
         var cmdargs = CmdArgs.Parse(CmdArgs.SplitArgs(handedOver));
         var appargs = AppArgs.FromCmgArgs(cmdargs);
 
         Assert.False(cmdargs.HasFlag("Restart"));
         Assert.Equal(link, appargs.DeepLink);
-        Assert.Equal("Desktop Shortcut", appargs.StartFrom);
-        Assert.False(appargs.Restart || appargs.Preload);
+        Assert.True(appargs.Preload);
+        Assert.False(appargs.Restart);
         // A restart launch makes the running instance exit so the new one takes over.
         Assert.True(CmdArgs.Parse(CmdArgs.SplitArgs($"{link} --Restart")).HasFlag("Restart"));
     }
