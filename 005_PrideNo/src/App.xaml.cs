@@ -375,7 +375,12 @@ namespace PrideNo
                 AddSingleton<DefaultUploadService>().
                 AddSingleton<IUserBehaviorReader, UserBehaviorProvider>().
                 AddSingleton<IUserInfoReader, UserInfoProvider>().
-                AddSingleton<IUserTokenReader, UserTokenProvider>()
+                AddSingleton<IUserTokenReader, UserTokenProvider>().
+                AddSingleton<Gui.Views.Pages.IndexPage>().
+                AddSingleton<ILocalSettingsService, LocalSettingsService>().
+                AddSingleton<CarouselWallpaperApply>().
+                AddSingleton<IWallpaperFactory, WallpaperRender.Factories.WallpaperFactory>().
+                AddSingleton<IWallpaperService, WallpaperService>()
                 ;
         }).Build();
 

@@ -1,5 +1,5 @@
 // Hidden-string table la.pa. The table's data is not in the repository: with no data present each
-// entry loads as a placeholder made from its own key, so values stay distinct and stable.
+// entry loads as a placeholder made from its index and key, so values stay distinct (also ignoring case) and stable.
 namespace la;
 
 internal static class pa
@@ -80,6 +80,6 @@ internal static class pa
 
     private static string LoadString(int index, string key)
     {
-        return StringCache[index] = "la.pa." + key;
+        return StringCache[index] = "la.pa." + index + "." + key;
     }
 }
