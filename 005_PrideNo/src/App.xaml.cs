@@ -312,10 +312,10 @@ namespace PrideNo
                                 LoginHelper.CheckAndTriggerLogin(null, null);
                             }
 
-                            // API errors are reported back to the server only for non-POST
-                            // requests, so a failing report request, which is itself a POST,
-                            // cannot start a reporting loop.
-                            if (code > 0 && method.IndexOf("POST") == -1)
+                            // API errors are reported back to the server for every request but
+                            // the report itself (its URL), so a failing report request cannot
+                            // start a reporting loop.
+                            if (code > 0 && method.IndexOf(nameof(EngineClient.PostClientErrorAsync)) == -1)
                             {
                                 App.GetService<EngineClient>().PostClientErrorAsync(code, msg, param,
                                     "/api/clienterrors/report");

@@ -154,6 +154,7 @@ public partial class PushService
     {
         var receivedMessage = string.Empty;
         var buffer = new byte[1024];
+        var decoder = Encoding.UTF8.GetDecoder();
         // The loop ends once the socket leaves Open, which the close below causes, so the continue
         // exits rather than reading again.
         while (ws.State == WebSocketState.Open)
@@ -167,9 +168,9 @@ public partial class PushService
                 continue;
             }
 
-            // A frame may end partway through a multi-byte UTF-8 character across reads; pieces
-            // are decoded separately.
-            receivedMessage += Encoding.UTF8.GetString(buffer, 0, result.Count);
+            // The decoder keeps a character cut by the end of a read for the next read.
+            var chars = new char[decoder.GetCharCount(buffer, 0, result.Count)];
+            receivedMessage += new string(chars, 0, decoder.GetChars(buffer, 0, result.Count, chars, 0));
 
             // Dispatch happens only on the last fragment, so messages over 1024 bytes arrive
             // whole.
