@@ -2,7 +2,7 @@ using Client.Tests.Common;
 using PrideNo.Gui.ViewModels;
 using PrideNo.Services;
 using Xunit;
-using PrideNoApp = global::PrideNo.App;
+using UiApp = global::PrideNo.App;
 
 namespace Client.Tests.PrideNo;
 
@@ -38,7 +38,7 @@ public class DefaultUploadServiceTests
         };
         try
         {
-            var packId = await PrideNoApp.GetService<DefaultUploadService>().UploadFile(file);
+            var packId = await UiApp.GetService<DefaultUploadService>().UploadFile(file);
 
             Assert.Equal("pack-9", packId);
             Assert.Equal("up-7", token);
@@ -60,10 +60,10 @@ public class DefaultUploadServiceTests
             : PrideNoServer.Default(request);
         try
         {
-            var packId = await PrideNoApp.GetService<DefaultUploadService>().UploadFile("/nonexistent/file.mp4");
+            var packId = await UiApp.GetService<DefaultUploadService>().UploadFile("/nonexistent/file.mp4");
 
             Assert.Null(packId);
-            var toast = PrideNoApp.MainToastViewModel;
+            var toast = UiApp.MainToastViewModel;
             Assert.Equal("uploads closed", toast.Message);
             Assert.Equal(ToastViewModel.ToastLevel.Error, toast.Level);
         }

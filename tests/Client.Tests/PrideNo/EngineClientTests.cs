@@ -6,7 +6,7 @@ using PrideNo.Gui.ViewModels;
 using PrideNo.Net;
 using PrideNo.Services;
 using Xunit;
-using PrideNoApp = global::PrideNo.App;
+using UiApp = global::PrideNo.App;
 
 namespace Client.Tests.PrideNo;
 
@@ -30,7 +30,7 @@ public class EngineClientTests
         };
         try
         {
-            var resp = await PrideNoApp.GetService<EngineClient>().GetWallpapersBySearch("sea", 2, 20);
+            var resp = await UiApp.GetService<EngineClient>().GetWallpapersBySearch("sea", 2, 20);
 
             Assert.True(resp.IsSuccess);
             Assert.Equal("?keyword=sea&page=2&page_size=20", query);
@@ -49,19 +49,19 @@ public class EngineClientTests
     public async Task TokenInvalidAnswer_SignsTheUserOut()
     {
         await PrideNoServer.SignInAsync("user-ti", "token-ti");
-        var user = PrideNoApp.GetService<UserViewModel>();
+        var user = UiApp.GetService<UserViewModel>();
         Assert.True(user.IsLogin);
         PrideNoServer.Handler = request => request.Url!.AbsolutePath.EndsWith("/UsersMe")
             ? LocalHttpServer.Text(401, "{\"Code\":40101,\"Message\":\"token invalid\"}")
             : PrideNoServer.Default(request);
         try
         {
-            var resp = await PrideNoApp.GetService<EngineClient>().GetUsersMe();
+            var resp = await UiApp.GetService<EngineClient>().GetUsersMe();
 
             Assert.Equal(40101, resp.ErrCode);
             Assert.False(user.IsLogin);
             Assert.Null(user.TokenInfo);
-            Assert.True(string.IsNullOrEmpty(PrideNoApp.GetService<IUserTokenReader>().GetToken()));
+            Assert.True(string.IsNullOrEmpty(UiApp.GetService<IUserTokenReader>().GetToken()));
         }
         finally
         {
@@ -73,9 +73,9 @@ public class EngineClientTests
     public async Task VisitorTokenInvalidAnswer_LogsInAsAVisitorAgain()
     {
         PrideNoServer.Use();
-        var user = PrideNoApp.GetService<UserViewModel>();
+        var user = UiApp.GetService<UserViewModel>();
         LoginHelper.Logout();
-        var settings = PrideNoApp.GetService<LogicSettingService>();
+        var settings = UiApp.GetService<LogicSettingService>();
         var group = "{\"" + LogicSettingKV.Group + "\":{\"" + LogicSettingKV.ENABLE_VISITOR + "\":\"1\"}}";
         string deviceSent = null;
         var rejected = 0;
@@ -95,7 +95,7 @@ public class EngineClientTests
             }
             return PrideNoServer.Default(request);
         };
-        var tokens = PrideNoApp.GetService<IUserTokenReader, UserTokenProvider>();
+        var tokens = UiApp.GetService<IUserTokenReader, UserTokenProvider>();
         try
         {
             await settings.SyncGroups(LogicSettingKV.Group);
@@ -138,7 +138,7 @@ public class EngineClientTests
         };
         try
         {
-            var resp = await PrideNoApp.GetService<EngineClient>().GetWallpaperCategories();
+            var resp = await UiApp.GetService<EngineClient>().GetWallpaperCategories();
             Assert.Equal(50001, resp.ErrCode);
             await Task.Delay(3000);
         }

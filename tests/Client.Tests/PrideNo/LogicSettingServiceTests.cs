@@ -1,7 +1,7 @@
 using Client.Tests.Common;
 using PrideNo.Services;
 using Xunit;
-using PrideNoApp = global::PrideNo.App;
+using UiApp = global::PrideNo.App;
 
 namespace Client.Tests.PrideNo;
 
@@ -23,7 +23,7 @@ public class LogicSettingServiceTests
     {
         PrideNoServer.Use();
         var group = "g" + Guid.NewGuid().ToString("N");
-        var service = PrideNoApp.GetService<LogicSettingService>();
+        var service = UiApp.GetService<LogicSettingService>();
         try
         {
             Answer("{\"" + group + "\":{\"countdown\":\"30\",\"url\":\"x\"}}");
@@ -42,7 +42,7 @@ public class LogicSettingServiceTests
         }
 
         // What was synced is stored: a service started afresh loads the same values.
-        var stored = await PrideNoApp.GetService<DatabaseService>().QueryLogicSettings(new[] { group });
+        var stored = await UiApp.GetService<DatabaseService>().QueryLogicSettings(new[] { group });
         Assert.Equal("45", Assert.Single(stored).Value);
         var fresh = new LogicSettingService();
         await fresh.InitAsync();

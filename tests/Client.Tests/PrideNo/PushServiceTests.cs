@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 using PrideNo.Net.Push;
 using PrideNo.Services;
 using Xunit;
-using PrideNoApp = global::PrideNo.App;
+using UiApp = global::PrideNo.App;
 
 namespace Client.Tests.PrideNo;
 
@@ -53,8 +53,8 @@ public class PushServiceTests
             }
         };
         var handled = new TaskCompletionSource<(string Op, string Data)>(TaskCreationOptions.RunContinuationsAsynchronously);
-        var push = PrideNoApp.GetService<PushService>();
-        Action<string, string> handle = PrideNoApp.GetService<PushMessageHandleService>().HandleMessage;
+        var push = UiApp.GetService<PushService>();
+        Action<string, string> handle = UiApp.GetService<PushMessageHandleService>().HandleMessage;
         push.OpMessageHandler = (op, data) =>
         {
             handled.TrySetResult((op, data));

@@ -2,7 +2,7 @@ using global::Common.Rpc;
 using global::Common.Rpc.Interfaces;
 using PrideNo.Helpers;
 using Xunit;
-using PrideNoApp = global::PrideNo.App;
+using UiApp = global::PrideNo.App;
 
 namespace Client.Tests.PrideNo;
 
@@ -17,10 +17,10 @@ public class UIRpcServiceTests
     {
         await PrideNoServer.SignInAsync("user-rpc", "token-rpc");
         var pipe = "prideno-tests-ui-" + Guid.NewGuid().ToString("N");
-        new StreamJsonRpcServer<IUIRpcService>().StartRpcServer(pipe, PrideNoApp.GetService<IUIRpcService>());
+        new StreamJsonRpcServer<IUIRpcService>().StartRpcServer(pipe, UiApp.GetService<IUIRpcService>());
         try
         {
-            var pool = PrideNoApp.GetService<RpcClientPool>();
+            var pool = UiApp.GetService<RpcClientPool>();
             IUIRpcService client = null;
             for (var i = 0; i < 50 && client == null; i++)
             {
