@@ -1,3 +1,4 @@
+using System.IO.Pipes;
 using Client.Tests.Common;
 using global::Common.Consts;
 using global::Common.Models;
@@ -58,5 +59,31 @@ public class WallpaperSetHelperTests
         {
             _currentStatus = WallpaperSetStatus.Idle;
         }
+    }
+
+    // Fails with a NullReferenceException until WallpaperSetHelper's retry check takes a null result: /work/notes-out/t8.md, mend 4.
+    [Fact(Skip = "WallpaperSetHelper retry wrapper dereferences a null result: mend wanted in notes-out/t8.md")]
+    public async Task AWallpaperProcessGoneMidCall_EndsTheApplyWithoutAnException()
+    {
+        await PrideNoServer.SignInAsync("user-apply", "token-apply");
+        // The wallpaper process's pipe: it takes the first call and then goes away.
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+        var pipe = new NamedPipeServerStream(global::PrideNo.GeneralConst.WallpaperRpcServicePipeName, PipeDirection.InOut, 1,
+            PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+        var process = Task.Run(async () =>
+        {
+            await pipe.WaitForConnectionAsync(timeout.Token);
+            await pipe.ReadAsync(new byte[1], timeout.Token);
+            pipe.Dispose();
+        });
+
+        var result = await DoSetPackageWallpaperWithExceptionRetry("w-gone", WallpaperType.Pkg, "/nonexistent/w-gone.pkg",
+            preview: false, propertyConfiguable: false, extArgs: null);
+
+        // The failed step is logged and the apply ends with no result (its callers take null), the helper free again.
+        await process;
+        Assert.Null(result);
+        Assert.Equal(WallpaperSetStatus.Idle, _currentStatus);
+        Assert.Equal(0, PrideNoServer.Count("/EncryptionKey/w-gone"));
     }
 }
