@@ -122,8 +122,7 @@ public class EngineClientTests
         }
     }
 
-    // Fails (thousands of reports in 3 s) until App.xaml.cs's error handler is mended: /work/notes-out/t8.md, mend 1.
-    [Fact(Skip = "App.xaml.cs report loop: mend wanted in notes-out/t8.md")]
+    [Fact]
     public async Task AFailedErrorReport_IsNotReportedAgain()
     {
         PrideNoServer.Use();

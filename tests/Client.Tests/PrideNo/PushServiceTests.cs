@@ -95,8 +95,7 @@ public class PushServiceTests
         Assert.Equal(1, run.Connections);
     }
 
-    // Fails (characters cut at each 1 KB read become U+FFFD) until PushService's mend: /work/notes-out/t8.md, mend 2.
-    [Fact(Skip = "PushService decodes each 1 KB read apart: mend wanted in notes-out/t8.md")]
+    [Fact]
     public async Task APushLongerThanOneRead_KeepsItsNonAsciiTextWhole()
     {
         // About 3 KB of three-byte characters: the client reads 1 KB at a time, so reads end inside characters.
