@@ -91,4 +91,7 @@ internal static class PrideNoServer
             UiApp.GetService<PushService>().ConnectCommand.Cancel();
         }
     }
+
+    /// <summary>Signs out again (UserViewModel.Logout), so later tests start signed out.</summary>
+    public static void SignOut() => global::PrideNo.Helpers.LoginHelper.Logout();
 }

@@ -75,6 +75,7 @@ public class PushServiceTests
         }
         finally
         {
+            PrideNoServer.SignOut();
             push.ConnectCommand.Cancel();
             push.OpMessageHandler = handle;
             PrideNoServer.WebSocketHandler = PrideNoServer.IdlePush;

@@ -38,6 +38,7 @@ public class WallpaperSetHelperTests
         finally
         {
             PrideNoServer.Handler = PrideNoServer.Default;
+            PrideNoServer.SignOut();
         }
     }
 
@@ -77,13 +78,21 @@ public class WallpaperSetHelperTests
             pipe.Dispose();
         });
 
-        var result = await DoSetPackageWallpaperWithExceptionRetry("w-gone", WallpaperType.Pkg, "/nonexistent/w-gone.pkg",
-            preview: false, propertyConfiguable: false, extArgs: null);
+        try
+        {
+            var result = await DoSetPackageWallpaperWithExceptionRetry("w-gone", WallpaperType.Pkg, "/nonexistent/w-gone.pkg",
+                preview: false, propertyConfiguable: false, extArgs: null);
 
-        // The failed step is logged and the apply ends with no result (its callers take null), the helper free again.
-        await process;
-        Assert.Null(result);
-        Assert.Equal(WallpaperSetStatus.Idle, _currentStatus);
-        Assert.Equal(0, PrideNoServer.Count("/EncryptionKey/w-gone"));
+            // The failed step is logged and the apply ends with no result (its callers take null), the helper free again.
+            await process;
+            Assert.Null(result);
+            Assert.Equal(WallpaperSetStatus.Idle, _currentStatus);
+            Assert.Equal(0, PrideNoServer.Count("/EncryptionKey/w-gone"));
+        }
+        finally
+        {
+            pipe.Dispose();
+            PrideNoServer.SignOut();
+        }
     }
 }
