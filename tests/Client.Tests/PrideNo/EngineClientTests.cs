@@ -119,6 +119,7 @@ public class EngineClientTests
                 : PrideNoServer.Default(request);
             await settings.SyncGroups(LogicSettingKV.Group);
             PrideNoServer.Handler = PrideNoServer.Default;
+            user.ClearVisitorInfo();
         }
     }
 
