@@ -10,8 +10,9 @@ namespace Client.Tests.PrideNo;
 
 /// <summary>
 /// Applying a package wallpaper up to the server's per-wallpaper key: the server's refusal is
-/// mapped to its ErrorCode, and the helper's one-apply-at-a-time guard. (No key is ever granted
-/// here; the extract and apply steps need the wallpaper process and Windows.)
+/// mapped to its ErrorCode, the helper's one-apply-at-a-time guard, and a wallpaper process that
+/// goes away mid-call. (No key is ever granted here; the extract and apply steps need the
+/// wallpaper process and Windows.)
 /// </summary>
 public class WallpaperSetHelperTests
 {
