@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Linq;
 using Newtonsoft.Json;
 using PrideNo.Gui.ViewModels;
@@ -54,6 +55,33 @@ public class FilterViewModelTests
         Assert.Equal("mecha", last["sub_tag"]);
         Assert.Contains(anime, tag.SelectedItems);
         Assert.Contains(anime.SubOptions[0], tag.SelectedItems);
+    }
+
+    [Fact]
+    public async Task Filters_load_from_the_server_and_report_a_choice_and_its_reset()
+    {
+        Answers.Set(("/WallpaperFilters", 200, FiltersJson));
+        var filters = new FilterViewModel();
+        for (var i = 0; i < 100 && filters.FilterItems.Count < 2; i++) await Task.Delay(50);
+        Assert.Equal(new[] { "tag", "sort" }, filters.FilterItems.Select(f => f.Key));
+        var changes = new List<Dictionary<string, object>>();
+        filters.FilterChanged += (_, values) => changes.Add(values);
+        var tag = filters.FilterItems[0];
+        var dropDown = new MultiSelectFilterViewModel();
+        dropDown.LoadData(tag);
+        dropDown.RemoveItem += (_, o) => o.IsSelected = false;
+
+        dropDown.ToggleOption(tag.Options[2]);
+
+        Assert.True(filters.HasChanges);
+        Assert.Equal("nature", changes.Last()["tag"]);
+        Assert.Equal("nature", filters.GetAllFilterValues()["tag"]);
+
+        filters.ResetAll();
+
+        Assert.False(filters.HasChanges);
+        Assert.False(tag.Options[2].IsSelected);
+        Assert.NotEqual("nature", changes.Last().GetValueOrDefault("tag"));
     }
 
     [Fact]

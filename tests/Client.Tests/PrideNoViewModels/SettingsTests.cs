@@ -1,0 +1,57 @@
+using global::Common.Consts;
+using WallpaperRender.Models;
+using global::PrideNo.Gui.ViewModels;
+using WallpaperRender.Interface;
+using WallpaperRender.Services;
+using Xunit;
+using PrideNoApp = global::PrideNo.App;
+
+namespace Client.Tests.PrideNoViewModels;
+
+/// <summary>
+/// Settings: the settings page writes each change to the user settings file the wallpaper process
+/// reads; the screen choice lists the displays (one here, a stand-in) and stores the chosen one.
+/// </summary>
+public class SettingsTests
+{
+    [Fact]
+    public void A_changed_setting_is_written_to_the_settings_file()
+    {
+        var store = new UserSettingsService();
+        store.Settings.SelectedDisplay = OneDisplayStandIn.Primary;
+        store.Settings.SaveDir = "/tmp/wallpapers-before";
+        store.Save<ISettingsModel>();
+        var page = new AppSettingsViewModel(store);
+        Assert.Equal("/tmp/wallpapers-before", page.SaveDir);
+
+        page.AutoUpgrade = !page.AutoUpgrade;
+        page.AppFocusPause = AppRulesEnum.MediumScreenPause;
+        page.SaveDir = "/tmp/wallpapers-after";
+
+        var reread = new UserSettingsService().Settings;
+        Assert.Equal(page.AutoUpgrade, reread.AutoUpgrade);
+        Assert.Equal(AppRulesEnum.MediumScreenPause, reread.AppFocusPause);
+        Assert.Equal("/tmp/wallpapers-after", reread.SaveDir);
+        Assert.Equal("/tmp/wallpapers-before", reread.SaveDirHistory[0]);
+    }
+
+    [Fact]
+    public void Screen_choice_lists_the_one_display_and_stores_the_choice()
+    {
+        var settings = PrideNoApp.GetService<IUserSettingsService>().Settings;
+        settings.SelectedDisplay = null;
+        var choice = new ChooseScreenViewModel();
+
+        Assert.False(choice.IsMultiScreen);
+        Assert.Single(choice.Items);
+        Assert.Single(choice.ComboboxItems);
+        Assert.Equal(0, choice.SelectedDisplay);
+        Assert.Equal(0, choice.SelectedDisplayConfig);
+
+        choice.SaveDisplayConfigs(false, 0, false, false);
+
+        Assert.Same(OneDisplayStandIn.Primary, settings.SelectedDisplay);
+        Assert.Equal(WallpaperArrangement.Focus, settings.WallpaperArrangement);
+        choice.Uninitialize();
+    }
+}

@@ -1,0 +1,60 @@
+using global::Common.Models;
+using global::PrideNo.Gui.ViewModels;
+using global::PrideNo.Models;
+using Newtonsoft.Json;
+using Xunit;
+using PrideNoApp = global::PrideNo.App;
+
+namespace Client.Tests.PrideNoViewModels;
+
+/// <summary>
+/// The wallpaper detail's apply (the screen-saver apply, the one apply path that reports no page
+/// analytics, which read the WinUI main window): it first asks the local server for the
+/// wallpaper's key, and the server's refusals (usage limit, login needed, expired) stop it before
+/// any download or any call to the wallpaper process (a local RPC stand-in).
+/// </summary>
+public class WallpaperDetailTests
+{
+    [Theory]
+    [InlineData(429, 42901, ErrorCode.LOGIN_UNLOCK_NO_USE_COUNT)]
+    [InlineData(401, 401, ErrorCode.TOKEN_INVALID)]
+    [InlineData(403, 40300, ErrorCode.REQUEST_ENCRYPT_KEY_FAILED)]
+    public async Task A_refused_key_stops_the_apply(int status, int code, ErrorCode expected)
+    {
+        var id = "detail-" + code;
+        var process = WallpaperProcessStandIn.Serve();
+        process.Set.Clear();
+        Answers.Set(("/EncryptionKey/" + id, status, JsonConvert.SerializeObject(new { Code = code, Message = "refused " + code })),
+            ("/files/" + id + ".pkg", 200, "package"));
+
+        var result = await new WallpaperDetailViewModel(id).SetScreenSaverAsync(Wallpaper(id));
+
+        Assert.False(result.Success);
+        Assert.Equal(expected, result.ErrorType);
+        Assert.Single(Answers.To("/EncryptionKey/" + id));
+        Assert.Empty(Answers.To("/files/" + id + ".pkg"));
+        Assert.Empty(process.Set);
+    }
+
+    [Fact]
+    public async Task An_answer_without_a_key_counts_as_refused()
+    {
+        var id = "detail-nokey";
+        Answers.Set(("/EncryptionKey/" + id, 200, """{"encrypt_key":""}"""));
+
+        var result = await new WallpaperDetailViewModel(id).SetScreenSaverAsync(Wallpaper(id));
+
+        Assert.Equal(ErrorCode.REQUEST_ENCRYPT_KEY_FAILED, result.ErrorType);
+        Assert.Equal(ToastViewModel.ToastLevel.Error, PrideNoApp.MainToastViewModel.Level);
+    }
+
+    private static WallpaperInfo Wallpaper(string id) => JsonConvert.DeserializeObject<WallpaperInfo>(JsonConvert.SerializeObject(new
+    {
+        _id = id,
+        name = id,
+        format = "VIDEO",
+        obtainable = true,
+        file_url = Client.Tests.PrideNo.PrideNoServer.Use().BaseUrl + "files/" + id + ".pkg",
+        file_md5 = "0123456789abcdef0123456789abcdef",
+    }));
+}
