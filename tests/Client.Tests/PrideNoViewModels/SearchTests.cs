@@ -56,7 +56,7 @@ public class SearchTests
             ("/GetUsersSearch", request => request.QueryString["page"] == "0" ? (200, Users(0, 24, 26, true)) : (200, Users(24, 2, 26, false))),
             ("/GetWallpapersSearch", request => request.QueryString["page"] == "0"
                 ? (200, HomeFeedTests.Wallpapers(0, 24, 40)) : (200, HomeFeedTests.Wallpapers(24, 16, 40))),
-            ("/WallpapersSearchRecommendations", 200, HomeFeedTests.Wallpapers(100, 5, 5)));
+            ("/WallpapersSearchRecommendations", _ => (200, HomeFeedTests.Wallpapers(100, 5, 5))));
         var ended = new TaskCompletionSource();
 
         var results = new SearchResultViewModel("cat");
