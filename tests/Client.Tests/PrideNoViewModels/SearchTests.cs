@@ -55,7 +55,7 @@ public class SearchTests
         Answers.Set(
             ("/GetUsersSearch", request => request.QueryString["page"] == "0" ? (200, Users(0, 24, 26, true)) : (200, Users(24, 2, 26, false))),
             ("/GetWallpapersSearch", request => request.QueryString["page"] == "0"
-                ? (200, HomeFeedTests.Wallpapers(0, 24, 40)) : (200, HomeFeedTests.Wallpapers(24, 16, 40))),
+                ? (200, HomeFeedTests.Wallpapers(0, 24, 34)) : (200, HomeFeedTests.Wallpapers(24, 10, 34))),
             ("/WallpapersSearchRecommendations", _ => (200, HomeFeedTests.Wallpapers(100, 5, 5))));
         var ended = new TaskCompletionSource();
 
@@ -67,7 +67,7 @@ public class SearchTests
         Assert.Equal(24, results.LoadingCollection.Count);
         Assert.True(results.LoadingViewModel.ShowLoadSuccess);
         await results.LoadingCollection.LoadMoreItemsAsync(24).AsTask();
-        Assert.Equal(40, results.LoadingCollection.Count);
+        Assert.Equal(34, results.LoadingCollection.Count);
         Assert.False(results.LoadingCollection.HasMoreItems);
         Assert.All(Answers.To("/GetWallpapersSearch"), r => Assert.Contains("keyword=cat", r));
         Assert.Empty(results.SearchSuggestionCollection);

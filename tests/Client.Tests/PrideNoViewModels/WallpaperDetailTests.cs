@@ -2,7 +2,9 @@ using global::Common.Models;
 using global::PrideNo.Gui.ViewModels;
 using global::PrideNo.Models;
 using Newtonsoft.Json;
+using global::PrideNo.Net.Push;
 using Xunit;
+using PrideNoServer = Client.Tests.PrideNo.PrideNoServer;
 using PrideNoApp = global::PrideNo.App;
 
 namespace Client.Tests.PrideNoViewModels;
@@ -11,7 +13,8 @@ namespace Client.Tests.PrideNoViewModels;
 /// The wallpaper detail's apply (the screen-saver apply, the one apply path that reports no page
 /// analytics, which read the WinUI main window): it first asks the local server for the
 /// wallpaper's key, and the server's refusals (usage limit, login needed, expired) stop it before
-/// any download or any call to the wallpaper process (a local RPC stand-in).
+/// any download or any call to the wallpaper process (a local RPC stand-in). The user is signed in,
+/// so the refusals that ask for a login open no (WinUI) login dialog.
 /// </summary>
 public class WallpaperDetailTests
 {
@@ -26,8 +29,17 @@ public class WallpaperDetailTests
         process.Set.Clear();
         Answers.Set(("/EncryptionKey/" + id, status, JsonConvert.SerializeObject(new { Code = code, Message = "refused " + code })),
             ("/files/" + id + ".pkg", 200, "package"));
-
-        var result = await new WallpaperDetailViewModel(id).SetScreenSaverAsync(Wallpaper(id));
+        await PrideNoServer.SignInAsync("u-detail", "t-detail");
+        ApplyResult result;
+        try
+        {
+            result = await new WallpaperDetailViewModel(id).SetScreenSaverAsync(Wallpaper(id));
+        }
+        finally
+        {
+            PrideNoApp.GetService<UserViewModel>().Logout();
+            PrideNoApp.GetService<PushService>().ConnectCommand.Cancel();
+        }
 
         Assert.False(result.Success);
         Assert.Equal(expected, result.ErrorType);
@@ -54,7 +66,7 @@ public class WallpaperDetailTests
         name = id,
         format = "VIDEO",
         obtainable = true,
-        file_url = Client.Tests.PrideNo.PrideNoServer.Use().BaseUrl + "files/" + id + ".pkg",
+        file_url = PrideNoServer.Use().BaseUrl + "files/" + id + ".pkg",
         file_md5 = "0123456789abcdef0123456789abcdef",
     }));
 }
