@@ -90,6 +90,20 @@ public class LoginTests
     }
 
     [Fact]
+    public void Phone_history_keeps_the_five_latest_numbers_newest_first_across_runs()
+    {
+        var login = new UserLoginViewModel();
+        foreach (var phone in login.HistoryPhones.ToList()) login.DeleteHistory(phone);
+
+        foreach (var phone in new[] { "1", "2", "3", "4", "5", "6", "3" }) login.AddHistoryPhone("1380000000" + phone);
+
+        var expected = new[] { "13800000003", "13800000006", "13800000005", "13800000004", "13800000002" };
+        Assert.Equal(expected, login.HistoryPhones);
+        Assert.Equal(expected, new UserLoginViewModel().HistoryPhones);
+        Assert.Equal("13800000003", PrideNoApp.GetService<IUserInfoReader, UserInfoProvider>().Phone);
+    }
+
+    [Fact]
     public async Task Logout_ends_the_session_on_the_server_and_forgets_the_token()
     {
         SignedOut();

@@ -36,6 +36,27 @@ public class SettingsTests
     }
 
     [Fact]
+    public async Task A_push_switch_is_sent_to_the_server_and_kept_as_it_answers()
+    {
+        Answers.Set(("/UpdateVisitorSetting", request =>
+        {
+            var body = new StreamReader(request.InputStream).ReadToEnd();
+            return (200, body.Contains("\"enableWallpaperPush\":true") ? """{"enable_wallpaper_push":true}""" : "{}");
+        }));
+        var info = PrideNoApp.GetService<global::Common.Interface.IUserInfoReader, global::PrideNo.Services.UserInfoProvider>();
+        info.UpdateVisitorSettingBatch(false, false);
+        var store = new UserSettingsService();
+        store.Settings.SelectedDisplay = OneDisplayStandIn.Primary;
+        var page = new AppSettingsViewModel(store);
+
+        page.EnableWallpaperPush = true;
+
+        for (var i = 0; i < 100 && !info.EnableWallpaperPush(); i++) await Task.Delay(50);
+        Assert.True(info.EnableWallpaperPush());
+        Assert.StartsWith("PUT ", Assert.Single(Answers.To("/UpdateVisitorSetting")));
+    }
+
+    [Fact]
     public void Screen_choice_lists_the_one_display_and_stores_the_choice()
     {
         var settings = PrideNoApp.GetService<IUserSettingsService>().Settings;
