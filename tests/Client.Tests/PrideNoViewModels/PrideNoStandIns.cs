@@ -1,84 +1,14 @@
 using System.Collections.Concurrent;
-using System.Diagnostics;
-using System.Drawing;
 using System.Net;
-using System.Runtime.CompilerServices;
 using Client.Tests.Common;
 using global::Common.Consts;
-using global::Common.Display;
-using global::Common.Interface;
 using global::Common.Models;
 using global::Common.Rpc;
 using global::Common.Rpc.Interfaces;
 using global::Common.Rpc.Models;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
-using WallpaperRender.Interface;
-using WallpaperRender.Models;
 using PrideNoServer = Client.Tests.PrideNo.PrideNoServer;
 
 namespace Client.Tests.PrideNoViewModels;
-
-/// <summary>
-/// Stands in for 010's Windows-only display service (it reads the screens through WinForms) in the
-/// UI process's container: one 1920x1080 primary display. Added while App's host is being built,
-/// through the generic host's "HostBuilding" diagnostic event (as ElbeLix/WallpaperHostStandIn.cs
-/// does for the wallpaper process); production code is unchanged.
-/// </summary>
-internal static class PrideNoHostStandIn
-{
-    [ModuleInitializer]
-    internal static void ListenForHostBuilding()
-    {
-        DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(listener =>
-        {
-            if (listener.Name != "Microsoft.Extensions.Hosting") return;
-            listener.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
-            {
-                if (e.Key == "HostBuilding" && e.Value is IHostBuilder builder)
-                {
-                    builder.ConfigureServices(services =>
-                    {
-                        // Only the UI process's host (the one that registers its main window).
-                        if (services.Any(d => d.ServiceType == typeof(global::PrideNo.Gui.Views.MainWindow)))
-                        {
-                            services.AddSingleton<IDisplayService, OneDisplayStandIn>();
-                        }
-                    });
-                }
-            }));
-        }));
-    }
-
-    private sealed class Observer<T>(Action<T> onNext) : IObserver<T>
-    {
-        public void OnNext(T value) => onNext(value);
-        public void OnError(Exception error) { }
-        public void OnCompleted() { }
-    }
-}
-
-/// <summary>One primary 1920x1080 display, no changes.</summary>
-internal sealed class OneDisplayStandIn : IDisplayService
-{
-    public static readonly DisplayMonitor Primary = new("DISPLAY1")
-    {
-        DeviceId = "DISPLAY1", DisplayName = "DISPLAY1", Index = 1, IsPrimary = true,
-        Bounds = new Rectangle(0, 0, 1920, 1080), WorkingArea = new Rectangle(0, 0, 1920, 1040),
-    };
-
-    public List<IDisplayMonitor> DisplayMonitors { get; } = [Primary];
-    public IDisplayMonitor PrimaryDisplayMonitor => Primary;
-    public Rectangle VirtualScreenBounds => Primary.Bounds;
-#pragma warning disable CS0067
-    public event EventHandler<DisplayChangedArgs> DisplayUpdated;
-    public event EventHandler TaskbarUpdated;
-#pragma warning restore CS0067
-    public bool IsMultiScreen() => false;
-    public IDisplayMonitor GetDisplayMonitorFromPoint(Point point) => Primary;
-    public int GetWindowWidth() => 1920;
-    public int GetWindowHeight() => 1080;
-}
 
 /// <summary>
 /// The wallpaper process as the UI process reaches it over its pipe: reports the wallpapers set as

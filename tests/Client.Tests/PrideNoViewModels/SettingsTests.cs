@@ -1,4 +1,6 @@
 using global::Common.Consts;
+using global::Common.Display;
+using global::Common.Interface;
 using WallpaperRender.Models;
 using global::PrideNo.Gui.ViewModels;
 using WallpaperRender.Interface;
@@ -14,11 +16,14 @@ namespace Client.Tests.PrideNoViewModels;
 /// </summary>
 public class SettingsTests
 {
+    /// <summary>The display the container's display service (a stand-in here) reports as primary.</summary>
+    private static DisplayMonitor Primary => (DisplayMonitor)PrideNoApp.GetService<IDisplayService>().PrimaryDisplayMonitor;
+
     [Fact]
     public void A_changed_setting_is_written_to_the_settings_file()
     {
         var store = new UserSettingsService();
-        store.Settings.SelectedDisplay = OneDisplayStandIn.Primary;
+        store.Settings.SelectedDisplay = Primary;
         store.Settings.SaveDir = "/tmp/wallpapers-before";
         store.Save<ISettingsModel>();
         var page = new AppSettingsViewModel(store);
@@ -46,7 +51,7 @@ public class SettingsTests
         var info = PrideNoApp.GetService<global::Common.Interface.IUserInfoReader, global::PrideNo.Services.UserInfoProvider>();
         info.UpdateVisitorSettingBatch(false, false);
         var store = new UserSettingsService();
-        store.Settings.SelectedDisplay = OneDisplayStandIn.Primary;
+        store.Settings.SelectedDisplay = Primary;
         var page = new AppSettingsViewModel(store);
 
         page.EnableWallpaperPush = true;
@@ -66,12 +71,12 @@ public class SettingsTests
         Assert.False(choice.IsMultiScreen);
         Assert.Single(choice.Items);
         Assert.Single(choice.ComboboxItems);
-        Assert.Equal(0, choice.SelectedDisplay);
+        Assert.Equal(Primary.Index - 1, choice.SelectedDisplay);
         Assert.Equal(0, choice.SelectedDisplayConfig);
 
         choice.SaveDisplayConfigs(false, 0, false, false);
 
-        Assert.Same(OneDisplayStandIn.Primary, settings.SelectedDisplay);
+        Assert.Same(Primary, settings.SelectedDisplay);
         Assert.Equal(WallpaperArrangement.Focus, settings.WallpaperArrangement);
         choice.Uninitialize();
     }
