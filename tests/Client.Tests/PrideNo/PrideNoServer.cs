@@ -6,7 +6,7 @@ using global::Common.Models;
 using Newtonsoft.Json;
 using PrideNo.Gui.ViewModels;
 using PrideNo.Net.Push;
-using PrideNoApp = global::PrideNo.App;
+using UiApp = global::PrideNo.App;
 
 namespace Client.Tests.PrideNo;
 
@@ -84,11 +84,11 @@ internal static class PrideNoServer
     public static async Task SignInAsync(string userId, string token, bool keepPush = false)
     {
         Use();
-        await PrideNoApp.GetService<UserViewModel>().SaveTokenInfoCommand
+        await UiApp.GetService<UserViewModel>().SaveTokenInfoCommand
             .ExecuteAsync(new TokenInfoResp { UserId = userId, Token = token });
         if (!keepPush)
         {
-            PrideNoApp.GetService<PushService>().ConnectCommand.Cancel();
+            UiApp.GetService<PushService>().ConnectCommand.Cancel();
         }
     }
 }

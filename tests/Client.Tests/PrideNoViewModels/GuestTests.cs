@@ -1,6 +1,6 @@
 using global::PrideNo.Gui.ViewModels;
 using Xunit;
-using PrideNoApp = global::PrideNo.App;
+using UiApp = global::PrideNo.App;
 
 namespace Client.Tests.PrideNoViewModels;
 
@@ -33,7 +33,7 @@ public class GuestTests
         await guest.GetUserProfileCommand.ExecuteAsync(null);
 
         Assert.Equal("before", guest.Nickname);
-        Assert.Equal("no such user", PrideNoApp.MainToastViewModel.Message);
+        Assert.Equal("no such user", UiApp.MainToastViewModel.Message);
     }
 
     [Fact]

@@ -4,7 +4,7 @@ using global::PrideNo.Helpers;
 using global::PrideNo.Services;
 using Newtonsoft.Json;
 using Xunit;
-using PrideNoApp = global::PrideNo.App;
+using UiApp = global::PrideNo.App;
 
 namespace Client.Tests.PrideNoViewModels;
 
@@ -31,14 +31,14 @@ public class HomeFeedTests
 
         Assert.Equal(new[] { "c1", "c2" }, index.CategoryTagItems.Select(c => c.Id));
         Assert.Equal("Nature", index.GetCategoryName("c2"));
-        var cached = PrideNoApp.GetService<IUserInfoReader, UserInfoProvider>().CachedCategories;
+        var cached = UiApp.GetService<IUserInfoReader, UserInfoProvider>().CachedCategories;
         Assert.Equal(new[] { "c1", "c2" }, cached.Select(c => c.CategoryId));
     }
 
     [Fact]
     public async Task A_list_with_a_nameless_category_is_refused_and_the_kept_list_shown()
     {
-        PrideNoApp.GetService<IUserInfoReader, UserInfoProvider>().CachedCategories =
+        UiApp.GetService<IUserInfoReader, UserInfoProvider>().CachedCategories =
             [new() { CategoryId = "k1", CategoryName = "Kept" }];
         Answers.Set(("/WallpaperCategories", 200,
             """{"records":[{"category_id":"n1","category_name":"New"},{"category_id":"n2","category_name":""}]}"""));
@@ -47,7 +47,7 @@ public class HomeFeedTests
         await index.GetWallpaperCategoriesCommand.ExecuteAsync(null);
 
         Assert.Equal("k1", Assert.Single(index.CategoryTagItems).Id);
-        Assert.Equal(ToastViewModel.ToastLevel.Error, PrideNoApp.MainToastViewModel.Level);
+        Assert.Equal(ToastViewModel.ToastLevel.Error, UiApp.MainToastViewModel.Level);
     }
 
     [Fact]

@@ -5,7 +5,7 @@ using global::PrideNo.Net.Push;
 using global::PrideNo.Services;
 using Newtonsoft.Json;
 using Xunit;
-using PrideNoApp = global::PrideNo.App;
+using UiApp = global::PrideNo.App;
 
 namespace Client.Tests.PrideNoViewModels;
 
@@ -16,7 +16,7 @@ namespace Client.Tests.PrideNoViewModels;
 /// </summary>
 public class LoginTests
 {
-    private static UserTokenProvider Tokens => PrideNoApp.GetService<IUserTokenReader, UserTokenProvider>();
+    private static UserTokenProvider Tokens => UiApp.GetService<IUserTokenReader, UserTokenProvider>();
 
     private static void SignedOut()
     {
@@ -33,7 +33,7 @@ public class LoginTests
     {
         SignedOut();
         Answers.Set(VisitorSwitch("1"), ("/VisitorLogin", 200, """{"visitor_id":"v-1","token":"vt-1"}"""), ("/GetVisitorSetting", 200, "{}"));
-        await PrideNoApp.GetService<LogicSettingService>().SyncGroups(LogicSettingKV.Group);
+        await UiApp.GetService<LogicSettingService>().SyncGroups(LogicSettingKV.Group);
         var user = new UserViewModel();
         Assert.True(user.IsUnlogin);
 
@@ -51,7 +51,7 @@ public class LoginTests
     {
         SignedOut();
         Answers.Set(VisitorSwitch("0"), ("/VisitorLogin", 200, """{"visitor_id":"v-2","token":"vt-2"}"""));
-        await PrideNoApp.GetService<LogicSettingService>().SyncGroups(LogicSettingKV.Group);
+        await UiApp.GetService<LogicSettingService>().SyncGroups(LogicSettingKV.Group);
         var user = new UserViewModel();
 
         await user.GetVisitorInfoCommand.ExecuteAsync(null);
@@ -100,7 +100,7 @@ public class LoginTests
         var expected = new[] { "13800000003", "13800000006", "13800000005", "13800000004", "13800000002" };
         Assert.Equal(expected, login.HistoryPhones);
         Assert.Equal(expected, new UserLoginViewModel().HistoryPhones);
-        Assert.Equal("13800000003", PrideNoApp.GetService<IUserInfoReader, UserInfoProvider>().Phone);
+        Assert.Equal("13800000003", UiApp.GetService<IUserInfoReader, UserInfoProvider>().Phone);
     }
 
     [Fact]
@@ -121,6 +121,6 @@ public class LoginTests
         Assert.True(string.IsNullOrEmpty(Tokens.GetToken()));
         for (var i = 0; i < 100 && Answers.To("/Token").Count == 0; i++) await Task.Delay(50);
         Assert.StartsWith("DELETE ", Assert.Single(Answers.To("/Token")));
-        PrideNoApp.GetService<PushService>().ConnectCommand.Cancel();
+        UiApp.GetService<PushService>().ConnectCommand.Cancel();
     }
 }

@@ -5,7 +5,7 @@ using global::PrideNo.Helpers;
 using global::PrideNo.Models;
 using global::PrideNo.Services;
 using Xunit;
-using PrideNoApp = global::PrideNo.App;
+using UiApp = global::PrideNo.App;
 
 namespace Client.Tests.PrideNoViewModels;
 
@@ -53,7 +53,7 @@ public class MineTests
     public async Task Local_imports_list_the_database_marks_the_one_in_use_and_close_reaches_the_wallpaper_process()
     {
         var tag = Guid.NewGuid().ToString("N");
-        var db = PrideNoApp.GetService<DatabaseService>();
+        var db = UiApp.GetService<DatabaseService>();
         await db.InsertOrUpdateLocalWallpaper(new LocalWallpaperInfo { Id = "local-a-" + tag, Name = "a", Type = "VIDEO_LOCAL", CreateTime = DateTime.Now.AddMinutes(-1) });
         await db.InsertOrUpdateLocalWallpaper(new LocalWallpaperInfo { Id = "local-b-" + tag, Name = "b", Type = "VIDEO_LOCAL", CreateTime = DateTime.Now });
         var process = WallpaperProcessStandIn.Serve();

@@ -6,7 +6,7 @@ using global::PrideNo.Gui.ViewModels;
 using WallpaperRender.Interface;
 using WallpaperRender.Services;
 using Xunit;
-using PrideNoApp = global::PrideNo.App;
+using UiApp = global::PrideNo.App;
 
 namespace Client.Tests.PrideNoViewModels;
 
@@ -17,7 +17,7 @@ namespace Client.Tests.PrideNoViewModels;
 public class SettingsTests
 {
     /// <summary>The display the container's display service (a stand-in here) reports as primary.</summary>
-    private static DisplayMonitor Primary => (DisplayMonitor)PrideNoApp.GetService<IDisplayService>().PrimaryDisplayMonitor;
+    private static DisplayMonitor Primary => (DisplayMonitor)UiApp.GetService<IDisplayService>().PrimaryDisplayMonitor;
 
     [Fact]
     public void A_changed_setting_is_written_to_the_settings_file()
@@ -48,7 +48,7 @@ public class SettingsTests
             var body = new StreamReader(request.InputStream).ReadToEnd();
             return (200, body.Contains("\"enableWallpaperPush\":true") ? """{"enable_wallpaper_push":true}""" : "{}");
         }));
-        var info = PrideNoApp.GetService<global::Common.Interface.IUserInfoReader, global::PrideNo.Services.UserInfoProvider>();
+        var info = UiApp.GetService<global::Common.Interface.IUserInfoReader, global::PrideNo.Services.UserInfoProvider>();
         info.UpdateVisitorSettingBatch(false, false);
         var store = new UserSettingsService();
         store.Settings.SelectedDisplay = Primary;
@@ -64,7 +64,7 @@ public class SettingsTests
     [Fact]
     public void Screen_choice_lists_the_one_display_and_stores_the_choice()
     {
-        var settings = PrideNoApp.GetService<IUserSettingsService>().Settings;
+        var settings = UiApp.GetService<IUserSettingsService>().Settings;
         settings.SelectedDisplay = null;
         var choice = new ChooseScreenViewModel();
 

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 using global::PrideNo.Net.Push;
 using Xunit;
 using PrideNoServer = Client.Tests.PrideNo.PrideNoServer;
-using PrideNoApp = global::PrideNo.App;
+using UiApp = global::PrideNo.App;
 
 namespace Client.Tests.PrideNoViewModels;
 
@@ -37,8 +37,8 @@ public class WallpaperDetailTests
         }
         finally
         {
-            PrideNoApp.GetService<UserViewModel>().Logout();
-            PrideNoApp.GetService<PushService>().ConnectCommand.Cancel();
+            UiApp.GetService<UserViewModel>().Logout();
+            UiApp.GetService<PushService>().ConnectCommand.Cancel();
         }
 
         Assert.False(result.Success);
@@ -57,7 +57,7 @@ public class WallpaperDetailTests
         var result = await new WallpaperDetailViewModel(id).SetScreenSaverAsync(Wallpaper(id));
 
         Assert.Equal(ErrorCode.REQUEST_ENCRYPT_KEY_FAILED, result.ErrorType);
-        Assert.Equal(ToastViewModel.ToastLevel.Error, PrideNoApp.MainToastViewModel.Level);
+        Assert.Equal(ToastViewModel.ToastLevel.Error, UiApp.MainToastViewModel.Level);
     }
 
     private static WallpaperInfo Wallpaper(string id) => JsonConvert.DeserializeObject<WallpaperInfo>(JsonConvert.SerializeObject(new
