@@ -51,6 +51,19 @@ public class HomeFeedTests
     }
 
     [Fact]
+    public async Task With_no_categories_from_the_server_or_kept_one_All_tab_is_shown()
+    {
+        UiApp.GetService<IUserInfoReader, UserInfoProvider>().CachedCategories = null;
+        Answers.Set(("/WallpaperCategories", 500, """{"Code":500,"Message":"busy"}"""));
+        var index = new IndexViewModel();
+
+        await index.GetWallpaperCategoriesCommand.ExecuteAsync(null);
+
+        Assert.Equal(global::PrideNo.Gui.ViewModels.Enums.EnumExt.All, Assert.Single(index.CategoryTagItems).Id);
+        Assert.Equal("busy", UiApp.MainToastViewModel.Message);
+    }
+
+    [Fact]
     public async Task Feed_pages_through_the_categorys_recommendations()
     {
         Answers.Set(("/WallpaperRecommendations", request =>

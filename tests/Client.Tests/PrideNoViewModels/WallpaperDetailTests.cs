@@ -3,6 +3,7 @@ using global::PrideNo.Gui.ViewModels;
 using global::PrideNo.Models;
 using Newtonsoft.Json;
 using global::PrideNo.Net.Push;
+using WallpaperRender.Interface;
 using Xunit;
 using PrideNoServer = Client.Tests.PrideNo.PrideNoServer;
 using UiApp = global::PrideNo.App;
@@ -58,6 +59,34 @@ public class WallpaperDetailTests
 
         Assert.Equal(ErrorCode.REQUEST_ENCRYPT_KEY_FAILED, result.ErrorType);
         Assert.Equal(ToastViewModel.ToastLevel.Error, UiApp.MainToastViewModel.Level);
+    }
+
+    [Fact]
+    public async Task A_download_is_fetched_from_the_server_and_filed_where_the_detail_looks_for_the_package()
+    {
+        var id = "detail-dl-" + Guid.NewGuid().ToString("N");
+        var md5 = "0123456789abcdef0123456789abcdef";
+        var body = string.Concat(Enumerable.Repeat("package-bytes;", 5000));
+        Answers.Set(("/files/" + id + ".pkg", 200, body));
+        // The user's wallpaper folder (the settings' save folder).
+        UiApp.GetService<IUserSettingsService>().Settings.SaveDir = Directory.CreateTempSubdirectory("prideno-wallpapers-").FullName;
+        var downloads = UiApp.GetService<DownloadManagerViewModel>();
+        var item = downloads.PrepareDownloadViewModel(id, Wallpaper(id).FileUrl);
+        // A reopened detail page attaches to the running download instead of starting another.
+        Assert.Same(item, new WallpaperDetailViewModel(id).DownloadViewModel);
+        DownloadItemViewModel finished = null;
+        item.FinishedHandler += (_, i) => finished = i;
+
+        await item.DownloadCommand.ExecuteAsync(null);
+
+        Assert.Same(item, finished);
+        Assert.Equal(100, item.Status);
+        Assert.False(downloads.CheckWallpaperDownload(id, md5, out _));
+        var path = downloads.MoveToPackageFolder(item, md5);
+        Assert.True(downloads.CheckWallpaperDownload(id, md5, out var found));
+        Assert.Equal(path, found);
+        Assert.Equal(body, File.ReadAllText(found));
+        downloads.CleanDownloadViewModel(item);
     }
 
     private static WallpaperInfo Wallpaper(string id) => JsonConvert.DeserializeObject<WallpaperInfo>(JsonConvert.SerializeObject(new
