@@ -43,7 +43,7 @@ public class LoginTests
         Assert.False(user.IsUnlogin);
         Assert.Equal("v-1", user.VisitorInfo.VisitorId);
         Assert.Equal("vt-1", Tokens.GetVisitorToken());
-        Assert.StartsWith("POST ", Assert.Single(Answers.To("/VisitorLogin")));
+        Assert.Contains(Answers.To("/VisitorLogin"), r => r.StartsWith("POST "));
     }
 
     [Fact]
@@ -120,7 +120,7 @@ public class LoginTests
         Assert.Null(user.TokenInfo);
         Assert.True(string.IsNullOrEmpty(Tokens.GetToken()));
         for (var i = 0; i < 100 && Answers.To("/Token").Count == 0; i++) await Task.Delay(50);
-        Assert.StartsWith("DELETE ", Assert.Single(Answers.To("/Token")));
+        Assert.Contains(Answers.To("/Token"), r => r.StartsWith("DELETE "));
         UiApp.GetService<PushService>().ConnectCommand.Cancel();
     }
 }

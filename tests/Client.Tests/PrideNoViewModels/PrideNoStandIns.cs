@@ -88,16 +88,22 @@ internal static class Answers
 {
     public static readonly ConcurrentQueue<string> Seen = new();
 
+    private static long _lastRequest;
+
     public static void Set(params (string PathEnd, int Status, string Json)[] answers)
         => Set(answers.Select(a => (a.PathEnd, (Func<HttpListenerRequest, (int, string)>)(_ => (a.Status, a.Json)))).ToArray());
 
     public static void Set(params (string PathEnd, Func<HttpListenerRequest, (int Status, string Json)> Answer)[] answers)
     {
         PrideNoServer.Use();
+        // Lets the requests an earlier test set off in the background (a logout's follow-ups) end
+        // before this test's answers and records start.
+        for (var i = 0; i < 40 && Environment.TickCount64 - Interlocked.Read(ref _lastRequest) < 250; i++) Thread.Sleep(50);
         Seen.Clear();
         PrideNoServer.Handler = request =>
         {
             var path = request.Url!.AbsolutePath.TrimEnd('/');
+            Interlocked.Exchange(ref _lastRequest, Environment.TickCount64);
             Seen.Enqueue(request.HttpMethod + " " + request.Url.PathAndQuery);
             var match = answers.Where(a => path.EndsWith(a.PathEnd)).OrderByDescending(a => a.PathEnd.Length).FirstOrDefault();
             if (match.Answer == null && path.EndsWith("/PostClientErrorAsync")) return LocalHttpServer.Text(200, "{}");
