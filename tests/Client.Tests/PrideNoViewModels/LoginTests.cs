@@ -109,7 +109,8 @@ public class LoginTests
         SignedOut();
         Answers.Set(("/UsersMe", 200, """{"nickname":"Mika"}"""), ("/PaymentUsersInfo", 200, "{}"), ("/Token", 200, "{}"),
             VisitorSwitch("0"));
-        var user = new UserViewModel();
+        // The app's one user view model (the push client reads the session from it).
+        var user = UiApp.GetService<UserViewModel>();
         await user.SaveTokenInfoCommand.ExecuteAsync(new TokenInfoResp { UserId = "u-1", Token = "t-1" });
         Assert.True(user.IsLogin);
         Assert.Equal("Mika", user.DisplayName);
