@@ -64,6 +64,27 @@ public class HomeFeedTests
     }
 
     [Fact]
+    public async Task Banner_and_ranking_slots_are_asked_for_the_category_again_until_the_server_has_them()
+    {
+        // (Banners the server does send are built with a date culture whose name is a hidden
+        // string, so a category without banners is what runs here.)
+        Answers.Set(("/Resources", 200, """{"banners":null,"ranks":[]}"""));
+        var feed = new SuggestionViewModel(new WallpaperCategoryItemViewModel(new() { CategoryId = "c1", CategoryName = "Anime" }));
+        var bannerLoads = 0;
+        feed.LoadBannerEndCallback += (_, _) => bannerLoads++;
+
+        await feed.LoadingCollection.RefreshBannerAsync();
+        await feed.LoadingCollection.RefreshBannerAsync();
+
+        Assert.Equal(2, bannerLoads);
+        Assert.Empty(feed.Banners);
+        Assert.False(feed.LoadingViewModel.ShowBannerErrorPage);
+        var requests = Answers.To("/Resources");
+        Assert.Equal(2, requests.Count);
+        Assert.All(requests, r => Assert.Contains("category_id=c1", r));
+    }
+
+    [Fact]
     public async Task Feed_pages_through_the_categorys_recommendations()
     {
         Answers.Set(("/WallpaperRecommendations", request =>
