@@ -80,9 +80,9 @@ public sealed class WallpaperProcessStandIn : IWallpaperRpcService
 
 /// <summary>
 /// Answers for the PrideNo server by request path (the end of the path, without the query): each
-/// test lists the answers it needs; other requests get 404, except the client's error reports, which
-/// are taken (App's error handler reports every failed request, a failed report included, so an
-/// unanswered report would be reported again without end). Records each request as "METHOD path?query".
+/// test lists the answers it needs; other requests get 404, except the client's error reports (App's
+/// error handler reports each failed request), which are taken. Records each request as
+/// "METHOD path?query".
 /// </summary>
 internal static class Answers
 {
