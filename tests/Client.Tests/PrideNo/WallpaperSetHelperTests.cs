@@ -1,4 +1,3 @@
-using System.IO.Pipes;
 using Client.Tests.Common;
 using global::Common.Consts;
 using global::Common.Models;
@@ -10,9 +9,8 @@ namespace Client.Tests.PrideNo;
 
 /// <summary>
 /// Applying a package wallpaper up to the server's per-wallpaper key: the server's refusal is
-/// mapped to its ErrorCode, the helper's one-apply-at-a-time guard, and a wallpaper process that
-/// goes away mid-call. (No key is ever granted here; the extract and apply steps need the
-/// wallpaper process and Windows.)
+/// mapped to its ErrorCode, the helper's one-apply-at-a-time guard, and a key answer without data.
+/// (No key is ever granted here; the extract and apply steps need the wallpaper process and Windows.)
 /// </summary>
 public class WallpaperSetHelperTests
 {
@@ -65,34 +63,24 @@ public class WallpaperSetHelperTests
 
     // Fails with a NullReferenceException until WallpaperSetHelper's retry check takes a null result: /work/notes-out/t8.md, mend 4.
     [Fact(Skip = "WallpaperSetHelper retry wrapper dereferences a null result: mend wanted in notes-out/t8.md")]
-    public async Task AWallpaperProcessGoneMidCall_EndsTheApplyWithoutAnException()
+    public async Task KeyAnsweredWithAnEmptyBody_EndsTheApplyWithoutAnException()
     {
         await PrideNoServer.SignInAsync("user-apply", "token-apply");
-        // The wallpaper process's pipe: it takes the first call and then goes away.
-        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
-        var pipe = new NamedPipeServerStream(global::PrideNo.GeneralConst.WallpaperRpcServicePipeName, PipeDirection.InOut, 1,
-            PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
-        var process = Task.Run(async () =>
-        {
-            await pipe.WaitForConnectionAsync(timeout.Token);
-            await pipe.ReadAsync(new byte[1], timeout.Token);
-            pipe.Dispose();
-        });
-
+        PrideNoServer.Handler = request => request.Url!.AbsolutePath.EndsWith("/EncryptionKey/w-empty")
+            ? LocalHttpServer.Text(200, "")
+            : PrideNoServer.Default(request);
         try
         {
-            var result = await DoSetPackageWallpaperWithExceptionRetry("w-gone", WallpaperType.Pkg, "/nonexistent/w-gone.pkg",
+            var result = await DoSetPackageWallpaperWithExceptionRetry("w-empty", WallpaperType.Pkg, "/nonexistent/w-empty.pkg",
                 preview: false, propertyConfiguable: false, extArgs: null);
 
             // The failed step is logged and the apply ends with no result (its callers take null), the helper free again.
-            await process;
             Assert.Null(result);
             Assert.Equal(WallpaperSetStatus.Idle, _currentStatus);
-            Assert.Equal(0, PrideNoServer.Count("/EncryptionKey/w-gone"));
         }
         finally
         {
-            pipe.Dispose();
+            PrideNoServer.Handler = PrideNoServer.Default;
             PrideNoServer.SignOut();
         }
     }
