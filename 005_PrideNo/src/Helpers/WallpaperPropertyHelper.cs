@@ -47,9 +47,7 @@ public static class WallpaperPropertyHelper
     /// </summary>
     public static async void SetDataReady(string window)
     {
-        // Add does not check for duplicates, but Remove takes out only one copy, so repeated
-        // signals can leave the window in this list.
-        dataReadyWindows.Add(window);
+        if (!dataReadyWindows.Contains(window)) dataReadyWindows.Add(window);
         uiReadyWindows.Remove(window);
         if (config != null && config.ApplyedWallpaper.Window == window && TimeUtils.TimeStamp() - lastTimeStamp <= 60 * 1000)
         {
@@ -73,7 +71,7 @@ public static class WallpaperPropertyHelper
     public static async void SetUIReady(string window)
     {
         dataReadyWindows.Remove(window); 
-        uiReadyWindows.Add(window);
+        if (!uiReadyWindows.Contains(window)) uiReadyWindows.Add(window);
         // This window's panel is already open, so the UI-ready state is forwarded as an event and
         // no new window is opened.
         if (lastWindow == window)

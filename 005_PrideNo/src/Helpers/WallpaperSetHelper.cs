@@ -91,7 +91,7 @@ public static class WallpaperSetHelper
             showProperty, auto, fromUU);
         // Only a retryable error code triggers a second attempt, and there is exactly one. A
         // failure on the retry is returned to the caller as it is.
-        if (result.ErrorType.NeedRetry())
+        if (result != null && result.ErrorType.NeedRetry())
         {
             var isScene = format.IsSceneWallpaperType();
             // For scene formats, retrying is pointless when neither render path is usable. In that
@@ -119,7 +119,7 @@ public static class WallpaperSetHelper
     {
         extArgs ??= new Dictionary<string, object>();
         var result = await DoSetNormalWallpaperAsync(id, format, filePath, preview, extArgs, fromEditor);
-        if (result.ErrorType.NeedRetry())
+        if (result != null && result.ErrorType.NeedRetry())
         {
             var isScene = format.IsSceneWallpaperType();
             if (isScene && !await IsEngineRenderAvailable())
