@@ -54,6 +54,8 @@ public class NavigationRouteTests
         // navigates (MinePage), which needs the real frame.
         Assert.Equal(Expected.Keys.Append("open").Append("mine").Order(), MainRouterService.Routes.Keys.Order());
 
+        // Signed in, NavigateToPage first asks the (absent) frame's page to confirm leaving.
+        global::PrideNo.Helpers.LoginHelper.Logout();
         var window = (MainWindow)RuntimeHelpers.GetUninitializedObject(typeof(MainWindow));
         var previous = Log.Logger;
         var sink = new Messages();
