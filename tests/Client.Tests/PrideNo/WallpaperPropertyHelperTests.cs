@@ -27,8 +27,7 @@ public class WallpaperPropertyHelperTests
         Assert.False(await WallpaperPropertyHelper.IsUIReady(window));
     }
 
-    // Fails until WallpaperPropertyHelper adds a window once: /work/notes-out/t8.md, mend 3.
-    [Fact(Skip = "WallpaperPropertyHelper lists keep repeats: mend wanted in notes-out/t8.md")]
+    [Fact]
     public async Task AWindowSignalledUiReadyTwice_IsNoLongerUiReadyOnceItsDataIsReloaded()
     {
         var window = "window-" + Guid.NewGuid().ToString("N");

@@ -61,8 +61,7 @@ public class WallpaperSetHelperTests
         }
     }
 
-    // Fails with a NullReferenceException until WallpaperSetHelper's retry check takes a null result: /work/notes-out/t8.md, mend 4.
-    [Fact(Skip = "WallpaperSetHelper retry wrapper dereferences a null result: mend wanted in notes-out/t8.md")]
+    [Fact]
     public async Task KeyAnsweredWithAnEmptyBody_EndsTheApplyWithoutAnException()
     {
         await PrideNoServer.SignInAsync("user-apply", "token-apply");
