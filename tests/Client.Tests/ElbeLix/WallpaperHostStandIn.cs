@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Runtime.CompilerServices;
 using global::Common.Consts;
+using global::Common.Display;
 using global::Common.Interface;
 using global::Common.Models;
 using global::ElbeLix.Services;
@@ -14,8 +15,8 @@ namespace Client.Tests.ElbeLix;
 
 /// <summary>
 /// Stands in for 010's Windows-only desktop: the displays (010's DisplayService reads them through
-/// WinForms) and a wallpaper window attached to the desktop. The server's container is built once per
-/// test process, so the display stand-in is added while that host is being built, through the
+/// WinForms) and a wallpaper window attached to the desktop. The server's and 005's App containers are
+/// built once per test process, so the display stand-in is added while each host is being built, through the
 /// generic host's own "HostBuilding" diagnostic event (the hook test hosts use); production code is
 /// unchanged.
 /// </summary>
@@ -34,8 +35,11 @@ internal static class WallpaperHostStandIn
                     {
                         builder.ConfigureServices(services =>
                         {
-                            // Only the server's host (the one that registers the engine player).
-                            if (services.Any(d => d.ServiceType == typeof(WallpaperPlayerService)))
+                            // The server's host (the one that registers the engine player) and 005's
+                            // App host (the one that registers EngineClient, which reads the primary
+                            // display's size when it is built).
+                            if (services.Any(d => d.ServiceType == typeof(WallpaperPlayerService)
+                                    || d.ServiceType == typeof(global::PrideNo.Net.EngineClient)))
                             {
                                 services.AddSingleton<IDisplayService, DisplayStandIn>();
                             }
@@ -55,13 +59,16 @@ internal static class WallpaperHostStandIn
 }
 
 /// <summary>
-/// One primary display, no changes.
+/// One primary 1920x1080 display, no changes (in both containers, in place of 010's DisplayService).
 /// </summary>
 internal sealed class DisplayStandIn : IDisplayService
 {
-    public List<IDisplayMonitor> DisplayMonitors { get; } = new();
-    public IDisplayMonitor PrimaryDisplayMonitor => DisplayMonitors.FirstOrDefault();
-    public Rectangle VirtualScreenBounds => new(0, 0, 1920, 1080);
+    public List<IDisplayMonitor> DisplayMonitors { get; } = new()
+    {
+        new DisplayMonitor("DISPLAY1") { IsPrimary = true, Bounds = new Rectangle(0, 0, 1920, 1080) },
+    };
+    public IDisplayMonitor PrimaryDisplayMonitor => DisplayMonitors[0];
+    public Rectangle VirtualScreenBounds => DisplayMonitors[0].Bounds;
 #pragma warning disable CS0067
     public event EventHandler<DisplayChangedArgs> DisplayUpdated;
     public event EventHandler TaskbarUpdated;
