@@ -3,11 +3,21 @@ using Microsoft.Windows.ApplicationModel.Resources;
 namespace PrideNo.Helpers;
 
 /// <summary>
-/// Looks a text up by its key in the app's resources (resources.pri, Resources map).
+/// Looks a text up by its key in the app's resources (resources.pri, Resources map). The build makes
+/// no resources.pri, so a missing map or key yields the key itself, as the hidden-string tables do.
 /// </summary>
 public static class ResourceExtensions
 {
-    private static readonly ResourceLoader ResourceLoader = new();
-
-    public static string GetLocalized(this string resourceKey) => ResourceLoader.GetString(resourceKey);
+    public static string GetLocalized(this string resourceKey)
+    {
+        try
+        {
+            var text = new ResourceLoader().GetString(resourceKey);
+            return string.IsNullOrEmpty(text) ? resourceKey : text;
+        }
+        catch (Exception)
+        {
+            return resourceKey;
+        }
+    }
 }
