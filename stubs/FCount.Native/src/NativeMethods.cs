@@ -1,5 +1,5 @@
 // Stand-in for the native FCount analytics library that FCountWrapper.FCountClient calls (the
-// library is not in the repository and no package serves it). Events are counted in memory and,
+// library is not in the repository and no package serves it). Events are queued in memory and,
 // on FlushEvents, appended to a local file in the data directory given to Initialize; nothing is
 // sent anywhere.
 using System.Collections.Generic;
@@ -16,11 +16,6 @@ namespace FCountWrapper
         private static readonly List<string> s_pending = new List<string>();
         private static string s_eventsPath;
         private static NativeLogHandler s_log;
-
-        /// <summary>All events written by FlushEvents, in order.</summary>
-        public static List<string> FlushedEvents { get; } = new List<string>();
-
-        public static int FlushCount { get; private set; }
 
         /// <summary>Fails (false) when the data directory cannot be created.</summary>
         public static bool Initialize(string dataDir, NativeLogHandler logHandler)
@@ -57,7 +52,6 @@ namespace FCountWrapper
         {
             lock (s_lock)
             {
-                FlushCount++;
                 if (s_pending.Count == 0)
                 {
                     return;
@@ -66,7 +60,6 @@ namespace FCountWrapper
                 {
                     File.AppendAllLines(s_eventsPath, s_pending);
                 }
-                FlushedEvents.AddRange(s_pending);
                 s_pending.Clear();
             }
         }

@@ -104,7 +104,8 @@ public class EngineClientTests
             // Becoming a visitor fetches the visitor's settings, which the server refuses for the old token.
             user.RefreshVisitorInfo(false);
 
-            for (var i = 0; i < 50 && tokens.GetVisitorToken() != "vtoken-new"; i++) await Task.Delay(100);
+            // The new token is stored first; the visitor is refreshed from it after.
+            for (var i = 0; i < 50 && !(user.IsVisitor && user.VisitorInfo?.VisitorId == "visitor-new"); i++) await Task.Delay(100);
             Assert.Equal(1, rejected);
             Assert.Equal("vtoken-new", tokens.GetVisitorToken());
             Assert.True(user.IsVisitor);

@@ -62,15 +62,16 @@ public class PushServiceTests
         };
         try
         {
-            // An earlier sign-in's cancelled connection may still be winding down.
-            for (var i = 0; i < 100 && push.ConnectCommand.IsRunning; i++) await Task.Delay(100);
+            // An earlier sign-in's connection (or its retries) must have ended, or the sign-in's connect is dropped.
+            push.ConnectCommand.Cancel();
+            await (push.ConnectCommand.ExecutionTask ?? Task.CompletedTask).ContinueWith(_ => { });
             await PrideNoServer.SignInAsync("user-push", "token-push", keepPush: true);
 
             var (op, data) = await handled.Task.WaitAsync(TimeSpan.FromSeconds(15));
             push.ConnectCommand.Cancel();
             await closed.Task.WaitAsync(TimeSpan.FromSeconds(10));
-            for (var i = 0; i < 50 && push.ConnectCommand.IsRunning; i++) await Task.Delay(100);
-            Assert.False(push.ConnectCommand.IsRunning);
+            // Cancelling the command (as Logout does) ends it.
+            await push.ConnectCommand.ExecutionTask!.ContinueWith(_ => { }).WaitAsync(TimeSpan.FromSeconds(10));
             return new PushRun(op, data, authMessage, connections);
         }
         finally

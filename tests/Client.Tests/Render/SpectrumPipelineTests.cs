@@ -74,7 +74,6 @@ public class SpectrumPipelineTests
             smoother.Process(frame, 0.25f, gains);
         }
 
-        Assert.Equal(20, smoother.FrameCount);
         Assert.Equal(1f / 0.8f, gains[0], 3);
         // Quiet groups are floored at a third of the peak, so they get at most 3x its gain.
         Assert.Equal(3f / 0.8f, gains[8], 3);

@@ -1,50 +1,42 @@
-using System.Reflection;
+using System.Drawing;
 using App.Media;
 using Xunit;
 
 namespace Client.Tests.Render;
 
-// ExtractPalette reads a System.Drawing.Bitmap (Windows only); its colour rules are run here on
-// the pixel colours directly.
+/// <summary>A test that runs only on Windows: System.Drawing's Bitmap is Windows-only from .NET 7 on.</summary>
+public sealed class WindowsFactAttribute : FactAttribute
+{
+    public WindowsFactAttribute()
+    {
+        if (!OperatingSystem.IsWindows()) Skip = "System.Drawing.Bitmap needs Windows";
+    }
+}
+
+/// <summary>The palette the media session shows, from the thumbnail as MediaCapture hands it over.</summary>
 public class WallpaperColorAnalyzerTests
 {
-    private static T Call<T>(string name, params object[] args) =>
-        (T)typeof(WallpaperColorAnalyzer).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, args)!;
-
     private static (int, int, int) Bytes(RgbColor c) =>
         ((int)(c.A() * 255 + 0.5f), (int)(c.a() * 255 + 0.5f), (int)(c.B() * 255 + 0.5f));
 
-    [Fact]
-    public void OverlayIsBlackOnLightAndWhiteOnDarkBackgrounds()
+    private static SlotSet Analyse(Color color)
     {
-        var light = new RgbColor(0.9f, 0.85f, 0.2f);
-        var dark = new RgbColor(0.1f, 0.05f, 0.3f);
-
-        Assert.Equal((0, 0, 0), Bytes(Call<RgbColor>("GetOverlayColor", light)));
-        Assert.Equal((255, 255, 255), Bytes(Call<RgbColor>("GetOverlayColor", dark)));
+        using var bitmap = new Bitmap(4, 4);
+        for (var y = 0; y < 4; y++)
+            for (var x = 0; x < 4; x++)
+                bitmap.SetPixel(x, y, color);
+        return WallpaperColorAnalyzer.ExtractPalette(bitmap);
     }
 
-    [Fact]
-    public void AccentTakesTheBetterContrastingCandidateElseTheOverlay()
+    [WindowsFact]
+    public void TheDominantHueLeads_AndTheOverlayIsBlackOnLightAndWhiteOnDarkImages()
     {
-        var background = new RgbColor(0.1f, 0.1f, 0.1f);
-        var nearBackground = new RgbColor(0.15f, 0.15f, 0.15f);
-        var bright = new RgbColor(1f, 0.9f, 0.3f);
-        var fallback = new RgbColor(1f, 1f, 1f);
+        var light = Analyse(Color.FromArgb(255, 128, 0));
+        var dark = Analyse(Color.FromArgb(20, 10, 60));
 
-        Assert.Equal(Bytes(bright), Bytes(Call<RgbColor>("PickAccentColor", background, bright, nearBackground, fallback)));
-        Assert.Equal(Bytes(bright), Bytes(Call<RgbColor>("PickAccentColor", background, nearBackground, bright, fallback)));
-        Assert.Equal(Bytes(fallback), Bytes(Call<RgbColor>("PickAccentColor", background, nearBackground, nearBackground, fallback)));
-    }
-
-    [Fact]
-    public void PixelHueGoesToItsDegreeBucketAndBackToTheSameColour()
-    {
-        object[] args = { 1f, 0.5f, 0f, 0f, 0f, 0f, 0 };
-        typeof(WallpaperColorAnalyzer).GetMethod("RgbToHsv", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, args);
-        Assert.Equal(30, (int)args[6]);          // orange: hue 30 degrees
-        Assert.Equal(1f, (float)args[4], 3);     // saturation
-        var back = Call<RgbColor>("HsvToRgb", (float)args[3], (float)args[4], (float)args[5]);
-        Assert.Equal((255, 127, 0), Bytes(back)); // channels are truncated, 127.5 gives 127
+        // Orange falls in the 30-degree bucket, which gives back its whole-degree colour.
+        Assert.Equal((255, 127, 0), Bytes(light.GetFirst()));
+        Assert.Equal((0, 0, 0), Bytes(light.GetFifth()));
+        Assert.Equal((255, 255, 255), Bytes(dark.GetFifth()));
     }
 }

@@ -139,9 +139,8 @@ public partial class PushService
             // 29 waits 29000 ms.
             long dur = 1000 * reTryCount;
             Log.Debug($"Wait {dur}ms for Reconnecting");
-            // The delay ignores the token, so a cancel during the wait only takes effect when the
-            // next connect sees it.
-            await Task.Delay(TimeSpan.FromMilliseconds(dur));
+            // A cancel during the wait ends it, and the next connect then sees the cancelled token.
+            await Task.Delay(TimeSpan.FromMilliseconds(dur), ct).ContinueWith(_ => { });
             // Each retry awaits the next, so the task from ConnectAsync finishes only after the
             // final attempt.
             await ConnectToServerAsync(reTryCount + 1, url, uid, token, ct);

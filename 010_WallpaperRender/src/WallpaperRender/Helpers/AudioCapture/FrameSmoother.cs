@@ -39,7 +39,6 @@ namespace WallpaperRender.Helpers.AudioCapture
         /// </summary>
         public void Process(float[] audioBuffer, float speed, Span<float> outProcessedAudio)
         {
-            _frameCount++;
             Span<float> mergedValues = stackalloc float[16];
             
             for (int chunk = 0; chunk < 2; chunk++)
