@@ -57,7 +57,6 @@ namespace PrideNo
         public const string STR_SET_FAILED_TIPS = "GeneralConst.STR_SET_FAILED_TIPS";
         public const string WEB_DIALOG_TYPE_BATTERY_TIPS = "GeneralConst.WEB_DIALOG_TYPE_BATTERY_TIPS";
         public const string WEB_DIALOG_TYPE_WALLPAPER_LOGIN_TIPS = "GeneralConst.WEB_DIALOG_TYPE_WALLPAPER_LOGIN_TIPS";
-        public const string WallpaperRpcServicePipeName = "GeneralConst.WallpaperRpcServicePipeName";
     }
 
     internal static class FileNameConst

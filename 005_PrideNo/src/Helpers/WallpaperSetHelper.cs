@@ -108,7 +108,7 @@ public static class WallpaperSetHelper
             Log.Error("Wait 2s to retry {0}", ErrorCode.EngineRenderError);
             result = await DoSetPackageWallpaperAsync(id, format, filePath, preview, propertyConfiguable, extArgs,
                 showProperty, auto, fromUU);
-            Log.Error("Retry result is {0}", result.ErrorType);
+            Log.Error("Retry result is {0}", result?.ErrorType);
         }
 
         return result;
@@ -217,13 +217,96 @@ public static class WallpaperSetHelper
     public static async Task<ApplyResult> DoSetNormalScreenSaver(string id, WallpaperType format,
         string filePat)
     {
-        return null;
+        return await SetScreenSaver(id, format, filePat);
     }
 
     public static async Task<ApplyResult> DoSetPackageScreenSaver(string id, WallpaperType format,
         string filePath)
     {
-        return null;
+        var (failed, file) = await GetPackageFileAsync(id, filePath, false, new Dictionary<string, object>());
+        return failed ?? await SetScreenSaver(id, format, file);
+    }
+
+    /// <summary>
+    /// The package's key (from extArgs, else asked of the server) and its extraction: the failure, or the
+    /// extracted wallpaper file. Shared by the package wallpaper and the package screen saver.
+    /// </summary>
+    private static async Task<(ApplyResult? Failed, string File)> GetPackageFileAsync(string id, string filePath, bool preview,
+        Dictionary<string, object> extArgs)
+    {
+        // A key supplied through extArgs bypasses the server request. An empty or non-string
+        // value falls back to fetching it.
+        var guidePara = extArgs.ContainsKey(SetWallpaperExt.EXT_GUIDE_TOASTS)
+            ? extArgs[SetWallpaperExt.EXT_GUIDE_TOASTS] as string
+            : string.Empty;
+        if (guidePara.IsNullOrEmpty())
+        {
+            var result = await App.GetService<EngineClient>().GetEncryptKey(id, preview,
+                PackageUtils.GetEnginePlayerVersion(), false);
+            if (!result.IsSuccess)
+            {
+                // Version, limit and login errors each get a specific code and follow-up.
+                // Every other server failure becomes EncriptKeyGetFailed.
+                if (result.ErrCode == ApiErrors.CODE_PLAYER_VERSION_INCOMPATIBLE)
+                {
+                    App.GetService<UpgradeService>().OnEnginePlayerVersionIncompatible();
+
+                    return (ApplyResult.MakeInformation(ErrorCode.CongfigVersionIncompatible), null);
+                }
+
+                if (result.ErrCode == ApiErrors.CODE_WALLPAPER_LIMIT_REACHED)
+                {
+                    LoginHelper.CheckAndTriggerLoginAsync(preview
+                        ? GeneralConst.LOGIN_SCENE_MANUAL_SET_WALLPAPER_PREVIEW
+                        : GeneralConst.LOGIN_SCENE_MANUAL_SET_WALLPAPER);
+                    return (ApplyResult.MakeInformation(ErrorCode.WallpaperLimitReached), null);
+                }
+
+                if (result.ErrCode == ApiErrors.CODE_NEED_LOGIN)
+                {
+                    LoginHelper.CheckAndTriggerLoginAsync(preview
+                        ? GeneralConst.LOGIN_SCENE_MANUAL_SET_WALLPAPER_PREVIEW
+                        : GeneralConst.LOGIN_SCENE_MANUAL_SET_WALLPAPER);
+                    return (ApplyResult.MakeInformation(ErrorCode.NeedLogin), null);
+                }
+
+                ToastsHelper.ShowMainError(GeneralConst.STR_SET_FAILED_TIPS);
+                return (ApplyResult.MakeInformation(ErrorCode.EncriptKeyGetFailed), null);
+            }
+
+            guidePara = result.Data!.EncryptKey;
+        }
+
+        if (guidePara.IsNullOrEmpty())
+        {
+            ToastsHelper.ShowMainError(GeneralConst.STR_SET_FAILED_TIPS);
+            return (ApplyResult.MakeInformation(ErrorCode.EncriptKeyEmpty), null);
+        }
+
+        Log.Debug("[Retry] Fetching encrypted key for {RequestedWallpaperId}", id);
+
+        var packageInfo =
+            await App.GetService<WallpaperPackageService>().ExtractCustomPackageAsync(filePath,
+                WallpaperDirHelper.GetWallpaperExtractDir(),
+                guidePara);
+
+        // The extracted package must contain both a directory and an original file name. The
+        // file must also exist before it is applied.
+        if (packageInfo == null || packageInfo.path.IsNullOrEmpty() || packageInfo.data == null ||
+            packageInfo.data.originalfile.IsNullOrEmpty())
+        {
+            ToastsHelper.ShowMainError(GeneralConst.STR_SET_FAILED_TEXT);
+            return (ApplyResult.MakeInformation(ErrorCode.PackageExtractFailed), null);
+        }
+
+        var filePathGot = Path.Combine(packageInfo.path, packageInfo.data.originalfile);
+        if (!File.Exists(filePathGot))
+        {
+            ToastsHelper.ShowMainError(GeneralConst.STR_SET_FAILED_TEXT);
+            return (ApplyResult.MakeInformation(ErrorCode.PackageExtractFailed), null);
+        }
+
+        return (null, filePathGot);
     }
 
     private static async Task<ApplyResult> SetScreenSaver(string id, WallpaperType format, string filePath)
@@ -970,7 +1053,7 @@ public static class WallpaperSetHelper
 
             var usedWallpapers = new List<ApplyedInformation>();
             var client = await App.GetService<RpcClientPool>().ConnectToAsync<IWallpaperRpcService>(
-                GeneralConst.WallpaperRpcServicePipeName
+                Common.Rpc.Constants.WallpaperServiceNamePipeName
             );
             if (client != null)
             {
@@ -1022,76 +1105,10 @@ public static class WallpaperSetHelper
                 ToastsHelper.ShowMainInfo("正在应用壁纸…");
             }
 
-            // A key supplied through extArgs bypasses the server request. An empty or non-string
-            // value falls back to fetching it.
-            var guidePara = extArgs.ContainsKey(SetWallpaperExt.EXT_GUIDE_TOASTS)
-                ? extArgs[SetWallpaperExt.EXT_GUIDE_TOASTS] as string
-                : string.Empty;
-            if (guidePara.IsNullOrEmpty())
+            var (failed, filePathGot) = await GetPackageFileAsync(id, filePath, preview, extArgs);
+            if (failed != null)
             {
-                var result = await App.GetService<EngineClient>().GetEncryptKey(id, preview,
-                    PackageUtils.GetEnginePlayerVersion(), false);
-                if (!result.IsSuccess)
-                {
-                    // Version, limit and login errors each get a specific code and follow-up.
-                    // Every other server failure becomes EncriptKeyGetFailed.
-                    if (result.ErrCode == ApiErrors.CODE_PLAYER_VERSION_INCOMPATIBLE)
-                    {
-                        App.GetService<UpgradeService>().OnEnginePlayerVersionIncompatible();
-
-                        return ApplyResult.MakeInformation(ErrorCode.CongfigVersionIncompatible);
-                    }
-
-                    if (result.ErrCode == ApiErrors.CODE_WALLPAPER_LIMIT_REACHED)
-                    {
-                        LoginHelper.CheckAndTriggerLoginAsync(preview
-                            ? GeneralConst.LOGIN_SCENE_MANUAL_SET_WALLPAPER_PREVIEW
-                            : GeneralConst.LOGIN_SCENE_MANUAL_SET_WALLPAPER);
-                        return ApplyResult.MakeInformation(ErrorCode.WallpaperLimitReached);
-                    }
-
-                    if (result.ErrCode == ApiErrors.CODE_NEED_LOGIN)
-                    {
-                        LoginHelper.CheckAndTriggerLoginAsync(preview
-                            ? GeneralConst.LOGIN_SCENE_MANUAL_SET_WALLPAPER_PREVIEW
-                            : GeneralConst.LOGIN_SCENE_MANUAL_SET_WALLPAPER);
-                        return ApplyResult.MakeInformation(ErrorCode.NeedLogin);
-                    }
-
-                    ToastsHelper.ShowMainError(GeneralConst.STR_SET_FAILED_TIPS);
-                    return ApplyResult.MakeInformation(ErrorCode.EncriptKeyGetFailed);
-                }
-
-                guidePara = result.Data!.EncryptKey;
-            }
-
-            if (guidePara.IsNullOrEmpty())
-            {
-                ToastsHelper.ShowMainError(GeneralConst.STR_SET_FAILED_TIPS);
-                return ApplyResult.MakeInformation(ErrorCode.EncriptKeyEmpty);
-            }
-
-            Log.Debug("[Retry] Fetching encrypted key for {RequestedWallpaperId}", id);
-
-            var packageInfo =
-                await App.GetService<WallpaperPackageService>().ExtractCustomPackageAsync(filePath,
-                    WallpaperDirHelper.GetWallpaperExtractDir(),
-                    guidePara);
-
-            // The extracted package must contain both a directory and an original file name. The
-            // file must also exist before it is applied.
-            if (packageInfo == null || packageInfo.path.IsNullOrEmpty() || packageInfo.data == null ||
-                packageInfo.data.originalfile.IsNullOrEmpty())
-            {
-                ToastsHelper.ShowMainError(GeneralConst.STR_SET_FAILED_TEXT);
-                return ApplyResult.MakeInformation(ErrorCode.PackageExtractFailed);
-            }
-
-            var filePathGot = Path.Combine(packageInfo.path, packageInfo.data.originalfile);
-            if (!File.Exists(filePathGot))
-            {
-                ToastsHelper.ShowMainError(GeneralConst.STR_SET_FAILED_TEXT);
-                return ApplyResult.MakeInformation(ErrorCode.PackageExtractFailed);
+                return failed;
             }
 
             Log.Debug("[Retry] Decrypt File OK {RequestedWallpaperId}", id);

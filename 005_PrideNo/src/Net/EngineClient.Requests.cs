@@ -13,7 +13,7 @@ namespace PrideNo.Net
     /// The request forms EngineClient.cs calls (host + Constants.*Path, Get/Post/Put/Patch/Delete),
     /// built on BaseClient.SendAsync: an argument dictionary becomes the query string, a body is sent
     /// as JSON (a string as it is), a client type goes into the "wep-client-type" header, and the
-    /// user's token, when there is one, is carried as the bearer token.
+    /// user's token, or else the visitor's, when there is one, is carried as the bearer token.
     /// </summary>
     public partial class EngineClient
     {
@@ -50,6 +50,7 @@ namespace PrideNo.Net
             if (clientType != null)
                 request.Headers.TryAddWithoutValidation("wep-client-type", clientType);
             var token = userTokenReader.GetToken();
+            if (string.IsNullOrEmpty(token)) token = userTokenReader.GetVisitorToken();
             if (!string.IsNullOrEmpty(token))
                 request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
             return SendAsync<T>(request);

@@ -76,7 +76,7 @@ public class EngineClientTests
         var user = UiApp.GetService<UserViewModel>();
         LoginHelper.Logout();
         var settings = UiApp.GetService<LogicSettingService>();
-        var group = "{\"" + LogicSettingKV.Group + "\":{\"" + LogicSettingKV.ENABLE_VISITOR + "\":\"1\"}}";
+        var group = "{\"" + LogicSettingGroups.GROUP_CONFIG_MAIN_DOMAIN + "\":{\"" + LogicSettingKV.ENABLE_VISITOR + "\":\"1\"}}";
         string deviceSent = null;
         var rejected = 0;
         PrideNoServer.Handler = request =>
@@ -98,7 +98,7 @@ public class EngineClientTests
         var tokens = UiApp.GetService<IUserTokenReader, UserTokenProvider>();
         try
         {
-            await settings.SyncGroups(LogicSettingKV.Group);
+            await settings.SyncGroups(LogicSettingGroups.GROUP_CONFIG_MAIN_DOMAIN);
             tokens.UpdateVisitorInfo("visitor-old", "vtoken-old");
 
             // Becoming a visitor fetches the visitor's settings, which the server refuses for the old token.
@@ -117,7 +117,7 @@ public class EngineClientTests
             PrideNoServer.Handler = request => request.Url!.AbsolutePath.EndsWith("/GetCustomizeSettings")
                 ? LocalHttpServer.Text(200, "{}")
                 : PrideNoServer.Default(request);
-            await settings.SyncGroups(LogicSettingKV.Group);
+            await settings.SyncGroups(LogicSettingGroups.GROUP_CONFIG_MAIN_DOMAIN);
             PrideNoServer.Handler = PrideNoServer.Default;
             user.ClearVisitorInfo();
         }

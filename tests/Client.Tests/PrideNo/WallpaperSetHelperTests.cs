@@ -42,6 +42,16 @@ public class WallpaperSetHelperTests
     }
 
     [Fact]
+    public async Task ALocalWallpaper_IsHandedToTheWallpaperProcessAsScreenSaver()
+    {
+        Client.Tests.PrideNoViewModels.WallpaperProcessStandIn.Serve();
+
+        var result = await DoSetNormalScreenSaver("w-saver", WallpaperType.video, "/wallpapers/w-saver.mp4");
+
+        Assert.True(result.Success);
+    }
+
+    [Fact]
     public async Task ApplyWhileAnotherRuns_IsRejected_WithoutAskingForAKeyOrFreeingTheRunningOne()
     {
         PrideNoServer.Use();

@@ -26,14 +26,14 @@ public class LoginTests
     }
 
     private static (string, int, string) VisitorSwitch(string value) => ("/GetCustomizeSettings", 200, JsonConvert.SerializeObject(
-        new Dictionary<string, Dictionary<string, string>> { [LogicSettingKV.Group] = new() { [LogicSettingKV.ENABLE_VISITOR] = value } }));
+        new Dictionary<string, Dictionary<string, string>> { [LogicSettingGroups.GROUP_CONFIG_MAIN_DOMAIN] = new() { [LogicSettingKV.ENABLE_VISITOR] = value } }));
 
     [Fact]
     public async Task Visitor_login_stores_the_servers_visitor_token()
     {
         SignedOut();
         Answers.Set(VisitorSwitch("1"), ("/VisitorLogin", 200, """{"visitor_id":"v-1","token":"vt-1"}"""), ("/GetVisitorSetting", 200, "{}"));
-        await UiApp.GetService<LogicSettingService>().SyncGroups(LogicSettingKV.Group);
+        await UiApp.GetService<LogicSettingService>().SyncGroups(LogicSettingGroups.GROUP_CONFIG_MAIN_DOMAIN);
         var user = new UserViewModel();
         Assert.True(user.IsUnlogin);
 
@@ -51,7 +51,7 @@ public class LoginTests
     {
         SignedOut();
         Answers.Set(VisitorSwitch("0"), ("/VisitorLogin", 200, """{"visitor_id":"v-2","token":"vt-2"}"""));
-        await UiApp.GetService<LogicSettingService>().SyncGroups(LogicSettingKV.Group);
+        await UiApp.GetService<LogicSettingService>().SyncGroups(LogicSettingGroups.GROUP_CONFIG_MAIN_DOMAIN);
         var user = new UserViewModel();
 
         await user.GetVisitorInfoCommand.ExecuteAsync(null);

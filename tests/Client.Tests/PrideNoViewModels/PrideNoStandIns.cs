@@ -12,8 +12,8 @@ namespace Client.Tests.PrideNoViewModels;
 
 /// <summary>
 /// The wallpaper process as the UI process reaches it over its pipe: reports the wallpapers set as
-/// in use and records what it is asked to set or close. Served on the pipe names the UI's code
-/// connects to (the wallpaper process's name; the apply helper's own name); stops by itself after
+/// in use and records what it is asked to set or close. Served on the pipe name the UI's code
+/// connects to (the wallpaper process's name); stops by itself after
 /// five minutes.
 /// </summary>
 public sealed class WallpaperProcessStandIn : IWallpaperRpcService
@@ -26,7 +26,6 @@ public sealed class WallpaperProcessStandIn : IWallpaperRpcService
     {
         var standIn = new WallpaperProcessStandIn();
         new StreamJsonRpcServer<WallpaperProcessStandIn>().StartRpcServer(global::Common.Constants.ServerProcessName, standIn);
-        new StreamJsonRpcServer<WallpaperProcessStandIn>().StartRpcServer(global::PrideNo.GeneralConst.WallpaperRpcServicePipeName, standIn);
         _ = Task.Delay(TimeSpan.FromMinutes(5)).ContinueWith(_ => StreamJsonRpcServer<WallpaperProcessStandIn>.StopRpcServer());
         return standIn;
     }

@@ -89,6 +89,19 @@ public class WallpaperDetailTests
         downloads.CleanDownloadViewModel(item);
     }
 
+    [Fact]
+    public async Task A_preview_asks_the_server_for_the_preview_key()
+    {
+        var id = "detail-preview";
+        WallpaperProcessStandIn.Serve();
+        Answers.Set(("/EncryptionKey/" + id, 403, """{"Code":40300,"Message":"refused"}"""));
+
+        var result = await new WallpaperDetailViewModel(id).StartWallpaperPreview(Wallpaper(id));
+
+        Assert.Equal(ErrorCode.EncriptKeyGetFailed, result.ErrorType);
+        Assert.Contains("preview=true", Assert.Single(Answers.To("/EncryptionKey/" + id)));
+    }
+
     private static WallpaperInfo Wallpaper(string id) => JsonConvert.DeserializeObject<WallpaperInfo>(JsonConvert.SerializeObject(new
     {
         _id = id,

@@ -221,7 +221,7 @@ public partial class UserViewModel
     private async Task GetVisitorInfo()
     {   
         // 检查游客认证是否开启
-        if (App.GetService<LogicSettingService>().GetInt(LogicSettingKV.Group, LogicSettingKV.ENABLE_VISITOR) == 0) return;
+        if (App.GetService<LogicSettingService>().GetInt(LogicSettingGroups.GROUP_CONFIG_MAIN_DOMAIN, LogicSettingKV.ENABLE_VISITOR) == 0) return;
         // The device ID identifies the visitor. Success stores both the visitor ID and the token,
         // and HasVisitorInfo needs both to be non-empty.
         var resp = await App.GetService<EngineClient>().VisitorLogin(

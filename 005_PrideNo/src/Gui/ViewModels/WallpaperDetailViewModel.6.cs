@@ -236,7 +236,7 @@ namespace PrideNo.Gui.ViewModels
             var wallpaperType = wallpaperInfo.Format;
 
             //step1. 获取加密密钥
-            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(Id, preview: true,
+            ApiResponse<EcryptkeyResp>? encryptkeyRes = await App.GetService<EngineClient>().GetEncryptKey(Id, preview: false,
                 playerVersion: PackageUtils.GetEnginePlayerVersion(), onlyCheckVersion: false);
             // A player version incompatibility here triggers the upgrade flow and returns without
             // applying.
@@ -273,7 +273,7 @@ namespace PrideNo.Gui.ViewModels
                 {
                     App.GetService<SensorsReporter>().Track(SensorsConsts.EVENT_LIVE_WALLPAPER_START_SET, reportData);
                     Serilog.Log.Debug("[动态壁纸] 开始应用 wallpaperId={WallpaperId}", this.Id);
-                    var applyResult = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(this.Id, wallpaperType, setPath, preview: true, propertyConfiguable: wallpaperInfo.HasSpecialEffects,
+                    var applyResult = await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(this.Id, wallpaperType, setPath, preview: false, propertyConfiguable: wallpaperInfo.HasSpecialEffects,
                                     extArgs: new Dictionary<string, object> { { SensorsConsts.PARAM_WALLPAPER_KEY, wallpaperInfo.GetWallpaperRecord() }, { SensorsConsts.PARAM_ENCRYPT_KEY, EncryptKey } }, fromUU: wallpaperInfo.FromUU, gameId: wallpaperInfo.GameId, gameName: wallpaperInfo.GameName);
                     if (applyResult is not null)
                     {

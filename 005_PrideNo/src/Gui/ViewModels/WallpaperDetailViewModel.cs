@@ -230,9 +230,9 @@ public partial class WallpaperDetailViewModel
     {
         var pkgPath = info.GetStoragePath();
         var extractDir = WallpaperDirHelper.GetWallpaperExtractDir();
-        // Extraction is skipped when the extract directory already exists. A half-extracted
-        // directory left by an earlier failure is therefore treated as complete.
-        if (!Directory.Exists(extractDir))
+        // Extraction is skipped when the package's own folder under the extract directory (where
+        // ExtractCustomPackageAsync puts it) already exists.
+        if (!Directory.Exists(Path.Combine(extractDir, Path.GetFileName(pkgPath))))
         {
             await App.GetService<WallpaperPackageService>().ExtractCustomPackageAsync(pkgPath, extractDir, EncryptKey);
         }
@@ -242,7 +242,12 @@ public partial class WallpaperDetailViewModel
 
     public async Task<ApplyResult> ShowWallpaperPreviewAsync(WallpaperInfo info)
     {
-        return ApplyResult.MakeInformation(ErrorCode.FORMAT_NOT_SUPPORT);
+        // WallpaperSetHelper's preview path asks the server for the preview key itself; an apply
+        // that ended in an exception (logged there) gives no result.
+        return await WallpaperSetHelper.DoSetPackageWallpaperWithExceptionRetry(info.Id, info.Format, info.GetStoragePath(),
+                   preview: true, propertyConfiguable: info.HasSpecialEffects, extArgs: null, auto: info.Auto, fromUU: info.FromUU,
+                   gameId: info.GameId, gameName: info.GameName)
+               ?? ApplyResult.MakeInformation(ErrorCode.UnExpectedException);
     }
 
     [RelayCommand()]
