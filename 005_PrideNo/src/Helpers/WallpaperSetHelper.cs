@@ -1508,6 +1508,13 @@ public static class WallpaperSetHelper
                         extArgs).WaitAsync(TimeSpan.FromSeconds(180));
                     Log.Information("SetWallpaper id:{RequestedWallpaperId} result {Cod}", id,
                         result.ErrCode);
+                    if (result.Success)
+                    {
+                        // The desktop's HTML wallpaper record (CheckCarouselStatus): this id if it
+                        // is one, else none.
+                        await App.GetService<ILocalSettingsService>().SaveSettingAsync(Common.Constants.HtmlWallpaperApplyCacheKey,
+                            new DesktopHtmlWallpaperApplyDto { WallpaperId = format.IsWebWallpaperType() ? id : null });
+                    }
                     return ApplyResult.MakeInformation((ErrorCode)result.ErrCode, result.ApplyedWallpaper);
                 }
             }

@@ -11,9 +11,11 @@ namespace PrideNo.Services;
 public interface ILocalSettingsService
 {
     Task<T> ReadSettingAsync<T>(string key);
+
+    Task SaveSettingAsync<T>(string key, T value);
 }
 
-/// <summary>Reads the settings from a JSON object file in the client's write location.</summary>
+/// <summary>Reads and writes the settings in a JSON object file in the client's write location.</summary>
 public class LocalSettingsService : ILocalSettingsService
 {
     private readonly string _filePath = Path.Combine(DirectoryHelper.WriteLocation(), "LocalSettings.json");
@@ -24,5 +26,15 @@ public class LocalSettingsService : ILocalSettingsService
             return default;
         var settings = JsonConvert.DeserializeObject<Dictionary<string, JToken>>(await File.ReadAllTextAsync(_filePath));
         return settings != null && settings.TryGetValue(key, out var value) ? value.ToObject<T>() : default;
+    }
+
+    public async Task SaveSettingAsync<T>(string key, T value)
+    {
+        var settings = File.Exists(_filePath)
+            ? JsonConvert.DeserializeObject<Dictionary<string, JToken>>(await File.ReadAllTextAsync(_filePath))
+            : null;
+        settings ??= new Dictionary<string, JToken>();
+        settings[key] = value == null ? JValue.CreateNull() : JToken.FromObject(value);
+        await File.WriteAllTextAsync(_filePath, JsonConvert.SerializeObject(settings));
     }
 }

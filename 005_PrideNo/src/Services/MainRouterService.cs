@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Web;
+using Common.App;
 using Common.Helpers;
 using PrideNo.Gui.Views;
+using PrideNo.Net;
 using PrideNo.Utils;
 using Serilog;
 
@@ -78,7 +82,20 @@ public class MainRouterService
 
     public void GotoAppSettingsPage(Dictionary<string, string> dict = null) => _ = OnMainWindow(w => w.GotoAppSettingsPage(dict));
 
-    public void GotoFeedbackPage() => _ = OnMainWindow(w => w.GotoFeedbackPage(null));
+    /// <summary>
+    /// Opens the feedback form of this environment, signed with the app token the server issues
+    /// for it (each field of its answer a query parameter; without one, the bare form).
+    /// </summary>
+    public async Task GotoFeedbackPage()
+    {
+        var url = AppEnviroments.FeedbackUrl;
+        var token = await App.GetService<EngineClient>().GetFeedbackAppToken();
+        if (token.IsSuccess && token.Data != null)
+        {
+            url = UriHelper.AddParamsToUri(url, token.Data.ToDictionary(p => p.Key, p => Convert.ToString(p.Value, CultureInfo.InvariantCulture)));
+        }
+        await OnMainWindow(w => w.GotoFeedbackPage(url));
+    }
 
     /// <summary>Opens the cloud-music binding page.</summary>
     public Task BindingMusicPlayer() => NavigateTo($"{Scheme}://music-binding");

@@ -1,4 +1,8 @@
 using Common.Extensions;
+using Common.UI.Utils;
+using Common.Utils;
+using PrideNo.Gui.ViewModels;
+using PrideNo.Helpers;
 using PrideNo.Net.Push;
 using Serilog;
 
@@ -6,8 +10,10 @@ namespace PrideNo.Services;
 
 /// <summary>
 /// Turns a push message (its op and data text, handed over by <see cref="PushService"/>'s
-/// OpMessageHandler) into its push-data model and posts it on the event bus, where the
-/// OnEvent handlers (e.g. AppLifeCycle for <see cref="ResultPushData"/>) take it.
+/// OpMessageHandler) into its push-data model: a log request, an error and a paid order are
+/// acted on here; the others are posted on the event bus, where the OnEvent handlers take them
+/// (AppLifeCycle: <see cref="ResultPushData"/>; WallpaperItemViewModel: <see cref="StaticCoverData"/>;
+/// HarmonizationService: <see cref="HarmonizationPushData"/>).
 /// </summary>
 public class PushMessageHandleService
 {
@@ -41,11 +47,25 @@ public class PushMessageHandleService
 
     public void HandleMessage(string op, string data)
     {
-        var pushData = Parse(op, data);
-        if (pushData == null)
+        switch (Parse(op, data))
         {
-            return;
+            case null:
+                return;
+            case UploadLogData log:
+                // The server asks for this user's logs of a time window (Unix seconds).
+                _ = App.GetService<TraceReportService>().UploadUserLogsAsync(log.UserId,
+                    TimeUtils.FromTimeStampInS(log.StartTime), TimeUtils.FromTimeStampInS(log.EndTime));
+                return;
+            case ErrorPushData error:
+                ToastsHelper.ShowMainError(error.ErrMsg);
+                return;
+            case OrderPaidData:
+                // A paid order changes the user's payment totals.
+                App.GetService<UserViewModel>().RefreshMeInfoCommand.TryExecuteAsync();
+                return;
+            case var pushData:
+                _eventBus.PostEvent(pushData);
+                return;
         }
-        _eventBus.PostEvent(pushData);
     }
 }

@@ -23,17 +23,4 @@ public partial class HotKeywordViewModel
         ShownKeyword = shownKeyword ?? keyword;
         Keyword = keyword;
     }
-
-    private static readonly HashSet<string> ClickedKeywords = new();
-
-    /// <summary>
-    /// Remembers a hot keyword the user clicked in the search bar (this run only).
-    /// </summary>
-    public static void MarkHotKeywordClicked(string keyword)
-    {
-        lock (ClickedKeywords)
-        {
-            ClickedKeywords.Add(keyword);
-        }
-    }
 }

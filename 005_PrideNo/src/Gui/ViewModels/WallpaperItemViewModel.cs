@@ -96,6 +96,19 @@ public partial class WallpaperItemViewModel
         // The detail view model comes from the manage service, keyed by wallpaper id.
         DetailViewModel = App.GetService<Services.WallpaperManageService>().GetWallpaperDetailViewModel(wallpaperInfo.Id);
         WallpaperInfo = wallpaperInfo;
+        // A cover the server is still making comes later as a push (StaticCoverData).
+        if (wallpaperInfo.StaticCover.IsNullOrEmpty() && wallpaperInfo.StatusType == Constants.WallpaperStatus.Type.Flag
+            && wallpaperInfo.AutoCreateCover)
+        {
+            App.GetService<Services.EventBusService>().Register(this);
+        }
+    }
+
+    public void OnEvent(Net.Push.StaticCoverData e)
+    {
+        if (e.WallpaperId != WallpaperInfo.Id) return;
+        Cover.StaticCover = e.StaticCover;
+        App.GetService<Services.EventBusService>().Unregister(this);
     }
 
     /// <summary>
