@@ -15,7 +15,8 @@ namespace Client.Tests.PrideNoViewModels;
 /// analytics, which read the WinUI main window): it first asks the local server for the
 /// wallpaper's key, and the server's refusals (usage limit, login needed, expired) stop it before
 /// any download or any call to the wallpaper process (a local RPC stand-in). The user is signed in,
-/// so the refusals that ask for a login open no (WinUI) login dialog.
+/// so the refusals that ask for a login open no (WinUI) login dialog. The preview asks for its key
+/// through the apply helper's preview path.
 /// </summary>
 public class WallpaperDetailTests
 {
