@@ -15,7 +15,8 @@ namespace Client.Tests.PrideNoViewModels;
 /// analytics, which read the WinUI main window): it first asks the local server for the
 /// wallpaper's key, and the server's refusals (usage limit, login needed, expired) stop it before
 /// any download or any call to the wallpaper process (a local RPC stand-in). The user is signed in,
-/// so the refusals that ask for a login open no (WinUI) login dialog.
+/// so the refusals that ask for a login open no (WinUI) login dialog. The preview asks for its key
+/// through the apply helper's preview path.
 /// </summary>
 public class WallpaperDetailTests
 {
@@ -87,6 +88,19 @@ public class WallpaperDetailTests
         Assert.Equal(path, found);
         Assert.Equal(body, File.ReadAllText(found));
         downloads.CleanDownloadViewModel(item);
+    }
+
+    [Fact]
+    public async Task A_preview_asks_the_server_for_the_preview_key()
+    {
+        var id = "detail-preview";
+        WallpaperProcessStandIn.Serve();
+        Answers.Set(("/EncryptionKey/" + id, 403, """{"Code":40300,"Message":"refused"}"""));
+
+        var result = await new WallpaperDetailViewModel(id).StartWallpaperPreview(Wallpaper(id));
+
+        Assert.Equal(ErrorCode.EncriptKeyGetFailed, result.ErrorType);
+        Assert.Contains("preview=true", Assert.Single(Answers.To("/EncryptionKey/" + id)));
     }
 
     private static WallpaperInfo Wallpaper(string id) => JsonConvert.DeserializeObject<WallpaperInfo>(JsonConvert.SerializeObject(new
