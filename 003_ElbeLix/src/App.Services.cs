@@ -86,21 +86,13 @@ public partial class App
 
     /// <summary>
     /// Start time of the previous launch, read (and replaced by this launch's) when the start
-    /// stages begin.
+    /// stages begin; WallpaperPlayerService's open timing compares it with the boot time.
     /// </summary>
-    private static long lastStartTime = long.MaxValue;
+    internal static long LastStartTime { get; private set; } = long.MaxValue;
 
     private static void RecordStartTime(long startTimestamp)
     {
-        lastStartTime = RegistryHelper.GetBehaviorRegistryValue("ServerLastStartTime").SafeLong();
+        LastStartTime = RegistryHelper.GetBehaviorRegistryValue("ServerLastStartTime").SafeLong();
         RegistryHelper.SetBehaviorRegistryValue("ServerLastStartTime", startTimestamp);
-    }
-
-    /// <summary>
-    /// True when the previous launch happened before the current boot.
-    /// </summary>
-    private static bool IsFristOpenAfterBoot()
-    {
-        return lastStartTime < TimeUtils.GetBootTime();
     }
 }

@@ -37,8 +37,6 @@ public partial class App : ISingleInstance
     /// </summary>
     private readonly Action _exitLoop;
 
-    private ServerArgs _args = new();
-
     public App(long startTimestamp, SynchronizationContext? uiContext, Action exitLoop)
     {
         _startTimestamp = startTimestamp;
@@ -53,7 +51,6 @@ public partial class App : ISingleInstance
     /// </summary>
     internal void Start(ServerArgs args)
     {
-        _args = args;
         RecordStartTime(_startTimestamp);
         StartController(args);
     }
@@ -203,30 +200,5 @@ public partial class App : ISingleInstance
         }
         ExitApplication();
     }
-
-    /// <summary>
-    /// How this launch came about: "Restart", "AutoBoot", "FristOpenAfterBoot" (first launch since
-    /// the machine booted) or "Normal".
-    /// </summary>
-    public static string GetOpenTiming()
-    {
-        var args = Current?._args;
-        if (args != null)
-        {
-            if (args.Restart)
-            {
-                return "Restart";
-            }
-            if (args.StartFrom == "AutoBoot")
-            {
-                return "AutoBoot";
-            }
-        }
-
-        if (IsFristOpenAfterBoot())
-        {
-            return "FristOpenAfterBoot";
-        }
-        return "Normal";
-    }
 }
+

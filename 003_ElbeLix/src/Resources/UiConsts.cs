@@ -11,6 +11,8 @@ internal static class UiConsts
 
     public const string DeepLinkSettings = "UiConsts.DeepLinkSettings";
 
+    public const string GameLoginPage = "UiConsts.GameLoginPage";
+
     public const string ExplorerClassName = "SHELLDLL_DefView";
 
     public const string ProgmanClassName = "Progman";

@@ -1,3 +1,4 @@
+using Common.Helpers;
 using Common.Rpc.Interfaces;
 using Common.Rpc.Models;
 using ElbeLix.Services;
@@ -45,7 +46,7 @@ public partial class WallpaperRpcService : IWallpaperRpcService
     /// </summary>
     public async Task SetWallpaperLockScreenAsync(ApplyedInformation applyedWallpaper)
     {
-        var capture = await GetWallpaperScreenCapture(applyedWallpaper, string.Empty);
+        var capture = await GetWallpaperScreenCapture(applyedWallpaper, DirectoryHelper.WriteLocation(WriteLocationType.壁纸锁屏拷贝缓存文件夹));
         if (string.IsNullOrEmpty(capture))
         {
             Log.Warning("Lock screen not set: no capture of {Id}", applyedWallpaper?.ApplyedId);

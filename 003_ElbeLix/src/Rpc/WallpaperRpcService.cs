@@ -509,7 +509,7 @@ public partial class WallpaperRpcService : IWallpaperRpcService
 
     public Task ResetQualityWallpaperAsync()
     {
-        return Task.CompletedTask;
+        return App.GetService<WallpaperService>().ShowQualityWallpapeAsync();
     }
 
     public Task<List<ApplyedInformation>> GetUsedWallpapers()

@@ -3,6 +3,7 @@ using System.Drawing;
 using B;
 using Common.Helpers;
 using Common.UI.Events;
+using ElbeLix.Services.GameLogin;
 using Serilog;
 
 namespace ElbeLix.Services;
@@ -43,7 +44,7 @@ public class DesktopWidgetService
 
     public void ShowPrivacyBubble(GamePrivacyTipsEvent e)
     {
-        ShowBubble(e.ProfileSettingTitle, e.ProfileSettingSubTitle, e.ProfileSettingButtonTxt, () => OpenUrl(e.ProfileSettingUrl));
+        ShowBubble(e.ProfileSettingTitle, e.ProfileSettingSubTitle, e.ProfileSettingButtonTxt, () => _ = GamePrivacyLauncher.OpenPrivacySettings(e.GameId, e.ProfileSettingUrl, e.ProfileTutorialUrl));
     }
 
     public void ShowShareBubble()

@@ -25,6 +25,7 @@ public static class LogicSettings
         public const string WALLPAPER_ROTATION = "wallpaper_rotation";
         public const string WALLPAPER_CLOUD_MUSIC = "wallpaper_cloud_music";
         public const string WALLPAPER_SHARE = "wallpaper_share";
+        public const string WALLPAPER_COMPETITIVE = "wallpaper_competitive";
     }
     public class Key
     {

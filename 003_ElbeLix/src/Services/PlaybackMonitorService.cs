@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using Common.Utils;
 using Serilog;
 using WallpaperRender.Interface;
@@ -7,12 +8,14 @@ namespace ElbeLix.Services;
 /// <summary>
 /// Watches the shown wallpapers every few seconds: a scene wallpaper that plays again after a pause
 /// raises <see cref="SceneWallpaperResumed"/>; the mute setting is applied to every wallpaper.
-/// Other programs' desktop wallpapers are not looked for (CompetingWallpaperDetected is not raised).
+/// A running program named in the competing_products logic setting (and not in
+/// competing_process_whitelist) raises CompetingWallpaperDetected once while it runs.
 /// </summary>
 public class PlaybackMonitorService : IPlaybackMonitorService
 {
     private readonly CustomThreadingTimer _timer = new(5000);
     private readonly HashSet<string> _pausedScenes = new();
+    private readonly HashSet<string> _reportedCompeting = new(StringComparer.OrdinalIgnoreCase);
 
     public event EventHandler? SceneWallpaperResumed;
 
@@ -84,5 +87,46 @@ public class PlaybackMonitorService : IPlaybackMonitorService
         {
             SceneWallpaperResumed?.Invoke(this, EventArgs.Empty);
         }
+        DetectCompetingWallpapers();
+    }
+
+    private void DetectCompetingWallpapers()
+    {
+        var settings = App.GetService<LogicSettingService>();
+        var products = ProcessNames(settings.GetString(LogicSettings.Group.WALLPAPER_COMPETITIVE, LogicSettings.Key.COMPETING_PRODUCTS));
+        products.ExceptWith(ProcessNames(settings.GetString(LogicSettings.Group.WALLPAPER_COMPETITIVE, LogicSettings.Key.COMPETING_PROCESS_WHITELIST)));
+        var running = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        foreach (var process in products.Count == 0 ? Array.Empty<Process>() : Process.GetProcesses())
+        {
+            using (process)
+            {
+                if (!products.Contains(process.ProcessName))
+                {
+                    continue;
+                }
+                running.Add(process.ProcessName);
+                try
+                {
+                    if (_reportedCompeting.Add(process.ProcessName))
+                    {
+                        CompetingWallpaperDetected?.Invoke(this, new CompetingWallpaperDetectedEventArgs(process.ProcessName, process.MainWindowTitle));
+                    }
+                }
+                catch (InvalidOperationException e)
+                {
+                    Log.Warning(e, "Competing program {Name} exited while checked", process.ProcessName);
+                }
+            }
+        }
+        _reportedCompeting.IntersectWith(running);
+    }
+
+    /// <summary>
+    /// A comma-separated list of programs ("a.exe,b") as process names.
+    /// </summary>
+    private static HashSet<string> ProcessNames(string? list)
+    {
+        return new HashSet<string>((list ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+            .Select(Path.GetFileNameWithoutExtension).OfType<string>(), StringComparer.OrdinalIgnoreCase);
     }
 }

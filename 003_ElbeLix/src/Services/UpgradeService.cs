@@ -156,7 +156,7 @@ public class UpgradeService
             var tempDir = await TryCopyToTempDir();
             // If the copy failed, tempDir is null and Path.Combine throws; the catch below then
             // reports the failure and exits.
-            var path = Path.Combine(tempDir!, "UpgradeHelper.exe");
+            var path = Path.Combine(tempDir!, Common.Constants.UpgradeProcess);
             // The helper must be present at the top level of the copied folder.
             if (!File.Exists(path))
             {

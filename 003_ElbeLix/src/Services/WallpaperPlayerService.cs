@@ -123,6 +123,7 @@ public partial class WallpaperPlayerService : IWallpaperPlayerDelegate
         // session's.
         RegistryHelper.SetBehaviorRegistryValue(RegistryKeyDefinitions.EnginePlayerExitCode, 0);
         InitEngineStartData();
+        _lastOpenTime = App.LastStartTime;
         var registryDesktopMaxCount = App.GetService<LogicSettingService>().GetInt(LogicSettingKeys.DESKTOP_SETTING, LogicSettingKeys.DesktopMaxDynamicWallpaperCount, 100);
         // The carousel switch budget is reset here, and again after every player exit and every
         // fallback.

@@ -51,6 +51,7 @@ public partial class SysTrayService
         // 訂閱遊戲登入子選單點擊事件
         _systemTray.GameLoginSubItemClicked += OnGameLoginSubItemClicked;
 
+        RefreshMuteStatus();
         // All handlers are subscribed before the tray is created, so no menu click can arrive
         // unhandled.
         _systemTray.CreateTryInBackground();

@@ -356,7 +356,7 @@ internal class ax : ISentryEventExceptionProcessor
     /// </summary>
     private void RefreshDesktopIconIfNeeded(bool force = false)
     {
-        var openTiming = App.GetOpenTiming();
+        var openTiming = App.GetService<WallpaperPlayerService>().GetLaunchTiming();
         if (!DesktopUtil.DesktopIconVisibilityDefault && ((openTiming == wr.agv.aB() || openTiming == wr.agv.aa()) | force))
         {
             var @string = App.GetService<LogicSettingService>().GetString(wr.agv.aJ(), wr.agv.az(), null);
@@ -943,7 +943,7 @@ internal class ax : ISentryEventExceptionProcessor
         PostOpenWallpaperAsync();
         ReportRestoreResultAsync(true);
         Log.Information(wr.agv.BW());
-        App.GetService<LogicSettingService>().SyncGroups(new string[] { wr.agv.Bw(), wr.agv.BX(), wr.agv.Bx(), wr.agv.BY(), wr.agv.By(), wr.agv.aH(), wr.agv.aY(), wr.agv.BZ(), wr.agv.Bz(), wr.agv.aJ(), wr.agv.bA() }).ContinueWith(delegate
+        App.GetService<LogicSettingService>().SyncGroups(new string[] { wr.agv.Bw(), wr.agv.BX(), wr.agv.Bx(), wr.agv.BY(), wr.agv.By(), wr.agv.aH(), wr.agv.aY(), wr.agv.BZ(), wr.agv.Bz(), wr.agv.aJ(), wr.agv.bA(), LogicSettings.Group.WALLPAPER_PUSH, ShareSettingsKeys.Group }).ContinueWith(delegate
         {
             App.GetService<PushNotificationService>().UpdateTimer();
         });
@@ -1209,6 +1209,7 @@ internal class ax : ISentryEventExceptionProcessor
     public async void OnEvent(AudioMuteStatusChangedEvent e)
     {
         Log.Information(wr.agv.kz());
+        App.GetService<SysTrayService>().RefreshMuteStatus();
         await App.GetService<IPlaybackMonitorService>().RefreshMuteStateAsync();
     }
 
@@ -2309,6 +2310,7 @@ internal class ax : ISentryEventExceptionProcessor
         App.GetService<EventBusService>().Register(shareRecordVideoService);
         var videoOutputDirectory = App.GetService<IUserSettingsService>()?.Settings?.SaveDir ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyVideos), wr.agv.Ch());
         shareRecordVideoService.Initialize(videoOutputDirectory);
+        _ = ElbeLix.Helpers.BackgroundDailyTasks.EnsureWarmupAsync();
         CleanUpTempDirectories();
         App.GetService<IUserSettingsService>().ChangedHandler += delegate
         {
@@ -2326,11 +2328,19 @@ internal class ax : ISentryEventExceptionProcessor
         App.GetService<IUserTokenReader, UserTokenReaderImpl>().Refresh();
         StartSentryScopeUpdate();
         NetworkHelper.Instance.NetworkChanged += OnNetworkChanged;
-        App.GetService<LogicSettingService>().SyncGroups(new string[] { wr.agv.Bw(), wr.agv.BX(), wr.agv.Bx(), wr.agv.BY(), wr.agv.By(), wr.agv.aH(), wr.agv.aY(), wr.agv.BZ(), wr.agv.Bz(), wr.agv.aJ(), wr.agv.bA(), wr.agv.CI(), wr.agv.aL(), wr.agv.Ci() })
-            .ContinueWith(OnSettingsSynced);
+        _ = SyncSettingsAsync();
         App.GetService<WndProcMsgWindow>().StartMessageLoop();
         App.GetService<WndMessageService>().StartMessageLoop();
         Log.Information(wr.agv.CJ() + Environment.OSVersion + wr.agv.Cj() + Environment.MachineName + wr.agv.CK() + App.GetService<IUserTokenReader>().GetDeviceId());
+    }
+
+    /// <summary>
+    /// The start's settings sync: every group the server process reads, then OnSettingsSynced.
+    /// </summary>
+    internal Task SyncSettingsAsync()
+    {
+        return App.GetService<LogicSettingService>().SyncGroups(new string[] { wr.agv.Bw(), wr.agv.BX(), wr.agv.Bx(), wr.agv.BY(), wr.agv.By(), wr.agv.aH(), wr.agv.aY(), wr.agv.BZ(), wr.agv.Bz(), wr.agv.aJ(), wr.agv.bA(), wr.agv.CI(), wr.agv.aL(), wr.agv.Ci(), LogicSettings.Group.WALLPAPER_PUSH, ShareSettingsKeys.Group, LogicSettings.Group.WALLPAPER_COMPETITIVE })
+            .ContinueWith(OnSettingsSynced);
     }
 
     /// <summary>

@@ -89,8 +89,7 @@ public static class DirectoryHelper
         {
             WriteLocationType.New or WriteLocationType.Local => CommonPaths.AppDataDir,
             WriteLocationType.Config => CommonPaths.ConfigDir,
-            WriteLocationType.Log => CommonPaths.LogDir,
-            WriteLocationType.Cache or WriteLocationType.TempDownload => CommonPaths.TempDir,
+            WriteLocationType.Log or WriteLocationType.Cache or WriteLocationType.TempDownload => CommonPaths.TempDir,
             WriteLocationType.WallpaperPreviewCache => CommonPaths.ImageCacheDir,
             WriteLocationType.REVIEW => CommonPaths.ReviewDir,
             WriteLocationType.DataLocation => CommonPaths.DatabaseDir,

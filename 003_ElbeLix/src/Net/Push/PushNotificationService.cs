@@ -11,7 +11,7 @@ namespace ElbeLix.Net.Push;
 /// Operation pushes shown as notification cards by the notification process (JalvoRo): each push
 /// is acknowledged to the push server, JalvoRo is started when it is not running, and the card
 /// text goes to its message window. The user's action on the card comes back through
-/// WndMessageService ("click" opens the push's link). While the push connection is up, a timer
+/// WndMessageService ("click" opens the push's link, "setting" the client's settings page). While the push connection is up, a timer
 /// re-enables operation pushes every TIME_INTERVAL minutes of the wallpaper_push settings.
 /// </summary>
 public class PushNotificationService
@@ -140,6 +140,10 @@ public class PushNotificationService
         if (action == "click" && !string.IsNullOrEmpty(current?.Url))
         {
             Process.Start(new ProcessStartInfo(current.Url) { UseShellExecute = true });
+        }
+        else if (action == "setting")
+        {
+            App.GetService<MainRouterService>().NavigateTo(UiConsts.DeepLinkSettings);
         }
     }
 }
