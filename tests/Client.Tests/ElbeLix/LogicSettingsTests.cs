@@ -1,5 +1,6 @@
 using Client.Tests.Common;
 using global::ElbeLix.Services;
+using global::ElbeLix.Services.ShareRecord;
 using ElbeLixApp = global::ElbeLix.App;
 using Xunit;
 
@@ -25,6 +26,25 @@ public class LogicSettingsTests
         Assert.True(service.GetBool("wallpaper_preview", "music_cover"));
         Assert.Equal("x", service.GetString("wallpaper_push", "url"));
         Assert.Equal(7, service.GetInt("wallpaper_preview", "missing", 7));
+    }
+
+    /// <summary>
+    /// The start's sync (ax) fetches the groups the push card timer and the share clip read.
+    /// </summary>
+    [Fact]
+    public async Task StartSyncFetchesThePushAndShareGroups()
+    {
+        _ = ElbeLixServer.Instance;
+        ElbeLixServer.Handler = request => request.Url!.AbsolutePath.EndsWith("GetCustomizeSettings")
+            ? LocalHttpServer.Text(200, "{\"wallpaper_push\":{\"time_interval\":\"45\"},\"wallpaper_share\":{\"share_timeout\":\"90\"}}")
+            : LocalHttpServer.Text(404, "{}");
+
+        // The continuation (OnSettingsSynced) applies the settings to the Windows shell and registry.
+        await new global::a.ax(0).SyncSettingsAsync().ContinueWith(_ => { });
+
+        var service = ElbeLixApp.GetService<LogicSettingService>();
+        Assert.Equal(45, service.GetInt(LogicSettings.Group.WALLPAPER_PUSH, LogicSettings.Key.TIME_INTERVAL));
+        Assert.Equal(90, service.GetInt(ShareSettingsKeys.Group, ShareSettingsKeys.Key.ShareTimeout));
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using System.Net.WebSockets;
+using System.Reflection;
 using System.Text;
 using Client.Tests.Common;
 using global::Common.Helpers;
@@ -109,6 +110,22 @@ public class PushTests
         Assert.Equal("visitor-1", (string)received[0]["data"]!["user_id"]);
         var ack = received.Single(m => (string)m["op"] == "push_ack");
         Assert.Equal("task-7", (string)ack["data"]!["task_id"]);
+    }
+
+    /// <summary>
+    /// The card's "setting" action (JalvoRo, through WndMessageService) opens the client's
+    /// settings page in the UI process.
+    /// </summary>
+    [Fact]
+    public async Task CardSettingActionOpensTheClientSettings()
+    {
+        EnsureApp();
+        var deepLink = UiProcessStandIn.Started.NextDeepLink();
+
+        typeof(PushNotificationService).GetMethod("OnNotificationAction", BindingFlags.NonPublic | BindingFlags.Instance)!
+            .Invoke(ElbeLixApp.GetService<PushNotificationService>(), ["setting"]);
+
+        Assert.Equal(global::ElbeLix.UiConsts.DeepLinkSettings, await deepLink.WaitAsync(TimeSpan.FromSeconds(10)));
     }
 
     [Fact]

@@ -12,11 +12,30 @@ using ElbeLixApp = global::ElbeLix.App;
 namespace Client.Tests.ElbeLix;
 
 /// <summary>
-/// Stands in for the UI process on its pipe: records the deep links it is sent.
+/// Stands in for the UI process on its pipe: records the deep links it is sent. One is started for
+/// all tests (a stopped server of a type cannot start again in the process).
 /// </summary>
 public class UiProcessStandIn : IUIRpcService
 {
-    public readonly TaskCompletionSource<string> DeepLink = new(TaskCreationOptions.RunContinuationsAsynchronously);
+    private static readonly Lazy<UiProcessStandIn> Instance = new(() =>
+    {
+        var ui = new UiProcessStandIn();
+        new StreamJsonRpcServer<UiProcessStandIn>().StartRpcServer(global::wr.agv.kI(), ui);
+        return ui;
+    });
+
+    public static UiProcessStandIn Started => Instance.Value;
+
+    private TaskCompletionSource<string> DeepLink = new(TaskCreationOptions.RunContinuationsAsynchronously);
+
+    /// <summary>
+    /// The next deep link the stand-in is sent.
+    /// </summary>
+    public Task<string> NextDeepLink()
+    {
+        DeepLink = new(TaskCreationOptions.RunContinuationsAsynchronously);
+        return DeepLink.Task;
+    }
 
 #pragma warning disable CS0067
     public event EventHandler<UserLoginInfo> TokenChanged;
@@ -67,8 +86,7 @@ public class SecondLaunchTests
             if (ElbeLixApp.Current == null) _ = new ElbeLixApp(0, null, () => { });
         }
         var app = ElbeLixApp.Current;
-        var ui = new UiProcessStandIn();
-        new StreamJsonRpcServer<UiProcessStandIn>().StartRpcServer(global::wr.agv.kI(), ui);
+        var deepLink = UiProcessStandIn.Started.NextDeepLink();
         // App.Start creates the controller and then runs its Windows-only start stages (A, a); here
         // the controller is created the same way and set where App.Start keeps it, without those stages.
         var controller = typeof(ElbeLixApp).GetField("_controller", BindingFlags.NonPublic | BindingFlags.Instance)!;
@@ -78,12 +96,11 @@ public class SecondLaunchTests
             var link = Hidden("Resources.StringTable", "StringAt496") + "wallpaper/" + Guid.NewGuid().ToString("N");
             app.OnInstanceInvoked(["--" + Hidden("la.pa", "cE") + "=" + link]);
 
-            Assert.Equal(link, await ui.DeepLink.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+            Assert.Equal(link, await deepLink.WaitAsync(TimeSpan.FromSeconds(10)));
         }
         finally
         {
             controller.SetValue(app, null);
-            StreamJsonRpcServer<UiProcessStandIn>.StopRpcServer();
         }
     }
 }

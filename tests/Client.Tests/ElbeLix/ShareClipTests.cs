@@ -1,9 +1,21 @@
+using global::Common.UI.Events;
+using global::ElbeLix.Services;
 using global::ElbeLix.Services.ShareRecord;
 using SkiaSharp;
 using Xunit;
 using ElbeLixApp = global::ElbeLix.App;
 
 namespace Client.Tests.ElbeLix;
+
+public class ShareStateListener
+{
+    public readonly TaskCompletionSource<ShareRecordStateChangedEvent> Received = new(TaskCreationOptions.RunContinuationsAsynchronously);
+
+    public void OnEvent(ShareRecordStateChangedEvent e)
+    {
+        Received.TrySetResult(e);
+    }
+}
 
 /// <summary>
 /// The share clip step through the real ClipBuilder CLI (built beside the tests as EvsaRiaShare).
@@ -47,6 +59,37 @@ public class ShareClipTests
         finally
         {
             Directory.Delete(dir, true);
+        }
+    }
+
+    /// <summary>
+    /// A share request that cannot start reports its failure on the bus, where ax hides the
+    /// recording pop-up and shows the failure.
+    /// </summary>
+    [Fact]
+    public async Task AFailedShareRecordPostsItsFailureState()
+    {
+        lock (typeof(PushTests))
+        {
+            if (ElbeLixApp.Current == null) _ = new ElbeLixApp(0, null, () => { });
+        }
+        var service = Service();
+        var bus = ElbeLixApp.GetService<EventBusService>();
+        var listener = new ShareStateListener();
+        bus.Register(listener);
+        try
+        {
+            service.CliPath = Path.Combine(AppContext.BaseDirectory, "missing-" + Guid.NewGuid().ToString("N"));
+            var code = await service.StartShareRecord("test");
+
+            var e = await listener.Received.Task.WaitAsync(TimeSpan.FromSeconds(10));
+            Assert.Equal(ShareRecordState.FailedByGameExit, e.State);
+            Assert.Equal(ShareRecordErrorCode.PrepareCliMissing, code);
+            Assert.Equal((int)ShareRecordErrorCode.PrepareCliMissing, e.ErrorCode);
+        }
+        finally
+        {
+            bus.Unregister(listener);
         }
     }
 

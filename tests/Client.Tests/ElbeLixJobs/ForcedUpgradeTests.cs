@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Text;
 using Client.Tests.ElbeLix;
+using global::Common.Helpers;
 using global::Common.Models;
 using global::ElbeLix.Services;
 using Xunit;
@@ -19,6 +20,59 @@ public class ForcedUpgradeTests
     private static string Key(string name) =>
         (string)typeof(global::ElbeLix.App).Assembly.GetType("ElbeLix.AppLang")!
             .GetField(name, BindingFlags.Public | BindingFlags.Static)!.GetRawConstantValue()!;
+
+    private static object Run(string method) =>
+        typeof(UpgradeService).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)!
+            .Invoke(global::ElbeLix.App.GetService<UpgradeService>(), null);
+
+    /// <summary>
+    /// The forced check at every start clears the updater copies of earlier upgrades, not the
+    /// log folder the server writes to.
+    /// </summary>
+    [Fact]
+    public void ForcedCheckClearsEarlierUpdaterCopiesAndKeepsTheLogs()
+    {
+        Directory.CreateDirectory(LogHelper.GetLogDir());
+        var log = Path.Combine(LogHelper.GetLogDir(), "wallpaper_" + Guid.NewGuid().ToString("N") + ".log");
+        File.WriteAllText(log, "log line");
+        try
+        {
+            var copy = (string)Run("CreateTempDir");
+            Run("CleanTempDir");
+
+            Assert.False(Directory.Exists(copy));
+            Assert.True(File.Exists(log));
+        }
+        finally
+        {
+            File.Delete(log);
+        }
+    }
+
+    /// <summary>
+    /// The updater's folder as 006 ships it (its program VelraNo.exe at LauncherHelper's upgrade
+    /// path) is copied, and the copy holds the program the upgrade starts.
+    /// </summary>
+    [Fact]
+    public async Task TheUpdaterCopyHoldsTheProgramTheUpgradeStarts()
+    {
+        var updater = LauncherHelper.CurrentUpgradePath();
+        var dir = Path.GetDirectoryName(updater)!;
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(updater, "updater");
+        File.WriteAllText(Path.Combine(dir, typeof(global::VelraNo.App).Assembly.GetName().Name + ".exe"), "updater");
+        try
+        {
+            var copy = await (Task<string>)Run("TryCopyToTempDir");
+
+            Assert.True(File.Exists(Path.Combine(copy, global::Common.Constants.UpgradeProcess)));
+            Directory.Delete(copy, true);
+        }
+        finally
+        {
+            Directory.Delete(dir, true);
+        }
+    }
 
     [Fact]
     public async Task UpgradeHelperGetsTheKeyValueTokensVelraNoReads()
