@@ -161,7 +161,8 @@ public class GameAccountService
 
     /// <summary>
     /// Opens the login page in a view of its own, centred on the primary screen; closing the page
-    /// (window.close) ends the bind as canceled. Runs on the UI thread.
+    /// (window.close) ends the bind as canceled, and the page may ask to start the UU accelerator.
+    /// Runs on the UI thread.
     /// </summary>
     private async Task<GameBindError> OpenLoginPageAsync(string gameId)
     {
@@ -183,6 +184,8 @@ public class GameAccountService
                 _pendingBind?.TrySetResult(null);
             }
         };
+        // The page can start the UU accelerator when the game's servers cannot be reached.
+        wrapper.GetMsgHandler().RegisterHandler(Webview.Constants.Constants.kLaunchUU, (_, callback) => callback?.Invoke(UULauncher.Launch().ToString()));
         var form = wrapper.GetNoBorderForm();
         if (form != null)
         {

@@ -13,5 +13,7 @@ internal static class Constants
 
     public const string kHasJsHandler = "Constants.kHasJsHandler";
 
+    public const string kLaunchUU = "Constants.kLaunchUU";
+
     public const string kGuidFormat = "N";
 }
