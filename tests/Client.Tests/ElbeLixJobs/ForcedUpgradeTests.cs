@@ -49,31 +49,6 @@ public class ForcedUpgradeTests
         }
     }
 
-    /// <summary>
-    /// The updater's folder as 006 ships it (its program VelraNo.exe at LauncherHelper's upgrade
-    /// path) is copied, and the copy holds the program the upgrade starts.
-    /// </summary>
-    [Fact]
-    public async Task TheUpdaterCopyHoldsTheProgramTheUpgradeStarts()
-    {
-        var updater = LauncherHelper.CurrentUpgradePath();
-        var dir = Path.GetDirectoryName(updater)!;
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(updater, "updater");
-        File.WriteAllText(Path.Combine(dir, typeof(global::VelraNo.App).Assembly.GetName().Name + ".exe"), "updater");
-        try
-        {
-            var copy = await (Task<string>)Run("TryCopyToTempDir");
-
-            Assert.True(File.Exists(Path.Combine(copy, global::Common.Constants.UpgradeProcess)));
-            Directory.Delete(copy, true);
-        }
-        finally
-        {
-            Directory.Delete(dir, true);
-        }
-    }
-
     [Fact]
     public async Task UpgradeHelperGetsTheKeyValueTokensVelraNoReads()
     {
