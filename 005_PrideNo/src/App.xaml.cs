@@ -376,7 +376,6 @@ namespace PrideNo
                 AddSingleton<IUserBehaviorReader, UserBehaviorProvider>().
                 AddSingleton<IUserInfoReader, UserInfoProvider>().
                 AddSingleton<IUserTokenReader, UserTokenProvider>().
-                AddSingleton<Gui.Views.Pages.IndexPage>().
                 AddSingleton<ILocalSettingsService, LocalSettingsService>().
                 AddSingleton<CarouselWallpaperApply>().
                 AddSingleton<IWallpaperFactory, WallpaperRender.Factories.WallpaperFactory>().

@@ -156,7 +156,6 @@ namespace PrideNo
         public const string UI_0010 = "UiAssets.UI_0010";
         public const string UI_0017 = "UiAssets.UI_0017";
         public const string UI_0047 = "UiAssets.UI_0047";
-        public const string UI_0049 = "UiAssets.UI_0049";
         public const string UI_0053 = "UiAssets.UI_0053";
         public const string UI_0061 = "UiAssets.UI_0061";
         public const string UI_0062 = "UiAssets.UI_0062";
@@ -164,48 +163,14 @@ namespace PrideNo
         public const string UI_0064 = "UiAssets.UI_0064";
         public const string UI_0065 = "UiAssets.UI_0065";
         public const string UI_0067 = "UiAssets.UI_0067";
-        public const string UI_0068 = "UiAssets.UI_0068";
-        public const string UI_0069 = "UiAssets.UI_0069";
-        public const string UI_0070 = "UiAssets.UI_0070";
-        public const string UI_0071 = "UiAssets.UI_0071";
-        public const string UI_0072 = "UiAssets.UI_0072";
-        public const string UI_0073 = "UiAssets.UI_0073";
-        public const string UI_0078 = "UiAssets.UI_0078";
-        public const string UI_0079 = "UiAssets.UI_0079";
-        public const string UI_0080 = "UiAssets.UI_0080";
-        public const string UI_0081 = "UiAssets.UI_0081";
-        public const string UI_0082 = "UiAssets.UI_0082";
-        public const string UI_0083 = "UiAssets.UI_0083";
-        public const string UI_0084 = "UiAssets.UI_0084";
-        public const string UI_0085 = "UiAssets.UI_0085";
-        public const string UI_0086 = "UiAssets.UI_0086";
         public const string UI_0089 = "UiAssets.UI_0089";
-        public const string UI_0116 = "UiAssets.UI_0116";
         public const string UI_0120 = "UiAssets.UI_0120";
         public const string UI_0127 = "UiAssets.UI_0127";
-        public const string UI_0128 = "UiAssets.UI_0128";
         public const string UI_0130 = "UiAssets.UI_0130";
         public const string UI_0131 = "UiAssets.UI_0131";
         public const string UI_0132 = "UiAssets.UI_0132";
         public const string UI_0133 = "UiAssets.UI_0133";
         public const string UI_0134 = "UiAssets.UI_0134";
-        public const string UI_0135 = "UiAssets.UI_0135";
-        public const string UI_0136 = "UiAssets.UI_0136";
-        public const string UI_0137 = "UiAssets.UI_0137";
-        public const string UI_0138 = "UiAssets.UI_0138";
-        public const string UI_0139 = "UiAssets.UI_0139";
-        public const string UI_0140 = "UiAssets.UI_0140";
-        public const string UI_0141 = "UiAssets.UI_0141";
-        public const string UI_0142 = "UiAssets.UI_0142";
-        public const string UI_0143 = "UiAssets.UI_0143";
-        public const string UI_0144 = "UiAssets.UI_0144";
-        public const string UI_0145 = "UiAssets.UI_0145";
-        public const string UI_0147 = "UiAssets.UI_0147";
-        public const string UI_0148 = "UiAssets.UI_0148";
-        public const string UI_0149 = "UiAssets.UI_0149";
-        public const string UI_0150 = "UiAssets.UI_0150";
-        public const string UI_0151 = "UiAssets.UI_0151";
-        public const string UI_0152 = "UiAssets.UI_0152";
         public const string UI_0153 = "UiAssets.UI_0153";
         public const string UI_0154 = "UiAssets.UI_0154";
         public const string UI_0155 = "UiAssets.UI_0155";
@@ -216,24 +181,14 @@ namespace PrideNo
     {
         public const string CrashCode = "TrackPropNames.CrashCode";
         public const string CrashName = "TrackPropNames.CrashName";
-        public const string CurrentVersion = "TrackPropNames.CurrentVersion";
-        public const string CurrentWallpaperVersion = "TrackPropNames.CurrentWallpaperVersion";
-        public const string DesktopWidgetVersion = "TrackPropNames.DesktopWidgetVersion";
         public const string ErrorMessage = "TrackPropNames.ErrorMessage";
         public const string EventValue = "TrackPropNames.EventValue";
-        public const string IsSpecialVersion = "TrackPropNames.IsSpecialVersion";
         public const string Msg = "TrackPropNames.Msg";
         public static class MsgSource
         {
-            public const string DesktopWidgetToast = "TrackPropNames.MsgSource.DesktopWidgetToast";
             public const string GlobalMsg = "TrackPropNames.MsgSource.GlobalMsg";
             public const string WallpaperApply = "TrackPropNames.MsgSource.WallpaperApply";
-            public const string WallpaperUpdateDialog = "TrackPropNames.MsgSource.WallpaperUpdateDialog";
         }
-        public const string PluginApplyWallpaper = "TrackPropNames.PluginApplyWallpaper";
-        public const string SpecialCompatibilityVersion = "TrackPropNames.SpecialCompatibilityVersion";
-        public const string TargetVersion = "TrackPropNames.TargetVersion";
-        public const string UpdatePeriod = "TrackPropNames.UpdatePeriod";
         public const string isCloseNewbieGuid = "TrackPropNames.isCloseNewbieGuid";
     }
 
@@ -241,16 +196,13 @@ namespace PrideNo
     {
         public const string ApplyWallpaper = "TrackEventNames.ApplyWallpaper";
         public const string EditorClick = "TrackEventNames.EditorClick";
-        public const string SpecialVersionDialogShow = "TrackEventNames.SpecialVersionDialogShow";
         public const string UpgradeButtonClick = "TrackEventNames.UpgradeButtonClick";
         public const string UpgradeWindowOpen = "TrackEventNames.UpgradeWindowOpen";
-        public const string WallpaperUpgradeDialogShow = "TrackEventNames.WallpaperUpgradeDialogShow";
     }
 
     internal static class TrackViewNames
     {
         public const string Index = "TrackViewNames.Index";
-        public const string Plugin = "TrackViewNames.Plugin";
         public const string Upgrade = "TrackViewNames.Upgrade";
     }
 
@@ -281,16 +233,6 @@ namespace PrideNo
         public const string WallpaperSetSucceed = "SensorsEvents.WallpaperSetSucceed";
     }
 
-    internal static class SharedConstants
-    {
-        public static class FromSatelliteAppToShellIpcCommand
-        {
-            public const string MenuLoaded = "SharedConstants.FromSatelliteAppToShellIpcCommand.MenuLoaded";
-            public const string ReceiveCompatibilityVersion = "SharedConstants.FromSatelliteAppToShellIpcCommand.ReceiveCompatibilityVersion";
-            public const string ShowEditor = "SharedConstants.FromSatelliteAppToShellIpcCommand.ShowEditor";
-        }
-        public const string SET_WALLPAPER = "SharedConstants.SET_WALLPAPER";
-    }
 
     internal static class UiConst
     {

@@ -61,29 +61,4 @@ namespace WinUIEx
         [DllImport("user32.dll")]
         private static extern uint GetDpiForWindow(IntPtr hwnd);
     }
-
-    /// <summary>
-    /// Per-window settings that have no extension method.
-    /// </summary>
-    public class WindowManager
-    {
-        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Window, WindowManager> Managers = new();
-        private readonly Window _window;
-
-        private WindowManager(Window window)
-        {
-            _window = window;
-        }
-
-        public static WindowManager Get(Window window) => Managers.GetValue(window, w => new WindowManager(w));
-
-        public bool IsAlwaysOnTop
-        {
-            get => _window.AppWindow.Presenter is OverlappedPresenter presenter && presenter.IsAlwaysOnTop;
-            set
-            {
-                if (_window.AppWindow.Presenter is OverlappedPresenter presenter) presenter.IsAlwaysOnTop = value;
-            }
-        }
-    }
 }

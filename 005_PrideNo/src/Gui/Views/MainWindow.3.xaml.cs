@@ -139,6 +139,7 @@ public sealed partial class MainWindow : Window
 #endif
 
         AppWindow.Closing += AppWindow_Closing;
+        App.GetService<EventBusService>().Register(this);
 
         // Login navigation can be requested from any thread, so the window is shown and navigation
         // is queued on the UI dispatcher.

@@ -179,9 +179,7 @@ public sealed partial class MainWindow : Window
             // never fire before the index page and main content exist.
             App.GetService<IDisplayService>().DisplayUpdated += XTitleOnDisplayChanged;
 
-#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
-            new WindowMessageMonitor(this).WindowMessageReceived += OnWindowMessageReceived;
-#endif
+            new WindowMessageMonitor(this).WindowMessageReceived += OnMessageReceived;
 
             if (!DeviceUtils.HasAvailableGpu())
             {

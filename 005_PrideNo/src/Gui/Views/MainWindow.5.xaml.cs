@@ -52,11 +52,11 @@ public sealed partial class MainWindow : Window
 #else
             var clearDataStr = string.Empty;
 #endif
-            var result = await this.ShowMessageDialogAsync(
+            var result = await this.ShowMessageDialogAsync(Lang.MainWindow_ClearDataTitle,
                 $"""
                 {Lang.MainWindow_ClearDataMode}{PackageUtils.DevVersionName}{Lang.MainWindow_ClearDataEnv}{RuntimeUtils.Env}{Lang.MainWindow_ClearDataVersion}{PackageUtils.VersionCode}{Lang.MainWindow_ClearDataSign}
                 {clearDataStr}
-                """, Lang.MainWindow_ClearDataTitle, true, primaryButtonText: Lang.Host_MessageBox_Yes);
+                """, true, primaryButtonText: Lang.Host_MessageBox_Yes);
             if (result == ContentDialogResult.Primary)
             {
                 if (LoginHelper.IsLogin())
@@ -158,8 +158,8 @@ public sealed partial class MainWindow : Window
     private async Task ShowPluginInstallDialog()
     {
         await App.GetService<MainWindow>().ShowMessageDialogAsync(
-            Lang.MainWindow_PluginNotInstalledMessage,
             null,
+            Lang.MainWindow_PluginNotInstalledMessage,
             true, Lang.MainWindow_TextSorry, false, null, Lang.MainWindow_TextOk, 480);
     }
 
@@ -177,8 +177,8 @@ public sealed partial class MainWindow : Window
             if (showDialog)
             {
                 var result = await this.ShowMessageDialogAsync(
-                $"{pluginInformation.PluginDisplayName}进行当前壁纸设置，是否立即安装",
                 Lang.MainWindow_PluginNotInstalledTitle,
+                $"{pluginInformation.PluginDisplayName}进行当前壁纸设置，是否立即安装",
                 true, primaryButtonText: Lang.MainWindow_ContinueInstall);
                 if (result != ContentDialogResult.Primary)
                 {
@@ -215,8 +215,8 @@ public sealed partial class MainWindow : Window
                         if (!string.IsNullOrEmpty(checkResult.ErrorMsg))
                         {
                             var result = await App.GetService<MainWindow>().ShowMessageDialogAsync(
-                            checkResult.ErrorMsg,
                             Lang.MainWindow_TextSorry,
+                            checkResult.ErrorMsg,
                             true, null, false, null, Lang.MainWindow_TextOk, 480);
                         }
                         else
@@ -244,8 +244,8 @@ public sealed partial class MainWindow : Window
             if (isFirstInstall && ProcessHelper.ProcessExists(pluginInformation.PluginLauncherProcessName))
             {
                 var result = await App.GetService<MainWindow>().ShowMessageDialogAsync(
-                Lang.MainWindow_WallpaperBlocker,
                 Lang.MainWindow_WallpaperApplyTitle,
+                Lang.MainWindow_WallpaperBlocker,
                 true, null, false, Lang.MainWindow_ContinueInstall, "取消", 480);
                 if (result != ContentDialogResult.Primary)
                 {

@@ -58,11 +58,6 @@ public sealed partial class MainWindow
         this.SetWindowSize(1280, 800);
     }
 
-    private void MoveAndResize(int width, int height, int x, int y)
-    {
-        AppWindow.MoveAndResize(new RectInt32(x, y, width, height));
-    }
-
     /// <summary>
     /// The pages of the main frame: the one shown, then those behind and ahead of it.
     /// </summary>

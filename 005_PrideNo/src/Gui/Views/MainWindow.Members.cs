@@ -95,6 +95,24 @@ public sealed partial class MainWindow
 
     private void OnPluginUpgradeProgressChanged(object? sender, PluginUpgradeInformation e) => PluginUpgradeProgressChanged?.Invoke(sender, e);
 
+    /// <summary>The side navigation's items, each by its kind: the index page, the productions, the personal page, feedback and settings.</summary>
+    private void AbkNavigationView_ItemInvoked(NavigationView sender, NavigationViewItemInvokedEventArgs args)
+    {
+        var item = args.InvokedItemContainer;
+        if (item == WPBSearchKindItem) WPBOnClick(item, EventArgs.Empty);
+        else if (item == WPBProductionsKindItem) GotoProduction(item, EventArgs.Empty);
+        else if (item == WPBFeatureKindItem) BtnOnPersonalHomeTapped(item, EventArgs.Empty);
+        else if (item == WPBFeedbackKindItem) FeedbackBtn_OnClick(item, null);
+        else if (item == WPBSettingKindItem) ClearData();
+    }
+
+    /// <summary>The title bar's minimise button.</summary>
+    private void MinusButtonOnClick(object sender, RoutedEventArgs e)
+    {
+        (AppWindow.Presenter as Microsoft.UI.Windowing.OverlappedPresenter)?.Minimize();
+        OnWindowMinimized();
+    }
+
     /// <summary>The choose-screen dialog's confirm: saves the screens chosen in its view model.</summary>
     private void _chooseScreenDialog_PrimaryButtonClick(ContentDialog sender, ContentDialogButtonClickEventArgs args)
     {

@@ -8,6 +8,7 @@ using PrideNo.Gui.Controls;
 using PrideNo.Gui.UserControls;
 using PrideNo.Gui.ViewModels;
 using PrideNo.Gui.Views.Pages;
+using PrideNo.Helpers;
 
 namespace PrideNo.Gui.Views;
 
@@ -15,6 +16,7 @@ public sealed partial class MainWindow
 {
     private Grid AbkRootGrid;
     private Frame AbkframeNav;
+    private RankNavigationView AbkNavigationView;
     private Border TopDarkOverlay;
     private AbkImageButton WPBLogoImageBtn;
     private Border SearchBarHolder;
@@ -74,6 +76,7 @@ public sealed partial class MainWindow
         AbkRootGrid = (Grid)Content;
         T Find<T>(string name) where T : class => (T)AbkRootGrid.FindName(name);
         AbkframeNav = Find<Frame>(nameof(AbkframeNav));
+        AbkNavigationView = Find<RankNavigationView>(nameof(AbkNavigationView));
         TopDarkOverlay = Find<Border>(nameof(TopDarkOverlay));
         WPBLogoImageBtn = Find<AbkImageButton>(nameof(WPBLogoImageBtn));
         SearchBarHolder = Find<Border>(nameof(SearchBarHolder));
@@ -153,6 +156,46 @@ public sealed partial class MainWindow
         applyMainNotification.Loaded += InfoBar_OnLoaded;
         applyMainNotification.Unloaded += InfoBar_OnUnloaded;
 
+        AbkBackBtn.Click += (_, _) => LeftNavBack.Execute(null);
+        AbkNavigationView.ItemInvoked += AbkNavigationView_ItemInvoked;
+        Find<AbkImageButton>("TopMainPageBtn").Click += FeedbackBtn_OnClick;
+        Find<AbkImageButton>("AbkfTopMinusBtn").Click += MinusButtonOnClick;
+        LoginButton.Click += (_, _) => LoginHelper.CheckAndTriggerLogin();
+        LoginButton2.Click += Logout_OnClick;
+
+        // The search pop-up: the history keywords' buttons search their keyword, the hot keywords
+        // follow the view model's list.
         HistoryGridView.ItemsSource = model.HistoryKeywords;
+        HistoryGridView.ContainerContentChanging += (_, args) =>
+        {
+            if (args.ItemContainer.ContentTemplateRoot is Button button)
+            {
+                button.Click -= ClickSearchIcon;
+                button.Click += ClickSearchIcon;
+            }
+        };
+        HotWordList.ItemsSource = model.HotKeywords;
+        model.PropertyChanged += (_, args) =>
+        {
+            if (args.PropertyName == nameof(SearchRecommendViewModel.HotKeywords))
+                HotWordList.ItemsSource = model.HotKeywords;
+        };
+
+        // The app's toasts (App.MainToastViewModel, written by ToastsHelper) show in the main InfoBar.
+        var toast = App.MainToastViewModel;
+        void ShowToast()
+        {
+            applyMainNotification.Message = toast.Message;
+            applyMainNotification.Severity = toast.Level switch
+            {
+                ToastViewModel.ToastLevel.Success => InfoBarSeverity.Success,
+                ToastViewModel.ToastLevel.Error => InfoBarSeverity.Error,
+                _ => InfoBarSeverity.Informational,
+            };
+            applyMainNotification.IsOpen = toast.IsOpen;
+        }
+        toast.PropertyChanged += (_, _) => DispatcherQueue.TryEnqueue(ShowToast);
+        applyMainNotification.Closed += (_, _) => toast.IsOpen = false;
+        ShowToast();
     }
 }

@@ -99,6 +99,7 @@ public sealed partial class MainWindow : Window
 #if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
         await App.GetService<MainRouterService>().NavigateTo(e.Url);
 #endif
+        OnCarouselWallpaperChanged(e);
     }
 
     /// <summary>
@@ -446,14 +447,14 @@ public sealed partial class MainWindow : Window
 
         //已保存配置
         Trace.WriteLine("already buzhi completed. do not try BuZhi.");
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
         var mainPage = App.GetService<IndexPage>();
         if (mainPage != null)
         {
             //NOTE:must be first call
-#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
             await mainPage.RestoreSettings(isUiReady: true);
-#endif
         }
+#endif
     }
 
     void OnMessageReceived(object sender, WindowMessageEventArgs e)
@@ -479,6 +480,8 @@ public sealed partial class MainWindow : Window
     {
         TopSearchBtn.Visibility = Visibility.Collapsed;
         TopSearchTextInput.Visibility = Visibility.Visible;
+        model.GetHotSearchKeywordsCommand.Execute(null);
+        await NavigateToPage(typeof(SearchPage), null);
 
         this.HotWordList.Visibility = Visibility.Visible;
         this.SearchResultPanel.Visibility = Visibility.Collapsed;

@@ -1,12 +1,11 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace PrideNo.Gui.Views;
 
-// The constant tables the main window reads. Their values (routes, setting keys and defaults, event
-// topics, plugin and version names) are not in the first commit: each entry is a placeholder made
+// The constant tables the main window reads. Their values (routes, setting keys and defaults) are not
+// in the first commit: each entry is a placeholder made
 // from its own name, so the values stay distinct and stable.
 
 /// <summary>Routes of the pages over which the main window hides its chrome.</summary>
@@ -28,38 +27,6 @@ internal static class SettingDefaults
 {
     public const string ActivityEntrance = "SettingDefaults.ActivityEntrance";
     public const string ActivityEntranceSeparator = "SettingDefaults.ActivityEntranceSeparator";
-}
-
-/// <summary>Names of the settings files.</summary>
-internal static class SettingsFileNames
-{
-    public const string LogicSettingsJson = "SettingsFileNames.LogicSettingsJson";
-}
-
-/// <summary>Topics of the events the main window posts or listens to.</summary>
-internal static class EventTopics
-{
-    public const string DisplayChanged = "EventTopics.DisplayChanged";
-    public const string NavigateToLogin = "EventTopics.NavigateToLogin";
-}
-
-/// <summary>Names of the plugins the main window asks for.</summary>
-internal static class PluginConstants
-{
-    public const string A3ActivityProduction = "PluginConstants.A3ActivityProduction";
-}
-
-/// <summary>The UI's version facts.</summary>
-internal static class UiUtils
-{
-    public const string StandardCompatibilityVersion = "UiUtils.StandardCompatibilityVersion";
-}
-
-/// <summary>The application's language.</summary>
-internal static class AppConstants
-{
-    /// <summary>True when the UI language is Chinese.</summary>
-    public static bool IsZh => CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "zh";
 }
 
 internal static class StringUtils
