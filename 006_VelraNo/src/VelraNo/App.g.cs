@@ -1,16 +1,19 @@
 // Written by hand in place of what the XAML compiler generates from App.xaml (the compiler runs
-// only on Windows): the program's Main and App.InitializeComponent.
+// only on Windows): the program's Main, App.InitializeComponent and App's XAML metadata provider (the
+// controls' provider, which knows App.xaml's XamlControlsResources).
 using System;
 using System.Runtime.InteropServices;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Markup;
 using Microsoft.Windows.ApplicationModel.DynamicDependency;
 
 namespace VelraNo;
 
-public partial class App
+public partial class App : IXamlMetadataProvider
 {
     private bool _contentLoaded;
+    private IXamlMetadataProvider _controls;
 
     public void InitializeComponent()
     {
@@ -18,6 +21,14 @@ public partial class App
         _contentLoaded = true;
         Application.LoadComponent(this, new Uri("ms-appx:///src/VelraNo/App.xaml"));
     }
+
+    private IXamlMetadataProvider Controls => _controls ??= new Microsoft.UI.Xaml.XamlTypeInfo.XamlControlsXamlMetaDataProvider();
+
+    public IXamlType GetXamlType(Type type) => Controls.GetXamlType(type);
+
+    public IXamlType GetXamlType(string fullName) => Controls.GetXamlType(fullName);
+
+    public XmlnsDefinition[] GetXmlnsDefinitions() => Controls.GetXmlnsDefinitions();
 }
 
 public static class Program

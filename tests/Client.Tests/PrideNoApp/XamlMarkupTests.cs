@@ -81,6 +81,24 @@ public class XamlMarkupTests
         Assert.True(faults.Count == 0, string.Join(Environment.NewLine, faults));
     }
 
+    /// <summary>
+    /// What the client reads from Application.Current.Resources (the dialogs' styles, the web views'
+    /// background) is what App.xaml holds.
+    /// </summary>
+    [Fact]
+    public void ResourcesTheCodeReadsAreInAppXaml()
+    {
+        var app = XDocument.Load(Path.Combine(Root, "005_PrideNo", "src", "App.xaml"));
+        var keys = app.Descendants().Select(e => (string?)e.Attribute(XName.Get("Key", XamlLanguage))).ToHashSet();
+        var read = Directory.EnumerateFiles(Path.Combine(Root, "005_PrideNo", "src"), "*.cs", SearchOption.AllDirectories)
+            .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"Application\.Current\.Resources\[(?:""([^""]+)""|(\w+)\.(\w+))\]"))
+            .Select(m => m.Groups[1].Success ? m.Groups[1].Value
+                : (string)typeof(global::PrideNo.App).Assembly.GetType("PrideNo." + m.Groups[2].Value)!.GetField(m.Groups[3].Value)!.GetRawConstantValue()!)
+            .Distinct().ToList();
+        Assert.NotEmpty(read);
+        Assert.All(read, key => Assert.Contains(key, keys));
+    }
+
     private static void CheckElement(XElement element, HashSet<string?> ignorable, string file, List<string> faults)
     {
         var where = $"{file}:{((System.Xml.IXmlLineInfo)element).LineNumber}";
