@@ -108,7 +108,7 @@ public class XamlMarkupTests
             // A property element (Owner.Property): its children are that property's value.
             var parts = element.Name.LocalName.Split('.');
             var owner = Resolve(element.Name.NamespaceName, parts[0]);
-            if (owner is null || !HasProperty(owner, parts[1]))
+            if (owner is null || !HasAttachable(owner, parts[1]))
                 faults.Add($"{where}: no property {element.Name.LocalName}");
             type = null;
         }
@@ -133,7 +133,7 @@ public class XamlMarkupTests
             {
                 var parts = local.Split('.');
                 var owner = Resolve(ns.Length == 0 ? element.GetDefaultNamespace().NamespaceName : ns, parts[0]);
-                if (owner is null || !(HasProperty(owner, parts[1]) || owner.GetMethod("Get" + parts[1], BindingFlags.Public | BindingFlags.Static) is not null))
+                if (owner is null || !HasAttachable(owner, parts[1]))
                     faults.Add($"{where}: no attached property {local}");
             }
             else if (type.GetEvents().Any(e => e.Name == local))
@@ -152,6 +152,10 @@ public class XamlMarkupTests
 
     private static bool HasProperty(Type type, string name) =>
         type.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy).Any(p => p.Name == name);
+
+    // Owner.Property: a property of the owner, or an attached one (its static Get method).
+    private static bool HasAttachable(Type owner, string name) =>
+        HasProperty(owner, name) || owner.GetMethod("Get" + name, BindingFlags.Public | BindingFlags.Static) is not null;
 
     private static Type? Resolve(string ns, string name)
     {
