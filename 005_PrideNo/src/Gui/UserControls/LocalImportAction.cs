@@ -8,8 +8,6 @@ namespace PrideNo.Gui.UserControls
         None,
         ImageVideo,
         Html,
-        Editor,
-        Single,
-        Video
+        Editor
     }
 }

@@ -17,7 +17,7 @@ public sealed partial class LocalImportChoiceDialogControl : UserControl
     {
         foreach (LocalImportAction action in Enum.GetValues<LocalImportAction>())
         {
-            if (action != LocalImportAction.None && action != LocalImportAction.ImageVideo)
+            if (action != LocalImportAction.None)
             {
                 choices.Items.Add(action);
             }
@@ -33,8 +33,8 @@ public sealed partial class LocalImportChoiceDialogControl : UserControl
         {
             XamlRoot = owner.Content.XamlRoot,
             Content = control,
-            PrimaryButtonText = "OK",
-            CloseButtonText = "Cancel",
+            PrimaryButtonText = UiAssets.UI_0053,
+            CloseButtonText = UiAssets.UI_0010,
             DefaultButton = ContentDialogButton.Primary
         };
         var result = await dialog.ShowAsync();
