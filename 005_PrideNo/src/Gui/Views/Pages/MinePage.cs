@@ -6,17 +6,15 @@ using PrideNo.Gui.Views.Pages.Mine;
 namespace PrideNo.Gui.Views.Pages;
 
 /// <summary>
-/// The user's own page (navigation parameter: the sub page to open, or null): the account at the
-/// top and the user's wallpapers below.
+/// The user's own page (navigation parameter: the sub page to open, or null): the account of
+/// <see cref="UserViewModel"/> at the top and the user's wallpapers below.
 /// </summary>
 public sealed partial class MinePage : Page
 {
-    private readonly Frame contentFrame = new();
-
     public MinePage()
     {
+        InitializeComponent();
         DataContext = App.GetService<UserViewModel>();
-        Content = contentFrame;
     }
 
     protected override void OnNavigatedTo(NavigationEventArgs e)

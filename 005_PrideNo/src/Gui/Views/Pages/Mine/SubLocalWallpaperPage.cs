@@ -5,15 +5,14 @@ using PrideNo.Gui.ViewModels;
 namespace PrideNo.Gui.Views.Pages.Mine;
 
 /// <summary>
-/// "Local wallpapers" tab of <see cref="MineWallpaperPage"/> (navigation parameter: its view model).
+/// "Local wallpapers" tab of <see cref="MineWallpaperPage"/> (navigation parameter: its view model):
+/// each import with its cover and name, set as desktop or screensaver, its properties, closed.
 /// </summary>
 public sealed partial class SubLocalWallpaperPage : Page
 {
-    private readonly GridView gridView = new();
-
     public SubLocalWallpaperPage()
     {
-        Content = gridView;
+        InitializeComponent();
     }
 
     protected override void OnNavigatedTo(NavigationEventArgs e)
@@ -21,7 +20,6 @@ public sealed partial class SubLocalWallpaperPage : Page
         if (e.Parameter is SubLocalWallpaperViewModel viewModel)
         {
             DataContext = viewModel;
-            gridView.ItemsSource = viewModel.LoadingCollection;
         }
         base.OnNavigatedTo(e);
     }
