@@ -139,6 +139,29 @@ namespace PrideNo.Gui.ViewModels
             }
         }
 
+        /// <summary>Asks the server to send a login code to the phone number.</summary>
+        [RelayCommand]
+        async Task SendCaptcha()
+        {
+            var resp = await App.GetService<Net.EngineClient>().PostPhoneCaptchas(this.CtCode, this.PhoneNumber);
+            if (resp.IsSuccess) this.SetTickTock();
+            else this.TipsText = resp.ErrMsg;
+        }
+
+        /// <summary>Exchanges the phone number and the code sent to it for the user's token: signed in.</summary>
+        [RelayCommand]
+        async Task Login(string captcha)
+        {
+            var resp = await App.GetService<Net.EngineClient>().PostVerifyToken(this.CtCode, this.PhoneNumber, captcha, Helpers.DeviceInfoHelper.GetDeviceInfoForH5());
+            if (!resp.IsSuccess)
+            {
+                this.TipsText = resp.ErrMsg;
+                return;
+            }
+            this.AddHistoryPhone(this.PhoneNumber);
+            await App.GetService<UserViewModel>().SaveTokenInfoCommand.ExecuteAsync(resp.Data);
+        }
+
         public void ClearUULoginStatus()
         {
             this.UuLaunch = false;
