@@ -5,11 +5,12 @@ using Microsoft.UI.Xaml.Controls;
 namespace PrideNo.Gui.Views;
 
 /// <summary>
-/// The small window previewing an applied wallpaper (with the count of previews left, or its
+/// The small window previewing an applied wallpaper: its id and the seconds of preview left (or its
 /// wallpaper type); the main window keeps one and updates it in place.
 /// </summary>
 public sealed partial class PreviewWindow : Window
 {
+    private readonly TextBlock wallpaperText = new();
     private readonly TextBlock leftCountText = new();
 
     public ApplyedInformation ApplyedWallpaper { get; private set; }
@@ -18,14 +19,17 @@ public sealed partial class PreviewWindow : Window
     public PreviewWindow(ApplyedInformation applyedWallpaper, int leftCount)
     {
         ApplyedWallpaper = applyedWallpaper;
+        wallpaperText.Text = applyedWallpaper?.ApplyedId;
         leftCountText.Text = leftCount.ToString();
-        Content = new Grid { Children = { leftCountText } };
+        Content = new StackPanel { Spacing = 8, Children = { wallpaperText, leftCountText } };
     }
 
     public void UpdateApplyedWallpaper(ApplyedInformation applyedWallpaper, int wallpaperType)
     {
         ApplyedWallpaper = applyedWallpaper;
         WallpaperType = wallpaperType;
+        wallpaperText.Text = applyedWallpaper?.ApplyedId;
+        leftCountText.Text = wallpaperType.ToString();
     }
 
     /// <summary>

@@ -21,7 +21,7 @@ public sealed partial class PropertiesConfigWindow : Window
     {
         Title = title;
         this.auto = auto;
-        Content = panel;
+        Content = new ScrollViewer { Content = panel };
         UpdateWallpaper(applyedWallpaper, configurable, fromEditor);
     }
 
@@ -30,6 +30,17 @@ public sealed partial class PropertiesConfigWindow : Window
         ApplyedWallpaper = applyedWallpaper;
         Configurable = configurable;
         FromEditor = fromEditor;
+        // What the property helper hands over, each under its own name (the window's texts are not in the code).
+        panel.Children.Clear();
+        foreach (var (name, value) in new (string, object)[]
+                 {
+                     (nameof(applyedWallpaper.ApplyedId), applyedWallpaper.ApplyedId), (nameof(applyedWallpaper.Window), applyedWallpaper.Window),
+                     (nameof(applyedWallpaper.Format), applyedWallpaper.Format), (nameof(applyedWallpaper.WallpaperDir), applyedWallpaper.WallpaperDir),
+                     (nameof(Configurable), configurable), (nameof(FromEditor), fromEditor), (nameof(auto), auto)
+                 })
+        {
+            panel.Children.Add(new TextBlock { Text = $"{name}: {value}" });
+        }
         panel.IsHitTestVisible = configurable;
     }
 }
