@@ -15,6 +15,8 @@ public sealed partial class MineWallpaperPage : Page, IVisitorRequired
     public MineWallpaperPage()
     {
         InitializeComponent();
+        // Nothing is selected at first: the first tab opens with the page.
+        modeSelectorBar.SelectedItem = modeSelectorBar.Items[0];
     }
 
     ~MineWallpaperPage()
