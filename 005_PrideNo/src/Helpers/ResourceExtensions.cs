@@ -20,4 +20,18 @@ public static class ResourceExtensions
             return resourceKey;
         }
     }
+
+    /// <summary>
+    /// Replaces each control's content, a resource key written in its page's markup, by its text.
+    /// </summary>
+    public static void LocalizeContent(params Microsoft.UI.Xaml.Controls.ContentControl[] controls)
+    {
+        foreach (var control in controls)
+        {
+            if (control.Content is string key)
+            {
+                control.Content = key.GetLocalized();
+            }
+        }
+    }
 }
