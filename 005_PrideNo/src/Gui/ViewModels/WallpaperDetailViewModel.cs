@@ -191,15 +191,15 @@ public partial class WallpaperDetailViewModel
     }
 
     [RelayCommand()]
-    private async Task OnClickApplyDesktop()
+    private async Task OnClickApplyDesktop(WallpaperInfo info)
     {
-        await ApplyDesktopWallpaper(null);
+        await ApplyDesktopWallpaper(info);
     }
 
     [RelayCommand()]
-    private async Task OnClickApplyDesklock()
+    private async Task OnClickApplyDesklock(WallpaperInfo info)
     {
-        await ApplyDesklockWallpaper(null);
+        await ApplyDesklockWallpaper(info);
     }
 
     [RelayCommand()]
