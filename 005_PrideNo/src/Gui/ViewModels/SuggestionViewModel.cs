@@ -214,7 +214,8 @@ public partial class SuggestionViewModel : ObservableObject
     {
         var query = new Dictionary<string, object>
         {
-            [StringTable.CachedString2317()] = CategoryId
+            // The key SuggestionSource takes the category from.
+            [caa.cup.Wo()] = CategoryId
         };
 
         if (!SelectedTags.IsNullOrEmpty())
