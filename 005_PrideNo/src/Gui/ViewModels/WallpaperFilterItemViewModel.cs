@@ -25,10 +25,11 @@ public partial class WallpaperFilterItemViewModel
     set
     {
       // Negative values are ignored, so the previous index stays; it is never checked against
-      // Options, so the getters below guard the upper bound.
+      // Options, so the getters below guard the upper bound. The change is raised under the
+      // property's name, which FilterViewModel and the page's binding listen for.
       if (value >= 0)
       {
-        SetProperty(ref _selectedIndex, value, StringTable.CachedString1111());
+        SetProperty(ref _selectedIndex, value, nameof(SelectedIndex));
       }
     }
   }

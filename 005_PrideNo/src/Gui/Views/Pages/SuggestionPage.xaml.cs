@@ -40,6 +40,7 @@ public sealed partial class SuggestionPage : Page
         {
             filterViewModel = new FilterViewModel();
             filterViewModel.FilterItems.CollectionChanged += OnFilterItemsChanged;
+            OnFilterItemsChanged(null, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             filterViewModel.FilterChanged += (_, values) => ApplyFilters(values);
         }
         else
@@ -121,26 +122,31 @@ public sealed partial class SuggestionPage : Page
         FilterPanel.Visibility = viewModel?.FiltersExpanded == true ? Visibility.Visible : Visibility.Collapsed;
     }
 
+    /// <summary>
+    /// Filters arrive one by one (or are all there already, from an earlier fetch): single-choice
+    /// filters are a combo box over their options, the others a multi-select drop-down.
+    /// </summary>
     private void OnFilterItemsChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
-        FilterPanel.Children.Clear();
-        foreach (var item in filterViewModel!.FilterItems)
+        if (e.Action != NotifyCollectionChangedAction.Add)
+        {
+            FilterPanel.Children.Clear();
+        }
+        foreach (WallpaperFilterItemViewModel item in e.NewItems ?? filterViewModel!.FilterItems)
         {
             if (item.Multiple)
             {
                 FilterPanel.Children.Add(new MultiSelectDropDown { ItemSource = item });
+                continue;
             }
-            else
+            var choice = new ComboBox { ItemsSource = item.Options, DisplayMemberPath = nameof(WallpaperFilterOptionItemViewModel.Name) };
+            choice.SetBinding(Selector.SelectedIndexProperty, new Binding
             {
-                var choice = new ComboBox { ItemsSource = item.Options, DisplayMemberPath = nameof(WallpaperFilterOptionItemViewModel.Name) };
-                choice.SetBinding(Selector.SelectedIndexProperty, new Binding
-                {
-                    Path = new PropertyPath(nameof(WallpaperFilterItemViewModel.SelectedIndex)),
-                    Mode = BindingMode.TwoWay,
-                    Source = item,
-                });
-                FilterPanel.Children.Add(choice);
-            }
+                Path = new PropertyPath(nameof(WallpaperFilterItemViewModel.SelectedIndex)),
+                Mode = BindingMode.TwoWay,
+                Source = item,
+            });
+            FilterPanel.Children.Add(choice);
         }
     }
 

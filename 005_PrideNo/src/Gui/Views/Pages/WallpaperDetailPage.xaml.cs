@@ -36,19 +36,20 @@ public sealed partial class WallpaperDetailPage : Page
         base.OnNavigatedTo(e);
         if (e.Parameter is not DetailParam param) return;
         viewModel = App.GetService<WallpaperManageService>().GetWallpaperDetailViewModel(param.Id);
-        DataContext = viewModel;
         var res = await App.GetService<EngineClient>().GetWallpaper(param.Id);
         if (!res.IsSuccess || res.Data == null)
         {
             ToastsHelper.ShowMainError(res.ErrMsg);
             return;
         }
+        // The commands are offered once the wallpaper they act on is here.
         wallpaper = res.Data;
         InfoPanel.DataContext = new WallpaperItemViewModel(wallpaper);
         foreach (var button in new[] { ApplyDesktopButton, ApplyLockScreenButton, CopyInfoButton, CopyIdButton })
         {
             button.CommandParameter = wallpaper;
         }
+        DataContext = viewModel;
     }
 
     private async void OnScreenSaverClick(object sender, RoutedEventArgs e)
