@@ -26,7 +26,8 @@ public partial class WallpaperRpcService : IWallpaperRpcService
         WallpaperType type,
         string filePath,
         int previewCountDown,
-        Dictionary<string, object> extraInfo
+        Dictionary<string, object> extraInfo,
+        bool? native = null
     )
     {
         if (!WallpaperHelper.DecryptToken(token))
@@ -43,7 +44,16 @@ public partial class WallpaperRpcService : IWallpaperRpcService
                 Success = false,
             };
         }
+        return await SetWallpaperPassed(id, type, filePath, previewCountDown, extraInfo, native);
+    }
 
+    /// <summary>
+    /// What follows a passed token check: a preview when <paramref name="native"/> is null, else a
+    /// set (kept for the next start) of a wallpaper that is or is not the user's own file.
+    /// </summary>
+    internal async Task<SetWallpaperResp> SetWallpaperPassed(string id, WallpaperType type, string filePath,
+        int previewCountDown, Dictionary<string, object> extraInfo, bool? native)
+    {
         // 暂停轮播服务
         var carouselService = App.GetService<WallpaperCarouselService>();
         carouselService.StopForRestore();
@@ -54,10 +64,11 @@ public partial class WallpaperRpcService : IWallpaperRpcService
         var wallpaperModel = new WallpaperModel(new WallpaperInfoModel { Type = type, Id = id,
             Retry = extraInfo != null && extraInfo.ContainsKey("retry") ? extraInfo["retry"].SafeBool(false) : false,
             Resolution = extraInfo != null && extraInfo.ContainsKey("resolution") ? extraInfo["resolution"].SafeString() : "" },
-            LibraryItemType.Preview)
+            native == null ? LibraryItemType.Preview : LibraryItemType.ready)
         {
             FilePath = filePath,
-            IsPreview = true,
+            IsPreview = native == null,
+            IsNativeWallpaper = native == true,
             PreviewCountDown = previewCountDown,
             EncryptKey = extraInfo != null && extraInfo.ContainsKey("encryptKey") ? extraInfo["encryptKey"].SafeString() : "",
             GameId = extraInfo != null && extraInfo.TryGetValue("gameId", out var gidObj) ? (gidObj?.SafeString()) : null,
@@ -71,7 +82,9 @@ public partial class WallpaperRpcService : IWallpaperRpcService
         App.GetService<EventBusService>().PostEvent(new WallpaperChangeEvent(true));
 
         var selectDisplay = App.GetService<IUserSettingsService>().Settings.SelectedDisplay;
-        int errCode = await App.GetService<IWallpaperService>().SetWallpaperPreviewAsync(wallpaperModel, selectDisplay, true);
+        int errCode = native == null
+            ? await App.GetService<IWallpaperService>().SetWallpaperPreviewAsync(wallpaperModel, selectDisplay, true)
+            : await App.GetService<IWallpaperService>().SetWallpaperAsync(wallpaperModel, selectDisplay, true);
         Log.Debug("[Rpc] SetWallpaperPreview执行结束：{id} type={type} filePath={filePath}",  id, type, filePath);
 
         return new SetWallpaperResp

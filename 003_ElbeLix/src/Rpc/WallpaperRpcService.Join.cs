@@ -22,9 +22,8 @@ public partial class WallpaperRpcService : IWallpaperRpcService
     public Task<SetWallpaperResp> SetWallpaperAsync(string id, WallpaperType format, string filePath, string token,
         bool native, Dictionary<string, object>? extArgs)
     {
-        // Setting a wallpaper goes through the same path as a preview (see the other
-        // SetWallpaperAsync); native files are applied like any other.
-        return SetWallpaperPreviewAsync(id, format, filePath, token, 0, extArgs);
+        // A set passes the same token check as a preview, on the UI thread, and then sets.
+        return App.Current.RunInUIThreadAsync(() => SetWallpaperPreview(token, id, format, filePath, 0, extArgs!, native));
     }
 
     /// <summary>
@@ -171,17 +170,18 @@ public partial class WallpaperRpcService : IWallpaperRpcService
     }
 
     /// <summary>
-    /// Audio spectrum frames for the web wallpapers. 010's Webview2Wallpaper has no input for them
-    /// yet, so frames are not handed on.
+    /// Each audio spectrum frame goes to the web wallpapers showing.
     /// </summary>
     private void FFTFrameAvailableCallBack(float[] frame)
     {
+        GetWebview2Wallpapers().ForEach(w => w.SendSpectrumFrame(frame));
     }
 
     /// <summary>
-    /// Media-session events for the web wallpapers (no input in 010's Webview2Wallpaper yet).
+    /// Each media-session event goes to the web wallpapers showing.
     /// </summary>
     private void MediaMonitorCallBack(string eventName, object data)
     {
+        GetWebview2Wallpapers().ForEach(w => w.SendMediaEvent(eventName, data));
     }
 }

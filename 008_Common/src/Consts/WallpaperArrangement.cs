@@ -2,22 +2,23 @@ namespace Common.Consts;
 
 /// <summary>
 /// How wallpapers are laid out over several displays, stored in the settings as int. The parts
-/// name the layouts in several spellings (English and Chinese, of several revisions); names are
-/// case-sensitive, so each spelling is its own member.
+/// name the layouts in several spellings (English and Chinese, of several revisions); each spelling
+/// is the value of the layout it names, so every switch meets what the settings hold: each display
+/// on its own (Per), one wallpaper over all displays (Expand), the same on every display (Copy).
 /// </summary>
 public enum WallpaperArrangement
 {
     Per,
     Expand,
     Copy,
-    Focus,
-    PerScreen,
     Laborsaving,
-    expand,
-    duplicate,
-    独立,
-    异步,
-    平铺,
-    复制,
-    合并,
+    Focus = Per,
+    PerScreen = Per,
+    expand = Expand,
+    duplicate = Copy,
+    独立 = Per,
+    异步 = Per,
+    平铺 = Expand,
+    复制 = Copy,
+    合并 = Expand,
 }

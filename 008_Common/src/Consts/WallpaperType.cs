@@ -2,7 +2,9 @@ namespace Common.Consts;
 
 /// <summary>
 /// Kind of wallpaper content, passed between processes as int. The parts name the kinds in
-/// several spellings; names are case-sensitive, so each spelling is its own member.
+/// several spellings; names are case-sensitive, so each spelling is its own member, but for the
+/// spellings of one kind the server sends (scene, unity, pkg), which are the value the renderers take
+/// (packages are played by the scene player).
 /// </summary>
 public enum WallpaperType
 {
@@ -14,20 +16,17 @@ public enum WallpaperType
     ddproject,
     ddnwp,
     app,
-    pkg,
     ddbz,
     DfPAG,
     WEB,
     VIDEO,
     PKGTHREE,
     Unknown,
-    Pkg,
     IMAGE_LOCAL,
     GIF_LOCAL,
     VIDEO_LOCAL,
     VIDEO_URL,
     HtmlInType,
-    Scene,
     PkgWallpaper,
     VideoWallpaper,
     Htmlwallpaper,
@@ -54,7 +53,6 @@ public enum WallpaperType
     Html,
     Signal,
     Ffmpeg,
-    Unity,
     webTransparentSupport,
     application,
     godot,
@@ -63,4 +61,8 @@ public enum WallpaperType
     scene,
     PKGV,
     RePKG,
+    Scene = scene,
+    Unity = unity,
+    pkg = RePKG,
+    Pkg = RePKG,
 }

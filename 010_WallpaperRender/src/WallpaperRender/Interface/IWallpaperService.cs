@@ -31,6 +31,8 @@ public interface IWallpaperService : IDisposable
 
     Task<int> SetWallpaperPreviewAsync(WallpaperModel model, DisplayMonitor display, bool force);
 
+    Task<int> SetWallpaperAsync(IWallpaperModel model, IDisplayMonitor screen, bool force = false, bool useTransition = true, bool isStartupCreate = false, bool isQualityDowngrade = false);
+
     Task CloseWallpaper(IWallpaperModel model, bool raiseChanged = true);
 
     Task CloseAllWallpapers(bool raiseChanged);

@@ -145,7 +145,7 @@ namespace WallpaperRender.Services
                 }
                 catch (Exception e)
                 {
-                    Log.Error(e, "An error occurred while loading carousel settings.");
+                    Log.Error(e, "An error occurred while saving carousel settings.");
                 }
 
                 // Only reached as null on a failed first load. An empty list is then written so

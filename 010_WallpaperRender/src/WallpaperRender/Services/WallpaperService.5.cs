@@ -39,7 +39,8 @@ namespace WallpaperRender.Services
                     // predicted to be reverting, even if a later step throws.
                     restoreIncludesPredicatedReverting = wallpaperLayouts.Any(layout => layout.PredicateReverting);
                     if (this.wallpaperConfig.Settings.WallpaperArrangement == WallpaperArrangement.独立 ||
-                        this.wallpaperConfig.Settings.WallpaperArrangement == WallpaperArrangement.异步)
+                        this.wallpaperConfig.Settings.WallpaperArrangement == WallpaperArrangement.异步 ||
+                        this.wallpaperConfig.Settings.WallpaperArrangement == WallpaperArrangement.复制)
                     {
                         if (wallpaperLayouts.Count > 0)
                         {
@@ -58,9 +59,9 @@ namespace WallpaperRender.Services
 
                             Log.Information(Resources.LogMessages.Kt());
                             wallpaperLayouts[0].Wallpaper.WallpaperInfo.Retry = exclusivePanelPreviewRetry;
-                            // Only the first layout is restored in these two arrangement modes,
-                            // and always on the primary monitor, whatever display it was saved
-                            // for.
+                            // Only the first layout is restored in these arrangement modes, and
+                            // always on the primary monitor, whatever display it was saved for
+                            // (a copy is set on every display from there).
                             int restoreWallpaperResult = await SetWallpaperAsync(wallpaperLayouts[0].Wallpaper, displayService.PrimaryDisplayMonitor, false, true, false, true);
 
                             restoreWallpaperResp.ErrCode = restoreWallpaperResult;

@@ -117,11 +117,12 @@ namespace WallpaperRender.Services
 
                         switch (wallpaperArrangement)
                         {
+                            case WallpaperArrangement.合并:
                             case WallpaperArrangement.独立:
                             {
-                                // The Independent arrangement closes every wallpaper and then
-                                // shows this model on the one monitor passed in. That monitor may
-                                // be null.
+                                // The Independent and Merged arrangements close every wallpaper
+                                // and then show this model on the one monitor passed in (Merged:
+                                // the renderer spans the displays). That monitor may be null.
                                 CloseWallpapers(null);
 
                                 Log.Information("创建壁纸");
@@ -360,6 +361,11 @@ namespace WallpaperRender.Services
                     model.FailErrorCode = 0;
                     ThrowWallpaperFilePath();
                 }
+
+                // The display's layout entry is what the next start restores.
+                WallpaperLayout.RemoveAll(l => l.Display?.DeviceName == monitor?.DeviceName);
+                WallpaperLayout.Add(new WallpaperLayoutModel((Common.Display.DisplayMonitor)monitor, (WallpaperModel)model));
+                SettingSave();
             }
 
             return hResult;

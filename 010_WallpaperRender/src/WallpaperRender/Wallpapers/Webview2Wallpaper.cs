@@ -14,6 +14,16 @@ public class Webview2Wallpaper : WallpaperBase
 
     public int FpsLimit { get; private set; }
 
+    /// <summary>The last audio spectrum frame handed to the page.</summary>
+    public float[] SpectrumFrame { get; private set; }
+
+    /// <summary>The last media-session event (name, data) handed to the page.</summary>
+    public (string Name, object Data) MediaEvent { get; private set; }
+
+    public void SendSpectrumFrame(float[] frame) => SpectrumFrame = frame;
+
+    public void SendMediaEvent(string name, object data) => MediaEvent = (name, data);
+
     public Task SetFpsLimitAsync(int fps)
     {
         FpsLimit = fps;
