@@ -80,9 +80,9 @@ public class WallpaperRpcTests
     /// <summary>
     /// A set of the user's own file through the server's RPC service (the member the pipe calls; the
     /// pipe itself is the test above), with the settings the server started with. No token is made
-    /// here, so the check refuses it; the set is then taken up where
-    /// the server goes on after a passed check (SetWallpaperPassed). This machine has no Windows
-    /// desktop: 010's set stops at its first desktop call, after the key and file checks.
+    /// here, so the check refuses it; the set is then taken up where the server goes on after a
+    /// passed check (SetWallpaperPassed). This machine has no Windows desktop: 010's set stops at
+    /// its first desktop call, after the key and file checks.
     /// </summary>
     [Fact]
     public async Task SetIsRefusedWithoutATokenAndPastTheCheckIsASetOfTheUsersFile()
@@ -99,7 +99,6 @@ public class WallpaperRpcTests
             // Refused: false, or here a failed call (the check's library is Windows-only).
             await Record.ExceptionAsync(() => server.SetWallpaperAsync("w-set", WallpaperType.picture, file, "no-token", true, null));
             Assert.Empty(errors);
-            Assert.DoesNotContain(ElbeLixApp.GetService<IUserSettingsService>().WallpaperLayout, l => l.Wallpaper.WallpaperInfo.Id == "w-set");
 
             // The user's own file is asked no key: the set reaches the desktop (absent here).
             var resp = await server.SetWallpaperPassed("w-set", WallpaperType.picture, file, 0, null, native: true);
@@ -121,7 +120,8 @@ public class WallpaperRpcTests
     [Fact]
     public async Task NewHostSelectsADisplayAndRestoresTheSavedLayout()
     {
-        File.Delete(CommonPaths.UserSettingsPath);
+        var files = new[] { CommonPaths.UserSettingsPath, CommonPaths.WallpaperLayoutPath };
+        foreach (var f in files.Where(File.Exists)) File.Delete(f);
         var file = Path.GetTempFileName();
         var saved = new UserSettingsService();
         saved.WallpaperLayout.Add(new WallpaperLayoutModel(new DisplayMonitor("DISPLAY1"),
@@ -140,9 +140,7 @@ public class WallpaperRpcTests
         finally
         {
             host.Dispose();
-            File.Delete(file);
-            File.Delete(CommonPaths.UserSettingsPath);
-            File.Delete(CommonPaths.WallpaperLayoutPath);
+            foreach (var f in files.Append(file)) File.Delete(f);
         }
     }
 

@@ -362,8 +362,9 @@ namespace WallpaperRender.Services
                     ThrowWallpaperFilePath();
                 }
 
-                // The display's layout entry is what the next start restores.
-                WallpaperLayout.RemoveAll(l => l.Display?.DeviceName == monitor?.DeviceName);
+                // Every other wallpaper was closed above, so the display's layout entry is the
+                // whole saved layout: it is what the next start restores.
+                WallpaperLayout.Clear();
                 WallpaperLayout.Add(new WallpaperLayoutModel((Common.Display.DisplayMonitor)monitor, (WallpaperModel)model));
                 SettingSave();
             }
