@@ -117,11 +117,12 @@ namespace WallpaperRender.Services
 
                         switch (wallpaperArrangement)
                         {
+                            case WallpaperArrangement.合并:
                             case WallpaperArrangement.独立:
                             {
-                                // The Independent arrangement closes every wallpaper and then
-                                // shows this model on the one monitor passed in. That monitor may
-                                // be null.
+                                // The Independent and Merged arrangements close every wallpaper
+                                // and then show this model on the one monitor passed in (Merged:
+                                // the renderer spans the displays). That monitor may be null.
                                 CloseWallpapers(null);
 
                                 Log.Information("创建壁纸");
@@ -360,6 +361,12 @@ namespace WallpaperRender.Services
                     model.FailErrorCode = 0;
                     ThrowWallpaperFilePath();
                 }
+
+                // Every other wallpaper was closed above, so the display's layout entry is the
+                // whole saved layout: it is what the next start restores.
+                WallpaperLayout.Clear();
+                WallpaperLayout.Add(new WallpaperLayoutModel((Common.Display.DisplayMonitor)monitor, (WallpaperModel)model));
+                SettingSave();
             }
 
             return hResult;
