@@ -27,11 +27,12 @@ namespace PrideNo
 
     internal static class PowerHelper
     {
-        /// <summary>Whether the machine runs on external power.</summary>
+        /// <summary>Whether the machine runs on external power (outside Windows, where WinRT is absent: yes).</summary>
         public static bool IsPower
         {
             get
             {
+                if (!OperatingSystem.IsWindows()) return true;
                 try
                 {
                     return PowerManager.PowerSupplyStatus != PowerSupplyStatus.NotPresent;

@@ -7,6 +7,7 @@ using global::Common.Rpc.Interfaces;
 using global::ElbeLix.Rpc;
 using WallpaperRender.Factories;
 using WallpaperRender.Helpers.AudioCapture;
+using WallpaperRender.Helpers.MediaCapture;
 using WallpaperRender.Interface;
 using WallpaperRender.Models;
 using WallpaperRender.Services;
@@ -155,6 +156,9 @@ public class WallpaperRpcTests
         var host = ElbeLixApp.GetService<IWallpaperService>();
         var web = new Webview2Wallpaper("/w/page.html", new WallpaperModel(new WallpaperInfoModel { Id = "w-web", Type = WallpaperType.web }), null, 0, 30);
         host.Wallpapers.Add(web);
+        // The media-session feed is Windows' own (WinRT), which cannot start here: it counts as started.
+        var mediaStarted = typeof(MediaInjectionPump).GetField("_started", BindingFlags.NonPublic | BindingFlags.Instance)!;
+        mediaStarted.SetValue(MediaInjectionPump.Instance, true);
         try
         {
             _ = new WallpaperRpcService();
@@ -166,6 +170,7 @@ public class WallpaperRpcTests
         finally
         {
             host.Wallpapers.Remove(web);
+            mediaStarted.SetValue(MediaInjectionPump.Instance, false);
         }
     }
 }

@@ -32,7 +32,6 @@ public sealed partial class SearchPage : Page
     private void OnHotKeywordClick(object sender, ItemClickEventArgs e)
     {
         var hotKeyword = (HotKeywordViewModel)e.ClickedItem;
-        HotKeywordViewModel.MarkHotKeywordClicked(hotKeyword.ShownKeyword);
         Search(hotKeyword.ShownKeyword, hotKeyword.Keyword);
     }
 
