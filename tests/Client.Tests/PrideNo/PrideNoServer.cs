@@ -29,18 +29,30 @@ internal static class PrideNoServer
     public static readonly Func<WebSocket, Task> IdlePush = async ws =>
     {
         using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(30));
-        var buffer = new byte[4096];
         try
         {
-            while (ws.State == WebSocketState.Open)
-            {
-                if ((await ws.ReceiveAsync(buffer, timeout.Token)).MessageType == WebSocketMessageType.Close) break;
-            }
+            await ReceiveUntilClosedAsync(ws, timeout.Token);
         }
         catch (Exception)
         {
         }
     };
+
+    /// <summary>
+    /// Reads until the client closes, and answers its close as a push server does: the client's close waits for that
+    /// answer (a connection cancelled before its auth was sent is closed that way).
+    /// </summary>
+    public static async Task ReceiveUntilClosedAsync(WebSocket ws, CancellationToken token)
+    {
+        var buffer = new byte[4096];
+        while (ws.State == WebSocketState.Open)
+        {
+            if ((await ws.ReceiveAsync(buffer, token)).MessageType == WebSocketMessageType.Close)
+            {
+                await ws.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);
+            }
+        }
+    }
 
     public static Func<WebSocket, Task> WebSocketHandler { get; set; } = IdlePush;
 

@@ -31,7 +31,12 @@ public class PushServiceTests
         var connections = 0;
         PrideNoServer.WebSocketHandler = async ws =>
         {
-            if (Interlocked.Increment(ref connections) > 1) return;
+            if (Interlocked.Increment(ref connections) > 1)
+            {
+                // Only the first connection is served; a later one is closed, which ends it without a retry.
+                await ws.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);
+                return;
+            }
             var buffer = new byte[8192];
             using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(20));
             try
@@ -39,10 +44,7 @@ public class PushServiceTests
                 var auth = await ws.ReceiveAsync(buffer, timeout.Token);
                 authMessage = JObject.Parse(Encoding.UTF8.GetString(buffer, 0, auth.Count));
                 await ws.SendAsync(Encoding.UTF8.GetBytes(pushText), WebSocketMessageType.Text, true, timeout.Token);
-                while (ws.State == WebSocketState.Open)
-                {
-                    if ((await ws.ReceiveAsync(buffer, timeout.Token)).MessageType == WebSocketMessageType.Close) break;
-                }
+                await PrideNoServer.ReceiveUntilClosedAsync(ws, timeout.Token);
             }
             catch (Exception)
             {
