@@ -383,6 +383,15 @@ namespace PrideNo
                 ;
         }).Build();
 
+        /// <summary>
+        /// A display choice (the choose-screen dialog, through TimelineEventAgent) is saved when it is
+        /// made, so the server process reloads it (AppSettingsChangedEvent) before the apply that follows.
+        /// </summary>
+        static App()
+        {
+            WallpaperRender.Agent.TimelineEventAgent.DisplayConfigChanged += (_, _) => GetService<IUserSettingsService>().Save<WallpaperRender.Models.ISettingsModel>();
+        }
+
         public static PrideNo.Gui.ViewModels.ToastViewModel MainToastViewModel { get; } = new PrideNo.Gui.ViewModels.ToastViewModel();
 
         /// <summary>The version a sideloaded build shows in the main window's title.</summary>

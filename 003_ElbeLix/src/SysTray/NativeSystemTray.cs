@@ -76,6 +76,8 @@ public sealed class NativeSystemTray : IDisposable
                 menu.Items.Add(Text("SettingsEntry"), null, (s, e) => SettingsEntry?.Invoke(this, EventArgs.Empty));
                 _muteItem = new ToolStripMenuItem(Text("MuteEntry"), null, (s, e) => MuteEntry?.Invoke(this, EventArgs.Empty)) { Checked = _silent };
                 menu.Items.Add(_muteItem);
+                // A mute set while the menu was closed (or before it first opened) shows when it opens.
+                menu.Opening += (s, e) => _muteItem.Checked = _silent;
                 menu.Items.Add(Text("ToggleWidgetEntry"), null, (s, e) => ToggleWidgetEntry?.Invoke(this, EventArgs.Empty));
                 menu.Items.Add(Text("ToggleDesktopEntry"), null, (s, e) => ToggleDesktopEntry?.Invoke(this, EventArgs.Empty));
                 menu.Items.Add(new ToolStripSeparator());

@@ -3,8 +3,9 @@ namespace Common.Consts;
 /// <summary>
 /// Kind of wallpaper content, passed between processes as int. The parts name the kinds in
 /// several spellings; names are case-sensitive, so each spelling is its own member, but for the
-/// spellings of one kind the server sends (scene, unity, pkg), which are the value the renderers take
-/// (packages are played by the scene player).
+/// spellings of unity and pkg, which are the value the renderers take (packages are played by the
+/// scene player). Scene is a kind of its own, declared after scene so that a name read without regard
+/// to case (the server's "scene") is scene.
 /// </summary>
 public enum WallpaperType
 {
@@ -61,7 +62,7 @@ public enum WallpaperType
     scene,
     PKGV,
     RePKG,
-    Scene = scene,
+    Scene,
     Unity = unity,
     pkg = RePKG,
     Pkg = RePKG,

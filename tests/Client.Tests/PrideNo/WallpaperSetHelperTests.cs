@@ -1,7 +1,9 @@
 using Client.Tests.Common;
 using global::Common.Consts;
 using global::Common.Models;
+using Newtonsoft.Json;
 using PrideNo.Helpers;
+using PrideNo.Models;
 using Xunit;
 using static PrideNo.Helpers.WallpaperSetHelper;
 
@@ -14,10 +16,12 @@ namespace Client.Tests.PrideNo;
 /// </summary>
 public class WallpaperSetHelperTests
 {
+    /// <summary>A scene wallpaper as the server describes it ("scene") is a package whose key is asked.</summary>
     [Fact]
     public async Task KeyRefusedForTheFreeLimit_GivesWallpaperLimitReached_AndFreesTheHelper()
     {
         await PrideNoServer.SignInAsync("user-apply", "token-apply");
+        var wallpaper = JsonConvert.DeserializeObject<WallpaperInfo>("{\"_id\":\"w-limit\",\"format\":\"scene\"}")!;
         string keyQuery = null;
         PrideNoServer.Handler = request =>
         {
@@ -27,7 +31,7 @@ public class WallpaperSetHelperTests
         };
         try
         {
-            var result = await DoSetPackageWallpaperWithExceptionRetry("w-limit", WallpaperType.Pkg, "/nonexistent/w-limit.pkg",
+            var result = await DoSetPackageWallpaperWithExceptionRetry(wallpaper.Id, wallpaper.Format, "/nonexistent/w-limit.pkg",
                 preview: false, propertyConfiguable: false, extArgs: null);
 
             Assert.Equal(ErrorCode.WallpaperLimitReached, result.ErrorType);

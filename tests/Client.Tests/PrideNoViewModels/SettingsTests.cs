@@ -12,7 +12,7 @@ namespace Client.Tests.PrideNoViewModels;
 
 /// <summary>
 /// Settings: the settings page writes each change to the user settings file the wallpaper process
-/// reads; the screen choice lists the displays (one here, a stand-in) and stores the chosen one.
+/// reads; the screen choice lists the displays (one here, a stand-in) and saves the chosen one there.
 /// </summary>
 public class SettingsTests
 {
@@ -64,8 +64,11 @@ public class SettingsTests
     [Fact]
     public void Screen_choice_lists_the_one_display_and_stores_the_choice()
     {
-        var settings = UiApp.GetService<IUserSettingsService>().Settings;
+        var store = UiApp.GetService<IUserSettingsService>();
+        var settings = store.Settings;
         settings.SelectedDisplay = null;
+        settings.WallpaperArrangement = WallpaperArrangement.Expand;
+        store.Save<ISettingsModel>();
         var choice = new ChooseScreenViewModel();
 
         Assert.False(choice.IsMultiScreen);
@@ -78,6 +81,10 @@ public class SettingsTests
 
         Assert.Same(Primary, settings.SelectedDisplay);
         Assert.Equal(WallpaperArrangement.Focus, settings.WallpaperArrangement);
+        // Saved, as the wallpaper process reads its settings when told they changed.
+        var saved = new UserSettingsService().Settings;
+        Assert.Equal(Primary.DeviceName, saved.SelectedDisplay?.DeviceName);
+        Assert.Equal(WallpaperArrangement.Focus, saved.WallpaperArrangement);
         choice.Uninitialize();
     }
 }

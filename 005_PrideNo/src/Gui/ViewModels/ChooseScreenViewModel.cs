@@ -145,9 +145,9 @@ namespace PrideNo.Gui.ViewModels
                 SystemParametersInfo.SetDesktopWallpaper("");
 
                 await App.GetService<IWallpaperService>().StopCurrentRenderingWallpaperViewer();
-                TimelineEventAgent.OnDisplayConfigChanged();
-
                 App.GetService<IUserSettingsService>().Settings.WallpaperArrangement = WallpaperArrangement.Expand;
+
+                TimelineEventAgent.OnDisplayConfigChanged();
 
                 int width = App.GetService<IDisplayService>().GetWindowWidth();
                 int height = App.GetService<IDisplayService>().GetWindowHeight();
@@ -179,13 +179,13 @@ namespace PrideNo.Gui.ViewModels
             }
             else
             {
-                TimelineEventAgent.OnDisplayConfigChanged();
                 // Index 1 maps to Per. Every other value, including 0, maps to Focus.
                 App.GetService<IUserSettingsService>().Settings.WallpaperArrangement = selectedIndex switch
                 {
                     1 => WallpaperArrangement.Per,
                     _ => WallpaperArrangement.Focus,
                 };
+                TimelineEventAgent.OnDisplayConfigChanged();
             }
         }
 

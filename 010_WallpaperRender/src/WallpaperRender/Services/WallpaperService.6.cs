@@ -363,10 +363,14 @@ namespace WallpaperRender.Services
                 }
 
                 // Every other wallpaper was closed above, so the display's layout entry is the
-                // whole saved layout: it is what the next start restores.
-                WallpaperLayout.Clear();
-                WallpaperLayout.Add(new WallpaperLayoutModel((Common.Display.DisplayMonitor)monitor, (WallpaperModel)model));
-                SettingSave();
+                // whole saved layout: it is what the next start restores. A layout no case above
+                // handles shows nothing, and nothing is recorded.
+                if (_wallpapers.Any(w => w.Model == model))
+                {
+                    WallpaperLayout.Clear();
+                    WallpaperLayout.Add(new WallpaperLayoutModel((Common.Display.DisplayMonitor)monitor, (WallpaperModel)model));
+                    SettingSave();
+                }
             }
 
             return hResult;

@@ -44,7 +44,10 @@ public sealed partial class AppSettingsPage : Page
         var saveDir = new TextBox { Header = nameof(viewModel.SaveDir) };
         saveDir.SetBinding(TextBox.TextProperty, new Binding { Path = new PropertyPath(nameof(viewModel.SaveDir)), Mode = BindingMode.TwoWay });
         panel.Children.Add(saveDir);
-        AddChoice(nameof(viewModel.WallpaperArrangement), Enum.GetNames<WallpaperArrangement>(), viewModel.WallpaperArrangement, v => viewModel.WallpaperArrangement = v);
+        // The layouts by value (each display on its own, one over all displays, the same on each): the
+        // position chosen is the value stored.
+        AddChoice(nameof(viewModel.WallpaperArrangement), new[] { nameof(WallpaperArrangement.Per), nameof(WallpaperArrangement.Expand), nameof(WallpaperArrangement.Copy) },
+            viewModel.WallpaperArrangement, v => viewModel.WallpaperArrangement = v);
         AddChoice(nameof(viewModel.AudioPlayerSelected), viewModel.AudioPlayerList, viewModel.AudioPlayerSelected, v => viewModel.AudioPlayerSelected = v);
         // The pause rules are stored as numbers; their names are not in the code.
         AddNumber(nameof(viewModel.AppFocusPause), (int)viewModel.AppFocusPause, v => viewModel.AppFocusPause = (AppRulesEnum)v);

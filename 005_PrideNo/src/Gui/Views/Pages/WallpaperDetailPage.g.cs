@@ -21,6 +21,8 @@ public sealed partial class WallpaperDetailPage
     private Button SendToPhoneButton;
     private Button PropertyButton;
     private Button DownloadButton;
+    private Button DownloadCurrentButton;
+    private Button PreCheckDownloadButton;
     private Button CancelDownloadButton;
     private Button OpenFolderButton;
     private Button OpenFileButton;
@@ -46,6 +48,8 @@ public sealed partial class WallpaperDetailPage
         SendToPhoneButton = (Button)FindName(nameof(SendToPhoneButton));
         PropertyButton = (Button)FindName(nameof(PropertyButton));
         DownloadButton = (Button)FindName(nameof(DownloadButton));
+        DownloadCurrentButton = (Button)FindName(nameof(DownloadCurrentButton));
+        PreCheckDownloadButton = (Button)FindName(nameof(PreCheckDownloadButton));
         CancelDownloadButton = (Button)FindName(nameof(CancelDownloadButton));
         OpenFolderButton = (Button)FindName(nameof(OpenFolderButton));
         OpenFileButton = (Button)FindName(nameof(OpenFileButton));

@@ -28,7 +28,7 @@ public sealed partial class WallpaperDetailPage : Page
         InitializeComponent();
         ResourceExtensions.LocalizeContent(InUseBox, ApplyDesktopButton, ApplyLockScreenButton, ScreenSaverButton, CarouselButton,
             CancelCarouselButton, PreviewButton, DesktopPreviewButton, LockScreenPreviewButton, SendToPhoneButton, PropertyButton,
-            DownloadButton, CancelDownloadButton, OpenFolderButton, OpenFileButton, CopyInfoButton, CopyIdButton);
+            DownloadButton, DownloadCurrentButton, PreCheckDownloadButton, CancelDownloadButton, OpenFolderButton, OpenFileButton, CopyInfoButton, CopyIdButton);
     }
 
     protected override async void OnNavigatedTo(NavigationEventArgs e)
@@ -45,7 +45,7 @@ public sealed partial class WallpaperDetailPage : Page
         // The commands are offered once the wallpaper they act on is here.
         wallpaper = res.Data;
         InfoPanel.DataContext = new WallpaperItemViewModel(wallpaper);
-        foreach (var button in new[] { ApplyDesktopButton, ApplyLockScreenButton, CopyInfoButton, CopyIdButton })
+        foreach (var button in new[] { ApplyDesktopButton, ApplyLockScreenButton, DownloadCurrentButton, PreCheckDownloadButton, CopyInfoButton, CopyIdButton })
         {
             button.CommandParameter = wallpaper;
         }
