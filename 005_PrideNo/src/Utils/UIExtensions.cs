@@ -15,16 +15,17 @@ public static class UIExtensions
 {
     /// <summary>
     /// A text dialog. closeText is the primary button, cancelText the secondary one and confirmText
-    /// the close button (hidden when hideConfirmBtn); a null text leaves its button out.
+    /// the close button (hidden when hideConfirmBtn); a null text leaves its button out, an empty one
+    /// shows it under the common text of its role (<see cref="ButtonText"/>).
     /// </summary>
     public static Task<ContentDialogResult> ShowMessageDialogAsync(this Window window, string title, string content,
         bool hideCloseBtn, string cancelText, bool hideConfirmBtn, string confirmText, string closeText, int width = 0)
     {
         var dialog = NewDialog(window, title, width);
         dialog.Content = new TextBlock { Text = content ?? string.Empty, TextWrapping = TextWrapping.Wrap };
-        if (closeText != null) dialog.PrimaryButtonText = closeText;
-        if (cancelText != null) dialog.SecondaryButtonText = cancelText;
-        if (!hideConfirmBtn && confirmText != null) dialog.CloseButtonText = confirmText;
+        if (closeText != null) dialog.PrimaryButtonText = ButtonText(closeText, true);
+        if (cancelText != null) dialog.SecondaryButtonText = ButtonText(cancelText, false);
+        if (!hideConfirmBtn && confirmText != null) dialog.CloseButtonText = ButtonText(confirmText, false);
         if (hideCloseBtn && dialog.CloseButtonText == null && dialog.SecondaryButtonText == null && dialog.PrimaryButtonText == null)
             dialog.CloseButtonText = title;
         return dialog.SafeShowAsync();
@@ -39,8 +40,8 @@ public static class UIExtensions
     {
         var dialog = NewDialog(window, title, 0);
         dialog.Content = new TextBlock { Text = content ?? string.Empty, TextWrapping = TextWrapping.Wrap };
-        if (showKnow && primaryButtonText != null) dialog.PrimaryButtonText = primaryButtonText;
-        if (cancelText != null) dialog.SecondaryButtonText = cancelText;
+        if (showKnow && primaryButtonText != null) dialog.PrimaryButtonText = ButtonText(primaryButtonText, true);
+        if (cancelText != null) dialog.SecondaryButtonText = ButtonText(cancelText, false);
         return dialog.SafeShowAsync();
     }
 
@@ -50,9 +51,9 @@ public static class UIExtensions
     {
         var dialog = NewDialog(window, null, width);
         dialog.Content = new TextBlock { Text = content ?? string.Empty, TextWrapping = TextWrapping.Wrap, MinHeight = height };
-        dialog.PrimaryButtonText = primaryText;
-        dialog.SecondaryButtonText = secondaryText;
-        dialog.CloseButtonText = closeText;
+        dialog.PrimaryButtonText = ButtonText(primaryText, true);
+        dialog.SecondaryButtonText = ButtonText(secondaryText, false);
+        dialog.CloseButtonText = ButtonText(closeText, false);
         return dialog.SafeShowAsync();
     }
 
@@ -69,8 +70,8 @@ public static class UIExtensions
             webView.NavigateToString(webContent ?? string.Empty);
         };
         dialog.Content = webView;
-        if (primaryText != null) dialog.PrimaryButtonText = primaryText;
-        if (closeText != null) dialog.CloseButtonText = closeText;
+        if (primaryText != null) dialog.PrimaryButtonText = ButtonText(primaryText, true);
+        if (closeText != null) dialog.CloseButtonText = ButtonText(closeText, false);
         return dialog.SafeShowAsync();
     }
 
@@ -123,6 +124,16 @@ public static class UIExtensions
     public static void Collapse(this UIElement element)
     {
         element.Visibility = Visibility.Collapsed;
+    }
+
+    /// <summary>
+    /// A button's text as a caller gave it. An empty text (a caller that names the button but not its
+    /// text) is the common text of the button's role, confirm for the primary button and cancel for
+    /// the others: a ContentDialog shows no button whose text is empty.
+    /// </summary>
+    private static string ButtonText(string text, bool primary)
+    {
+        return text == string.Empty ? (primary ? GeneralConst.BTN_TEXT_CONFIRM : GeneralConst.BTN_TEXT_CANCEL) : text;
     }
 
     private static ContentDialog NewDialog(Window window, string title, int width)

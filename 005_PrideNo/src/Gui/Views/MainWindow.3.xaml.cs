@@ -205,7 +205,7 @@ public sealed partial class MainWindow : Window
         if (result != ContentDialogResult.Primary)
             return;
 
-        LoginHelper.Logout();
+        LogoutRequest(this, EventArgs.Empty);
         ToastsHelper.ShowMainSuccess("");
     }
 

@@ -110,6 +110,25 @@ public sealed partial class MainWindow : Window
         _backRequestCount = 0;
     }
 
+    /// <summary>
+    /// A login or logout (the event bus calls this on the UI thread): the title bar offers the button
+    /// that fits the state, and the window follows it.
+    /// </summary>
+    public void OnEvent(TokenInfoChangedEvent e)
+    {
+        ShowLoginButtons();
+        OnLoginStateChanged();
+    }
+
+    /// <summary>Sign in while signed out, sign out while signed in; the drag region follows the buttons shown.</summary>
+    private void ShowLoginButtons()
+    {
+        var signedIn = LoginHelper.IsLogin();
+        LoginButtonHost.Visibility = signedIn ? WindowsVisibility.Collapsed : WindowsVisibility.Visible;
+        LoginButton2Host.Visibility = signedIn ? WindowsVisibility.Visible : WindowsVisibility.Collapsed;
+        DelayRefreshWindowLayout();
+    }
+
     public async void OnLoginStateChanged()
     {
         if (LoginHelper.IsLogin() == false)
@@ -141,6 +160,8 @@ public sealed partial class MainWindow : Window
         // Runs on every login state change, not just logout, so sub-windows are closed on login as
         // well.
         PrideNo.Utils.ThreadPoolUtils.RunInUiThreadIdle(CloseSubWindows);
+        // The window stays on the event bus (CloseSubWindows leaves it), so it hears the next change.
+        PrideNo.Utils.ThreadPoolUtils.RunInUiThreadIdle(() => App.GetService<EventBusService>().Register(this));
     }
 
     private async void CloseSubWindows()
@@ -317,6 +338,7 @@ public sealed partial class MainWindow : Window
 #if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
         _trayIcon.setHidden(false);
 #endif
+        ShowLoginButtons();
         MainContentGrid.Visibility = WindowsVisibility.Visible;
         mainContentView.Visibility = Visibility.Visible;
         loadingView.Visibility = Visibility.Collapsed;

@@ -480,7 +480,7 @@ public sealed partial class MainWindow : Window
     {
         TopSearchBtn.Visibility = Visibility.Collapsed;
         TopSearchTextInput.Visibility = Visibility.Visible;
-        model.GetHotSearchKeywordsCommand.Execute(null);
+        // SearchPage fetches the hot keywords the window's list shows too.
         await NavigateToPage(typeof(SearchPage), null);
 
         this.HotWordList.Visibility = Visibility.Visible;
