@@ -97,7 +97,7 @@ internal class AppLifeCycle : ISentryEventExceptionProcessor
 
             // Visitor mode is off unless the remote setting is nonzero; a missing key reads as 0
             // and clears stored visitor info.
-            if (GetService<LogicSettingService>().GetInt(LogicSettingGroups.GROUP_CONFIG_MAIN_DOMAIN, LogicSettingKV.ENABLE_VISITOR, 0) == 0)
+            if (GetService<LogicSettingService>().GetInt(LogicSettingGroups.GROUP_CONFIG_MAIN_DOMAIN, "visitor_enable", 0) == 0)
             {
                 GetService<UserViewModel>().ClearVisitorInfo();
             }

@@ -1,7 +1,7 @@
 namespace PrideNo
 {
     // Constant tables PrideNo's code reads (sensor keys, dialog texts, help links, folder and file
-    // names, setting keys). Their values are not in the first commit: each member is a placeholder
+    // names, setting keys). Their values are not in the repository: each member is a placeholder
     // made from its own class and name, so values stay distinct and stable.
 
     internal static class ConstantKeys

@@ -1,7 +1,7 @@
 namespace Common;
 
 /// <summary>
-/// Hidden strings: registry and remote-setting names of the local wallpaper item (used by 005's LocalWallpaperItemViewModel). The table's data is not in the first commit: each entry reads its cache
+/// Hidden strings: registry and remote-setting names of the local wallpaper item (used by 005's LocalWallpaperItemViewModel). The table's data is not in the repository: each entry reads its cache
 /// slot and otherwise loads itself, which, with no data present, is a placeholder made from the
 /// entry's own name (distinct and stable).
 /// </summary>

@@ -184,8 +184,6 @@ public class GameAccountService
                 _pendingBind?.TrySetResult(null);
             }
         };
-        // The page can start the UU accelerator when the game's servers cannot be reached.
-        wrapper.GetMsgHandler().RegisterHandler(Webview.Constants.Constants.kLaunchUU, (_, callback) => callback?.Invoke(UULauncher.Launch().ToString()));
         var form = wrapper.GetNoBorderForm();
         if (form != null)
         {

@@ -13,7 +13,5 @@ internal static class Constants
 
     public const string kHasJsHandler = "Constants.kHasJsHandler";
 
-    public const string kLaunchUU = "Constants.kLaunchUU";
-
     public const string kGuidFormat = "N";
 }

@@ -2,7 +2,7 @@ namespace AnimatedVisuals
 {
     /// <summary>
     /// The hidden table of composition property names the animated visuals (AuthorLoading) name.
-    /// The table's data is not in the first commit: each accessor reads its cache slot and otherwise
+    /// The table's data is not in the repository: each accessor reads its cache slot and otherwise
     /// loads its entry, which, with no data present, is a placeholder made from the accessor's own
     /// name (distinct and stable).
     /// </summary>

@@ -2,7 +2,7 @@ namespace Common
 {
     /// <summary>
     /// The hidden-string table PrideNo's wallpaper service client reads as Common.Strings (CS). Its
-    /// data is not in the first commit: each entry is cached in its slot on first read and, with no
+    /// data is not in the repository: each entry is cached in its slot on first read and, with no
     /// data present, loads as a placeholder made from its own name.
     /// </summary>
     internal static class Strings

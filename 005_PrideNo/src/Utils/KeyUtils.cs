@@ -4,7 +4,7 @@ namespace PrideNo.Utils;
 
 /// <summary>
 /// Hidden strings read by key (GetLangStr) or without one (GetStaticStr). The data is not in the
-/// first commit: a keyed string is cached on first read and loads as a placeholder made from its
+/// repository: a keyed string is cached on first read and loads as a placeholder made from its
 /// key; the keyless one is a single placeholder.
 /// </summary>
 internal static class KeyUtils

@@ -4,7 +4,7 @@ namespace PrideNo.Utils;
 
 /// <summary>
 /// One shared instance per distinct string (URLs built again and again for images), and the two
-/// answer texts of the web bridge, whose values are not in the first commit (placeholders).
+/// answer texts of the web bridge, whose values are not in the repository (placeholders).
 /// </summary>
 internal static class StringPool
 {

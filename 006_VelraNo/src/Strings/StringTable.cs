@@ -3,7 +3,7 @@ namespace Strings
     /// <summary>
     /// VelraNo's hidden string table (argument keys and separator, log templates, window title and
     /// icon, analytics names, log file name, Accept header). Each accessor reads its cache slot, then
-    /// loads the entry. The table's data is not in the first commit, so LoadString fills the slot with
+    /// loads the entry. The table's data is not in the repository, so LoadString fills the slot with
     /// a placeholder made from the accessor's own name: distinct and stable, never the hidden text.
     /// </summary>
     internal static class StringTable

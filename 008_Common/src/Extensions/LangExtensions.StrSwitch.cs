@@ -8,7 +8,7 @@ public static partial class LangExtensions
 
     /// <summary>
     /// The hidden text behind a key (005's WallpaperDetailViewModel.2: event names, report fields,
-    /// log texts). The table's data is not in the first commit: a key reads its cache slot and
+    /// log texts). The table's data is not in the repository: a key reads its cache slot and
     /// otherwise loads itself, which, with no data present, is a placeholder made from the key.
     /// </summary>
     public static string StrSwitch(string key) => strSwitchCell.GetOrAdd(key ?? string.Empty, static k => "StrSwitch." + k);

@@ -2,7 +2,7 @@ namespace Common.Rpc;
 
 /// <summary>
 /// Hidden names of the two apply paths in an error report (005's WallpaperDetailViewModel.4).
-/// The data is not in the first commit: each name is a placeholder made from its own name.
+/// The data is not in the repository: each name is a placeholder made from its own name.
 /// </summary>
 public static class ErrorReportEvent
 {

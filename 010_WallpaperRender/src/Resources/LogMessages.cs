@@ -1,4 +1,4 @@
-// Hidden-string table of 010_WallpaperRender. The table's data is not in the first commit, so
+// Hidden-string table of 010_WallpaperRender. The table's data is not in the repository, so
 // each accessor yields a placeholder made from its own key (never the hidden text).
 namespace Resources
 {

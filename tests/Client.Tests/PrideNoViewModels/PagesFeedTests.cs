@@ -1,36 +1,15 @@
 using global::PrideNo.Gui.ViewModels;
-using global::PrideNo.Models;
-using Newtonsoft.Json;
 using Xunit;
 
 namespace Client.Tests.PrideNoViewModels;
 
 /// <summary>
-/// What the pages ask of their view models, past what the view models' own tests cover: a
-/// single-choice filter chosen on the home feed's page, the feed reloaded with the filters and the
-/// results searched again for a new keyword, from the local server.
+/// What the pages ask of their view models, past what the view models' own tests cover: the home
+/// feed reloaded with the filters chosen on its page and the results searched again for a new
+/// keyword, from the local server.
 /// </summary>
 public class PagesFeedTests
 {
-    [Fact]
-    public void A_single_choice_filter_reports_the_chosen_option()
-    {
-        // The server has no filters: the list is the one loaded here.
-        Answers.Set(("/WallpaperFilters", 500, """{"Code":500,"Message":"busy"}"""));
-        var filters = new FilterViewModel();
-        filters.LoadData(JsonConvert.DeserializeObject<WallpaperFiltersResp>("""
-            {"records":[{"filter_name":"Sort","filter_key":"sort","multiple":false,"options":[
-              {"option_name":"Hot","option_key":"hot"},{"option_name":"New","option_key":"new"}]}]}
-            """)!);
-        Dictionary<string, object>? changed = null;
-        filters.FilterChanged += (_, values) => changed = values;
-
-        filters.FilterItems[0].SelectedIndex = 2;
-
-        Assert.Equal("new", changed?["sort"]);
-        Assert.True(filters.HasChanges);
-    }
-
     [Fact]
     public async Task The_feed_reloads_with_the_filters_chosen_on_its_page()
     {

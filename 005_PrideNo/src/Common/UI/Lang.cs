@@ -2,7 +2,7 @@ namespace Common.UI;
 
 /// <summary>
 /// PrideNo's hidden UI text table named `Common.UI.Lang` by its callers (MainWindow, the screen
-/// chooser and production status view models). The table's data is not in the first commit: each
+/// chooser and production status view models). The table's data is not in the repository: each
 /// entry reads its cache slot and otherwise loads itself, which, with no data present, is a
 /// placeholder made from the entry's own name.
 /// </summary>

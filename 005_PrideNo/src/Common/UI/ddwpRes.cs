@@ -1,7 +1,7 @@
 namespace Common.UI
 {
     /// <summary>
-    /// UI texts of the carousel and lock-screen helpers. Their data is not in the first commit: each
+    /// UI texts of the carousel and lock-screen helpers. Their data is not in the repository: each
     /// text is a placeholder made from its own name.
     /// </summary>
     internal static class ddwpRes

@@ -4,7 +4,7 @@ namespace PrideNo.Gui.UserControls;
 
 /// <summary>
 /// A wallpaper entry shown in a flyout. Only the cover size is used (TransitionImageHelper.GetGifCover
-/// asks for covers of this size); the layout itself is not in the first commit.
+/// asks for covers of this size); the layout itself is not in the repository.
 /// </summary>
 public sealed partial class FlyoutWallpaperItem : UserControl
 {

@@ -15,7 +15,7 @@ public class AudioDevice
 
 /// <summary>
 /// Plain stand-in for the audio-device access the settings page calls (listing outputs, choosing
-/// the default one): the first commit has no implementation and no device library, so it lists
+/// the default one): the repository has no implementation and no device library, so it lists
 /// no devices and choosing one does nothing. The settings page then offers no choice.
 /// </summary>
 public static class ApplicationVolumeHelper

@@ -3,7 +3,7 @@ namespace PrideNo.Gui.ViewModels;
 /// <summary>
 /// Hidden strings of the "mine" productions list (SubProductionViewModel): a log text, the
 /// section title and the registry value name of the wallpaper style. The table's data is not in
-/// the first commit: each entry reads its cache slot and otherwise loads itself, which, with no
+/// the repository: each entry reads its cache slot and otherwise loads itself, which, with no
 /// data present, is a placeholder made from the entry's own name.
 /// </summary>
 internal static class ConstStr

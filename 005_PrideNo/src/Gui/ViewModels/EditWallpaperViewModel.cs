@@ -1,7 +1,7 @@
 namespace PrideNo.Gui.ViewModels;
 
 /// <summary>
-/// The editor's page keys (MainWindow.LaunchEditor). The key strings are not in the first commit:
+/// The editor's page keys (MainWindow.LaunchEditor). The key strings are not in the repository:
 /// each is a placeholder made from its own name.
 /// </summary>
 public static class EditWallpaperViewModel

@@ -3,7 +3,7 @@ namespace PrideNo.Gui.ViewModels;
 /// <summary>
 /// Hidden log texts of the account view model (UserViewModel, imported with using static; also
 /// SubMineWallpaperSource). The
-/// table's data is not in the first commit: each entry reads its cache slot and otherwise loads
+/// table's data is not in the repository: each entry reads its cache slot and otherwise loads
 /// itself, which, with no data present, is a placeholder made from the entry's own name.
 /// </summary>
 internal static class LangNames

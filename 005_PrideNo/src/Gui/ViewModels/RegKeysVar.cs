@@ -2,7 +2,7 @@ namespace PrideNo.Gui.ViewModels;
 
 /// <summary>
 /// Hidden registry value names the "mine" lists read (SubMineWallpaperSource,
-/// SubLocalWallpaperSource). The data is not in the first commit: each name is a placeholder
+/// SubLocalWallpaperSource). The data is not in the repository: each name is a placeholder
 /// made from its own name.
 /// </summary>
 internal static class RegKeysVar

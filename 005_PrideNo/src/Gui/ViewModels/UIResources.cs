@@ -4,7 +4,7 @@ namespace PrideNo.Gui.ViewModels;
 
 /// <summary>
 /// The home view's hidden UI strings (IndexViewModel): resource keys and their texts. The table's
-/// data is not in the first commit: a key is a placeholder made from its own name, and a text
+/// data is not in the repository: a key is a placeholder made from its own name, and a text
 /// reads its cache slot and otherwise loads itself, which, with no data present, is a placeholder
 /// made from the key.
 /// </summary>

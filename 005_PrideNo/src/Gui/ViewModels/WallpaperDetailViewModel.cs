@@ -231,7 +231,8 @@ public partial class WallpaperDetailViewModel
         var pkgPath = info.GetStoragePath();
         var extractDir = WallpaperDirHelper.GetWallpaperExtractDir();
         // Extraction is skipped when the package's own folder under the extract directory (where
-        // ExtractCustomPackageAsync puts it) already exists.
+        // ExtractCustomPackageAsync puts it) already exists. A half-extracted directory left by an
+        // earlier failure is therefore treated as complete.
         if (!Directory.Exists(Path.Combine(extractDir, Path.GetFileName(pkgPath))))
         {
             await App.GetService<WallpaperPackageService>().ExtractCustomPackageAsync(pkgPath, extractDir, EncryptKey);

@@ -25,11 +25,10 @@ public partial class WallpaperFilterItemViewModel
     set
     {
       // Negative values are ignored, so the previous index stays; it is never checked against
-      // Options, so the getters below guard the upper bound. The change is raised under the
-      // property's name, which FilterViewModel and the page's binding listen for.
+      // Options, so the getters below guard the upper bound.
       if (value >= 0)
       {
-        SetProperty(ref _selectedIndex, value, nameof(SelectedIndex));
+        SetProperty(ref _selectedIndex, value, StringTable.CachedString1111());
       }
     }
   }

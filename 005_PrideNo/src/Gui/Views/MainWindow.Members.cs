@@ -87,7 +87,7 @@ public sealed partial class MainWindow
     /// <summary>The user settings the window reads (SettingService.Settings).</summary>
     private static IUserSettingsService SettingService => App.GetService<IUserSettingsService>();
 
-    /// <summary>Template part name of the search button inside the search boxes (not in the first commit: a placeholder from its name).</summary>
+    /// <summary>Template part name of the search button inside the search boxes (not in the repository: a placeholder from its name).</summary>
     private const string SearchButtonElementName = nameof(SearchButtonElementName);
 
     /// <summary>Plugin upgrade progress from the server process's common service, handed on to PluginUpgradeHandle's listener.</summary>

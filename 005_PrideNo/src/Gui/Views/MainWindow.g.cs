@@ -1,6 +1,6 @@
 // Written by hand in place of what the XAML compiler generates from MainWindow.xaml (the compiler
-// runs only on Windows): load the markup, set the x:Name fields the code uses, attach the events
-// the markup names, and fill what the markup bound with x:Bind.
+// runs only on Windows): load the markup, set the x:Name fields the code uses, attach the handlers
+// and fill the controls from the window's view models.
 using System;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 namespace PrideNo.Gui.Views;
 
 // The constant tables the main window reads. Their values (routes, setting keys and defaults) are not
-// in the first commit: each entry is a placeholder made from its own name, so the values stay
+// in the repository: each entry is a placeholder made from its own name, so the values stay
 // distinct and stable.
 
 /// <summary>Routes of the pages over which the main window hides its chrome.</summary>

@@ -4,7 +4,7 @@ namespace PrideNo.Gui.Views;
 
 /// <summary>
 /// The main window's dialog text table, read by key. Its data (the localized text) is not in the
-/// first commit: each entry is cached on first read and, with no data present, loads as a
+/// repository: each entry is cached on first read and, with no data present, loads as a
 /// placeholder made from its own key.
 /// </summary>
 internal static class MainWindowText

@@ -15,7 +15,7 @@ namespace PrideNo.Helpers.Converters
     /// </summary>
     public class StatusConverter : IValueConverter
     {
-        // Placeholders: the first commit names no colours or glyphs for the status display.
+        // Placeholders: the code names no colours or glyphs for the status display.
         private static readonly Windows.UI.Color TakenDownColor = Colors.OrangeRed;
         private static readonly Windows.UI.Color NormalColor = Colors.Gray;
         private const string TakenDownGlyph = "\uE7BA";

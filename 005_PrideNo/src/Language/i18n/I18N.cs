@@ -1,7 +1,7 @@
 namespace Language.i18n;
 
 /// <summary>
-/// The current language's UI texts. Their data is not in the first commit: each text is a
+/// The current language's UI texts. Their data is not in the repository: each text is a
 /// placeholder made from its own name.
 /// </summary>
 public class I18N

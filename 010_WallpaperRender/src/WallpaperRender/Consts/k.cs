@@ -2,7 +2,7 @@ namespace WallpaperRender.Consts;
 
 /// <summary>
 /// Registry value names of the carousel state. A hidden-string table: its data is not in the
-/// first commit, so each name is a placeholder made from its own key.
+/// repository, so each name is a placeholder made from its own key.
 /// </summary>
 internal static class k
 {

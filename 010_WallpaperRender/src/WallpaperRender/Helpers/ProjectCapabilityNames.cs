@@ -2,7 +2,7 @@ namespace WallpaperRender.Helpers;
 
 /// <summary>
 /// Key names of the capabilities block in a wallpaper's project.json. A hidden-string table: its
-/// data is not in the first commit, so each name is a placeholder made from its own key.
+/// data is not in the repository, so each name is a placeholder made from its own key.
 /// </summary>
 internal static class ProjectCapabilityNames
 {

@@ -7,7 +7,7 @@ using WallpaperRender.Models;
 namespace WallpaperRender.Wallpapers;
 
 /// <summary>
-/// Plain stand-in for the renderers, whose windows are not in the first commit: it keeps the
+/// Plain stand-in for the renderers, whose windows are not in the repository: it keeps the
 /// state the wallpaper service reads (loaded, paused, exited, volume) and shows no window.
 /// </summary>
 public abstract class WallpaperBase : IWallpaper

@@ -1,7 +1,7 @@
 namespace PrideNo.Gui.ViewModels.Enums;
 
 /// <summary>
-/// Fixed values of the home view (IndexViewModel). The data is not in the first commit: each
+/// Fixed values of the home view (IndexViewModel). The data is not in the repository: each
 /// value is a placeholder made from its own name.
 /// </summary>
 internal static class EnumExt

@@ -4,7 +4,7 @@ namespace PrideNo.Gui.ViewModels;
 
 /// <summary>
 /// Hidden strings of the detail view's download-and-extract flow (WallpaperDetailViewModel.5), by
-/// key. The table's data is not in the first commit: a key reads its cache slot and otherwise
+/// key. The table's data is not in the repository: a key reads its cache slot and otherwise
 /// loads itself, which, with no data present, is a placeholder made from the key.
 /// </summary>
 internal static class ResourceHelper

@@ -7,7 +7,7 @@ namespace PrideNo.Gui.ViewModels;
 internal static class Self
 {
     /// <summary>
-    /// The table's data is not in the first commit: each entry reads its cache slot and otherwise
+    /// The table's data is not in the repository: each entry reads its cache slot and otherwise
     /// loads itself, which, with no data present, is a placeholder made from the entry's own name.
     /// </summary>
     internal static class UiRes

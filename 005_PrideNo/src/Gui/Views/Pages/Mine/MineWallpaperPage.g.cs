@@ -1,5 +1,5 @@
 // Written by hand in place of what the XAML compiler generates from MineWallpaperPage.xaml (the compiler runs only
-// on Windows): load the markup, set the x:Name fields, attach the events the markup names.
+// on Windows): load the markup, set the x:Name fields, attach the handlers.
 using System;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
