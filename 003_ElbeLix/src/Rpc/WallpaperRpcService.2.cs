@@ -44,16 +44,7 @@ public partial class WallpaperRpcService : IWallpaperRpcService
                 Success = false,
             };
         }
-        return await SetWallpaperPassed(id, type, filePath, previewCountDown, extraInfo, native);
-    }
 
-    /// <summary>
-    /// What follows a passed token check: a preview when <paramref name="native"/> is null, else a
-    /// set (kept for the next start) of a wallpaper that is or is not the user's own file.
-    /// </summary>
-    internal async Task<SetWallpaperResp> SetWallpaperPassed(string id, WallpaperType type, string filePath,
-        int previewCountDown, Dictionary<string, object> extraInfo, bool? native)
-    {
         // 暂停轮播服务
         var carouselService = App.GetService<WallpaperCarouselService>();
         carouselService.StopForRestore();

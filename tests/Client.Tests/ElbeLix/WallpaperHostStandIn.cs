@@ -59,29 +59,18 @@ internal static class WallpaperHostStandIn
 }
 
 /// <summary>
-/// One primary 1920x1080 display, no changes (in both containers, in place of 010's DisplayService);
-/// as that service does, it tells its first handler FromInit once.
+/// One primary 1920x1080 display, no changes (in both containers, in place of 010's DisplayService).
 /// </summary>
 internal sealed class DisplayStandIn : IDisplayService
 {
-    private EventHandler<DisplayChangedArgs> _updated;
-    private bool _initRaised;
     public List<IDisplayMonitor> DisplayMonitors { get; } = new()
     {
         new DisplayMonitor("DISPLAY1") { IsPrimary = true, Bounds = new Rectangle(0, 0, 1920, 1080) },
     };
     public IDisplayMonitor PrimaryDisplayMonitor => DisplayMonitors[0];
     public Rectangle VirtualScreenBounds => DisplayMonitors[0].Bounds;
-    public event EventHandler<DisplayChangedArgs> DisplayUpdated
-    {
-        add
-        {
-            _updated += value;
-            if (!_initRaised && (_initRaised = true)) value(this, new DisplayChangedArgs(DisplayChangedReason.FromInit));
-        }
-        remove => _updated -= value;
-    }
 #pragma warning disable CS0067
+    public event EventHandler<DisplayChangedArgs> DisplayUpdated;
     public event EventHandler TaskbarUpdated;
 #pragma warning restore CS0067
     public bool IsMultiScreen() => false;

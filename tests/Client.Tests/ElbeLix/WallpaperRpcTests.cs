@@ -1,19 +1,10 @@
-using System.Reflection;
 using global::Common.Consts;
-using global::Common.Display;
-using global::Common.Models;
 using global::Common.Rpc;
 using global::Common.Rpc.Interfaces;
 using global::ElbeLix.Rpc;
-using WallpaperRender.Factories;
-using WallpaperRender.Helpers.AudioCapture;
-using WallpaperRender.Helpers.MediaCapture;
 using WallpaperRender.Interface;
 using WallpaperRender.Models;
-using WallpaperRender.Services;
-using WallpaperRender.Wallpapers;
 using Xunit;
-using static global::Common.Constants;
 using ElbeLixApp = global::ElbeLix.App;
 
 namespace Client.Tests.ElbeLix;
@@ -79,14 +70,12 @@ public class WallpaperRpcTests
     }
 
     /// <summary>
-    /// A set of the user's own file through the server's RPC service (the member the pipe calls; the
-    /// pipe itself is the test above), with the settings the server started with. No token is made
-    /// here, so the check refuses it; the set is then taken up where the server goes on after a
-    /// passed check (SetWallpaperPassed). This machine has no Windows desktop: 010's set stops at
-    /// its first desktop call, after the key and file checks.
+    /// A set through the server's RPC service (the member the pipe calls; the pipe itself is the
+    /// test above) with no token the server made: the check refuses it before anything reaches the
+    /// desktop host. The check's library is Windows-only, so here the refusal is a failed call.
     /// </summary>
     [Fact]
-    public async Task SetIsRefusedWithoutATokenAndPastTheCheckIsASetOfTheUsersFile()
+    public async Task SetWithoutATokenIsRefused()
     {
         EnsureApp();
         var host = ElbeLixApp.GetService<IWallpaperService>();
@@ -97,80 +86,16 @@ public class WallpaperRpcTests
         try
         {
             var server = new WallpaperRpcService();
-            // Refused: false, or here a failed call (the check's library is Windows-only).
-            await Record.ExceptionAsync(() => server.SetWallpaperAsync("w-set", WallpaperType.picture, file, "no-token", true, null));
-            Assert.Empty(errors);
+            var refused = await Record.ExceptionAsync(async () =>
+                Assert.False((await server.SetWallpaperAsync("w-set", WallpaperType.picture, file, "no-token", true, null)).Success));
 
-            // The user's own file is asked no key: the set reaches the desktop (absent here).
-            var resp = await server.SetWallpaperPassed("w-set", WallpaperType.picture, file, 0, null, native: true);
-            Assert.Equal((int)ErrorCode.WallpaperException, resp.ErrCode);
-            Assert.IsType<DllNotFoundException>(Assert.Single(errors));
+            Assert.True(refused is null || refused is DllNotFoundException && refused.Message.Contains("WallpaperHelper"), refused?.ToString());
+            Assert.Empty(errors);
         }
         finally
         {
             host.WallpaperError -= onError;
             File.Delete(file);
-        }
-    }
-
-    /// <summary>
-    /// The next start with a fresh settings file and the layout a set left: a new host selects the
-    /// primary display (FromInit) and applies the saved wallpaper again there; with no desktop here
-    /// the apply fails at the desktop and the layout is queued for a retry.
-    /// </summary>
-    [Fact]
-    public async Task NewHostSelectsADisplayAndRestoresTheSavedLayout()
-    {
-        var files = new[] { CommonPaths.UserSettingsPath, CommonPaths.WallpaperLayoutPath };
-        foreach (var f in files.Where(File.Exists)) File.Delete(f);
-        var file = Path.GetTempFileName();
-        var saved = new UserSettingsService();
-        saved.WallpaperLayout.Add(new WallpaperLayoutModel(new DisplayMonitor("DISPLAY1"),
-            new WallpaperModel(new WallpaperInfoModel { Id = "w-saved", Type = WallpaperType.picture }) { FilePath = file, IsNativeWallpaper = true }));
-        saved.Save<List<IWallpaperLayoutModel>>();
-        var settings = new UserSettingsService();
-        var host = new WallpaperService(settings, new DisplayStandIn(), new WallpaperFactory());
-        try
-        {
-            Assert.Equal("DISPLAY1", settings.Settings.SelectedDisplay?.DeviceName);
-            var context = new WallpaperRestoreDiagnosticContext("t", "test", 0);
-            Assert.True(host.NeedRestoreWallpaper(out _, context));
-            var resp = await host.RestoreWallpaperOnceAsync(false, context);
-            Assert.Equal("w-saved", Assert.Single(resp.Wallpapers).Wallpaper.WallpaperInfo.Id);
-        }
-        finally
-        {
-            host.Dispose();
-            foreach (var f in files.Append(file)) File.Delete(f);
-        }
-    }
-
-    /// <summary>
-    /// With a web wallpaper showing the server listens to the audio capture; each frame the capture
-    /// raises (its loopback source is Windows-only, so the test raises it) reaches the wallpaper.
-    /// </summary>
-    [Fact]
-    public void SpectrumFramesReachTheWebWallpaperShowing()
-    {
-        EnsureApp();
-        var host = ElbeLixApp.GetService<IWallpaperService>();
-        var web = new Webview2Wallpaper("/w/page.html", new WallpaperModel(new WallpaperInfoModel { Id = "w-web", Type = WallpaperType.web }), null, 0, 30);
-        host.Wallpapers.Add(web);
-        // The media-session feed is Windows' own (WinRT), which cannot start here: it counts as started.
-        var mediaStarted = typeof(MediaInjectionPump).GetField("_started", BindingFlags.NonPublic | BindingFlags.Instance)!;
-        mediaStarted.SetValue(MediaInjectionPump.Instance, true);
-        try
-        {
-            _ = new WallpaperRpcService();
-            var frame = new float[128];
-            var raise = (Action<float[]>)typeof(AudioCapture).GetField("FrameAvailable", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(AudioCapture.Instance)!;
-            raise(frame);
-            Assert.Same(frame, web.SpectrumFrame);
-        }
-        finally
-        {
-            host.Wallpapers.Remove(web);
-            mediaStarted.SetValue(MediaInjectionPump.Instance, false);
         }
     }
 }

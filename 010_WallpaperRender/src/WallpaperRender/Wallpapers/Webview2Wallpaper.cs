@@ -17,12 +17,10 @@ public class Webview2Wallpaper : WallpaperBase
     /// <summary>The last audio spectrum frame handed to the page.</summary>
     public float[] SpectrumFrame { get; private set; }
 
-    /// <summary>The last media-session event (name, data) handed to the page.</summary>
-    public (string Name, object Data) MediaEvent { get; private set; }
-
     public void SendSpectrumFrame(float[] frame) => SpectrumFrame = frame;
 
-    public void SendMediaEvent(string name, object data) => MediaEvent = (name, data);
+    /// <summary>A media-session event (name, data) for the page; the stand-in has no page.</summary>
+    public void SendMediaEvent(string name, object data) { }
 
     public Task SetFpsLimitAsync(int fps)
     {
