@@ -44,11 +44,13 @@ public class WallpaperSetHelperTests
     [Fact]
     public async Task ALocalWallpaper_IsHandedToTheWallpaperProcessAsScreenSaver()
     {
-        Client.Tests.PrideNoViewModels.WallpaperProcessStandIn.Serve();
+        var process = Client.Tests.PrideNoViewModels.WallpaperProcessStandIn.Serve();
+        var path = "/wallpapers/w-saver-" + Guid.NewGuid().ToString("N") + ".mp4";
 
-        var result = await DoSetNormalScreenSaver("w-saver", WallpaperType.video, "/wallpapers/w-saver.mp4");
+        var result = await DoSetNormalScreenSaver("w-saver", WallpaperType.video, path);
 
         Assert.True(result.Success);
+        Assert.Contains((WallpaperType.video, path), process.ScreenSavers);
     }
 
     [Fact]

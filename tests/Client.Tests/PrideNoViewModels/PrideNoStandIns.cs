@@ -12,9 +12,9 @@ namespace Client.Tests.PrideNoViewModels;
 
 /// <summary>
 /// The wallpaper process as the UI process reaches it over its pipe: reports the wallpapers set as
-/// in use and records what it is asked to set or close. Served on the pipe name the UI's code
-/// connects to (the wallpaper process's name); stops by itself after
-/// five minutes.
+/// in use and records what it is asked to set, close or show as screen saver. Served on the pipe
+/// name the UI's code connects to (the wallpaper process's name); stops by itself after five
+/// minutes.
 /// </summary>
 public sealed class WallpaperProcessStandIn : IWallpaperRpcService
 {
@@ -33,6 +33,7 @@ public sealed class WallpaperProcessStandIn : IWallpaperRpcService
     public List<ApplyedInformation> Used { get; set; } = new();
     public ConcurrentQueue<ApplyedInformation> Closed { get; } = new();
     public ConcurrentQueue<(string Id, string Token)> Set { get; } = new();
+    public ConcurrentQueue<(WallpaperType Format, string FilePath)> ScreenSavers { get; } = new();
 
 #pragma warning disable CS0067
     public event EventHandler<List<ApplyedInformation>> WallpaperChanged;
@@ -65,7 +66,12 @@ public sealed class WallpaperProcessStandIn : IWallpaperRpcService
     public Task<bool> ExistQualityWallpaperAsync() => Task.FromResult(false);
     public Task ResetQualityWallpaperAsync() => Task.CompletedTask;
     public Task<bool> CheckWallpaperImageMode(string id) => Task.FromResult(false);
-    public Task SetScreenSaverAsync(WallpaperType format, string filePath) => Task.CompletedTask;
+    public Task SetScreenSaverAsync(WallpaperType format, string filePath)
+    {
+        ScreenSavers.Enqueue((format, filePath));
+        return Task.CompletedTask;
+    }
+
     public Task CloseAllWallpaperAsync() => Task.CompletedTask;
     public Task<CheckEnginePlayerVersionResp> CheckEnginePlayerVersion() => Task.FromResult(new CheckEnginePlayerVersionResp());
     public Task<bool> IsUseAlbumCover(ApplyedInformation applyedWallpaper) => Task.FromResult(false);
