@@ -113,17 +113,21 @@ public class PushTests
     }
 
     /// <summary>
-    /// The card's "setting" action (JalvoRo, through WndMessageService) opens the client's
-    /// settings page in the UI process.
+    /// The card's "setting" action, which JalvoRo sends to the server's message window once a push
+    /// connection is up, opens the client's settings page in the UI process. The message window is
+    /// Windows-only: the text is handed to the window's receiver (WndMessageService), which raises
+    /// it to the handler the connection registered.
     /// </summary>
     [Fact]
     public async Task CardSettingActionOpensTheClientSettings()
     {
-        EnsureApp();
+        await RunPushAsync(
+            "{\"op\":\"operation_push\",\"data\":{\"task_id\":\"task-8\",\"title\":\"T\",\"subtitle\":\"S\",\"tag\":\"new\",\"image\":\"i.png\",\"url\":\"https://x.example\"}}",
+            messages => messages.Any(m => (string)m["op"] == "push_ack"));
         var deepLink = UiProcessStandIn.Started.NextDeepLink();
 
-        typeof(PushNotificationService).GetMethod("OnNotificationAction", BindingFlags.NonPublic | BindingFlags.Instance)!
-            .Invoke(ElbeLixApp.GetService<PushNotificationService>(), ["setting"]);
+        typeof(WndMessageService).GetMethod("OnCopyData", BindingFlags.NonPublic | BindingFlags.Instance)!
+            .Invoke(ElbeLixApp.GetService<WndMessageService>(), ["setting"]);
 
         Assert.Equal(global::ElbeLix.UiConsts.DeepLinkSettings, await deepLink.WaitAsync(TimeSpan.FromSeconds(10)));
     }

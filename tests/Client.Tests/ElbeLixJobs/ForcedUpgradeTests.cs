@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Reflection;
 using System.Text;
+using Client.Tests.Common;
 using Client.Tests.ElbeLix;
 using global::Common.Helpers;
 using global::Common.Models;
@@ -21,27 +22,40 @@ public class ForcedUpgradeTests
         (string)typeof(global::ElbeLix.App).Assembly.GetType("ElbeLix.AppLang")!
             .GetField(name, BindingFlags.Public | BindingFlags.Static)!.GetRawConstantValue()!;
 
-    private static object Run(string method) =>
-        typeof(UpgradeService).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)!
-            .Invoke(global::ElbeLix.App.GetService<UpgradeService>(), null);
-
     /// <summary>
-    /// The forced check at every start clears the updater copies of earlier upgrades, not the
-    /// log folder the server writes to.
+    /// The forced check at every start (ax) clears the updater copies of earlier upgrades, not the
+    /// log folder the server writes to, and then asks the server for the upgrade (none due here).
     /// </summary>
     [Fact]
-    public void ForcedCheckClearsEarlierUpdaterCopiesAndKeepsTheLogs()
+    public async Task ForcedCheckClearsEarlierUpdaterCopiesAndKeepsTheLogs()
     {
+        _ = ElbeLixServer.Instance;
+        var asked = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        ElbeLixServer.Handler = request =>
+        {
+            if (!request.Url!.AbsolutePath.Contains("CheckUpgrade"))
+            {
+                return LocalHttpServer.Text(404, "{}");
+            }
+            asked.TrySetResult();
+            return LocalHttpServer.Text(200, "{\"min_supported_version_code\":0,\"version_code\":0}");
+        };
+        var upgrade = global::ElbeLix.App.GetService<UpgradeService>();
         Directory.CreateDirectory(LogHelper.GetLogDir());
         var log = Path.Combine(LogHelper.GetLogDir(), "wallpaper_" + Guid.NewGuid().ToString("N") + ".log");
         File.WriteAllText(log, "log line");
         try
         {
-            var copy = (string)Run("CreateTempDir");
-            Run("CleanTempDir");
+            // An earlier upgrade's updater copy, made where the upgrade makes it.
+            var copy = (string)typeof(UpgradeService).GetMethod("CreateTempDir", BindingFlags.NonPublic | BindingFlags.Instance)!
+                .Invoke(upgrade, null)!;
+            Assert.True(Directory.Exists(copy));
+
+            upgrade.CheckForceUpgrade();
 
             Assert.False(Directory.Exists(copy));
             Assert.True(File.Exists(log));
+            await asked.Task.WaitAsync(TimeSpan.FromSeconds(10));
         }
         finally
         {
