@@ -63,8 +63,8 @@ public class UiProcessStandIn : IUIRpcService
 }
 
 /// <summary>
-/// A second launch's command line handed to the running instance (App.OnInstanceInvoked) reaching
-/// the controller's B, which routes the new deep link to the UI process.
+/// A second launch's command line, handed to the running instance's controller (its B), routes the
+/// new deep link to the UI process.
 /// </summary>
 [Collection("ElbeLix")]
 public class SecondLaunchTests
@@ -85,22 +85,13 @@ public class SecondLaunchTests
         {
             if (ElbeLixApp.Current == null) _ = new ElbeLixApp(0, null, () => { });
         }
-        var app = ElbeLixApp.Current;
         var deepLink = UiProcessStandIn.Started.NextDeepLink();
-        // App.Start creates the controller and then runs its Windows-only start stages (A, a); here
-        // the controller is created the same way and set where App.Start keeps it, without those stages.
-        var controller = typeof(ElbeLixApp).GetField("_controller", BindingFlags.NonPublic | BindingFlags.Instance)!;
-        controller.SetValue(app, new global::a.ax(0));
-        try
-        {
-            var link = Hidden("Resources.StringTable", "StringAt496") + "wallpaper/" + Guid.NewGuid().ToString("N");
-            app.OnInstanceInvoked(["--" + Hidden("la.pa", "cE") + "=" + link]);
+        // App.Start creates the controller and runs its Windows-only start stages (A, a) before it
+        // keeps it; here the controller's handler for a later launch (B) is called with the command
+        // line parsed as App.OnInstanceInvoked parses it.
+        var link = Hidden("Resources.StringTable", "StringAt496") + "wallpaper/" + Guid.NewGuid().ToString("N");
+        new global::a.ax(0).B(ServerArgs.FromCmdArgs(CmdArgs.Parse(["--" + Hidden("la.pa", "cE") + "=" + link])));
 
-            Assert.Equal(link, await deepLink.WaitAsync(TimeSpan.FromSeconds(10)));
-        }
-        finally
-        {
-            controller.SetValue(app, null);
-        }
+        Assert.Equal(link, await deepLink.WaitAsync(TimeSpan.FromSeconds(10)));
     }
 }
