@@ -822,10 +822,10 @@ public class ComprehensiveSystemMonitor : IDisposable
         {
             // Memory counters
             _availableMemoryCounter =
-                new PerformanceCounter(Strings.ProcessorInformation, Strings.AvailableMBytes);
+                new PerformanceCounter(Strings.Memory, Strings.AvailableMBytes);
 
             _committedMemoryCounter =
-                new PerformanceCounter(Strings.ProcessorInformation, Strings.CommittedBytes);
+                new PerformanceCounter(Strings.Memory, Strings.CommittedBytes);
 
             // The flag is set only when both counters were created. A constructor that throws
             // skips it.
