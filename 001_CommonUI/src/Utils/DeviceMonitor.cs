@@ -80,9 +80,9 @@ namespace Common.UI.Utils
                     {
                         rst.CurrentGpuPerformance = model;
                     }
-                    // Add throws on two adapters with the same name, which ends the loop and skips
-                    // the clock merge and the cached snapshot below.
-                    rst.GpuPerformance.Add(model.Name, model);
+                    // Two adapters with the same name share one entry, the later one replacing
+                    // the earlier.
+                    rst.GpuPerformance[model.Name] = model;
                 }
 
                 if (nvidiaGPUInfos.Count > 0)
@@ -121,14 +121,15 @@ namespace Common.UI.Utils
                 try
                 {
                     using var c = new System.Management.ManagementObjectSearcher("Select * From Win32_PhysicalMemory");
+                    long total = 0;
                     foreach (var obj in c.Get())
                     {
-                        // Only the first memory module's capacity is taken; with two 8 GB modules
-                        // this gives 8 GB, not 16 GB.
-                        _ram =
+                        // The capacities of all memory modules are summed; with two 8 GB modules
+                        // this gives 16 GB.
+                        total +=
                             System.Convert.ToInt64(((System.Management.ManagementObject)obj)["Capacity"] ?? 0);
-                        break;
                     }
+                    _ram = total;
                 }
                 catch (System.Exception e)
                 {
