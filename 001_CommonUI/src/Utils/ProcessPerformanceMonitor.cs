@@ -150,11 +150,17 @@ namespace Common.UI.Utils
                     {
                         string counterName = GetCounterName(counterPath);
                         // Names equal to GetCounterName's result for an unrecognised path are
-                        // skipped. If two paths map to the same name, only the first handle is
-                        // kept.
-                        if (counterName != ck.cv.ai() && !_gpuCounters.ContainsKey(counterName))
+                        // skipped. If two paths map to the same name, later ones get a numbered
+                        // suffix so every handle is kept.
+                        if (counterName != ck.cv.ai())
                         {
-                            _gpuCounters.Add(counterName, counterHandle);
+                            string key = counterName;
+                            int n = 1;
+                            while (_gpuCounters.ContainsKey(key))
+                            {
+                                key = counterName + "#" + n++;
+                            }
+                            _gpuCounters.Add(key, counterHandle);
                         }
                     }
                     else
@@ -246,12 +252,13 @@ namespace Common.UI.Utils
 
             try
             {
-                // This is a plain substring test. A path matching a longer ID that starts with the
-                // same digits is also kept, so process 12 can match 123.
+                // This is a substring test that also requires the ID to end there, so process 12
+                // does not match 123.
                 string text = $"{ck.cv.aU()}{processId}";
                 foreach (string text2 in counters)
                 {
-                    if (text2.Contains(text))
+                    int idx = text2.IndexOf(text, StringComparison.Ordinal);
+                    if (idx >= 0 && (idx + text.Length == text2.Length || !char.IsDigit(text2[idx + text.Length])))
                     {
                         d2.Add(text2);
                     }
