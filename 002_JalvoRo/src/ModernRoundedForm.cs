@@ -211,14 +211,20 @@ namespace JalvoRo
             // 如果有阴影，调整区域以考虑阴影偏移
             if (dropShadow && shadowOffset > 0)
             {
-                // The region covers only the body, so anything painted in the right and bottom
-                // strips of shadowOffset pixels is clipped. A 400x300 form with offset 5 gets a
-                // 395x295 region.
+                // The region is the body joined with the shadow shape shifted by shadowOffset,
+                // so the right and bottom strips where the shadow is painted stay visible.
                 bounds = new Rectangle(0, 0, Width - shadowOffset, Height - shadowOffset);
             }
             
             using var path = CreateRoundPath(bounds, cornerRadius);
-            Region = new Region(path);
+            var region = new Region(path);
+            if (dropShadow && shadowOffset > 0)
+            {
+                using var shadowPath = CreateRoundPath(new Rectangle(shadowOffset, shadowOffset,
+                    Width - shadowOffset, Height - shadowOffset), cornerRadius);
+                region.Union(shadowPath);
+            }
+            Region = region;
         }
         
         /// <summary>

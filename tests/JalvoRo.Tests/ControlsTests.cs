@@ -17,7 +17,7 @@ public class ControlsTests
     }
 
     [Fact]
-    public void RoundedFormClipsCornersAndShadowStrip()
+    public void RoundedFormClipsCornersAndKeepsShadowStrip()
     {
         using (var form = new ModernRoundedForm { Size = new Size(400, 300) })
         {
@@ -25,7 +25,7 @@ public class ControlsTests
 
             Assert.True(form.Region.IsVisible(200, 150));
             Assert.False(form.Region.IsVisible(1, 1));
-            Assert.False(form.Region.IsVisible(397, 150));
+            Assert.True(form.Region.IsVisible(397, 150));
         }
     }
 
