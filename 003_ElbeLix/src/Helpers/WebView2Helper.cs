@@ -17,7 +17,7 @@ namespace ElbeLix.Helpers
     public static class WebView2Helper
     {
         private const string EdgeWebView2ClientKey = @"SOFTWARE\WOW6432Node\Microsoft\EdgeUpdate\Clients\{F3017226-FE2A-4295-8BDF-00C3A9A7E4C5}";
-        private const string DefaultBrowserArguments = "--autoplay-policy=no-user-gesture-required --disable-web-security --allow-file-access-from-files --allow-file-access";
+        private const string DefaultBrowserArguments = "--autoplay-policy=no-user-gesture-required --disable-web-security";
 
         /// <summary>
         /// 检查WebView2运行时
