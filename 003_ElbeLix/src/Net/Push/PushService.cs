@@ -145,6 +145,7 @@ public class PushService
     {
         string message = string.Empty;
         var receiveBuffer = new byte[1024];
+        var decoder = Encoding.UTF8.GetDecoder();
         // After a close frame the state is no longer Open, so the continue ends the loop.
         while (webSocket.State == WebSocketState.Open)
         {
@@ -156,9 +157,11 @@ public class PushService
                 continue;
             }
 
-            // Frames are appended until EndOfMessage; a UTF-8 character split across two 1024-byte
-            // reads decodes wrongly.
-            message += Encoding.UTF8.GetString(receiveBuffer, 0, result.Count);
+            // Frames are appended until EndOfMessage; the decoder keeps a UTF-8 character split
+            // across two 1024-byte reads until its remaining bytes arrive.
+            var chars = new char[decoder.GetCharCount(receiveBuffer, 0, result.Count, result.EndOfMessage)];
+            decoder.GetChars(receiveBuffer, 0, result.Count, chars, 0, result.EndOfMessage);
+            message += new string(chars);
             if (result.EndOfMessage)
             {
                 Log.Information($"PushService new Message: " + message);
