@@ -113,9 +113,9 @@ public partial class WallpaperRpcService : IWallpaperRpcService
             case WallpaperCarouselReq.CarouselOperation.Start:
                 {
                     var wallpaperService = App.GetService<WallpaperCarouselService>();
-                    // The designed start id is optional. A missing ExArgs or a null value passes
-                    // null, but a present dictionary without the key throws.
-                    var success = wallpaperService.Start(req.ExArgs?[WallpaperCarouselService.ARG_KEY_DESIGNED_START_WPID]?.SafeString());
+                    // The designed start id is optional. A missing ExArgs, a missing key or a null
+                    // value passes null.
+                    var success = wallpaperService.Start(req.ExArgs != null && req.ExArgs.TryGetValue(WallpaperCarouselService.ARG_KEY_DESIGNED_START_WPID, out var designedStartId) ? designedStartId?.SafeString() : null);
                     result.RespArgs[WallpaperCarouselService.ARG_KEY_STATUS] = (int)App.GetService<WallpaperCarouselService>().CurrentStatus();
                     // Unavailable is true when Start reports that it could not start.
                     result.RespArgs[WallpaperCarouselService.ARG_KEY_UNAVAILABLE] = !success;
