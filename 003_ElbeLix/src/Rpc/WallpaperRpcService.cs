@@ -566,8 +566,8 @@ public partial class WallpaperRpcService : IWallpaperRpcService
 
         foreach (var wallpaper in App.GetService<IWallpaperService>().Wallpapers)
         {
-            // Dictionary.Add throws if the same id is active on two screens.
-            res.Add(wallpaper.Model.WallpaperInfo.Id, wallpaper.Screen.Index);
+            // If the same id is active on two screens, the first screen's index is kept.
+            res.TryAdd(wallpaper.Model.WallpaperInfo.Id, wallpaper.Screen.Index);
         }
 
         return Task.FromResult(res);
