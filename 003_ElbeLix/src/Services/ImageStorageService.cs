@@ -81,11 +81,12 @@ public class ImageStorageService
         CancellationToken cancellationToken = default
     )
     {
+        var acquired = false;
         try
         {
-            // Waiting here is inside the try, so cancelling the wait still runs Release in
-            // finally.
+            // Waiting here is inside the try; Release in finally runs only once a slot was taken.
             await _semaphore.WaitAsync(cancellationToken);
+            acquired = true;
             // The URL hash is both the cache file name and the lock key, so repeated requests for
             // one URL are serialized.
             var md5 = MD5Utils.MD5String(url);
@@ -117,6 +118,7 @@ public class ImageStorageService
                 try
                 {
                     using var response = await httpClient.GetAsync(url, cancellationToken);
+                    response.EnsureSuccessStatusCode();
                     // Clears a stale or expired file, because CreateNew throws if the file exists.
                     if (File.Exists(localFilePath))
                     {
@@ -129,6 +131,11 @@ public class ImageStorageService
                 {
                     // download single file timeout
                     File.Delete(localFilePath);
+                }
+                catch (Exception)
+                {
+                    File.Delete(localFilePath);
+                    throw;
                 }
                 // A file present after the attempt counts as success; a timeout deletes the file
                 // first, so it forces another attempt.
@@ -149,7 +156,10 @@ public class ImageStorageService
         }
         finally
         {
-            _semaphore.Release();
+            if (acquired)
+            {
+                _semaphore.Release();
+            }
         }
         // Reached after all four attempts fail, or after any logged exception.
         return null;
