@@ -26,6 +26,11 @@ public class EndcardRendererTests
             Assert.Equal(360, bitmap.Height);
             // The dark mask covers the corners (no card there).
             Assert.Equal(0xB2, bitmap.GetPixel(1, 1).Alpha);
+
+            // A smaller card written over the larger one leaves none of its bytes behind: the file
+            // ends with the PNG's closing chunk.
+            new EndcardRenderer().Render(new EndcardModel(), output, 64, 64);
+            Assert.Equal(new byte[] { 0xAE, 0x42, 0x60, 0x82 }, File.ReadAllBytes(output)[^4..]);
         }
         finally
         {

@@ -297,11 +297,11 @@ public class EndcardRenderer
         // 导出 PNG 文件
         Directory.CreateDirectory(Path.GetDirectoryName(outputPath)!);
 
-        // The file is opened with OpenWrite, which does not truncate, so an existing larger file
-        // keeps trailing bytes beyond the new PNG.
+        // The file is opened with Create, which truncates, so an existing larger file keeps no
+        // trailing bytes beyond the new PNG.
         using (var image = surface.Snapshot())
         using (var data = image.Encode(SKEncodedImageFormat.Png, 100))
-        using (var stream = File.OpenWrite(outputPath))
+        using (var stream = File.Create(outputPath))
         {
             data.SaveTo(stream);
         }
