@@ -174,7 +174,7 @@ public class TraceReportService
         // one temp folder and zip path.
         string tempLogDirPath = Path.Combine(LogHelper.GetLogDir(), tempLogDir.ToString());
 
-        FileInfo? targetFile = files.First();
+        FileInfo? targetFile = null;
 
         foreach (FileInfo file in files)
         {
@@ -182,8 +182,8 @@ public class TraceReportService
             CopyIfExist(file.FullName, newPath);
         }
 
-        // If zipping fails or produces nothing, the first matched log file itself is returned and
-        // uploaded instead of an archive, and is deleted afterwards like the zip would be.
+        // If zipping fails or produces nothing, null is returned and nothing is uploaded or
+        // deleted.
         var zipPath = tempLogDirPath + ".zip";
         CreateZipByDir(tempLogDirPath, zipPath);
         if (File.Exists(zipPath))
