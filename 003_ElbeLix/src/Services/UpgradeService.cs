@@ -25,8 +25,8 @@ public class UpgradeService
     {
         try
         {
-            // The Log write location is deleted at every forced check, which also removes earlier
-            // timestamped helper copies created by CreateTempDir.
+            // Earlier timestamped helper copies created by CreateTempDir are removed from the Log
+            // write location at every forced check.
             CleanTempDir();
             Log.Information(AppLang.StartCheckForceUpgrade());
 
@@ -116,7 +116,13 @@ public class UpgradeService
             var tempRoot = DirectoryHelper.WriteLocation(WriteLocationType.Log);
             if (Directory.Exists(tempRoot))
             {
-                Directory.Delete(tempRoot, true);
+                foreach (var dir in Directory.GetDirectories(tempRoot))
+                {
+                    if (long.TryParse(Path.GetFileName(dir), out _))
+                    {
+                        Directory.Delete(dir, true);
+                    }
+                }
             }
         }
         catch (Exception e)
