@@ -21,7 +21,6 @@ namespace ElbeLix.Services;
 public partial class WallpaperPlayerService : IWallpaperPlayerDelegate
 {
     private Task<IntPtr>? _windowHandleTask;
-    private readonly int _mirrorScreenCount;
     private readonly CancellationTokenSource _tokenSource = new();
 
     /// <summary>
@@ -983,7 +982,7 @@ public partial class WallpaperPlayerService : IWallpaperPlayerDelegate
         {
             try
             {
-                if (_windowHandleTask.Status == TaskStatus.Running)
+                if (!_windowHandleTask.IsCompleted)
                 {
                     await _windowHandleTask;
                 }
@@ -1027,7 +1026,7 @@ public partial class WallpaperPlayerService : IWallpaperPlayerDelegate
             FileNumberLimit = 0,
             FilePathLimit = 0,
             CheckAlwaysResendToMonitor = engineMonitorService.GetTimerState() && isFullSpan,
-            MirrorScreenCount = _mirrorScreenCount,
+            MirrorScreenCount = RegistryHelper.GetConfigRegistryValue(RegistryKeyDefinitions.MirrorScreenCount).SafeInt(),
             BillingToken = token,
             BillingUserId = userId,
             ExtArgs = exArgs ?? new Dictionary<string, object>(),
