@@ -187,6 +187,7 @@ public class WebViewWrapper : IWebviewBridgeMsgHandler
     /// </summary>
     public void Release()
     {
+        NavigatingHandler = null;
         if (CanReuse)
         {
             if (webview is not null)
