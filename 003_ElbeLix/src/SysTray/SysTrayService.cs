@@ -36,6 +36,12 @@ public partial class SysTrayService
     [DllImport("user32.dll")]
     private static extern IntPtr SendMessage(IntPtr hWnd, uint Msg, IntPtr wParam, IntPtr lParam);
 
+    private static IntPtr FindDesktopListView(IntPtr parent)
+    {
+        var defView = FindWindowEx(parent, IntPtr.Zero, UiConsts.ExplorerClassName, null);
+        return defView == IntPtr.Zero ? IntPtr.Zero : FindWindowEx(defView, IntPtr.Zero, UiConsts.SysListView32ClassName, null);
+    }
+
     public void InitializeTrayIcon()
     {
         _systemTray = new NativeSystemTray();
@@ -280,7 +286,7 @@ public partial class SysTrayService
                     hwnd = FindWindowEx(IntPtr.Zero, hwnd, UiConsts.ProgmanClassName, null);
                     if (hwnd != IntPtr.Zero)
                     {
-                        folderViewHwnd = FindWindowEx(hwnd, IntPtr.Zero, UiConsts.SysListView32ClassName, null);
+                        folderViewHwnd = FindDesktopListView(hwnd);
                     }
                 } while (folderViewHwnd == IntPtr.Zero && hwnd != IntPtr.Zero);
             }
