@@ -90,8 +90,8 @@ public partial class FilterViewModel
     }
 
     /// <summary>
-    /// Set during ResetAll so the many per-item changes raise no FilterChanged; cleared only once a
-    /// check finds no selection left.
+    /// Set during ResetAll so the many per-item changes raise no FilterChanged; cleared once a
+    /// check finds no selection left, or when ResetAll ends.
     /// </summary>
     private bool _isResetting;
 
@@ -131,6 +131,8 @@ public partial class FilterViewModel
                 filterItem.SelectedIndex = 0;
             }
         }
+
+        _isResetting = false;
     }
 
     private void CheckFiltersChanged()
