@@ -143,9 +143,10 @@ namespace PrideNo.Gui.ViewModels
             // stores now, not a cached copy.
             var resp = await App.GetService<EngineClient>().GetWallpaper(Id);
             var record = resp.Data;
-            // record is used before resp.IsSuccess is checked, so a failed response with null Data
-            // throws here, before the check below.
-            record.Auto = true;
+            // record is used before resp.IsSuccess is checked, so it is only marked when Data is
+            // present.
+            if (record != null)
+                record.Auto = true;
             var info = SensorsReportHelper.CreateWallpaperData(record);
             App.GetService<SensorsReporter>().Track(LangExtensions.StrSwitch("enter_desktop_preview"), info);
             App.GetService<SensorsReporter>()
@@ -219,7 +220,8 @@ namespace PrideNo.Gui.ViewModels
         {
             var resp = await App.GetService<EngineClient>().GetWallpaper(Id);
             var record = resp.Data;
-            record.Auto = true;
+            if (record != null)
+                record.Auto = true;
             // Entrance is read for this report and then cleared, so it is credited to one switch
             // only.
             var info = SensorsReportHelper.CreateWallpaperData(record, null, Entrance);
