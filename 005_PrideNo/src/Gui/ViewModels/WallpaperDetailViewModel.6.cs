@@ -34,7 +34,7 @@ namespace PrideNo.Gui.ViewModels
         public async Task<ApplyResult> SetWallpaperToDesktopAsync(WallpaperInfo wallpaperInfo)
         {
             // Only the host of the file URL is logged, not the full URL.
-            Serilog.Log.Information("[UI点击链路] 设置壁纸按钮被点击 fileHost={FileHost}", new Uri(wallpaperInfo.FileUrl).Host);
+            Serilog.Log.Information("[UI点击链路] 设置壁纸按钮被点击 fileHost={FileHost}", Uri.TryCreate(wallpaperInfo.FileUrl, UriKind.Absolute, out var fileUri) ? fileUri.Host : string.Empty);
 
             // 上报开始应用事件
             var reportData = await SensorsReportHelper.CreateWallpaperDataAsync(wallpaperInfo);
