@@ -32,7 +32,8 @@ namespace PrideNo.Gui.ViewModels
         private async Task DownloadCurrentWallpaper(WallpaperInfo info)
         {
             // 记录开始执行下载壁纸命令
-            Log.Information("DownloadCurrentWallpaper - 开始执行下载壁纸命令，下载域名：{Host}", new Uri(info.FileUrl).Host);
+            Log.Information("DownloadCurrentWallpaper - 开始执行下载壁纸命令，下载域名：{Host}",
+                Uri.TryCreate(info.FileUrl, UriKind.Absolute, out var fileUri) ? fileUri.Host : string.Empty);
             // Only one download per detail view runs at a time; while DownloadViewModel is set, a
             // second request returns without touching it.
             if (this.DownloadViewModel != null)
