@@ -143,7 +143,10 @@ public partial class WallpaperDetailViewModel
         var res = await App.GetService<EngineClient>().GetWallpaper(Id, LoginHelper.GetCookieStr());
         // FromUU is always true on this path, so AppendWallpaperAsync never shows the
         // screen-choice dialog here.
-        res.Data.FromUU = true;
+        if (res.Data != null)
+        {
+            res.Data.FromUU = true;
+        }
         if (CanApplyWallpaper(res.Data))
         {
             var dataMap = SensorsReportHelper.CreateWallpaperData(res.Data, null, Entrance);
