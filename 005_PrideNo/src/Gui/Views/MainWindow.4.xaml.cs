@@ -159,9 +159,15 @@ public sealed partial class MainWindow : Window
 
         // Runs on every login state change, not just logout, so sub-windows are closed on login as
         // well.
-        PrideNo.Utils.ThreadPoolUtils.RunInUiThreadIdle(CloseSubWindows);
-        // The window stays on the event bus (CloseSubWindows leaves it), so it hears the next change.
-        PrideNo.Utils.ThreadPoolUtils.RunInUiThreadIdle(() => App.GetService<EventBusService>().Register(this));
+        PrideNo.Utils.ThreadPoolUtils.RunInUiThreadIdle(() =>
+        {
+#if MAIN_WINDOW_FOREIGN_DESIGN // another design's members: their types exist in no part (README)
+            _subWindowA?.Close();
+            _subWindowB?.Close();
+            _subWindowC?.Close();
+            _subWindowD?.Close();
+#endif
+        });
     }
 
     private async void CloseSubWindows()
