@@ -465,9 +465,9 @@ public sealed partial class MainWindow : Window
         IntPtr lParam = windowMessage.LParam;
         IntPtr wParam = windowMessage.WParam;
         
-        // 126 is matched as the end-of-session notification; the window then runs the same cleanup
-        // as a normal close.
-        if (uMsg == 126)
+        // WM_ENDSESSION (0x0016) with a nonzero wParam is the end-of-session notification; the
+        // window then runs the same cleanup as a normal close.
+        if (uMsg == 0x0016 && wParam != IntPtr.Zero)
         {
             Log.Information("System shut down or user signs out.");
             RealClose();
