@@ -240,7 +240,7 @@ public sealed partial class IndexPage : Page
                 tabviewitem.Content = new Grid();
                 ToolTipService.SetToolTip(tabviewitem, null);
 
-                tabs.Add(tabviewitem);
+                tabs.Insert(i, tabviewitem);
             }
 
         }
@@ -443,13 +443,16 @@ public sealed partial class IndexPage : Page
                         _lruTabCache.RemoveLast();
                         var value = lastNodeValue.Value;
                         var lastTabViewItem = _mainTabView.TabItems.OfType<TabViewItem>().FirstOrDefault(e => (e.Tag as string) == value);
-                        var tabViewItem_lru = lastTabViewItem.Content as Grid;
-                        var lru_suggestionPage = tabViewItem_lru.Children[0] as SuggestionPage;
-                        lru_suggestionPage.UnregisterEvents();
+                        if (lastTabViewItem != null)
+                        {
+                            var tabViewItem_lru = lastTabViewItem.Content as Grid;
+                            var lru_suggestionPage = tabViewItem_lru.Children[0] as SuggestionPage;
+                            lru_suggestionPage.UnregisterEvents();
 
-                        tabViewItem_lru.Children.Remove(lru_suggestionPage);
+                            tabViewItem_lru.Children.Remove(lru_suggestionPage);
 
-                        lru_suggestionPage.RemoveViewModel();
+                            lru_suggestionPage.RemoveViewModel();
+                        }
 
                         _indexViewModels.Remove(value);
                     }
