@@ -438,6 +438,9 @@ namespace PrideNo.Helpers
                 catch (Exception e)
                 {
                     Log.Error(e, "LoadMoreItemsAsync Mutex Error");
+                    isSuccess = false;
+                    OnError?.Invoke(Common.Net.ApiErrors.CODE_EXCEPTION_ERROR, Language.i18n.I18N.Current.NetworkError);
+                    HasMoreItems = false;
                 }
             }
             catch (Exception e)

@@ -56,5 +56,12 @@ public class IncrementalLoadingCollectionTests
         fail = false;
         await collection.RetryLoadMoreAsync();
         Assert.Equal(10, collection.Count);
+
+        // A source that throws is a failed page too, so the view stops asking for it.
+        source.Page = _ => throw new InvalidOperationException("down");
+        errors.Clear();
+        await collection.LoadMoreItemsAsync(0).AsTask();
+        Assert.Equal(global::Common.Net.ApiErrors.CODE_EXCEPTION_ERROR, Assert.Single(errors).Item1);
+        Assert.False(collection.HasMoreItems);
     }
 }
