@@ -82,7 +82,7 @@ public static class LoginHelper
             // Released on every path so a later request can open the dialog again.
             _dialogSemaphore.Release();
         }
-        return await App.GetService<MainWindow>().ShowLoginDialogAsync(tipsText);
+        return false;
     }
 
     public static async Task<bool> CheckAndTriggerVisitorLoginAsync()
