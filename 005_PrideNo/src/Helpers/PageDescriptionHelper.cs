@@ -79,7 +79,7 @@ public static class PageDescriptionHelper
         var lastIndex = name.LastIndexOf("Page");
         if (lastIndex != -1)
         {
-            return name.Substring(lastIndex + 1);
+            return name.Substring(0, lastIndex);
         }
 
         return name;
