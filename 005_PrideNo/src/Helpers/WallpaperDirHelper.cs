@@ -144,7 +144,7 @@ public static class WallpaperDirHelper
             {
                 var existsSaveDir = Path.Combine(item, FileNameConst.WallpaperPackageDir);
                 // 只要被选择过，就需要创建文件夹
-                if (Directory.Exists(item))
+                if (Directory.Exists(existsSaveDir))
                 {
                     result.Add(existsSaveDir);
                 }
@@ -203,7 +203,7 @@ public static class WallpaperDirHelper
 
         // 原始解压目录放在壁纸根目录的上一级Cache目录(一个特殊处理，不允许删掉壁纸根目录，避免他将源文件彻底删除了)
         var extractDir = Path.Combine(writeLocation.EndsWith('\\')
-            ? Directory.GetParent(writeLocation).FullName
+            ? Directory.GetParent(writeLocation)?.FullName ?? writeLocation
             : writeLocation, FileNameConst.WallpaperExtractDir, FileNameConst.WallpaperExtractCacheDir);
         Directory.CreateDirectory(extractDir);
         return extractDir;
