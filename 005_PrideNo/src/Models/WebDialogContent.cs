@@ -41,15 +41,15 @@ public class WebDialogConfig
         {
             // 尝试解析分辨率，兼容本来提供的格式，例如 176:86:https://www.bilibili.com/
             var items = str.Split(":", 3);
-            if (items.Length == 3)
+            if (items.Length == 3 && int.TryParse(items[0], out var width) && int.TryParse(items[1], out var height))
             {
-                // The first two parts must be integers, or int.Parse throws a FormatException.
-                config.Width = int.Parse(items[0]);
-                config.Height = int.Parse(items[1]);
+                // The first two parts are used as sizes only when both are integers.
+                config.Width = width;
+                config.Height = height;
                 config.WebContent = items[2];
             } else if (items.Length != 0)
             {
-                config.WebContent = items[0];
+                config.WebContent = str;
             }
         }
         return config;
