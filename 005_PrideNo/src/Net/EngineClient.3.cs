@@ -30,6 +30,7 @@ namespace PrideNo.Net
             // 必需参数
             queryParams.Add(Net.EngineApis.sort, sort);
             queryParams.Add(Net.EngineApis.limit, limit);
+            queryParams.Add(Net.EngineApis.page, page);
             
             // 可选参数
             if (!FilterSfw.IsNullOrEmpty())
