@@ -153,7 +153,7 @@ namespace PrideNo.Net
 
         public async Task<ApiResponse<UserSearchResp>> GetUsersBySearch(string keyword, int page, int pageSize)
         {
-            var url = $"{host}{Constants.GetUsersSearchPath}?keyword={keyword}&page={page}&page_size={pageSize}";
+            var url = $"{host}{Constants.GetUsersSearchPath}?keyword={Uri.EscapeDataString(keyword ?? string.Empty)}&page={page}&page_size={pageSize}";
 
             var ret = await Get<UserSearchResp>(url);
             return ret;
@@ -161,7 +161,7 @@ namespace PrideNo.Net
 
         public async Task<ApiResponse<WallpaperSearchResp>> GetWallpapersBySearch(string keyword, int page, int pageSize)
         {
-            var url = $"{host}{Constants.GetWallpapersSearchPath}?keyword={keyword}&page={page}&page_size={pageSize}";
+            var url = $"{host}{Constants.GetWallpapersSearchPath}?keyword={Uri.EscapeDataString(keyword ?? string.Empty)}&page={page}&page_size={pageSize}";
 
             var ret = await Get<WallpaperSearchResp>(url);
             return ret;
@@ -170,7 +170,7 @@ namespace PrideNo.Net
         public async Task<ApiResponse<WallpaperSearchResp>> SearchWallpapersByTag(string keyword, int page, int pageSize)
         {
             // The category is always the default wallpaper category, whatever the tag is.
-            var url = $"{host}{Constants.GetWallpapersSearchPath}?type=tag&keyword={keyword}&category_id={Constants.WallpaperDefaultCategoryId}&page={page}&page_size={pageSize}";
+            var url = $"{host}{Constants.GetWallpapersSearchPath}?type=tag&keyword={Uri.EscapeDataString(keyword ?? string.Empty)}&category_id={Constants.WallpaperDefaultCategoryId}&page={page}&page_size={pageSize}";
 
             var ret = await Get<WallpaperSearchResp>(url);
             return ret;
