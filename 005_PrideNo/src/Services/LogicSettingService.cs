@@ -12,8 +12,8 @@ using Common.Net;
 namespace PrideNo.Services
 {
     /// <summary>
-    /// Holds one in-memory group→key→value map mirrored from SQLite; writers take the lock on
-    /// _settings, while the Get methods read without it.
+    /// Holds one in-memory group→key→value map mirrored from SQLite; writers and the Get methods
+    /// all take the lock on _settings.
     /// </summary>
     public class LogicSettingService
     {
@@ -245,7 +245,18 @@ namespace PrideNo.Services
         /// <param name="key">设置键</param>
         /// <param name="def">默认值</param>
         /// <returns>对应的整数值，不存在时返回默认值</returns>
-        public int GetInt(string group, string key, int def = 0) => _settings.GetValueOrDefault(group)?.GetValueOrDefault(key).SafeInt(def) ?? def;
+        public int GetInt(string group, string key, int def = 0) => Lookup(group, key).SafeInt(def);
+
+        /// <summary>
+        /// 在锁内读取缓存中的原始值，不存在时返回 null
+        /// </summary>
+        private string Lookup(string group, string key)
+        {
+            lock (_settings)
+            {
+                return _settings.GetValueOrDefault(group)?.GetValueOrDefault(key);
+            }
+        }
 
         /// <summary>
         /// 获取长整数类型的业务设置值
@@ -254,7 +265,7 @@ namespace PrideNo.Services
         /// <param name="key">设置键</param>
         /// <param name="def">默认值</param>
         /// <returns>对应的长整数值，不存在时返回默认值</returns>
-        public long GetLong(string group, string key, long def = 0) => _settings.GetValueOrDefault(group)?.GetValueOrDefault(key).SafeLong(def) ?? def;
+        public long GetLong(string group, string key, long def = 0) => Lookup(group, key).SafeLong(def);
 
         /// <summary>
         /// 获取字符串类型的业务设置值
@@ -263,7 +274,7 @@ namespace PrideNo.Services
         /// <param name="key">设置键</param>
         /// <param name="def">默认值</param>
         /// <returns>对应的字符串值，不存在时返回默认值</returns>
-        public string GetString(string group, string key, string def = null) => _settings.GetValueOrDefault(group)?.GetValueOrDefault(key) ?? def;
+        public string GetString(string group, string key, string def = null) => Lookup(group, key) ?? def;
 
         /// <summary>
         /// 获取布尔类型的业务设置值
@@ -272,6 +283,6 @@ namespace PrideNo.Services
         /// <param name="key">设置键</param>
         /// <param name="def">默认值</param>
         /// <returns>对应的布尔值，不存在时返回默认值</returns>
-        public bool GetBool(string group, string key, bool def = false) => _settings.GetValueOrDefault(group)?.GetValueOrDefault(key).SafeBool(def) ?? def;
+        public bool GetBool(string group, string key, bool def = false) => Lookup(group, key).SafeBool(def);
     }
 }
