@@ -247,6 +247,8 @@ public class ReviewService
         if (type == WallpaperType.WEB)
         {
             ToastsHelper.ShowMainError(StringTable.GetString2682());
+            _reportResult.ErrorMessage = StringTable.GetString2688();
+            ReportReviewResult(_reportResult);
             return false;
         }
 
@@ -254,6 +256,8 @@ public class ReviewService
         if (callback.IsNullOrEmpty())
         {
             ToastsHelper.ShowMainError(StringTable.GetString2683());
+            _reportResult.ErrorMessage = StringTable.GetString2683();
+            ReportReviewResult(_reportResult);
             return false;
         }
 
@@ -262,6 +266,8 @@ public class ReviewService
         if (extractInfo == null || extractInfo.path.IsNullOrEmpty())
         {
             ToastsHelper.ShowMainError(StringTable.GetString2684());
+            _reportResult.ErrorMessage = StringTable.GetString2684();
+            ReportReviewResult(_reportResult);
             return false;
         }
 
@@ -271,6 +277,8 @@ public class ReviewService
         if (!File.Exists(originalFile))
         {
             ToastsHelper.ShowMainError(StringTable.GetString2684());
+            _reportResult.ErrorMessage = StringTable.GetString2684();
+            ReportReviewResult(_reportResult);
             return false;
         }
 
