@@ -207,10 +207,9 @@ namespace PrideNo.Services
             // same second share a path and the zip creation fails because the file already exists.
             var tempLogDirPath = "temp_logs_" + TimeUtils.TimeStampInS();
             var tempLogDir = System.IO.Path.Combine(LogHelper.GetLogDir(), tempLogDirPath.ToString());
-            // Fallback result: if no zip appears, the oldest matching log itself is returned. The
-            // caller's null check never fires, because First() throws on an empty list instead;
-            // callers must pass a non-empty list.
-            var validFile = validLogFiles.First();
+            // Result stays null if no zip appears, so the caller's null check stops the upload and
+            // the original logs are kept.
+            FileInfo validFile = null;
             
             foreach (var fileInfo in validLogFiles)
             {
