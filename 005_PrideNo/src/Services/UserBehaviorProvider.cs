@@ -55,10 +55,9 @@ public class UserBehaviorProvider : IUserBehaviorReader
                 _r.HasChangedMultiDisplayConfig = value;
             }
 
-            // This is the only setter that raises ChangedHandler. Invoke is called without a null
-            // check, so setting this property with no subscriber throws after the write has
-            // completed.
-            ChangedHandler.Invoke(this, EventArgs.Empty);
+            // This is the only setter that raises ChangedHandler. It is raised only when there is
+            // a subscriber, after the write has completed.
+            ChangedHandler?.Invoke(this, EventArgs.Empty);
         }
     }
 
