@@ -60,7 +60,7 @@ namespace PrideNo.Utils {
                             graphics.SmoothingMode = SmoothingMode.HighQuality;
                             graphics.PixelOffsetMode = PixelOffsetMode.HighQuality;
                             graphics.CompositingQuality = CompositingQuality.HighQuality;
-                            graphics.DrawImage(image, posx, posy, newWidth, newHeight);
+                            graphics.DrawImage(image, 0, 0, newWidth, newHeight);
                         }
                         EncoderParameters ep = new EncoderParameters(1);
                         // 将质量设置到编码参数中
