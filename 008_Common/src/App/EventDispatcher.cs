@@ -20,11 +20,11 @@ namespace Common.App
         {
             // A repeat subscription of the same handler adds it again, so it runs twice per
             // publish.
-            EventDispatcherMaps.AddOrUpdate(eventName, new List<Delegate> { handler }, (key, a) =>
+            var list = EventDispatcherMaps.GetOrAdd(eventName, key => new List<Delegate>());
+            lock (list)
             {
-                a.Add(handler);
-                return a;
-            });
+                list.Add(handler);
+            }
         }
 
         /// <summary>
@@ -36,7 +36,12 @@ namespace Common.App
             {
                 // Failures are logged per handler, so one throwing subscriber doesn't stop the
                 // rest; a mismatched T fails the cast here too.
-                foreach (var handler in handlers.ToArray()) // 复制以避免修改集合时的并发问题
+                Delegate[] snapshot;
+                lock (handlers)
+                {
+                    snapshot = handlers.ToArray();
+                }
+                foreach (var handler in snapshot) // 复制以避免修改集合时的并发问题
                 {
                     try
                     {
