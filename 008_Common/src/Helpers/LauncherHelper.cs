@@ -400,9 +400,9 @@ namespace Common.Helpers
 
         private static string ReadRootPathFromRegistry()
         {
-            // Starts from a non-empty default, so if the key or value is missing, RootPath gets
-            // that default instead of falling back.
-            var raw = LG.Log("common_unknown");
+            // Starts from an empty default, so if the key or value is missing, RootPath falls
+            // back to the path derived from the working folder.
+            var raw = string.Empty;
             try
             {
                 var root = LG.Log("common_wallpaperbasekey");
