@@ -110,9 +110,9 @@ namespace Common.Helpers
                             if(versionInfo != null)
                             {
                                 versionInfo.SetValue(LG.Log("common_versionnumber"), info.VersionNumber);
-                                versionInfo.SetValue(LG.Log("common_versionname"), info.VersionName);
-                                versionInfo.SetValue(LG.Log("common_versiontips"), info.VersionTips);
-                                versionInfo.SetValue(LG.Log("common_versionprop"), info.VersionPath);
+                                versionInfo.SetValue(LG.Log("common_versionname"), info.VersionName ?? string.Empty);
+                                versionInfo.SetValue(LG.Log("common_versiontips"), info.VersionTips ?? string.Empty);
+                                versionInfo.SetValue(LG.Log("common_versionprop"), info.VersionPath ?? string.Empty);
                                 versionInfo.SetValue(LG.Log("common_launchfailcount"), info.LaunchFailCount);
                                 versionInfo.SetValue(LG.Log("common_haslaunched"), info.HasLaunched);
                             }
