@@ -94,7 +94,7 @@ namespace Common.Helpers
 
             foreach (var host in AllowedDomains)
             {
-                if (scheme.EndsWith(host))
+                if (scheme == host || scheme.EndsWith(host.StartsWith(".") ? host : "." + host))
                     return true;
             }
             return false;
