@@ -219,9 +219,9 @@ public static class WindowHelper
     public static void SetWindowTransparency(IntPtr Handle)
     {
         var exStyle = NativeMethods.GetWindowLongPtr(Handle, NativeMethods.GWL_EXSTYLE);
-        // XOR toggles the layered bit, so calling this on an already layered window clears it. An
+        // OR sets the layered bit, so an already layered window stays layered. An
         // alpha of 128 out of 255 gives about half opacity.
-        long newExStyle = exStyle.ToInt64() ^ (long)WindowStylesEx.WS_EX_LAYERED;
+        long newExStyle = exStyle.ToInt64() | (long)WindowStylesEx.WS_EX_LAYERED;
         NativeMethods.SetWindowLongPtr(new HandleRef(null, Handle), NativeMethods.GWL_EXSTYLE,
                                        (IntPtr)newExStyle);
         NativeMethods.SetLayeredWindowAttributes(Handle, 0, 128, NativeMethods.LWA_ALPHA);
@@ -404,6 +404,7 @@ public static class WindowHelper
         for (var i = 1; i <= mirrorCount; i++)
         {
             var tryCount = 0;
+            var found = false;
             do
             {
                 ct.ThrowIfCancellationRequested();
@@ -417,6 +418,7 @@ public static class WindowHelper
                     NativeMethods.GetWindowThreadProcessId(window, out var pId);
                     if (pId == procId)
                     {
+                        found = true;
                         break;
                     }
                 }
@@ -424,9 +426,9 @@ public static class WindowHelper
                 await Task.Delay(100, ct);
                 tryCount += 100;
             } while (tryCount < timeOut);
-            // Only non-zero handles are added, so the list can hold fewer than mirrorCount
+            // Only handles owned by procId are added, so the list can hold fewer than mirrorCount
             // entries.
-            if(window!=IntPtr.Zero)
+            if(found)
                 Windows.Add(window);
         }
 
