@@ -254,12 +254,9 @@ namespace Common.Helpers
         {
             try
             {
-                // The current user root reads StartupApproved\Run. Every other root, including
-                // LocalMachine, reads StartupApproved\Run32, so local machine entries are matched
-                // against that key.
-                var approvedSubKey = rootKey == Registry.CurrentUser
-                    ? @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\StartupApproved\Run"
-                    : @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\StartupApproved\Run32";
+                // Every root, including CurrentUser and LocalMachine, reads StartupApproved\Run,
+                // so entries are matched against the approval key for the Run key they came from.
+                var approvedSubKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\StartupApproved\Run";
 
                 using (var approvedKey = rootKey.OpenSubKey(approvedSubKey, false))
                 {
