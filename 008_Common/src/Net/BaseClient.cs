@@ -19,10 +19,11 @@ public class BaseClient
 
     private HttpClient _httpClient;
     /// <summary>
-    /// Allows at most 8 requests in flight at once. Header updates take the same semaphore, so they
-    /// never change DefaultRequestHeaders while one of those requests holds a slot.
+    /// Allows at most 8 requests in flight at once. Header updates take every slot of the same
+    /// semaphore, so they never change DefaultRequestHeaders while one of those requests holds a slot.
     /// </summary>
     private SemaphoreSlim _mutex = new SemaphoreSlim(8);
+    private readonly SemaphoreSlim _headerLock = new SemaphoreSlim(1);
 
     private readonly HandleApiResponse _errorHandler;
     protected readonly IUserTokenReader _userTokenReader;
@@ -74,11 +75,23 @@ public class BaseClient
         }
     }
 
+    private async Task AcquireAllSlotsAsync()
+    {
+        await _headerLock.WaitAsync();
+        for (var i = 0; i < 8; i++) await _mutex.WaitAsync();
+    }
+
+    private void ReleaseAllSlots()
+    {
+        _mutex.Release(8);
+        _headerLock.Release();
+    }
+
     public async Task UpdateResolution(string resolution)
     {
         try
         {
-            await _mutex.WaitAsync();
+            await AcquireAllSlotsAsync();
 
             if (_httpClient != null && !resolution.IsNullOrEmpty())
             {
@@ -96,7 +109,7 @@ public class BaseClient
         }
         finally
         {
-            _mutex.Release();
+            ReleaseAllSlots();
         }
     }
 
@@ -104,7 +117,7 @@ public class BaseClient
     {
         try
         {
-            await _mutex.WaitAsync();
+            await AcquireAllSlotsAsync();
 
             if (_httpClient != null && !launchsource.IsNullOrEmpty())
             {
@@ -122,7 +135,7 @@ public class BaseClient
         }
         finally
         {
-            _mutex.Release();
+            ReleaseAllSlots();
         }
     }
 
