@@ -130,7 +130,7 @@ namespace Common.Net
                     Serilog.Log.Error(uaEx, PortalDownloadDiagnosticsCommon.SimpleDownloadDestinationAccessDeniedLog);
                     throw;
                 }
-                catch (Exception ex)
+                catch (Exception ex) when (!(ex is OperationCanceledException && ct.IsCancellationRequested))
                 {
                     lastError = ex;
                     _failoverManager.ReportFailure(advice);
@@ -189,6 +189,10 @@ namespace Common.Net
                         return result;
                     }
 
+                    // DownloadFile returns null on cancellation too, which is no domain failure.
+                    if (ct.IsCancellationRequested)
+                        throw new TaskCanceledException();
+
                     _failoverManager.ReportFailure(advice);
                 }
                 catch (IOException ioEx) when (ioEx.Message.Contains("because it is being used by another process", StringComparison.OrdinalIgnoreCase))
@@ -203,7 +207,7 @@ namespace Common.Net
                     Serilog.Log.Error(uaEx, PortalDownloadDiagnosticsCommon.SimpleDownloadDestinationAccessDeniedLog);
                     throw;
                 }
-                catch (Exception ex)
+                catch (Exception ex) when (!(ex is OperationCanceledException && ct.IsCancellationRequested))
                 {
                     lastError = ex;
                     _failoverManager.ReportFailure(advice);
