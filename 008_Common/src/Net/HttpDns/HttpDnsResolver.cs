@@ -240,7 +240,7 @@ public class HttpDnsResolver
                 Serilog.Log.Error(LaResources.hs(), httpDns.Status, httpDns.Desc, serverIp, domain, httpDns.Domain, json);
                 last = new Exception(LaResources.hT() + serverIp);
             }
-            catch (OperationCanceledException)
+            catch (OperationCanceledException) when (ct.IsCancellationRequested)
             {
                 return (null, 0);
             }
