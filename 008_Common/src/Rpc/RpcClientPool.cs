@@ -12,6 +12,7 @@ namespace Common.Rpc;
 public class RpcClientPool
 {
     private readonly AsyncDuplicateLock _lock = new();
+    private readonly object _poolGate = new();
     private Dictionary<string, object> _rpcClientPool = new();
     private Dictionary<string, JsonRpc> _rpcPool = new();
     private Dictionary<string, NamedPipeClientStream> _rpcStreamPool = new();
@@ -31,7 +32,7 @@ public class RpcClientPool
             if (CheckRpcConnection(name))
             {
                 Log.Debug($"Using cached pipe connection for {Ct(name)}");
-                return _rpcClientPool[name] as T;
+                lock (_poolGate) return _rpcClientPool[name] as T;
             }
 
             // 如果当前管道已连接，自动断开链接
@@ -49,16 +50,20 @@ public class RpcClientPool
                 rpc = new JsonRpc(clientStream);
                 // Fires when the server side ends the session, so the cached entry is dropped and
                 // the next call reconnects.
-                rpc.Disconnected += (s, e) => DisconnectFromAsync(name);
+                var self = rpc;
+                rpc.Disconnected += (s, e) => DisconnectFromAsync(name, self);
                 // The proxy is attached before StartListening, so no incoming message arrives
                 // ahead of the attachment.
                 var t = rpc.Attach<T>(new JsonRpcProxyOptions { EventNameTransform = CommonMethodNameTransforms.CamelCase });
                 rpc.StartListening();
                 // Registered only after listening starts, so CheckRpcConnection never sees a
                 // half-built entry.
-                _rpcClientPool[name] = t;
-                _rpcPool[name] = rpc;
-                _rpcStreamPool[name] = clientStream;
+                lock (_poolGate)
+                {
+                    _rpcClientPool[name] = t;
+                    _rpcPool[name] = rpc;
+                    _rpcStreamPool[name] = clientStream;
+                }
                 return t;
             }
 
@@ -85,14 +90,16 @@ public class RpcClientPool
     
     /// <summary>
     /// Takes the same per-name lock as ConnectToAsync, so a disconnect cannot interleave with a
-    /// reconnect of that name.
+    /// reconnect of that name. The cache entry is removed only while it is still source's.
     /// </summary>
-    private async Task DisconnectFromAsync(string name)
+    private async Task DisconnectFromAsync(string name, JsonRpc source)
     {
         try
         {
             using var _ = await _lock.LockAsync(name);
-            if (name != null) RemoveClientObject(name);
+            bool current;
+            lock (_poolGate) current = ReferenceEquals(_rpcPool.GetValueOrDefault(name), source);
+            if (name != null && current) RemoveClientObject(name);
             // Runs while still holding the lock, after the cache entry is gone.
             DisconnectCallback?.Invoke(name);
         }
@@ -111,6 +118,8 @@ public class RpcClientPool
         try
         {
             Log.Information($"Removed rpc client {Ct(name)}");
+            lock (_poolGate)
+            {
 
             var rpc = _rpcPool.GetValueOrDefault(name);
             if (rpc != null)
@@ -127,6 +136,7 @@ public class RpcClientPool
                 _rpcStreamPool.Remove(name);
             }
             _rpcClientPool.Remove(name);
+            }
     
         }
         catch(Exception e)
@@ -137,6 +147,7 @@ public class RpcClientPool
 
     public bool CheckRpcConnection(string name)
     {
+        lock (_poolGate)
         return _rpcClientPool.ContainsKey(name) && _rpcPool.ContainsKey(name)
                                                 && _rpcStreamPool.ContainsKey(name) && _rpcStreamPool[name].IsConnected;
     }
