@@ -59,9 +59,8 @@ public class PluginsManageService
                 var pluginInfo = new PluginInformation(pluginName);
                 pluginInfo.PluginName = pluginName;
                 pluginInfo.PluginDisplayName = pluginNameKey.GetValue("PluginDisplayName") as string;
-                // A null PluginDisplayName throws here, and the catch below then drops this plugin
-                // and every plugin after it.
-                if (pluginInfo.PluginDisplayName.Equals("Plugin", StringComparison.OrdinalIgnoreCase))
+                // A null PluginDisplayName is left as null here.
+                if (string.Equals(pluginInfo.PluginDisplayName, "Plugin", StringComparison.OrdinalIgnoreCase))
                     pluginInfo.PluginDisplayName = "二级插件";
 
                 pluginInfo.PackageName = pluginNameKey.GetValue("PluginPackageName") as string;
@@ -85,11 +84,12 @@ public class PluginsManageService
                     versionInfo.VersionInfo.VersionPath = versionKey.GetValue("VersionPath") as string;
                     versionInfo.VersionInfo.VersionName = versionKey.GetValue("VersionName") as string;
                     versionInfo.VersionInfo.VersionTips = versionKey.GetValue("VersionTips") as string;
-                    // These casts assume REG_DWORD values as written by WriteRegPluginVersion. A
-                    // missing value or a different type throws and aborts the whole refresh.
-                    versionInfo.VersionInfo.LaunchFailCount = (int)versionKey.GetValue("LaunchFailCount");
-                    versionInfo.VersionInfo.HasLaunched = (int)versionKey.GetValue("HasLaunched");
-                    versionInfo.VersionInfo.VersionNumber = (int)versionKey.GetValue("VersionNumber");
+                    // These reads expect REG_DWORD values as written by WriteRegPluginVersion. A
+                    // missing value or a different type falls back to 0, or to the subkey name for the number.
+                    versionInfo.VersionInfo.LaunchFailCount = versionKey.GetValue("LaunchFailCount") as int? ?? 0;
+                    versionInfo.VersionInfo.HasLaunched = versionKey.GetValue("HasLaunched") as int? ?? 0;
+                    versionInfo.VersionInfo.VersionNumber = versionKey.GetValue("VersionNumber") as int?
+                        ?? (int.TryParse(versionNumberStr, out var parsedNumber) ? parsedNumber : 0);
 
                     //添加
                     pluginInfo.VersionsInfo.Add(versionInfo);
