@@ -164,10 +164,10 @@ namespace Common.Services
                             PackageResult?.Invoke(this, result);
                         }
                     });
-                    // The source is deleted only after the save has finished, and even when it
-                    // failed. The delete is recursive, so the whole folder goes, not just the
+                    // The source is deleted only after the save has finished, and only when it
+                    // succeeded. The delete is recursive, so the whole folder goes, not just the
                     // selected file.
-                    if (deleteSource)
+                    if (deleteSource && result.success)
                     {
                         root.Delete(true);
                     }
@@ -225,9 +225,9 @@ namespace Common.Services
                                 PackageResult?.Invoke(this, result);
                             }
                         });
-                        if (deleteSource)
+                        if (deleteSource && result.success)
                         {
-                            // As in folder mode, this runs whether or not the save succeeded.
+                            // As in folder mode, this runs only when the save succeeded.
                             file.Delete();
                         }
                         return result;

@@ -36,4 +36,22 @@ public class PackageTests : IDisposable
         Assert.Contains(files, f => f.EndsWith("a.bin") && File.ReadAllBytes(f).SequenceEqual(new byte[] { 1, 2, 3 }));
         File.Delete(result.savepath);
     }
+
+    [Fact]
+    public async Task FailedSaveKeepsTheSourceFolder()
+    {
+        DirectoryHelper.MakeSureDirectory();
+        var source = Directory.CreateDirectory(Path.Combine(_dir, "kept-wallpaper")).FullName;
+        File.WriteAllText(Path.Combine(source, "main.txt"), "scene");
+        var generator = new WallpaperPackageService().CreatePackageGenerator("pkg-2");
+        var first = await generator.GenerateCustomPackageAsync(Path.Combine(source, "main.txt"), isDirectory: true);
+        File.Delete(first.savepath);
+        Directory.CreateDirectory(first.savepath);
+
+        var result = await generator.GenerateCustomPackageAsync(Path.Combine(source, "main.txt"), isDirectory: true, deleteSource: true);
+
+        Directory.Delete(first.savepath);
+        Assert.False(result.success);
+        Assert.True(File.Exists(Path.Combine(source, "main.txt")));
+    }
 }
