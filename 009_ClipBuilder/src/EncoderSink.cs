@@ -23,8 +23,8 @@ internal sealed unsafe class EncoderSink : IDisposable
     /// </summary>
     private AVRational _encTimeBase;     // = codecCtx.time_base = 1/fps
     /// <summary>
-    /// Counts packets written, not frames sent; it doubles as pts and dts and as the frame count
-    /// used for duration.
+    /// Counts packets written, not frames sent; it is the fallback pts and dts when the encoder
+    /// gives none, and the frame count used for duration.
     /// </summary>
     private long _outPacketIdx;          // 整数输出帧计数
     private long _totalBytes;
@@ -195,10 +195,13 @@ internal sealed unsafe class EncoderSink : IDisposable
             if (ret < 0) throw new InvalidOperationException("avcodec_receive_packet failed: " + FfErr(ret));
 
             _packet->stream_index = _stream->index;
-            // Timestamps are renumbered 0, 1, 2 ... in packet order with pts equal to dts,
-            // replacing the encoder's own values.
-            _packet->pts = _outPacketIdx;
-            _packet->dts = _outPacketIdx;
+            // The encoder's own pts and dts are kept so B-frame reordering survives; packets
+            // without a pts are renumbered 0, 1, 2 ... in packet order with pts equal to dts.
+            if (_packet->pts == AV_NOPTS_VALUE)
+            {
+                _packet->pts = _outPacketIdx;
+                _packet->dts = _outPacketIdx;
+            }
             _packet->duration = 1;
             _outPacketIdx++;
             // Size is added before unref, since unref resets it.
