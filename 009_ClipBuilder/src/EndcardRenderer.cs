@@ -144,7 +144,17 @@ internal static class EndcardRenderer
             return;
         }
 
-        using var img = Image.FromFile(layer.Path);
+        Image loaded;
+        try
+        {
+            loaded = Image.FromFile(layer.Path);
+        }
+        catch (Exception ex)
+        {
+            Log.Warn($"EndcardRenderer: image layer file could not be loaded: {layer.Path} ({ex.Message}), skipped");
+            return;
+        }
+        using var img = loaded;
         var tw = layer.Width ?? img.Width;
         var th = layer.Height ?? img.Height;
         // Without Width or Height the image is drawn at its natural size; Opacity is not applied
