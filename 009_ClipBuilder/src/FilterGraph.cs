@@ -368,7 +368,14 @@ internal sealed class FilterGraph : IDisposable
             {
                 // Colons and quotes are filter-option syntax; without the backslash a drive letter
                 // such as C: would end the option.
-                if (c == ':' || c == '\\' || c == '\'')
+                if (c == '\'')
+                {
+                    // A quote cannot sit inside the outer single quotes: close them, add the
+                    // option-escaped quote, then reopen.
+                    sb.Append("\\'\\''");
+                    continue;
+                }
+                if (c == ':' || c == '\\')
                     sb.Append('\\');
                 sb.Append(c);
             }
