@@ -40,6 +40,8 @@ internal sealed class HwndFrameSource : IFrameSource
     /// </summary>
     private long _bgraVersion;                // 背景线程每完成 1 帧 +1
     private long _mainLastBgraVersion;        // 主线程最后消费的版本号
+    // 背景线程写 buffer 与主线程 sws 读 buffer 互斥
+    private readonly object _bgraLock = new();
 
     // sws_scale 上下文
     private readonly unsafe SwsContext* _swsCtx;
@@ -227,6 +229,7 @@ internal sealed class HwndFrameSource : IFrameSource
 
             // 写入后台 buffer（非 front），写完后原子切换 front
             int backIdx = 1 - _bgraFrontIdx;
+            lock (_bgraLock)
             fixed (byte* bgraPtr = _bgraBufs[backIdx])
             {
                 BITMAPINFO local = bi;
@@ -299,6 +302,7 @@ internal sealed class HwndFrameSource : IFrameSource
 
             long t0 = _sw.ElapsedMilliseconds;
 
+            lock (_bgraLock)
             fixed (byte* bgraPtr = _bgraBufs[_bgraFrontIdx])
             {
                 byte* yp = (byte*)_yuvHandle.AddrOfPinnedObject();
