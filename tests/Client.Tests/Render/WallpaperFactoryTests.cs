@@ -26,7 +26,7 @@ public class WallpaperFactoryTests
         Assert.IsType<Webview2Wallpaper>(Create(WallpaperType.url));
         Assert.IsType<MediaPlayerWallpaper>(Create(WallpaperType.video));
         Assert.IsType<ImageWallpaper>(Create(WallpaperType.gif));
-        Assert.IsType<ProgramWallpaper>(Create(WallpaperType.unknown));
+        Assert.IsType<ProgramWallpaper>(Create(WallpaperType.application));
         Assert.IsType<SceneWallpaper>(Create(WallpaperType.RePKG));
     }
 
@@ -34,5 +34,6 @@ public class WallpaperFactoryTests
     public void TypeWithoutRendererIsPluginNotFound()
     {
         Assert.Throws<WallpaperFactory.PluginNotFoundException>(() => Create(WallpaperType.videostream));
+        Assert.Throws<WallpaperFactory.PluginNotFoundException>(() => Create(WallpaperType.unknown));
     }
 }

@@ -40,9 +40,10 @@ namespace WallpaperRender.Factories
                 case Common.Consts.WallpaperType.gif:
                     return new ImageWallpaper(obj.FilePath, obj, display, 0, userSettings.Settings.WallpaperScaling, displayNum);
 
-                // Unknown types go to the program player with the executable-style content, not to
-                // the default branch.
+                // Unknown types are rejected as unsupported; executable-style content goes to the
+                // program player.
                 case Common.Consts.WallpaperType.unknown:
+                    throw new PluginNotFoundException("Unsupported Wallpaper Type!");
                 case Common.Consts.WallpaperType.application:
                 case Common.Consts.WallpaperType.godot:
                 case Common.Consts.WallpaperType.unity:
