@@ -164,6 +164,8 @@ namespace WallpaperRender.Helpers.AudioCapture
             catch (Exception ex)
             {
                 Log.Error(ex, "LoopbackCapture: Failed to initialize audio client");
+                _isRunning = false;
+                _cts?.Cancel();
                 Cleanup();
                 return false;
             }
