@@ -93,7 +93,13 @@ public sealed class MediaInjectionPump : IDisposable
             // The listener is added before capture starts so no snapshot raised during startup is
             // missed.
             MediaCapture.Instance.AddSnapshotListener(OnSnapshot);
-            var captured = await MediaCapture.Instance.StartAsync(ct).ConfigureAwait(false);
+            bool captured;
+            try { captured = await MediaCapture.Instance.StartAsync(ct).ConfigureAwait(false); }
+            catch
+            {
+                MediaCapture.Instance.RemoveSnapshotListener(OnSnapshot);
+                throw;
+            }
             if (!captured)
             {
                 // Undoes the listener on failure; _started stays false so a later StartAsync can
