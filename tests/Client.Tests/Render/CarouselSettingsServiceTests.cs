@@ -28,6 +28,9 @@ public class CarouselSettingsServiceTests
 
         second.Remove("b");
         Assert.Equal(new[] { "a" }, new CarouselSettingsService().CarouselWallpapers.Select(w => w.Id));
+        // The first instance still holds "b" in memory; its next change keeps the other's removal.
+        first.Add(new CarouselWallpaperModel("c", "/w/c", WallpaperType.video, "1920x1080", "c.png"));
+        Assert.Equal(new[] { "a", "c" }, new CarouselSettingsService().CarouselWallpapers.Select(w => w.Id));
     }
 
     [Fact]

@@ -58,6 +58,7 @@ namespace WallpaperRender.Services
         {
             try
             {
+                Load<List<ICarouselWallpaperModel>>();
                 for (var i = 0; i < CarouselWallpapers.Count; i++)
                 {
                     if (CarouselWallpapers[i].Id == id)
@@ -80,6 +81,7 @@ namespace WallpaperRender.Services
         {
             try
             {
+                Load<List<ICarouselWallpaperModel>>();
                 for (var i = 0; i < CarouselWallpapers.Count; i++)
                 {
                     // An existing entry with the same Id is replaced. The new one always goes to
