@@ -433,8 +433,8 @@ namespace WallpaperRender.Services
             if (errcode > 0)
             {
                 // Every scene-type wallpaper is recorded under the Video key, so errors from all
-                // scene types count together. A success (errcode 0) only clears the entry for its
-                // own type, so scene types other than Video leave the shared Video record alone.
+                // scene types count together. A success (errcode 0) clears the entry under the
+                // same key, so any scene type clears the shared Video record.
                 var key = !Common.Extensions.LangExtensions.IsSceneWallpaperType(type) ? type : WallpaperType.Video;
                 if (!_errRecords.ContainsKey(key))
                 {
@@ -460,9 +460,10 @@ namespace WallpaperRender.Services
             }
             else
             {
-                if (_errRecords.ContainsKey(type))
+                var key = !Common.Extensions.LangExtensions.IsSceneWallpaperType(type) ? type : WallpaperType.Video;
+                if (_errRecords.ContainsKey(key))
                 {
-                    _errRecords[type].Clear();
+                    _errRecords[key].Clear();
                 }
             }
         }
@@ -524,7 +525,7 @@ namespace WallpaperRender.Services
                 var wallpaper = wallpapers[newIndex];
                 if (wallpaper.UnAvailable == false)
                 {
-                    return newIndex;
+                    return this.GetReadPlaylist().FindIndex(e => e.Id == wallpaper.Id);
                 }
                 // Damaged, infringed or offline items are removed from the saved list while
                 // walking it. The loop keeps reading the snapshot taken above, so the indexes stay
