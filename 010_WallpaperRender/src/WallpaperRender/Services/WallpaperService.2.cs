@@ -147,8 +147,8 @@ namespace WallpaperRender.Services
                     return true;
                 }
                 // Any wallpaper that has mirror handles is closed as well, whatever screen it is
-                // on, because this test checks the list capacity and not the count.
-                if (wallpaper.Screen.Equals(screen) || (wallpaper.MirrorHandles != null && wallpaper.MirrorHandles.Capacity > 0))
+                // on.
+                if (wallpaper.Screen.Equals(screen) || (wallpaper.MirrorHandles != null && wallpaper.MirrorHandles.Count > 0))
                 {
                     if (restore)
                         await wallpaper.Terminate();
