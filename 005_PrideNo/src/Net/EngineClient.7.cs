@@ -18,9 +18,9 @@ namespace PrideNo.Net
             /// <returns></returns>
             public async Task<ApiResponse<WallpaperSearchResp>> SearchWallpaper(string query, int page, int perPage)
             {
-                // The query is interpolated into the URL without escaping, so spaces, '&' or '#'
-                // in it change the query string; page and perPage go through as given.
-                var request = new HttpRequestMessage(HttpMethod.Get, AutoApi($"wallpapers/search/multi?query={query}&page={page}&per_page={perPage}"));
+                // The query is escaped, so spaces, '&' or '#' in it stay part of the search text;
+                // page and perPage go through as given.
+                var request = new HttpRequestMessage(HttpMethod.Get, AutoApi($"wallpapers/search/multi?query={Uri.EscapeDataString(query ?? string.Empty)}&page={page}&per_page={perPage}"));
                 var resp = await SendAsync<WallpaperSearchResp>(request);
                 return resp;
             }
