@@ -342,18 +342,17 @@ public static class WindowHelper
                 NativeMethods.GetWindowThreadProcessId(hwnd, out var pId);
                 if (pId == procId)
                 {
-                    break;
+                    return hwnd;
                 }
             }
 
             await Task.Delay(100, ct);
             // tryCount counts only the delay time in milliseconds. For example, a timeOut of 3000
-            // allows 30 polls. On timeout the returned handle is whatever the last search
-            // produced: zero, or a window whose process id did not match.
+            // allows 30 polls. On timeout zero is returned, never a window of another process.
             tryCount += 100;
         } while (tryCount < timeOut);
 
-        return hwnd;
+        return IntPtr.Zero;
     }
     /// <summary>
     /// 窗口定位
@@ -377,7 +376,7 @@ public static class WindowHelper
                 NativeMethods.GetWindowThreadProcessId(hwnd, out var pId);
                 if (pId == procId)
                 {
-                    break;
+                    return hwnd;
                 }
             }
 
@@ -385,7 +384,7 @@ public static class WindowHelper
             tryCount += 100;
         } while (tryCount < timeOut);
 
-        return hwnd;
+        return IntPtr.Zero;
     }
     /// <summary>
     /// 获取独立窗口
