@@ -146,9 +146,9 @@ public class PluginsManageService
             if (pluginVersionKey is null)
                 return;
             pluginVersionKey.SetValue("VersionNumber", versionInfo.VersionInfo.VersionNumber);
-            pluginVersionKey.SetValue("VersionName", versionInfo.VersionInfo.VersionName);
-            pluginVersionKey.SetValue("VersionTips", versionInfo.VersionInfo.VersionTips);
-            pluginVersionKey.SetValue("VersionPath", versionInfo.VersionInfo.VersionPath);
+            pluginVersionKey.SetValue("VersionName", versionInfo.VersionInfo.VersionName ?? string.Empty);
+            pluginVersionKey.SetValue("VersionTips", versionInfo.VersionInfo.VersionTips ?? string.Empty);
+            pluginVersionKey.SetValue("VersionPath", versionInfo.VersionInfo.VersionPath ?? string.Empty);
             pluginVersionKey.SetValue("LaunchFailCount", versionInfo.VersionInfo.LaunchFailCount);
             pluginVersionKey.SetValue("HasLaunched", versionInfo.VersionInfo.HasLaunched);
         }
