@@ -139,14 +139,20 @@ internal static class MainEntry
     private static string EscapeMoviePath(string p)
     {
         // Backslashes are turned into forward slashes first, so a Windows path has none left to
-        // escape. Colons and quotes are escaped because they would otherwise end the option inside
-        // movie='...', e.g. C:\a becomes C\:/a.
+        // escape. Colons are escaped because they would otherwise end the option inside
+        // movie='...', e.g. C:\a becomes C\:/a. A quote closes the outer quotes, adds the
+        // option-escaped quote and reopens them.
         string fwd = p.Replace('\\', '/');
 
         var sb = new System.Text.StringBuilder(fwd.Length + 8);
         foreach (char c in fwd)
         {
-            if (c == ':' || c == '\\' || c == '\'')
+            if (c == '\'')
+            {
+                sb.Append("\\'\\''");
+                continue;
+            }
+            if (c == ':' || c == '\\')
             {
                 sb.Append('\\');
             }
