@@ -144,6 +144,11 @@ namespace PrideNo.Services
                             // Drops a partly written file so the check below doesn't decode it.
                             File.Delete(localPath);
                         }
+                        catch (Exception)
+                        {
+                            File.Delete(localPath);
+                            throw;
+                        }
                         if (File.Exists(localPath))
                         {
                             bitmapImage = new BitmapImage();
@@ -229,6 +234,11 @@ namespace PrideNo.Services
                         catch (TaskCanceledException)
                         {
                             File.Delete(localPath);
+                        }
+                        catch (Exception)
+                        {
+                            File.Delete(localPath);
+                            throw;
                         }
                         if (File.Exists(localPath))
                         {
