@@ -131,8 +131,9 @@ public class WebViewWrapper : IWebviewBridgeMsgHandler
 
     public void Release()
     {
-        // A reusable wrapper keeps its control and handlers and only navigates to the empty page,
-        // so its event hookups stay live for the next user.
+        this.externalNavigateHandler = null;
+        // A reusable wrapper keeps its control and event handlers and only navigates to the empty
+        // page, so its event hookups stay live for the next user.
         if (CanReuse)
         {
             if (webview != null)
