@@ -27,7 +27,7 @@ public partial class WallpaperRpcService : IWallpaperRpcService
     }
 
     /// <summary>
-    /// The token-gated preview of the second part, with the arguments in contract order.
+    /// The token-gated preview of WallpaperRpcService.Preview.cs, with the arguments in contract order.
     /// </summary>
     private Task<SetWallpaperResp> SetWallpaperPreviewInner(string id, WallpaperType type, string data, string source,
         int timestamp, Dictionary<string, object>? exArgs)
