@@ -135,7 +135,7 @@ public static class LoginHelper
     public static void Logout() => App.GetService<UserViewModel>().Logout();
 
     /// <summary>
-    /// The scene WallpaperDetailViewModel.9 sends with GetWallpaper. Its value is not in the code:
+    /// The scene WallpaperDetailViewModel.Infoflow sends with GetWallpaper. Its value is not in the code:
     /// empty, so the request carries no scene (the same URL as GetWallpaper(id)).
     /// </summary>
     public static string GetCookieStr() => string.Empty;

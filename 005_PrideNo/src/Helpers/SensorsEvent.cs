@@ -1,6 +1,6 @@
 namespace PrideNo.Helpers
 {
-    // Hidden analytics event names (WallpaperDetailViewModel.4); the text is not in the
+    // Hidden analytics event names (WallpaperDetailViewModel.StartDownload); the text is not in the
     // repository: a placeholder made from the entry's name, as in ConstantTables.
     internal static class SensorsEvent
     {

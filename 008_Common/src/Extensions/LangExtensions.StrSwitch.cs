@@ -7,7 +7,7 @@ public static partial class LangExtensions
     private static readonly ConcurrentDictionary<string, string> strSwitchCell = new();
 
     /// <summary>
-    /// The hidden text behind a key (005's WallpaperDetailViewModel.2: event names, report fields,
+    /// The hidden text behind a key (005's WallpaperDetailViewModel.DownloadAndPreview: event names, report fields,
     /// log texts). The table's data is not in the repository: a key reads its cache slot and
     /// otherwise loads itself, which, with no data present, is a placeholder made from the key.
     /// </summary>

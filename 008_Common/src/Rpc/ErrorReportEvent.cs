@@ -1,7 +1,7 @@
 namespace Common.Rpc;
 
 /// <summary>
-/// Hidden names of the two apply paths in an error report (005's WallpaperDetailViewModel.4).
+/// Hidden names of the two apply paths in an error report (005's WallpaperDetailViewModel.StartDownload).
 /// The data is not in the repository: each name is a placeholder made from its own name.
 /// </summary>
 public static class ErrorReportEvent

@@ -12,8 +12,8 @@ using WallpaperType = Common.Consts.WallpaperType;
 namespace PrideNo.Gui.ViewModels;
 
 /// <summary>
-/// The apply steps the other parts of this class call under these names (.8, .9 and caa.cup
-/// called some of them B/b, d and D; .2 StartWallpaperApply, .3 ApplyWallpaperCoreAsync).
+/// The apply steps the other parts of this class call (.Commands, .Infoflow and .Carousel;
+/// .DownloadAndPreview StartWallpaperApply, .ApplyDownloaded ApplyWallpaperCoreAsync).
 /// </summary>
 public partial class WallpaperDetailViewModel
 {
@@ -85,7 +85,7 @@ public partial class WallpaperDetailViewModel
 
     /// <summary>
     /// Lock-screen apply (the legacy BackendApiHandler.ApplyDesklockWallpaperAsync): downloads the
-    /// package and, once done, DownloadAndExtract sets it as the lock screen (.5).
+    /// package and, once done, DownloadAndExtract sets it as the lock screen (.DownloadAndExtract).
     /// </summary>
     private async Task<ApplyResult> SetLockScreenWallpaperAsync(WallpaperInfo info)
     {
@@ -104,7 +104,7 @@ public partial class WallpaperDetailViewModel
     }
 
     /// <summary>
-    /// Shows the wallpaper's properties the way an apply does (OnSetWallpaper, .7): a wallpaper in
+    /// Shows the wallpaper's properties the way an apply does (OnSetWallpaper, .Property): a wallpaper in
     /// use opens its property window (W_PropertyConfig, counted as done), otherwise it is applied.
     /// </summary>
     private async Task<(ErrorCode, string)> ShowProperty()

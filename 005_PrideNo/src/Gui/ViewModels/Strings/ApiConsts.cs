@@ -1,7 +1,7 @@
 namespace PrideNo.Gui.ViewModels;
 
 /// <summary>
-/// Hidden strings: the detail view's hidden argument and report names (WallpaperDetailViewModel.5). The table's data is not in the repository: each entry reads its
+/// Hidden strings: the detail view's hidden argument and report names (WallpaperDetailViewModel.DownloadAndExtract). The table's data is not in the repository: each entry reads its
 /// cache slot and otherwise loads itself, which, with no data present, is a placeholder made from
 /// the entry's own name (distinct and stable).
 /// </summary>

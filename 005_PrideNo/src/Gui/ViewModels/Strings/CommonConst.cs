@@ -1,7 +1,7 @@
 namespace PrideNo.Gui.ViewModels;
 
 /// <summary>
-/// Hidden strings: the remote-setting group of the client settings (WallpaperDetailViewModel.9). The table's data is not in the repository: each entry reads its
+/// Hidden strings: the remote-setting group of the client settings (WallpaperDetailViewModel.Infoflow). The table's data is not in the repository: each entry reads its
 /// cache slot and otherwise loads itself, which, with no data present, is a placeholder made from
 /// the entry's own name (distinct and stable).
 /// </summary>

@@ -2,7 +2,7 @@ namespace PrideNo.Gui.ViewModels;
 
 /// <summary>
 /// Holds <see cref="UiRes"/>, the detail view's hidden UI strings as its apply steps name them
-/// (<c>Self.UiRes.X</c>, WallpaperDetailViewModel.6).
+/// (<c>Self.UiRes.X</c>, WallpaperDetailViewModel.SetWallpaper).
 /// </summary>
 internal static class Self
 {
