@@ -79,7 +79,7 @@ namespace PrideNo.Net
         public const string CheckUpgradePath = "/CheckUpgrade";
     }
 
-    /// <summary>Relative paths of the requests in EngineClient.4.cs, named after their request.</summary>
+    /// <summary>Relative paths of the requests in EngineClient.Queries.cs, named after their request.</summary>
     public static class Api
     {
         public const string GetPopularWallpapers = "GetPopularWallpapers";
@@ -96,7 +96,7 @@ namespace PrideNo.Net
         public const string GetElementInfo = "GetElementInfo/";
     }
 
-    /// <summary>Relative paths of the account requests in EngineClient.6.cs.</summary>
+    /// <summary>Relative paths of the account requests in EngineClient.Account.cs.</summary>
     public static class ApiPaths
     {
         public const string VISITOR_INIT = "visitor/init";
@@ -113,7 +113,7 @@ namespace PrideNo.Net
         public const string VISITOR_STORE = "visitor/store";
     }
 
-    /// <summary>Relative paths of the visitor requests in EngineClient.7.cs.</summary>
+    /// <summary>Relative paths of the visitor requests in EngineClient.Visitor.cs.</summary>
     public static class ApiPath
     {
         public const string VisitorSetting = "visitor-setting";
@@ -122,7 +122,7 @@ namespace PrideNo.Net
         public const string VisitorsQuery = "visitors/query";
     }
 
-    /// <summary>Private engine endpoints wrapped by AutoApi in EngineClient.3.cs.</summary>
+    /// <summary>Private engine endpoints wrapped by AutoApi in EngineClient.EngineApi.cs.</summary>
     public static class PrivateEngineApis
     {
         public const string harmonizationCurrentTask = "harmonization/current-task";
@@ -132,7 +132,7 @@ namespace PrideNo.Net
         public const string engineSettings = "engine-settings";
     }
 
-    /// <summary>Query keys and path pieces of the engine requests in EngineClient.3.cs.</summary>
+    /// <summary>Query keys and path pieces of the engine requests in EngineClient.EngineApi.cs.</summary>
     public static class EngineApis
     {
         public const string symbol = "&";
@@ -155,7 +155,7 @@ namespace PrideNo.Net
         public const string queryThird = "&third=";
     }
 
-    /// <summary>Public engine endpoints of EngineClient.3.cs.</summary>
+    /// <summary>Public engine endpoints of EngineClient.EngineApi.cs.</summary>
     public static class PublicEngineApis
     {
         public const string productions = nameof(productions);
