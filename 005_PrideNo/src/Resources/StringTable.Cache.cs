@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 namespace Resources
 {
     /// <summary>
-    /// The cache and the load the accessors of StringTable.cs and StringTable.2.cs call, and the
+    /// The cache and the load the accessors of StringTable.cs and StringTable.GetString.cs call, and the
     /// accessors the callers use that neither file defines. The table's data (the packed entries the
     /// offsets point into) is not in the repository: with no data present an entry yields a
     /// placeholder made from its own key (its index or name), so values stay distinct and stable.
