@@ -39,12 +39,12 @@ public partial class WallpaperService : IWallpaperService, IDisposable
     private nint _workerW;
     private nint _progman;
     private bool _isProgmanKilled;
-    private WorkerWDiagnosticSnapshot wC;
+    private WorkerWDiagnosticSnapshot _lastWorkerWDiagnosticSnapshot;
     private WindowEventHook _windowEventHook;
     private bool _needRestoreCarousel;
 
     /// <summary>How this process was started, recorded with each WorkerW discovery.</summary>
-    private readonly Lazy<string> WY = new Lazy<string>(() => string.Join(" ", Environment.GetCommandLineArgs().Skip(1)));
+    private readonly Lazy<string> _commandLine = new Lazy<string>(() => string.Join(" ", Environment.GetCommandLineArgs().Skip(1)));
 
     public WallpaperService(IUserSettingsService userSettingService, IDisplayService displayService, IWallpaperFactory wallpaperFactory)
     {
@@ -71,15 +71,10 @@ public partial class WallpaperService : IWallpaperService, IDisposable
     private IUserSettingsService Parameter => _userSettingService;
     private IUserSettingsService wallpaperConfig => _userSettingService;
 
-    private nint wa { get => _workerW; set => _workerW = value; }
-    private nint wB => _progman;
-    private bool wb { get => _isProgmanKilled; set => _isProgmanKilled = value; }
-    private AsyncLocal<WallpaperRestoreDiagnosticContext> wc => _restoreDiagnosticContext;
-
     public IWallpaper WallpaperSetting { get; private set; }
     public IWallpaper ActivedWallpaper { get; set; }
     public nint DesktopWorkerW => _workerW;
-    public WorkerWDiagnosticSnapshot LastWorkerWDiagnosticSnapshot => Volatile.Read(ref wC);
+    public WorkerWDiagnosticSnapshot LastWorkerWDiagnosticSnapshot => Volatile.Read(ref _lastWorkerWDiagnosticSnapshot);
 
     // ---- events ----
 
@@ -99,7 +94,7 @@ public partial class WallpaperService : IWallpaperService, IDisposable
     public event EventHandler WTerminalHandle;
     public event EventHandler OnDisplayChanged;
     /// <summary>Raised after each WorkerW discovery, once its snapshot is stored.</summary>
-    public event EventHandler wg;
+    public event EventHandler WorkerWDiscovered;
 
     private void OnWallpaperError(object sender, Exception e) => WallpaperError?.Invoke(sender, e);
 
@@ -128,8 +123,8 @@ public partial class WallpaperService : IWallpaperService, IDisposable
 
     private bool IsBusy() => _changeWallpaperSemaphore.CurrentCount == 0;
 
-    /// <summary>The obfuscated part names the window placement A(monitor, handle).</summary>
-    private Task<int> SetWallpaperPlayAreaSize(nint handle, IDisplayMonitor screen) => A(screen, handle);
+    /// <summary>Places the wallpaper window on the monitor (PlaceWallpaperWindowAsync).</summary>
+    private Task<int> SetWallpaperPlayAreaSize(nint handle, IDisplayMonitor screen) => PlaceWallpaperWindowAsync(screen, handle);
 
     /// <summary>
     /// A scene is rendered once by the engine player and mirrored to the other displays, so one
@@ -431,22 +426,16 @@ public partial class WallpaperService : IWallpaperService, IDisposable
         Log.Information("[WallpaperService] reattach progman={Progman} reason={Reason} {Text}", (long)_progman, reason, reasonText);
         if (_progman != IntPtr.Zero)
         {
-            await B(reason, null);
+            await RediscoverWorkerWAsync(reason, null);
         }
     }
 
-    private void WindowEventHook_EventReceived(object sender, WinEventHookEventArgs e) => B(sender, e);
+    private void WindowEventHook_EventReceived(object sender, WinEventHookEventArgs e) => OnWorkerWWindowEvent(sender, e);
 
-    private Task A(string restoreId, string sourceId) => WaitForWorkerWindowAsync(restoreId, sourceId);
-
-    private Task a(string origin, string sourceEventId) => B(origin, sourceEventId);
-
-    private Task<bool> a() => WaitForWorkerWInputSettle();
-
-    private static bool A(nint window) => window != IntPtr.Zero && WorkerWNative.IsWindow(window);
+    private static bool IsLiveWindow(nint window) => window != IntPtr.Zero && WorkerWNative.IsWindow(window);
 
     /// <summary>Makes the wallpaper window a child of the given desktop window.</summary>
-    private static bool A(nint child, nint parent)
+    private static bool SetParentWindow(nint child, nint parent)
     {
         if (!WorkerWNative.IsWindow(child) || !WorkerWNative.IsWindow(parent))
         {
@@ -456,14 +445,14 @@ public partial class WallpaperService : IWallpaperService, IDisposable
         return System.Runtime.InteropServices.Marshal.GetLastWin32Error() == 0;
     }
 
-    private static void A(nint window, out int processId, out int threadId)
+    private static void GetWindowProcessAndThread(nint window, out int processId, out int threadId)
     {
         processId = 0;
         threadId = window == IntPtr.Zero ? 0 : WorkerWNative.GetWindowThreadProcessId(window, out processId);
     }
 
     /// <summary>Whether Explorer runs, recorded with each discovery.</summary>
-    private static bool? g()
+    private static bool? IsExplorerRunning()
     {
         try
         {
@@ -480,13 +469,13 @@ public partial class WallpaperService : IWallpaperService, IDisposable
     /// desktop icons, then takes the WorkerW after the window hosting the icons, or else the one
     /// inside Progman (newer shells).
     /// </summary>
-    private WorkerWDiscoveryAttempt A(string updateId, string trigger, string restoreAttemptId, int attempt, Stopwatch clock)
+    private WorkerWDiscoveryAttempt DiscoverWorkerW(string updateId, string trigger, string restoreAttemptId, int attempt, Stopwatch clock)
     {
         var shellTray = WorkerWNative.FindWindow(LogMessages.Go(), null);
         var progman = WorkerWNative.FindWindow(LogMessages.Cn(), null);
         _progman = progman;
-        A(shellTray, out var shellTrayPid, out _);
-        A(progman, out var progmanPid, out _);
+        GetWindowProcessAndThread(shellTray, out var shellTrayPid, out _);
+        GetWindowProcessAndThread(progman, out var progmanPid, out _);
         var explorerPid = shellTrayPid != 0 ? shellTrayPid : progmanPid;
 
         bool sendOk = false;
@@ -512,13 +501,13 @@ public partial class WallpaperService : IWallpaperService, IDisposable
             return true;
         }, IntPtr.Zero);
         var progmanChild = progman == IntPtr.Zero ? IntPtr.Zero : WorkerWNative.FindWindowEx(progman, IntPtr.Zero, LogMessages.Co(), null);
-        A(defViewHost, out var defViewHostPid, out _);
+        GetWindowProcessAndThread(defViewHost, out var defViewHostPid, out _);
 
         var candidates = (sibling != IntPtr.Zero ? 1 : 0) + (progmanChild != IntPtr.Zero ? 1 : 0);
         var selected = sibling != IntPtr.Zero ? sibling : progmanChild;
         var strategy = sibling != IntPtr.Zero ? "sibling" : progmanChild != IntPtr.Zero ? "progman_child" : null;
-        A(selected, out var selectedPid, out _);
-        var valid = A(selected) && WorkerWNative.GetWindowRect(selected, out var rect) && rect.Right > rect.Left && rect.Bottom > rect.Top;
+        GetWindowProcessAndThread(selected, out var selectedPid, out _);
+        var valid = IsLiveWindow(selected) && WorkerWNative.GetWindowRect(selected, out var rect) && rect.Right > rect.Left && rect.Bottom > rect.Top;
         WorkerWWindowBounds bounds = null;
         if (selected != IntPtr.Zero && WorkerWNative.GetWindowRect(selected, out var r))
         {

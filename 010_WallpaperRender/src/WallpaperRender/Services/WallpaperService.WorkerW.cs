@@ -17,13 +17,13 @@ namespace WallpaperRender.Services;
 
 public partial class WallpaperService : IWallpaperService, IDisposable
 {
-    private async Task B(string origin, string sourceEventId)
+    private async Task RediscoverWorkerWAsync(string origin, string sourceEventId)
     {
         var context = new RestoreContext { Owner = this };
         context.WallpaperName = Guid.NewGuid().ToString(LogMessages.t());
         var startedUtc = DateTime.UtcNow;
         var clock = System.Diagnostics.Stopwatch.StartNew();
-        var restoreContext = this.wc.Value;
+        var restoreContext = this._restoreDiagnosticContext.Value;
         var attempts = new List<WorkerWDiscoveryAttempt>(5);
         Log.Information(
             LogMessages.lC(),
@@ -35,14 +35,14 @@ public partial class WallpaperService : IWallpaperService, IDisposable
 
         // Runs before the discovery loop so the shell has had a chance to create its worker window
         // before the first attempt.
-        await A(context.WallpaperName, origin);
+        await WaitForWorkerWindowAsync(context.WallpaperName, origin);
 
         // At most five discovery attempts with 2000 ms between them, so a total failure costs
         // about 8 seconds of waiting plus the attempts themselves.
         var retriesLeft = 5;
         for (var attemptNumber = 1; ; attemptNumber++)
         {
-            var discoveryAttempt = A(
+            var discoveryAttempt = DiscoverWorkerW(
                 context.WallpaperName,
                 origin,
                 restoreContext?.RestoreAttemptId,
@@ -51,10 +51,10 @@ public partial class WallpaperService : IWallpaperService, IDisposable
             attempts.Add(discoveryAttempt);
             // The shared handle is overwritten on every attempt, so after the loop it holds the
             // last attempt's result, which is zero when all five failed.
-            wa = new IntPtr(discoveryAttempt.SelectedWorkerWHandle);
+            _workerW = new IntPtr(discoveryAttempt.SelectedWorkerWHandle);
             Log.Information(LogMessages.lc(), discoveryAttempt);
 
-            if (wa != IntPtr.Zero)
+            if (_workerW != IntPtr.Zero)
             {
                 break;
             }
@@ -95,12 +95,12 @@ public partial class WallpaperService : IWallpaperService, IDisposable
             failureStage,
             sourceEventId,
             context.Discovery?.ProgmanHandle ?? 0L,
-            g(),
-            WY.Value,
+            IsExplorerRunning(),
+            _commandLine.Value,
             attempts);
         // Published with a volatile write because the snapshot is read from other threads, for
         // example through LastWorkerWDiagnosticSnapshot.
-        Volatile.Write(ref wC, diagnosticSnapshot);
+        Volatile.Write(ref _lastWorkerWDiagnosticSnapshot, diagnosticSnapshot);
 
         if (workerWVisible)
         {
@@ -108,7 +108,7 @@ public partial class WallpaperService : IWallpaperService, IDisposable
                 LogMessages.lF(),
                 context.WallpaperName,
                 origin,
-                wa.ToInt64(),
+                _workerW.ToInt64(),
                 attempts.Count,
                 clock.ElapsedMilliseconds,
                 restoreContext?.RestoreAttemptId,
@@ -120,7 +120,7 @@ public partial class WallpaperService : IWallpaperService, IDisposable
                 LogMessages.lf(),
                 context.WallpaperName,
                 origin,
-                wa.ToInt64(),
+                _workerW.ToInt64(),
                 context.Discovery.SelectedWorkerWValid,
                 context.Discovery.SelectedWorkerWVisible,
                 attempts.Count,
@@ -145,12 +145,12 @@ public partial class WallpaperService : IWallpaperService, IDisposable
 
         // Listeners are notified after the snapshot is stored, so they can read the new
         // diagnostics, and before attaching, so they also learn of a failed discovery.
-        wg?.Invoke(
+        WorkerWDiscovered?.Invoke(
             this,
             EventArgs.Empty);
         try
         {
-            if (wa != IntPtr.Zero)
+            if (_workerW != IntPtr.Zero)
             {
                 // Window reparenting has to run on the UI thread; exceptions from it are logged
                 // below rather than escaping the restore.
@@ -177,7 +177,7 @@ public partial class WallpaperService : IWallpaperService, IDisposable
     /// Returns 0 on success, 20118 when no worker window exists, 20119 when attaching to it fails,
     /// and 20134 when the wallpaper window itself is gone.
     /// </summary>
-    private async Task<int> b(nint windowHandle)
+    private async Task<int> AttachToWorkerWAsync(nint windowHandle)
     {
         // Version 6.1 takes the separate path below, which attaches directly to the Progman window
         // and hides the worker window instead.
@@ -186,12 +186,12 @@ public partial class WallpaperService : IWallpaperService, IDisposable
             var progmanWindow = NativeMethods.FindWindow(
                 LogMessages.Cn(),
                 null);
-            if (!wa.Equals(progmanWindow))
+            if (!_workerW.Equals(progmanWindow))
             {
-                NativeMethods.ShowWindow(wa, 0);
+                NativeMethods.ShowWindow(_workerW, 0);
             }
 
-            if (!A(windowHandle, progmanWindow))
+            if (!SetParentWindow(windowHandle, progmanWindow))
             {
                 if (!NativeMethods.IsWindow(windowHandle))
                 {
@@ -199,22 +199,22 @@ public partial class WallpaperService : IWallpaperService, IDisposable
                     return 20134;
                 }
 
-                Log.Error(LogMessages.Lw(), wa);
+                Log.Error(LogMessages.Lw(), _workerW);
                 return 20119;
             }
 
-            wa = progmanWindow;
+            _workerW = progmanWindow;
             return 0;
         }
 
         // Rediscover only when the cached handle is missing, no longer valid or hidden; this
         // awaits the restore, so the handle may change.
-        if (!(wa != IntPtr.Zero && A(wa) && NativeMethods.IsWindowVisible(wa)))
+        if (!(_workerW != IntPtr.Zero && IsLiveWindow(_workerW) && NativeMethods.IsWindowVisible(_workerW)))
         {
-            await a(LogMessages.LX(), null);
+            await RediscoverWorkerWAsync(LogMessages.LX(), null);
         }
 
-        if (wa == IntPtr.Zero)
+        if (_workerW == IntPtr.Zero)
         {
             Log.Warning(
                 LogMessages.Lx(),
@@ -222,16 +222,16 @@ public partial class WallpaperService : IWallpaperService, IDisposable
             return 20118;
         }
 
-        if (!NativeMethods.IsWindowVisible(wa))
+        if (!NativeMethods.IsWindowVisible(_workerW))
         {
-            Log.Information(LogMessages.LY(), wa);
+            Log.Information(LogMessages.LY(), _workerW);
             // A worker window that exists but is hidden gets shown before attaching, otherwise the
             // wallpaper behind it would not be seen.
-            NativeMethods.ShowWindow(wa, 5);
+            NativeMethods.ShowWindow(_workerW, 5);
         }
 
         Log.Information(LogMessages.Ly());
-        if (!A(windowHandle, wa))
+        if (!SetParentWindow(windowHandle, _workerW))
         {
             if (!NativeMethods.IsWindow(windowHandle))
             {
@@ -239,10 +239,10 @@ public partial class WallpaperService : IWallpaperService, IDisposable
                 return 20134;
             }
 
-            Log.Error(LogMessages.Lw(), wa);
+            Log.Error(LogMessages.Lw(), _workerW);
             // The cached handle is cleared after a failed attach so the next call rediscovers
             // instead of reusing it.
-            wa = IntPtr.Zero;
+            _workerW = IntPtr.Zero;
             return 20119;
         }
 
@@ -287,7 +287,7 @@ public partial class WallpaperService : IWallpaperService, IDisposable
     /// async void because it is an event handler; exceptions after the first await cannot be
     /// observed by the caller.
     /// </summary>
-    private async void B(
+    private async void OnWorkerWWindowEvent(
         object sender,
         WinEventHookEventArgs e)
     {
@@ -295,10 +295,10 @@ public partial class WallpaperService : IWallpaperService, IDisposable
             LogMessages.li(),
             e.WindowHandle,
             e.EventType,
-            wa);
+            _workerW);
         // Reacts only to destroy events for the cached worker window, or to any destroy once the
         // cached handle is no longer a window, so unrelated destroys return early.
-        if ((wa != e.WindowHandle && (wa == IntPtr.Zero || NativeMethods.IsWindow(wa))) ||
+        if ((_workerW != e.WindowHandle && (_workerW == IntPtr.Zero || NativeMethods.IsWindow(_workerW))) ||
             e.EventType != WindowEvent.EVENT_OBJECT_DESTROY)
         {
             return;
@@ -306,7 +306,7 @@ public partial class WallpaperService : IWallpaperService, IDisposable
 
         // Records whether the other tracked window also disappeared, which marks a shell restart
         // rather than the loss of a single window.
-        wb = !NativeMethods.IsWindow(wB);
+        _isProgmanKilled = !NativeMethods.IsWindow(_progman);
         var correlationId = Guid.NewGuid().ToString(LogMessages.t());
         var shellWindow = NativeMethods.FindWindow(
             LogMessages.Go(),
@@ -314,13 +314,13 @@ public partial class WallpaperService : IWallpaperService, IDisposable
         var progmanWindow = NativeMethods.FindWindow(
             LogMessages.Cn(),
             null);
-        A(shellWindow, out var shellProcessId, out var shellThreadId);
-        A(progmanWindow, out var progmanProcessId, out var progmanThreadId);
+        GetWindowProcessAndThread(shellWindow, out var shellProcessId, out var shellThreadId);
+        GetWindowProcessAndThread(progmanWindow, out var progmanProcessId, out var progmanThreadId);
         Log.Warning(
             LogMessages.lJ(),
             correlationId,
             e.WindowHandle.ToInt64(),
-            wa.ToInt64(),
+            _workerW.ToInt64(),
             shellWindow.ToInt64(),
             shellProcessId,
             shellThreadId,
@@ -335,22 +335,22 @@ public partial class WallpaperService : IWallpaperService, IDisposable
             hadWallpapers,
             hadWallpapers ? null : LogMessages.lK());
         // Cleared before the restore so nothing uses the destroyed handle while discovery runs.
-        wa = IntPtr.Zero;
+        _workerW = IntPtr.Zero;
 
-        await B(LogMessages.lk(), correlationId);
+        await RediscoverWorkerWAsync(LogMessages.lk(), correlationId);
 
         Log.Information(
             LogMessages.lL(),
             correlationId,
-            wa == IntPtr.Zero ? LogMessages.lm() : hadWallpapers ? LogMessages.lM() : LogMessages.ll(),
-            wa.ToInt64());
+            _workerW == IntPtr.Zero ? LogMessages.lm() : hadWallpapers ? LogMessages.lM() : LogMessages.ll(),
+            _workerW.ToInt64());
     }
 
     /// <summary>
     /// Returns the code from the attach step, or 20120 when an exception occurs while placing the
     /// window.
     /// </summary>
-    private async Task<int> A(
+    private async Task<int> PlaceWallpaperWindowAsync(
         IDisplayMonitor monitor,
         nint windowHandle)
     {
@@ -360,12 +360,12 @@ public partial class WallpaperService : IWallpaperService, IDisposable
         var result = 0;
         try
         {
-            result = await b(windowHandle);
+            result = await AttachToWorkerWAsync(windowHandle);
             if (result == 0)
             {
                 // Without a worker window the wallpaper is placed in screen coordinates at the
                 // monitor bounds.
-                if (wa == IntPtr.Zero)
+                if (_workerW == IntPtr.Zero)
                 {
                     Log.Information(LogMessages.Lz());
                     var windowPositionResult = NativeMethods.SetWindowPos(
@@ -383,12 +383,12 @@ public partial class WallpaperService : IWallpaperService, IDisposable
                 }
                 else
                 {
-                    await a();
+                    await WaitForWorkerWInputSettle();
                     // Converts the worker window's origin into screen coordinates; the child
                     // position is then the monitor origin minus that origin. For example, a worker
                     // at (-1920, 0) and a monitor at (0, 0) give (1920, 0).
                     NativeMethods.MapWindowPoints(
-                        wa,
+                        _workerW,
                         IntPtr.Zero,
                         ref windowRect,
                         2);
