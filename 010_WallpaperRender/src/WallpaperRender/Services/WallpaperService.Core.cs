@@ -57,19 +57,8 @@ public partial class WallpaperService : IWallpaperService, IDisposable
     // ---- one thing, several names ----
 
     public List<IWallpaper> Wallpapers => _wallpapers;
-    private List<IWallpaper> WPItems => _wallpapers;
-    private List<IWallpaperLayoutModel> pendingRestoreLayouts => _wallpaperLayoutModels;
-    private List<IWallpaperLayoutModel> _wallpaperLayoutList => _wallpaperLayoutModels;
     /// <summary>The layouts saved with the settings for the next start.</summary>
     private List<IWallpaperLayoutModel> WallpaperLayout => _userSettingService.WallpaperLayout;
-
-    private IDisplayService DisplayManager => _displayService;
-    private IDisplayService _displayManager => _displayService;
-    private IDisplayService displayService => _displayService;
-
-    private IUserSettingsService _settingsViewModel => _userSettingService;
-    private IUserSettingsService Parameter => _userSettingService;
-    private IUserSettingsService wallpaperConfig => _userSettingService;
 
     public IWallpaper WallpaperSetting { get; private set; }
     public IWallpaper ActivedWallpaper { get; set; }
@@ -82,10 +71,8 @@ public partial class WallpaperService : IWallpaperService, IDisposable
     public event EventHandler WallpaperChanged { add => ChangedEvent += value; remove => ChangedEvent -= value; }
 
     public event EventHandler<Exception> WallpaperError;
-    private EventHandler<Exception> OnWallpaperException => WallpaperError;
 
     public event EventHandler<ErrorCode> ReportError;
-    private EventHandler<ErrorCode> WShowTip => ReportError;
 
     public event EventHandler<WallpaperErrorReport> ReportErrorWithMessage;
     public event EventHandler WallpaperRestoreCarousel;
@@ -235,7 +222,7 @@ public partial class WallpaperService : IWallpaperService, IDisposable
             Log.Information("[WallpaperService] a full-screen application covers a display");
             if (showTip)
             {
-                WShowTip?.Invoke(this, ErrorCode.FullScreenCover);
+                ReportError?.Invoke(this, ErrorCode.FullScreenCover);
             }
         }
         return Task.CompletedTask;

@@ -22,12 +22,12 @@ public partial class WallpaperService : IWallpaperService, IDisposable
         {
             Log.Information("Start RestoreWallpaperAsync.");
             var wallpapers = Wallpapers;
-            switch (Parameter.Settings.WallpaperArrangement)
+            switch (_userSettingService.Settings.WallpaperArrangement)
             {
                 case WallpaperArrangement.expand:
                 {
                     var primaryscreenLayout = _wallpaperLayoutModels.FindAll(t => t.Wallpaper.IsPrimaryScreenWallpaper);
-                    var screens = DisplayManager.DisplayMonitors.ToArray();
+                    var screens = _displayService.DisplayMonitors.ToArray();
                     // This loop iterates a snapshot because _wallpaperLayoutModels is changed
                     // inside it at lines 54 and 56.
                     foreach (var layoutModel in _wallpaperLayoutModels.ToList())
@@ -79,7 +79,7 @@ public partial class WallpaperService : IWallpaperService, IDisposable
                 }
                 case WallpaperArrangement.duplicate:
                     Log.Information(
-                        $"WallpaperService.RestoreWallpaperAsync.primary only {DisplayManager.DisplayMonitors.Count}.{_wallpaperLayoutModels.Count}");
+                        $"WallpaperService.RestoreWallpaperAsync.primary only {_displayService.DisplayMonitors.Count}.{_wallpaperLayoutModels.Count}");
                     EnableDesktopIcon();
                     break;
             }
@@ -96,8 +96,8 @@ public partial class WallpaperService : IWallpaperService, IDisposable
         try
         {
             // This guard makes the [0] index below and in the log safe.
-            if (DisplayManager.DisplayMonitors.Count <= 0 || _wallpaperLayoutModels.Count <= 0) return;
-            var primaryscreen = DisplayManager.PrimaryDisplayMonitor;
+            if (_displayService.DisplayMonitors.Count <= 0 || _wallpaperLayoutModels.Count <= 0) return;
+            var primaryscreen = _displayService.PrimaryDisplayMonitor;
             var layoutModels = _wallpaperLayoutModels.FirstOrDefault(
                 t => t.Display.DeviceName.Equals(primaryscreen.DeviceName), _wallpaperLayoutModels[0]);
             if (primaryscreen == null || layoutModels == null) return;
@@ -134,7 +134,7 @@ public partial class WallpaperService : IWallpaperService, IDisposable
             foreach (var layoutModel in primaryscreenLayoutModels)
             {
                 var wallpaperModel = layoutModel.Wallpaper;
-                var m_display = DisplayManager.DisplayMonitors.FirstOrDefault(t =>
+                var m_display = _displayService.DisplayMonitors.FirstOrDefault(t =>
                     t.DeviceName.Equals(layoutModel.Display.DeviceName));
                 if (m_display == null)
                 {
@@ -194,7 +194,7 @@ public partial class WallpaperService : IWallpaperService, IDisposable
             var havePrimaryDisplay = false;
             foreach (var layoutModel in wallpaperLayoutModels)
             {
-                var m_display = DisplayManager.DisplayMonitors.FirstOrDefault(t =>
+                var m_display = _displayService.DisplayMonitors.FirstOrDefault(t =>
                     t.DeviceName.Equals(layoutModel.Display.DeviceName));
                 if (m_display == null)
                 {
@@ -216,7 +216,7 @@ public partial class WallpaperService : IWallpaperService, IDisposable
                 {
                     if (!layoutModel.Wallpaper.IsPrimaryScreenWallpaper) continue;
                     var toFsOptions = layoutModel.Wallpaper;
-                    var m_primaryscreen = DisplayManager.PrimaryDisplayMonitor;
+                    var m_primaryscreen = _displayService.PrimaryDisplayMonitor;
                     toFsOptions.WallpaperInfo.Retry = retry;
                     var i = await SetWallpaperAsync(toFsOptions, m_primaryscreen, false, true, false, true);
                     errorCodes.Add(i);
@@ -233,7 +233,7 @@ public partial class WallpaperService : IWallpaperService, IDisposable
             {
                 foreach (var layoutModel in wallpaperLayoutModels)
                 {
-                    var m_display = DisplayManager.DisplayMonitors.FirstOrDefault(
+                    var m_display = _displayService.DisplayMonitors.FirstOrDefault(
                         t => t.DeviceName.Equals(layoutModel.Display.DeviceName));
                     var wallpaperModel = layoutModel.Wallpaper;
                     if (m_display == null)

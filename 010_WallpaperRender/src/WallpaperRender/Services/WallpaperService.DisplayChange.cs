@@ -35,7 +35,7 @@ namespace WallpaperRender.Services
                 await OnDisplaysChangedInternal_(e.Reason, e.ReasonText);
                 await ArrangeWallpapersAsync();
                 if (isAnyWallpaperCurrentlyOpen)
-                    OnWallpaperException?.Invoke(this, new WallpaperRestoreException(null, e.ReasonText));
+                    WallpaperError?.Invoke(this, new WallpaperRestoreException(null, e.ReasonText));
             }
             catch (Exception ex)
             {
@@ -56,8 +56,8 @@ namespace WallpaperRender.Services
                 var monitors = _displayService.DisplayMonitors.ToList();
                 // If no monitor matches the saved selection, the primary monitor becomes the
                 // selected display and is saved.
-                _settingsViewModel.Settings.SelectedDisplay = (monitors.Find(IsSelectedDisplay) ?? _displayService.PrimaryDisplayMonitor) as Common.Display.DisplayMonitor;
-                _settingsViewModel.Save<ISettingsModel>();
+                _userSettingService.Settings.SelectedDisplay = (monitors.Find(IsSelectedDisplay) ?? _displayService.PrimaryDisplayMonitor) as Common.Display.DisplayMonitor;
+                _userSettingService.Save<ISettingsModel>();
                 // Restore runs only for FromInit, so other reasons only update the display device.
                 if (reason == DisplayChangedReason.FromInit)
                     await StartRestoreWallapersAsync(reason, reasonText);
@@ -97,7 +97,7 @@ namespace WallpaperRender.Services
                         isQualityDowngrade: false).ContinueWith(UnobservedTaskExceptionHandler, TaskContinuationOptions.OnlyOnFaulted);
                     // In Copy arrangement a single wallpaper covers every display, so only the
                     // first entry is re-applied.
-                    if (_settingsViewModel.Settings.WallpaperArrangement == WallpaperArrangement.Copy)
+                    if (_userSettingService.Settings.WallpaperArrangement == WallpaperArrangement.Copy)
                         break;
                 }
             }
@@ -147,7 +147,7 @@ namespace WallpaperRender.Services
                         useTransition: true,
                         isStartupCreate: false,
                         isQualityDowngrade: false).ContinueWith(UnobservedTaskExceptionHandler, TaskContinuationOptions.OnlyOnFaulted);
-                    if (_settingsViewModel.Settings.WallpaperArrangement == WallpaperArrangement.Copy)
+                    if (_userSettingService.Settings.WallpaperArrangement == WallpaperArrangement.Copy)
                         break;
                 }
 
@@ -156,7 +156,7 @@ namespace WallpaperRender.Services
                     // The last wallpaper supplies the model for the notification. LastOrDefault
                     // cannot be null here because the list is non-empty.
                     IWallpaper iWallpaper = exceptions.LastOrDefault();
-                    OnWallpaperException?.Invoke(this,
+                    WallpaperError?.Invoke(this,
                     new WorkerWDestoryedException(iWallpaper?.Model,
                     _isProgmanKilled ? LogMessages.WSWorkerWDestoryed() : LogMessages.WSWorkerWDestoryedCaused()));
                 }
@@ -182,7 +182,7 @@ namespace WallpaperRender.Services
             // This takes Wallpapers directly, without ToList, so the RemoveAll and Clear calls
             // below act on whatever list Wallpapers returns. RestartProgman takes a copy instead.
             List<IWallpaper> exceptions = Wallpapers;
-            switch (_settingsViewModel.Settings.WallpaperArrangement)
+            switch (_userSettingService.Settings.WallpaperArrangement)
             {
                 case WallpaperArrangement.Per:
                     if (exceptions.Count == 0)
@@ -197,11 +197,11 @@ namespace WallpaperRender.Services
                         {
                             Log.Information($"{LogMessages.WSStartRestoreWallpaperClose()}{wallpaper.Screen.DeviceName}{LogMessages.BoundsSeparator()}{wallpaper.Screen.Bounds}");
                             await wallpaper.Close();
-                            _wallpaperLayoutList.Add(new WallpaperLayoutModel((Common.Display.DisplayMonitor)wallpaper.Screen, (WallpaperModel)wallpaper.Model));
+                            _wallpaperLayoutModels.Add(new WallpaperLayoutModel((Common.Display.DisplayMonitor)wallpaper.Screen, (WallpaperModel)wallpaper.Model));
                         }
 
                         if (willBeClearWallpapers.Count > 0)
-                            OnWallpaperException?.Invoke(this, new WallpaperStartRestoreException(null, reasonText));
+                            WallpaperError?.Invoke(this, new WallpaperStartRestoreException(null, reasonText));
 
                         exceptions.RemoveAll(v => willBeClearWallpapers.Contains(v));
                         foreach (var wallpaper in exceptions)
@@ -222,11 +222,11 @@ namespace WallpaperRender.Services
                         }
                         foreach (var wallpaper in exceptions.FindAll(w => DisplayHelper.IsValidDevice(w.Screen.DeviceName, w.Screen.Bounds) == false))
                         {
-                            _wallpaperLayoutList.Add(new WallpaperLayoutModel((Common.Display.DisplayMonitor)wallpaper.Screen, (WallpaperModel)wallpaper.Model));
+                            _wallpaperLayoutModels.Add(new WallpaperLayoutModel((Common.Display.DisplayMonitor)wallpaper.Screen, (WallpaperModel)wallpaper.Model));
                         }
                         exceptions.RemoveAll(w => DisplayHelper.IsValidDevice(w.Screen.DeviceName, w.Screen.Bounds) == false);
                         // Unlike the init path, this notifies even when no device became invalid.
-                        OnWallpaperException?.Invoke(this, new WallpaperStartRestoreException(null, reasonText));
+                        WallpaperError?.Invoke(this, new WallpaperStartRestoreException(null, reasonText));
                     }
 
                     break;
@@ -239,14 +239,14 @@ namespace WallpaperRender.Services
                     // closed, and the list is then emptied.
                     foreach (var wallpaper in exceptions)
                     {
-                        _wallpaperLayoutList.Add(new WallpaperLayoutModel((Common.Display.DisplayMonitor)wallpaper.Screen, (WallpaperModel)wallpaper.Model));
+                        _wallpaperLayoutModels.Add(new WallpaperLayoutModel((Common.Display.DisplayMonitor)wallpaper.Screen, (WallpaperModel)wallpaper.Model));
                         Log.Information(LogMessages.WSStartRestoreWallpaperCloseFile() + wallpaper.Model.FilePath);
                         Log.Information($"{LogMessages.WSStartRestoreWallpaperClose()}{wallpaper.Screen.DeviceName}{LogMessages.BoundsSeparator()}{wallpaper.Screen.Bounds}");
                         await wallpaper.Close();
                     }
                     exceptions.Clear();
 
-                    OnWallpaperException?.Invoke(this, new WallpaperStartRestoreException(null, reasonText));
+                    WallpaperError?.Invoke(this, new WallpaperStartRestoreException(null, reasonText));
                     break;
             }
         }

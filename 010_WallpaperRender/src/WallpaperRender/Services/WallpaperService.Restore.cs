@@ -29,7 +29,7 @@ namespace WallpaperRender.Services
                 bool isupdating = false;
                 if (NeedRestoreWallpaper(out isupdating, diagnosticContext))//需要恢复壁纸
                 {
-                    List<IWallpaperLayoutModel> wallpaperLayouts = this.wallpaperConfig.WallpaperLayout;
+                    List<IWallpaperLayoutModel> wallpaperLayouts = this._userSettingService.WallpaperLayout;
                     IWallpaperLayoutModel firstRestoreLayout = wallpaperLayouts.FirstOrDefault();
                     firstRestoreWallpaperModel = firstRestoreLayout?.Wallpaper;
                     // Captured up front because a successful restore resets FailErrorCode to 0,
@@ -38,9 +38,9 @@ namespace WallpaperRender.Services
                     // Computed before restoring so telemetry reflects whether any layout was
                     // predicted to be reverting, even if a later step throws.
                     restoreIncludesPredicatedReverting = wallpaperLayouts.Any(layout => layout.PredicateReverting);
-                    if (this.wallpaperConfig.Settings.WallpaperArrangement == WallpaperArrangement.独立 ||
-                        this.wallpaperConfig.Settings.WallpaperArrangement == WallpaperArrangement.异步 ||
-                        this.wallpaperConfig.Settings.WallpaperArrangement == WallpaperArrangement.复制)
+                    if (this._userSettingService.Settings.WallpaperArrangement == WallpaperArrangement.独立 ||
+                        this._userSettingService.Settings.WallpaperArrangement == WallpaperArrangement.异步 ||
+                        this._userSettingService.Settings.WallpaperArrangement == WallpaperArrangement.复制)
                     {
                         if (wallpaperLayouts.Count > 0)
                         {
@@ -62,7 +62,7 @@ namespace WallpaperRender.Services
                             // Only the first layout is restored in these arrangement modes, and
                             // always on the primary monitor, whatever display it was saved for
                             // (a copy is set on every display from there).
-                            int restoreWallpaperResult = await SetWallpaperAsync(wallpaperLayouts[0].Wallpaper, displayService.PrimaryDisplayMonitor, false, true, false, true);
+                            int restoreWallpaperResult = await SetWallpaperAsync(wallpaperLayouts[0].Wallpaper, _displayService.PrimaryDisplayMonitor, false, true, false, true);
 
                             restoreWallpaperResp.ErrCode = restoreWallpaperResult;
                             restoreWallpaperResp.Sucecss = restoreWallpaperResult == 0;
@@ -89,7 +89,7 @@ namespace WallpaperRender.Services
                             wallpaperLayout = null;
                         }
                     }
-                    else if (this.wallpaperConfig.Settings.WallpaperArrangement == WallpaperArrangement.平铺)
+                    else if (this._userSettingService.Settings.WallpaperArrangement == WallpaperArrangement.平铺)
                     {
                         Log.Information(Resources.LogMessages.KU());
 
@@ -126,16 +126,16 @@ namespace WallpaperRender.Services
 
                 try
                 {
-                    // Counts only layouts newly added to pendingRestoreLayouts; ones already
+                    // Counts only layouts newly added to _wallpaperLayoutModels; ones already
                     // queued are not added twice.
                     int clearcount = 0;
                     foreach (var item in restoreWallpaperResp.Wallpapers)
                     {
                         // Reference equality on the converted layout objects, so a second
                         // conversion of the same layout is not recognized as a duplicate.
-                        if (!this.pendingRestoreLayouts.Any(x => x == item))
+                        if (!this._wallpaperLayoutModels.Any(x => x == item))
                         {
-                            this.pendingRestoreLayouts.Add(item);
+                            this._wallpaperLayoutModels.Add(item);
                             clearcount++;
                         }
 
@@ -184,8 +184,8 @@ namespace WallpaperRender.Services
             {
                 Log.Information(Resources.LogMessages.Ky());
 
-                // This is the same list object as WPItems, not a copy.
-                List<IWallpaper> items = this.WPItems;
+                // This is the same list object as _wallpapers, not a copy.
+                List<IWallpaper> items = this._wallpapers;
 
                 foreach (var item in items)
                 {
@@ -196,10 +196,10 @@ namespace WallpaperRender.Services
                         this.WallpaperLayout.Add(new WallpaperLayoutModel((DisplayMonitor)item.Screen, (WallpaperModel)item.Model));
                     }
                     // Each wallpaper is closed in sequence; if one throws, the rest stay open and
-                    // are not removed from WPItems.
+                    // are not removed from _wallpapers.
                     await item.Close();
                 }
-                this.WPItems.RemoveAll(x => items.Contains(x));
+                this._wallpapers.RemoveAll(x => items.Contains(x));
             }
             catch (Exception e)
             {

@@ -136,7 +136,7 @@ public partial class WallpaperService : IWallpaperService, IDisposable
             rect.Right - rect.Left,
             rect.Bottom - rect.Top);
 
-        var monitorBounds = _displayManager.VirtualScreenBounds;
+        var monitorBounds = _displayService.VirtualScreenBounds;
         Log.Information(
             "[WallpaperService] Primary monitor bounds left={Left} top={Top} width={Width} height={Height}",
             monitorBounds.X,
@@ -184,7 +184,7 @@ public partial class WallpaperService : IWallpaperService, IDisposable
         // any failed pass sets coverDetected, so every false return reaches it.
         if (coverDetected)
         {
-            WShowTip?.Invoke(this, ErrorCode.FullScreenCover);
+            ReportError?.Invoke(this, ErrorCode.FullScreenCover);
         }
         return false;
     }
