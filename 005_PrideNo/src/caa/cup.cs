@@ -1,7 +1,7 @@
 namespace caa
 {
     /// <summary>
-    /// PrideNo's hidden-string table named by its callers (Program, the composition interop under C/,
+    /// PrideNo's hidden-string table named by its callers (Program, the card skeleton animation (AnimatedVisuals/CardLoading.cs),
     /// the wallpaper detail and suggestion view models). The table's data is not in the repository:
     /// each accessor reads its cache slot and otherwise loads its entry, which, with no data present,
     /// is a placeholder made from the accessor's own name (distinct and stable).

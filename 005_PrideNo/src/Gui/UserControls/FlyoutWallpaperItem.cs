@@ -8,7 +8,7 @@ namespace PrideNo.Gui.UserControls;
 /// </summary>
 public sealed partial class FlyoutWallpaperItem : UserControl
 {
-    // Placeholder size: the image area of the wallpaper-card skeleton (C/createDesktopWindowCompositionTargetForWindow.g.cs).
+    // Placeholder size: the image area of the wallpaper-card skeleton (AnimatedVisuals/CardLoading.cs).
     private const int CoverWidth = 274;
     private const int CoverHeight = 155;
 

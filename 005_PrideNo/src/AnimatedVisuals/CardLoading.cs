@@ -1,7 +1,7 @@
 #pragma warning disable 0108
-namespace C
+namespace AnimatedVisuals
 {
-    internal sealed class createDesktopWindowCompositionTargetForWindow : global::Microsoft.UI.Xaml.Controls.IAnimatedVisualSource, global::Microsoft.UI.Xaml.Controls.IAnimatedVisualSource2
+    internal sealed class CardLoading : global::Microsoft.UI.Xaml.Controls.IAnimatedVisualSource, global::Microsoft.UI.Xaml.Controls.IAnimatedVisualSource2
     {
         internal const long DurationTicks = 10000000;
 

@@ -5,15 +5,15 @@ using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Animation;
 using Microsoft.UI.Xaml.Shapes;
 
-namespace C;
+namespace PrideNo.Gui.Controls;
 
 /// <summary>
 /// Skeleton placeholder grid: a title bar, a row of author cards, a second title bar and a grid of
 /// cards that fills the current size.
 /// </summary>
-class Cv : Microsoft.UI.Xaml.Controls.Grid
+class SkeletonGrid : Microsoft.UI.Xaml.Controls.Grid
 {
-    public Cv()
+    public SkeletonGrid()
     {
         this.SizeChanged += OnSizeChanged;
     }
@@ -49,7 +49,7 @@ class Cv : Microsoft.UI.Xaml.Controls.Grid
 
         var rect = new Microsoft.UI.Xaml.Shapes.Rectangle();
         rect.Height = 1;
-        rect.Fill = new SolidColorBrush(C.CH.DividerColor.ToColor());
+        rect.Fill = new SolidColorBrush(SkeletonColors.DividerColor.ToColor());
         rect.VerticalAlignment = VerticalAlignment.Top;
         // Using leftOffset on both sides makes the divider span exactly the centred columns.
         rect.Margin = new Microsoft.UI.Xaml.Thickness(leftOffset, 39, leftOffset, 8);
@@ -92,7 +92,7 @@ class Cv : Microsoft.UI.Xaml.Controls.Grid
 
         rect = new Microsoft.UI.Xaml.Shapes.Rectangle();
         rect.Height = 1;
-        rect.Fill = new SolidColorBrush(C.CH.DividerColor.ToColor());
+        rect.Fill = new SolidColorBrush(SkeletonColors.DividerColor.ToColor());
         rect.VerticalAlignment = VerticalAlignment.Top;
         rect.Margin = new Microsoft.UI.Xaml.Thickness(leftOffset, 191, leftOffset, 8);
         this.Children.Add(rect);
@@ -124,7 +124,7 @@ class Cv : Microsoft.UI.Xaml.Controls.Grid
             player = new AnimatedVisualPlayer()
             {
                 AutoPlay = true,
-                Source = new createDesktopWindowCompositionTargetForWindow()
+                Source = new AnimatedVisuals.CardLoading()
             };
             player.Width = 283;
             player.Height = 235;
