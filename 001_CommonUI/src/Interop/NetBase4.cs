@@ -48,7 +48,7 @@ namespace Interop
             }
             return new string[1];
         }
-        public delegate IntPtr ArgvCallback(ab hook_code, IntPtr w_param, IntPtr l_param, out bool handled);
+        public delegate IntPtr ArgvCallback(HookCode hook_code, IntPtr w_param, IntPtr l_param, out bool handled);
     }
 }
 namespace Interop {

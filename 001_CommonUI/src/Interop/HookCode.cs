@@ -3,7 +3,7 @@ namespace Interop
     /// <summary>
     /// Hook code passed to CommandLineNative.ArgvCallback (HC_* values of a Windows hook).
     /// </summary>
-    internal enum ab
+    internal enum HookCode
     {
         HC_ACTION = 0,
     }
