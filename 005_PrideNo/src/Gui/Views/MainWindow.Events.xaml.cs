@@ -191,7 +191,7 @@ public sealed partial class MainWindow : Window
         {
             // Completes the launcher-init task; SetResult throws if the task was already
             // completed, so this handler must run only once.
-            apl.SetResult(true);
+            _launcherInitTcs.SetResult(true);
             NavigateToPage(typeof(IndexPage), null);
             ShowMainContent();
 

@@ -16,15 +16,15 @@ namespace PrideNo.Gui.Views;
 /// </summary>
 public sealed partial class MainWindow
 {
-    private PropertiesConfigWindow apc;
+    private PropertiesConfigWindow _propertiesConfigWindow;
     private PropertiesConfigWindow _applyWindow;
-    private UpgradeWindow apD;
+    private UpgradeWindow _upgradeWindow;
     private PreviewWindow previewWindow;
     private PreviewWindow _previewWindow;
     private Window _guideWindow;
     private LogWindow _logWindow;
-    private ContentDialog apE;
-    private ContentDialog ape;
+    private ContentDialog _chooseScreenDialog;
+    private ContentDialog _uploadDialog;
     private readonly SemaphoreSlim _buildPreviewWindowSemaphoreSlim = new(1, 1);
 
     private Type _currentPageType;
@@ -37,12 +37,12 @@ public sealed partial class MainWindow
 
     private void PropertiesConfigWindow_OnClosed(object sender, WindowEventArgs args)
     {
-        apc = null;
+        _propertiesConfigWindow = null;
     }
 
     private void UpgradeWindow_Closed(object sender, WindowEventArgs args)
     {
-        apD = null;
+        _upgradeWindow = null;
     }
 
     private void PreviewWindow_Closed(object sender, WindowEventArgs args)
@@ -123,7 +123,7 @@ public sealed partial class MainWindow
     }
 
     /// <summary>Set once the launcher has finished its start (OnEvent(LauncherInitStatus)); StartCompletedAsync waits for it.</summary>
-    private readonly TaskCompletionSource<bool> apl = new();
+    private readonly TaskCompletionSource<bool> _launcherInitTcs = new();
 
     /// <summary>The main window's toast host: the App's main toast view model.</summary>
     private PrideNo.Gui.ViewModels.ToastViewModel ToastHost => App.MainToastViewModel;

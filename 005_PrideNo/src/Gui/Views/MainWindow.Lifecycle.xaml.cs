@@ -69,7 +69,7 @@ public sealed partial class MainWindow : Window
     {
         // Waits at most five seconds; the false argument is passed to WithTimeoutAsync so a
         // timeout returns here instead of blocking the caller.
-        await apl.Task.WithTimeoutAsync(TimeSpan.FromSeconds(5), false);
+        await _launcherInitTcs.Task.WithTimeoutAsync(TimeSpan.FromSeconds(5), false);
     }
 
     private async void CleanUpOptimizeMemory()

@@ -22,9 +22,9 @@ public sealed partial class MainWindow
     {
         if (_isExiting) return;
         _isExiting = true;
-        apc?.Close();
+        _propertiesConfigWindow?.Close();
         _applyWindow?.Close();
-        apD?.Close();
+        _upgradeWindow?.Close();
         previewWindow?.Close();
         _previewWindow?.Close();
         _guideWindow?.Close();

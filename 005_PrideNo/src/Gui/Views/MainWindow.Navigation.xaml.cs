@@ -48,28 +48,28 @@ namespace PrideNo.Gui.Views
         public void ShowPropertiesConfigWindow(ApplyedInformation applyedWallpaper, string title,
             bool fromUiReady = false, bool fromEditor = false, bool auto = false)
         {
-            if (apc != null)
+            if (_propertiesConfigWindow != null)
             {
-                apc.UpdateWallpaper(applyedWallpaper, fromUiReady, fromEditor);
+                _propertiesConfigWindow.UpdateWallpaper(applyedWallpaper, fromUiReady, fromEditor);
 
-                apc.ActivateAndShowForeground();
+                _propertiesConfigWindow.ActivateAndShowForeground();
 
                 return;
             }
 
-            apc = new PropertiesConfigWindow(applyedWallpaper, title, fromUiReady, fromEditor, auto);
+            _propertiesConfigWindow = new PropertiesConfigWindow(applyedWallpaper, title, fromUiReady, fromEditor, auto);
 
-            apc.Title = UiAssets.UI_0017;
-            apc.SetIcon(UiAssets.MainIconPath);
+            _propertiesConfigWindow.Title = UiAssets.UI_0017;
+            _propertiesConfigWindow.SetIcon(UiAssets.MainIconPath);
 
-            apc.Closed += PropertiesConfigWindow_OnClosed;
+            _propertiesConfigWindow.Closed += PropertiesConfigWindow_OnClosed;
 
-            apc.SetIsMaximizable(false);
-            apc.SetIsMinimizable(false);
-            apc.SetIsResizable(false);
-            apc.SetWindowSize(360, 720);
-            apc.CenterOnScreen();
-            apc.ActivateAndShowForeground();
+            _propertiesConfigWindow.SetIsMaximizable(false);
+            _propertiesConfigWindow.SetIsMinimizable(false);
+            _propertiesConfigWindow.SetIsResizable(false);
+            _propertiesConfigWindow.SetWindowSize(360, 720);
+            _propertiesConfigWindow.CenterOnScreen();
+            _propertiesConfigWindow.ActivateAndShowForeground();
         }
 
         /// <summary>
@@ -79,23 +79,23 @@ namespace PrideNo.Gui.Views
         /// </summary>
         public void ShowUpgradeWindow()
         {
-            if (apD != null)
+            if (_upgradeWindow != null)
             {
-                apD.ActivateAndShowForeground();
+                _upgradeWindow.ActivateAndShowForeground();
             }
             else
             {
-                apD = new UpgradeWindow();
+                _upgradeWindow = new UpgradeWindow();
 
-                apD.Title = UiAssets.UI_0017;
-                apD.SetIcon(UiAssets.MainIconPath);
+                _upgradeWindow.Title = UiAssets.UI_0017;
+                _upgradeWindow.SetIcon(UiAssets.MainIconPath);
 
-                apD.Closed += UpgradeWindow_Closed;
+                _upgradeWindow.Closed += UpgradeWindow_Closed;
 
-                apD.SetIsMaximizable(false);
-                apD.SetIsMinimizable(false);
-                apD.SetIsResizable(false);
-                apD.SetWindowSize(640, 480);
+                _upgradeWindow.SetIsMaximizable(false);
+                _upgradeWindow.SetIsMinimizable(false);
+                _upgradeWindow.SetIsResizable(false);
+                _upgradeWindow.SetWindowSize(640, 480);
 
                 var monitors = Common.Helpers.Monitor.All.ToArray();
 
@@ -107,13 +107,13 @@ namespace PrideNo.Gui.Views
                     // always finds one.
                     var targetMonitor = monitors.First(x => x != currentMonitor);
 
-                    apD.AppWindow.Move(new Windows.Graphics.PointInt32(targetMonitor.WorkingArea.X,
+                    _upgradeWindow.AppWindow.Move(new Windows.Graphics.PointInt32(targetMonitor.WorkingArea.X,
                         targetMonitor.WorkingArea.Y));
                 }
 
-                apD.CenterOnScreen();
+                _upgradeWindow.CenterOnScreen();
 
-                apD.ActivateAndShowForeground();
+                _upgradeWindow.ActivateAndShowForeground();
             }
 
             var sensors = App.GetService<SensorsReporter>();
@@ -166,7 +166,7 @@ namespace PrideNo.Gui.Views
 
         public Window? GetCustomWindow()
         {
-            return apc;
+            return _propertiesConfigWindow;
         }
 
         /// <summary>
@@ -175,9 +175,9 @@ namespace PrideNo.Gui.Views
         /// </summary>
         public ContentDialog GetChooseScreenDialog()
         {
-            if (apE is null)
+            if (_chooseScreenDialog is null)
             {
-                apE = new ContentDialog()
+                _chooseScreenDialog = new ContentDialog()
                 {
                     XamlRoot = Content.XamlRoot,
                     Title = UiAssets.UI_0131,
@@ -188,16 +188,16 @@ namespace PrideNo.Gui.Views
                     Content = new ChooseScreenDialogControl()
                 };
 
-                apE.Resources[UiAssets.UI_0062] = 320;
-                apE.Resources[UiAssets.UI_0063] = 640;
-                apE.Resources[UiAssets.UI_0064] = 480;
-                apE.Resources[UiAssets.UI_0065] = new Thickness(40, 0, 40, 0);
-                apE.PrimaryButtonClick += _chooseScreenDialog_PrimaryButtonClick;
+                _chooseScreenDialog.Resources[UiAssets.UI_0062] = 320;
+                _chooseScreenDialog.Resources[UiAssets.UI_0063] = 640;
+                _chooseScreenDialog.Resources[UiAssets.UI_0064] = 480;
+                _chooseScreenDialog.Resources[UiAssets.UI_0065] = new Thickness(40, 0, 40, 0);
+                _chooseScreenDialog.PrimaryButtonClick += _chooseScreenDialog_PrimaryButtonClick;
 
-                apo.Children.Add(apE);
+                apo.Children.Add(_chooseScreenDialog);
             }
 
-            return apE;
+            return _chooseScreenDialog;
         }
 
         /// <summary>
@@ -206,9 +206,9 @@ namespace PrideNo.Gui.Views
         /// </summary>
         public ContentDialog GetUploadDialog()
         {
-            if (ape is null)
+            if (_uploadDialog is null)
             {
-                ape = new ContentDialog()
+                _uploadDialog = new ContentDialog()
                 {
                     XamlRoot = Content.XamlRoot,
                     Title = UiAssets.UI_0132,
@@ -218,10 +218,10 @@ namespace PrideNo.Gui.Views
                     Content = new UploadDialogControl()
                 };
 
-                apo.Children.Add(ape);
+                apo.Children.Add(_uploadDialog);
             }
 
-            return ape;
+            return _uploadDialog;
         }
 
         private void ScreenTextBoxStep_TextChanged(object sender, TextChangedEventArgs e)
