@@ -261,7 +261,7 @@ public sealed partial class MainWindow : Window
     /// <summary>
     /// https://www.pinvoke.net/default.aspx/Enums.Show
     /// </summary>
-    private enum SW
+    private enum ShowWindowCommands
     {
         HIDE,
         SHOW
@@ -275,7 +275,7 @@ public sealed partial class MainWindow : Window
     /// <param name="command"></param>
     /// <returns>If the window was previously visible, the return value is nonzero.If the window was previously hidden, the return value is zero.</returns>
     [DllImport("user32.dll")]
-    private static extern bool ShowWindow(IntPtr hwnd, SW command);
+    private static extern bool ShowWindow(IntPtr hwnd, ShowWindowCommands command);
 
     private void DisposeResources()
     {
@@ -522,7 +522,7 @@ public sealed partial class MainWindow : Window
                     {
                         // Escape hides the native window through user32 rather than closing it, so
                         // closing logic and resource disposal do not run.
-                        ShowWindow(ApplicationHelper.Handle, SW.HIDE);
+                        ShowWindow(ApplicationHelper.Handle, ShowWindowCommands.HIDE);
                     });
                 }
             });
