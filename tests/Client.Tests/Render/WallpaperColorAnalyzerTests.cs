@@ -17,7 +17,7 @@ public sealed class WindowsFactAttribute : FactAttribute
 public class WallpaperColorAnalyzerTests
 {
     private static (int, int, int) Bytes(RgbColor c) =>
-        ((int)(c.A() * 255 + 0.5f), (int)(c.a() * 255 + 0.5f), (int)(c.B() * 255 + 0.5f));
+        ((int)(c.Red() * 255 + 0.5f), (int)(c.Green() * 255 + 0.5f), (int)(c.Blue() * 255 + 0.5f));
 
     private static SlotSet Analyse(Color color)
     {

@@ -1,7 +1,7 @@
 namespace App.Media;
 
 /// <summary>
-/// A colour with red, green and blue channels in 0..1. A() reads red, a() green and B() blue.
+/// A colour with red, green and blue channels in 0..1. Red(), Green() and Blue() read them.
 /// </summary>
 internal readonly struct RgbColor
 {
@@ -16,9 +16,9 @@ internal readonly struct RgbColor
         this.blue = blue;
     }
 
-    public float A() => red;
+    public float Red() => red;
 
-    public float a() => green;
+    public float Green() => green;
 
-    public float B() => blue;
+    public float Blue() => blue;
 }

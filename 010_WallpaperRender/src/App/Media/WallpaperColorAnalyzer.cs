@@ -38,7 +38,7 @@ internal static class WallpaperColorAnalyzer
     {
         // Channels are rounded to the nearest byte and clamped, so values slightly outside 0..1
         // still give two digits each; for example 0.5 becomes 128.
-        return Resources.LogMessages.ds() + Math.Clamp((int)(color.A() * 255f + 0.5f), 0, 255).ToString(Resources.LogMessages.dT()) + Math.Clamp((int)(color.a() * 255f + 0.5f), 0, 255).ToString(Resources.LogMessages.dT()) + Math.Clamp((int)(color.B() * 255f + 0.5f), 0, 255).ToString(Resources.LogMessages.dT());
+        return Resources.LogMessages.ds() + Math.Clamp((int)(color.Red() * 255f + 0.5f), 0, 255).ToString(Resources.LogMessages.dT()) + Math.Clamp((int)(color.Green() * 255f + 0.5f), 0, 255).ToString(Resources.LogMessages.dT()) + Math.Clamp((int)(color.Blue() * 255f + 0.5f), 0, 255).ToString(Resources.LogMessages.dT());
     }
     private static void RgbToHsv(float red, float green, float blue, out float hue, out float saturation, out float value, out int hueIndex)
     {
@@ -311,7 +311,7 @@ internal static class WallpaperColorAnalyzer
     }
     private static (int r, int g, int b) ToRgbBytes(RgbColor color)
     {
-        return ((int)(color.A() * 255f + 0.5f), (int)(color.a() * 255f + 0.5f), (int)(color.B() * 255f + 0.5f));
+        return ((int)(color.Red() * 255f + 0.5f), (int)(color.Green() * 255f + 0.5f), (int)(color.Blue() * 255f + 0.5f));
     }
     private static double RelativeLuminance(RgbColor color)
     {
