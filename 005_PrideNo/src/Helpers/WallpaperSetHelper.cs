@@ -867,7 +867,7 @@ public static class WallpaperSetHelper
                     Log.Error(ex, "ActivateMainWindow failed");
                 }
 
-                await MainRouterService.B(gameIdLikeStr);
+                await MainRouterService.OpenGameAccountPage(gameIdLikeStr);
                 return;
             }
         }

@@ -101,7 +101,7 @@ public class MainRouterService
     public Task BindingMusicPlayer() => NavigateTo($"{Scheme}://music-binding");
 
     /// <summary>Opens the game account page of the wallpaper's game.</summary>
-    public static Task B(string gameId)
+    public static Task OpenGameAccountPage(string gameId)
         => App.GetService<MainRouterService>().NavigateTo($"{Scheme}://game-account?game_id={Uri.EscapeDataString(gameId ?? string.Empty)}");
 
     public static Dictionary<string, string> ParseQuery(string query)
