@@ -42,11 +42,11 @@ public partial class WallpaperDetailViewModel
 
     /// <summary>
     /// Applies the wallpaper: login (or visitor login) and the screen choice first
-    /// (PreCheckAndDownloadWallpaper111), then ApplyWallpaperToDisplayAsync.
+    /// (PreCheckAndApplyWallpaper), then ApplyWallpaperToDisplayAsync.
     /// </summary>
     private Task<ApplyResult> ApplyWallpaperAsync(WallpaperInfo info)
     {
-        return PreCheckAndDownloadWallpaper111(info);
+        return PreCheckAndApplyWallpaper(info);
     }
 
     /// <summary>

@@ -233,7 +233,7 @@ namespace PrideNo.Gui.ViewModels
         /// This follows the same login and display-choice flow as PreCheckAndDownloadWallpaper, but
         /// applies straight to the display instead of showing a preview.
         /// </summary>
-        public async Task<ApplyResult> PreCheckAndDownloadWallpaper111(WallpaperInfo info)
+        public async Task<ApplyResult> PreCheckAndApplyWallpaper(WallpaperInfo info)
         {
             Log.Information("登录前置检查：《{id}》", this.Id.Length > 8 ? this.Id.Substring(this.Id.Length - 8) : this.Id);
 
