@@ -31,14 +31,14 @@ public class RpcClientPool
             // is rebuilt below.
             if (CheckRpcConnection(name))
             {
-                Log.Debug($"Using cached pipe connection for {Ct(name)}");
+                Log.Debug($"Using cached pipe connection for {TrimPipePrefix(name)}");
                 lock (_poolGate) return _rpcClientPool[name] as T;
             }
 
             // 如果当前管道已连接，自动断开链接
             RemoveClientObject(name);
 
-            Log.Information($"Attempting to connect to {Ct(name)}");
+            Log.Information($"Attempting to connect to {TrimPipePrefix(name)}");
             clientStream = new NamedPipeClientStream(".", name, PipeDirection.InOut, PipeOptions.Asynchronous);
             // Times out after 100 ms when no server is listening; the timeout surfaces as an
             // exception and the catch returns null.
@@ -46,7 +46,7 @@ public class RpcClientPool
 
             if (clientStream.IsConnected)
             {
-                Log.Information($"Successfully connected to pipe server {Ct(name)}");
+                Log.Information($"Successfully connected to pipe server {TrimPipePrefix(name)}");
                 rpc = new JsonRpc(clientStream);
                 // Fires when the server side ends the session, so the cached entry is dropped and
                 // the next call reconnects.
@@ -83,7 +83,7 @@ public class RpcClientPool
             }
             // 任何异常导致的退出都会连接失败， 所以可以直接 disconnect
             RemoveClientObject(name);
-            Log.Error(e, $"Failed to connect to pipe server {Ct(name)}");
+            Log.Error(e, $"Failed to connect to pipe server {TrimPipePrefix(name)}");
             return null;
         }
     }
@@ -105,7 +105,7 @@ public class RpcClientPool
         }
         catch (Exception e)
         {
-            Log.Warning(e, $"Failed to disconnect from {Ct(name)}");
+            Log.Warning(e, $"Failed to disconnect from {TrimPipePrefix(name)}");
         }
     }
 
@@ -117,7 +117,7 @@ public class RpcClientPool
     {
         try
         {
-            Log.Information($"Removed rpc client {Ct(name)}");
+            Log.Information($"Removed rpc client {TrimPipePrefix(name)}");
             lock (_poolGate)
             {
 
@@ -141,7 +141,7 @@ public class RpcClientPool
         }
         catch(Exception e)
         {
-            Log.Error(e, $"Failed to remove rpc client {Ct(name)}");
+            Log.Error(e, $"Failed to remove rpc client {TrimPipePrefix(name)}");
         }
     }
 
@@ -155,5 +155,5 @@ public class RpcClientPool
     /// <summary>
     /// Strips the local pipe prefix for logging, e.g. "\\.\pipe\abc" becomes "abc".
     /// </summary>
-    private string Ct(string name) => name.Replace("\\\\.\\pipe\\", "");
+    private string TrimPipePrefix(string name) => name.Replace("\\\\.\\pipe\\", "");
 }
