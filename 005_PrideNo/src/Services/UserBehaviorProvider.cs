@@ -39,7 +39,7 @@ public class UserBehaviorProvider : IUserBehaviorReader
     /// </summary>
     private string filePath = System.IO.Path.Combine(DirectoryHelper.WriteLocation(), KeyUtils.GetStaticStr());
 
-    private IBehaviorRecords _r;
+    private IBehaviorRecords _records;
 
     private bool _isFirstOpenOfToday;
 
@@ -47,12 +47,12 @@ public class UserBehaviorProvider : IUserBehaviorReader
 
     public bool HasChangedMultiDisplayConfig
     {
-        get => _r.HasChangedMultiDisplayConfig;
+        get => _records.HasChangedMultiDisplayConfig;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasChangedMultiDisplayConfig = value;
+                _records.HasChangedMultiDisplayConfig = value;
             }
 
             // This is the only setter that raises ChangedHandler. It is raised only when there is
@@ -61,471 +61,471 @@ public class UserBehaviorProvider : IUserBehaviorReader
         }
     }
 
-    public bool HasTriggeredScreenSaverConfigure => _r.HasTriggeredScreenSaverConfigure;
+    public bool HasTriggeredScreenSaverConfigure => _records.HasTriggeredScreenSaverConfigure;
 
     public bool HasConfigWallpaperProperty
     {
-        get => _r.HasConfigWallpaperProperty;
+        get => _records.HasConfigWallpaperProperty;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasConfigWallpaperProperty = value;
+                _records.HasConfigWallpaperProperty = value;
             }
         }
     }
 
     public int HasShownUpgradeVersion
     {
-        get => _r.HasShownUpgradeVersion;
+        get => _records.HasShownUpgradeVersion;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownUpgradeVersion = value;
+                _records.HasShownUpgradeVersion = value;
             }
         }
     }
 
     public bool HasShownWallpaperGuide
     {
-        get => _r.HasShownWallpaperGuide;
+        get => _records.HasShownWallpaperGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownWallpaperGuide = value;
+                _records.HasShownWallpaperGuide = value;
             }
         }
     }
 
     public bool HasClosedWallpaperGuide
     {
-        get => _r.HasClosedWallpaperGuide;
+        get => _records.HasClosedWallpaperGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasClosedWallpaperGuide = value;
+                _records.HasClosedWallpaperGuide = value;
             }
         }
     }
         public bool HasClosedQualityGuide
     {
-        get => _r.HasClosedQualityGuide;
+        get => _records.HasClosedQualityGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasClosedQualityGuide = value;
+                _records.HasClosedQualityGuide = value;
             }
         }
     }
 
     public bool HasShownWallpaperMouseGuide
     {
-        get => _r.HasShownWallpaperMouseGuide;
+        get => _records.HasShownWallpaperMouseGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownWallpaperMouseGuide = value;
+                _records.HasShownWallpaperMouseGuide = value;
             }
         }
     }
 
     public bool HasClosedWallpaperMouseGuide
     {
-        get => _r.HasClosedWallpaperMouseGuide;
+        get => _records.HasClosedWallpaperMouseGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasClosedWallpaperMouseGuide = value;
+                _records.HasClosedWallpaperMouseGuide = value;
             }
         }
     }
 
     public bool HasShownWallpaperMusicGuide
     {
-        get => _r.HasShownWallpaperMusicGuide;
+        get => _records.HasShownWallpaperMusicGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownWallpaperMusicGuide = value;
+                _records.HasShownWallpaperMusicGuide = value;
             }
         }
     }
 
     public bool HasClosedWallpaperMusicGuide
     {
-        get => _r.HasClosedWallpaperMusicGuide;
+        get => _records.HasClosedWallpaperMusicGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasClosedWallpaperMusicGuide = value;
+                _records.HasClosedWallpaperMusicGuide = value;
             }
         }
     }
 
     public bool HasShownWallpaperCustomGuide
     {
-        get => _r.HasShownWallpaperCustomGuide;
+        get => _records.HasShownWallpaperCustomGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownWallpaperCustomGuide = value;
+                _records.HasShownWallpaperCustomGuide = value;
             }
         }
     }
 
     public bool HasClosedWallpaperCustomGuide
     {
-        get => _r.HasClosedWallpaperCustomGuide;
+        get => _records.HasClosedWallpaperCustomGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasClosedWallpaperCustomGuide = value;
+                _records.HasClosedWallpaperCustomGuide = value;
             }
         }
     }
 
     public bool HasShownWallpaperTimeGuide
     {
-        get => _r.HasShownWallpaperTimeGuide;
+        get => _records.HasShownWallpaperTimeGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownWallpaperTimeGuide = value;
+                _records.HasShownWallpaperTimeGuide = value;
             }
         }
     }
 
     public bool HasClosedWallpaperTimeGuide
     {
-        get => _r.HasClosedWallpaperTimeGuide;
+        get => _records.HasClosedWallpaperTimeGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasClosedWallpaperTimeGuide = value;
+                _records.HasClosedWallpaperTimeGuide = value;
             }
         }
     }
 
     public bool HasShownWallpaperMonitorGuide
     {
-        get => _r.HasShownWallpaperMonitorGuide;
+        get => _records.HasShownWallpaperMonitorGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownWallpaperMonitorGuide = value;
+                _records.HasShownWallpaperMonitorGuide = value;
             }
         }
     }
 
     public bool HasClosedWallpaperMonitorGuide
     {
-        get => _r.HasClosedWallpaperMonitorGuide;
+        get => _records.HasClosedWallpaperMonitorGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasClosedWallpaperMonitorGuide = value;
+                _records.HasClosedWallpaperMonitorGuide = value;
             }
         }
     }
 
     public bool HasShownWallpaperCloudMusicGuide
     {
-        get => _r.HasShownWallpaperCloudMusicGuide;
+        get => _records.HasShownWallpaperCloudMusicGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownWallpaperCloudMusicGuide = value;
+                _records.HasShownWallpaperCloudMusicGuide = value;
             }
         }
     }
 
     public bool HasClosedWallpaperCloudMusicGuide
     {
-        get => _r.HasClosedWallpaperCloudMusicGuide;
+        get => _records.HasClosedWallpaperCloudMusicGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasClosedWallpaperCloudMusicGuide = value;
+                _records.HasClosedWallpaperCloudMusicGuide = value;
             }
         }
     }
 
     public bool HasShownWallpaperGameGuide
     {
-        get => _r.HasShownWallpaperGameGuide;
+        get => _records.HasShownWallpaperGameGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownWallpaperGameGuide = value;
+                _records.HasShownWallpaperGameGuide = value;
             }
         }
     }
 
     public bool HasClosedWallpaperGameGuide
     {
-        get => _r.HasClosedWallpaperGameGuide;
+        get => _records.HasClosedWallpaperGameGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasClosedWallpaperGameGuide = value;
+                _records.HasClosedWallpaperGameGuide = value;
             }
         }
     }
 
     public bool HasShownWallpaperHarmonizationGuide
     {
-        get => _r.HasShownWallpaperHarmonizationGuide;
+        get => _records.HasShownWallpaperHarmonizationGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownWallpaperHarmonizationGuide = value;
+                _records.HasShownWallpaperHarmonizationGuide = value;
             }
         }
     }
 
     public bool HasClosedWallpaperHarmonizationGuide
     {
-        get => _r.HasClosedWallpaperHarmonizationGuide;
+        get => _records.HasClosedWallpaperHarmonizationGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasClosedWallpaperHarmonizationGuide = value;
+                _records.HasClosedWallpaperHarmonizationGuide = value;
             }
         }
     }
 
     public bool HasShownCloudMusicLoginGuide
     {
-        get => _r.HasShownCloudMusicLoginGuide;
+        get => _records.HasShownCloudMusicLoginGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownCloudMusicLoginGuide = value;
+                _records.HasShownCloudMusicLoginGuide = value;
             }
         }
     }
 
     public bool HasGuidedCloudMusicLoginFromWallpaper
     {
-        get => _r.HasGuidedCloudMusicLoginFromWallpaper;
+        get => _records.HasGuidedCloudMusicLoginFromWallpaper;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasGuidedCloudMusicLoginFromWallpaper = value;
+                _records.HasGuidedCloudMusicLoginFromWallpaper = value;
             }
         }
     }
 
     public bool HasShownWallpaperFirstSet
     {
-        get => _r.HasShownWallpaperFirstSet;
+        get => _records.HasShownWallpaperFirstSet;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownWallpaperFirstSet = value;
+                _records.HasShownWallpaperFirstSet = value;
             }
         }
     }
 
     public bool HasShownDeviceRequirement
     {
-        get => _r.HasShownDeviceRequirement;
+        get => _records.HasShownDeviceRequirement;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownDeviceRequirement = value;
+                _records.HasShownDeviceRequirement = value;
             }
         }
     }
 
     public bool HasShownWallpaperUseAlbum
     {
-        get => _r.HasShownWallpaperUseAlbum;
+        get => _records.HasShownWallpaperUseAlbum;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownWallpaperUseAlbum = value;
+                _records.HasShownWallpaperUseAlbum = value;
             }
         }
     }
 
     public bool HasAppLastCrashed
     {
-        get => _r.HasAppLastCrashed;
+        get => _records.HasAppLastCrashed;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasAppLastCrashed = value;
+                _records.HasAppLastCrashed = value;
             }
         }
     }
 
     public bool HasTriggeredAlwaysShowProperty
     {
-        get => _r.HasTriggeredAlwaysShowProperty;
+        get => _records.HasTriggeredAlwaysShowProperty;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasTriggeredAlwaysShowProperty = value;
+                _records.HasTriggeredAlwaysShowProperty = value;
             }
         }
     }
 
     public bool HasSetDefaultSceneQuality
     {
-        get => _r.HasSetDefaultSceneQuality;
+        get => _records.HasSetDefaultSceneQuality;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasSetDefaultSceneQuality = value;
+                _records.HasSetDefaultSceneQuality = value;
             }
         }
     }
 
     public bool NotShowUserPropertiesPausedDialog
     {
-        get => _r.NotShowUserPropertiesPausedDialog;
+        get => _records.NotShowUserPropertiesPausedDialog;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.NotShowUserPropertiesPausedDialog = value;
+                _records.NotShowUserPropertiesPausedDialog = value;
             }
         }
     }
 
     public bool HasSetWallpaperUseVisitor
     {
-        get => _r.HasSetWallpaperUseVisitor;
+        get => _records.HasSetWallpaperUseVisitor;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasSetWallpaperUseVisitor = value;
+                _records.HasSetWallpaperUseVisitor = value;
             }
         }
     }
 
     public bool HasShownBaterryDialog
     {
-        get => _r.HasShownBaterryDialog;
+        get => _records.HasShownBaterryDialog;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownBaterryDialog = value;
+                _records.HasShownBaterryDialog = value;
             }
         }
     }
 
     public bool NeverShowBaterryDialog
     {
-        get => _r.NeverShowBaterryDialog;
+        get => _records.NeverShowBaterryDialog;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.NeverShowBaterryDialog = value;
+                _records.NeverShowBaterryDialog = value;
             }
         }
     }
 
     public bool HasShownAutoStartDialogAfterAppOpen
     {
-        get => _r.HasShownAutoStartDialogAfterAppOpen;
+        get => _records.HasShownAutoStartDialogAfterAppOpen;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownAutoStartDialogAfterAppOpen = value;
+                _records.HasShownAutoStartDialogAfterAppOpen = value;
             }
         }
     }
 
     public bool HasShownAutoStartDialogAfterWallpaperOpen
     {
-        get => _r.HasShownAutoStartDialogAfterWallpaperOpen;
+        get => _records.HasShownAutoStartDialogAfterWallpaperOpen;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownAutoStartDialogAfterWallpaperOpen = value;
+                _records.HasShownAutoStartDialogAfterWallpaperOpen = value;
             }
         }
     }
 
     public string GameBindTipsNeverNotifyWallpaperIds
     {
-        get => _r.GameBindTipsNeverNotifyWallpaperIds;
+        get => _records.GameBindTipsNeverNotifyWallpaperIds;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.GameBindTipsNeverNotifyWallpaperIds = value;
+                _records.GameBindTipsNeverNotifyWallpaperIds = value;
             }
         }
     }
 
     public string GamePrivacyTipsNeverNotifyWallpaperIds
     {
-        get => _r.GamePrivacyTipsNeverNotifyWallpaperIds;
+        get => _records.GamePrivacyTipsNeverNotifyWallpaperIds;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.GamePrivacyTipsNeverNotifyWallpaperIds = value;
+                _records.GamePrivacyTipsNeverNotifyWallpaperIds = value;
             }
         }
     }
 
     public bool HasShownGameWallpaperVisitorLoginGuide
     {
-        get => _r.HasShownGameWallpaperVisitorLoginGuide;
+        get => _records.HasShownGameWallpaperVisitorLoginGuide;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownGameWallpaperVisitorLoginGuide = value;
+                _records.HasShownGameWallpaperVisitorLoginGuide = value;
             }
         }
     }
 
     public string HasShownGameWallpaperLoginGuideGameIds
     {
-        get => _r.HasShownGameWallpaperLoginGuideGameIds;
+        get => _records.HasShownGameWallpaperLoginGuideGameIds;
         set
         {
             using (_ = new GlobalFileMutex(filePath))
             {
-                _r.HasShownGameWallpaperLoginGuideGameIds = value;
+                _records.HasShownGameWallpaperLoginGuideGameIds = value;
             }
         }
     }
@@ -581,9 +581,9 @@ public class UserBehaviorProvider : IUserBehaviorReader
         // different ids could each keep only their own id.
         using (_ = new GlobalFileMutex(filePath))
         {
-            // This reads _r directly instead of the property getter, so the check and the write
+            // This reads _records directly instead of the property getter, so the check and the write
             // use the same locked view.
-            var idsText = _r.HasShownGameWallpaperLoginGuideGameIds;
+            var idsText = _records.HasShownGameWallpaperLoginGuideGameIds;
             var ids = string.IsNullOrEmpty(idsText)
                 ? new System.Collections.Generic.List<string>()
                 : idsText.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
@@ -593,7 +593,7 @@ public class UserBehaviorProvider : IUserBehaviorReader
                 ids.Add(gameId);
                 // The value is rewritten only when an id was actually added, so a duplicate call
                 // leaves the file untouched.
-                _r.HasShownGameWallpaperLoginGuideGameIds = string.Join(",", ids);
+                _records.HasShownGameWallpaperLoginGuideGameIds = string.Join(",", ids);
             }
         }
     }
@@ -607,7 +607,7 @@ public class UserBehaviorProvider : IUserBehaviorReader
     {
         using (_ = new GlobalFileMutex(filePath))
         {
-            _r.LastOpenAppTime = DateTimeUtils.GetDateTimeFormat();
+            _records.LastOpenAppTime = DateTimeUtils.GetDateTimeFormat();
         }
     }
 
@@ -618,11 +618,11 @@ public class UserBehaviorProvider : IUserBehaviorReader
     public void Refresh()
     {
         using (_ = new GlobalFileMutex(filePath))
-            _r = new ConfigurationBuilder<IBehaviorRecords>()
+            _records = new ConfigurationBuilder<IBehaviorRecords>()
                 .UseJsonFile(filePath)
                 .Build();
 
-        var time = _r.LastOpenAppTime;
+        var time = _records.LastOpenAppTime;
         
         // If no launch has been recorded before, this counts as the first open of today.
         if (time.IsNullOrEmpty())
