@@ -10,7 +10,7 @@ namespace Common.Helpers;
 /// </summary>
 public sealed record Monitor(IntPtr Handle, Rectangle WorkingArea)
 {
-    public enum MFW : uint
+    public enum MonitorFromWindowFlags : uint
     {
         MONITOR_DEFAULTTONULL = 0,
         MONITOR_DEFAULTTOPRIMARY = 1,
@@ -23,7 +23,7 @@ public sealed record Monitor(IntPtr Handle, Rectangle WorkingArea)
     private static extern bool EnumDisplayMonitors(IntPtr hdc, IntPtr lprcClip, MonitorEnumProc lpfnEnum, IntPtr data);
 
     [DllImport("user32.dll")]
-    private static extern IntPtr MonitorFromWindow(IntPtr hwnd, MFW flags);
+    private static extern IntPtr MonitorFromWindow(IntPtr hwnd, MonitorFromWindowFlags flags);
 
     public static IEnumerable<Monitor> All
     {
@@ -46,7 +46,7 @@ public sealed record Monitor(IntPtr Handle, Rectangle WorkingArea)
     /// <summary>
     /// The monitor showing the window; null when none does and flags is MONITOR_DEFAULTTONULL.
     /// </summary>
-    public static Monitor? FromWindow(IntPtr hwnd, MFW flags = MFW.MONITOR_DEFAULTTONEAREST)
+    public static Monitor? FromWindow(IntPtr hwnd, MonitorFromWindowFlags flags = MonitorFromWindowFlags.MONITOR_DEFAULTTONEAREST)
     {
         return FromHandle(MonitorFromWindow(hwnd, flags));
     }

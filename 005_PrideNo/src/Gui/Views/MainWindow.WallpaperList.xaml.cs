@@ -144,7 +144,7 @@ public sealed partial class MainWindow : Window
             // showing this window.
             if (monitors.Length > 1)
             {
-                var currentMonitor = Monitor.FromWindow(WindowNative.GetWindowHandle(this), Common.Helpers.Monitor.MFW.MONITOR_DEFAULTTONULL);
+                var currentMonitor = Monitor.FromWindow(WindowNative.GetWindowHandle(this), Common.Helpers.Monitor.MonitorFromWindowFlags.MONITOR_DEFAULTTONULL);
                 var findMonitor = monitors.First(m => !m.Equals(currentMonitor));
                 this.previewWindow.AppWindow.Move(new PointInt32(findMonitor.WorkingArea.X, findMonitor.WorkingArea.Y));
             }
