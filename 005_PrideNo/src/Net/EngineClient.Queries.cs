@@ -18,8 +18,7 @@ public partial class EngineClient : BaseClient
     public async Task<ApiResponse<RanksResp>> GetPopularWallpapersAsync()
     {
         var request = new HttpRequestMessage(HttpMethod.Get, Api.GetPopularWallpapers);
-        var response = await SendAsync<RanksResp>(request);
-        return response;
+        return await SendAsync<RanksResp>(request);
     }
     
     public async Task<ApiResponse<ProductionsResp>> GetProductionsByUidAsync(string uid)
@@ -27,8 +26,7 @@ public partial class EngineClient : BaseClient
         // The uid is concatenated between two path segments, so a uid containing '/' would change
         // the route.
         var request = new HttpRequestMessage(HttpMethod.Get, Api.Api_Users + uid + Api.Api_Productions);
-        var response = await SendAsync<ProductionsResp>(request);
-        return response;
+        return await SendAsync<ProductionsResp>(request);
     }
 
     public async Task<ApiResponse<object>> GetPaymentPageAsync(string ip, string coinPackage)
@@ -54,21 +52,18 @@ public partial class EngineClient : BaseClient
         // keyword is inserted unescaped, so spaces or '&' must already be encoded. Page and
         // PageSize are sent as given, with no range check.
         var request = new HttpRequestMessage(HttpMethod.Get, $"{Api.SearchUsers}?Keyword={keyword}&Page={page}&PageSize={pageSize}");
-        var response = await SendAsync<PrideNo.Models.UserSearchResp>(request);
-        return response;
+        return await SendAsync<PrideNo.Models.UserSearchResp>(request);
     }
     public async Task<ApiResponse<Common.Models.MeUserInfoResp>> GetMeUserAsync()
     {
         var request = new HttpRequestMessage(HttpMethod.Get,Api.GetMeUser);
-        var response = await SendAsync<Common.Models.MeUserInfoResp>(request);
-        return response;
+        return await SendAsync<Common.Models.MeUserInfoResp>(request);
     }
     
     public async Task<ApiResponse<PrideNo.Models.UsersProfile>> GetUserProfileAsync(string uid)
     {
         var request = new HttpRequestMessage(HttpMethod.Get,Api.Api_Users + uid + Api.Api_Profile);
-        var response = await SendAsync<PrideNo.Models.UsersProfile>(request);
-        return response;
+        return await SendAsync<PrideNo.Models.UsersProfile>(request);
     }
 
     public async Task<ApiResponse<WallpaperSearchResp>> GetSearchWallpapersAsync(string keyword, int page, int pageSize)
@@ -77,8 +72,7 @@ public partial class EngineClient : BaseClient
         // way.
         var request =
             new HttpRequestMessage(HttpMethod.Get,AutoApi($"api/Wallpapers/search?Keyword={keyword}&Page={page}&PageSize={pageSize}"));              
-        var response = await SendAsync<WallpaperSearchResp>(request);
-        return response;
+        return await SendAsync<WallpaperSearchResp>(request);
     }
     /// <summary>
     /// 获取壁纸资源项目
@@ -98,8 +92,7 @@ public partial class EngineClient : BaseClient
         var request = new HttpRequestMessage(HttpMethod.Get, string.Format(AutoVisitorApi(Api.GetResources),uid));
         // The second argument 3 is the retry count from the remarks. Only this request passes one;
         // every other call uses the default of SendAsync.
-        var response = await SendAsync<ResourcesResp>(request,3);
-        return response;
+        return await SendAsync<ResourcesResp>(request,3);
     }
     
     
@@ -111,8 +104,7 @@ public partial class EngineClient : BaseClient
     public async Task<ApiResponse<Common.Models.VisitorSettingResp>> GetVisitorSettingAsync()
     {
         var request = new HttpRequestMessage(HttpMethod.Get, Api.VisitorSetting);
-        var response = await SendAsync<Common.Models.VisitorSettingResp>(request);
-        return response;
+        return await SendAsync<Common.Models.VisitorSettingResp>(request);
     }
 
     /// <summary>
@@ -123,8 +115,7 @@ public partial class EngineClient : BaseClient
         // The uid is appended directly to the GetElementInfo path, so that path must end where the
         // id belongs.
         var request = new HttpRequestMessage(HttpMethod.Get, AutoApi($"{Api.GetElementInfo}{uid}"));
-        var response = await SendAsync<WallpaperInfo>(request);
-        return response;
+        return await SendAsync<WallpaperInfo>(request);
     }
     
 }

@@ -21,8 +21,7 @@ namespace PrideNo.Net
                 // The query is escaped, so spaces, '&' or '#' in it stay part of the search text;
                 // page and perPage go through as given.
                 var request = new HttpRequestMessage(HttpMethod.Get, AutoApi($"wallpapers/search/multi?query={Uri.EscapeDataString(query ?? string.Empty)}&page={page}&per_page={perPage}"));
-                var resp = await SendAsync<WallpaperSearchResp>(request);
-                return resp;
+                return await SendAsync<WallpaperSearchResp>(request);
             }
 
             /// <summary>
@@ -36,8 +35,7 @@ namespace PrideNo.Net
                 // what the visitor-setting endpoint expects.
                 var request = new HttpRequestMessage(HttpMethod.Patch, ApiPath.VisitorSetting)
                     .WithJsonContent(args);
-                var resp = await SendAsync<VisitorSettingResp>(request);
-                return resp;
+                return await SendAsync<VisitorSettingResp>(request);
             }
 
             /// <summary>
@@ -53,8 +51,7 @@ namespace PrideNo.Net
                 // uses.
                 var request = new HttpRequestMessage(HttpMethod.Patch, $"wallpapers/{id}")
                     .WithJsonContent(args);
-                var resp = await SendAsync<WallpaperInfo>(request);
-                return resp;
+                return await SendAsync<WallpaperInfo>(request);
             }
 
             /// <summary>
@@ -75,8 +72,7 @@ namespace PrideNo.Net
                     { "from_time", TimeUtils.TimeStampInS(time) },
                     { "is_rest", true }
                     });
-                var resp = await SendAsync<object>(request);
-                return resp;
+                return await SendAsync<object>(request);
             }
 
             /// <summary>
@@ -102,8 +98,7 @@ namespace PrideNo.Net
                     { "module_name",  moduleName},
                     { "report_type",  reportType}
                     });
-                var resp = await SendAsync<object>(request);
-                return resp;
+                return await SendAsync<object>(request);
             }
 
             /// <summary>
@@ -127,8 +122,7 @@ namespace PrideNo.Net
                     { "module_name",  moduleName},
                     { "report_type",  reportType}
                     });
-                var resp = await SendAsync<object>(request);
-                return resp;
+                return await SendAsync<object>(request);
             }
 
             /// <summary>
