@@ -10,7 +10,7 @@ namespace B;
 /// are in unscaled pixels and multiplied by _scale. Any click closes the dialog; clicking a button
 /// first runs that button's callback.
 /// </summary>
-internal class InfoDialog : Ba
+internal class InfoDialog : LayeredPopupForm
 {
     private const int DialogWidth = 448;
 
@@ -207,8 +207,8 @@ internal class InfoDialog : Ba
                 base.WndProc(ref m);
                 return;
             }
-            var location = A();
-            var scale = BA.a(location.X, location.Y);
+            var location = GetLocation();
+            var scale = PopupScreen.DpiScaleAt(location.X, location.Y);
             if (Math.Abs(scale - _scale) > 0.01f)
             {
                 ApplyScale(scale);
@@ -224,8 +224,8 @@ internal class InfoDialog : Ba
     {
         // Sets the window position again before changing the scale so the dialog stays where it
         // was dropped while its size changes.
-        var location = A();
-        A(location.X, location.Y);
+        var location = GetLocation();
+        MoveTo(location.X, location.Y);
         _scale = scale;
         UpdateLayout();
         RenderDialog();
@@ -235,12 +235,12 @@ internal class InfoDialog : Ba
     {
         UpdateLayout();
         RenderDialog();
-        var bounds = BA.A();
+        var bounds = PopupScreen.PrimaryWorkingArea();
         // Centres the whole bitmap, shadow included, so it must be called after RenderDialog has
         // set the new size.
-        var x = bounds.Left + (bounds.Width - a().Width) / 2;
-        var y = bounds.Top + (bounds.Height - a().Height) / 2;
-        A(x, y);
+        var x = bounds.Left + (bounds.Width - GetSize().Width) / 2;
+        var y = bounds.Top + (bounds.Height - GetSize().Height) / 2;
+        MoveTo(x, y);
         Show();
     }
 
@@ -252,8 +252,8 @@ internal class InfoDialog : Ba
         // HtClient is used here as the base line width of 1. It is not used as a hit-test value
         // here.
         var lineWidth = Math.Max(Scale(HtClient), 1);
-        var bitmap = Bb.A(new Size(width, height), CornerRadius, shadowSize, 36, Scale(ShadowOffset), HeaderColor, (g, r) => DrawContent(g, r, lineWidth), shadowSize);
-        A(bitmap, 255);
+        var bitmap = PopupBitmaps.CreateShadowedBitmap(new Size(width, height), CornerRadius, shadowSize, 36, Scale(ShadowOffset), HeaderColor, (g, r) => DrawContent(g, r, lineWidth), shadowSize);
+        ShowBitmap(bitmap, 255);
     }
 
     private void DrawContent(Graphics graphics, Rectangle bounds, int lineWidth)

@@ -9,10 +9,10 @@ namespace B;
 
 /// <summary>
 /// Borderless popup with a title, a wrapping message, one or two buttons and a close cross. Every
-/// size goes through BC.A so the layout follows the screen DPI. Any click on a button or on the
-/// cross raises Closed and then closes the popup.
+/// size goes through DpiScaling.ScalePixels so the layout follows the screen DPI. Any click on a
+/// button or on the cross raises Closed and then closes the popup.
 /// </summary>
-internal class NoticePopup : Ba
+internal class NoticePopup : LayeredPopupForm
 {
     private static readonly Color BackgroundColor = Color.FromArgb(255, 252, 252, 252);
 
@@ -63,7 +63,7 @@ internal class NoticePopup : Ba
     /// <summary>
     /// Placeholder height until RenderPopup measures the message; it is replaced on every render.
     /// </summary>
-    private int _height = BC.A(105);
+    private int _height = DpiScaling.ScalePixels(105);
 
     public event Action Closed;
 
@@ -75,27 +75,27 @@ internal class NoticePopup : Ba
 
     public int PopupHeight => _height;
 
-    private static int ContentWidth => BC.A(362);
+    private static int ContentWidth => DpiScaling.ScalePixels(362);
 
-    private static int BaseHeight => BC.A(85);
+    private static int BaseHeight => DpiScaling.ScalePixels(85);
 
-    private static int Inset => BC.A(1);
+    private static int Inset => DpiScaling.ScalePixels(1);
 
-    private static int CornerRadius => BC.A(7);
+    private static int CornerRadius => DpiScaling.ScalePixels(7);
 
-    private static int BorderWidth => BC.A(1);
+    private static int BorderWidth => DpiScaling.ScalePixels(1);
 
-    private static int HorizontalPadding => BC.A(16);
+    private static int HorizontalPadding => DpiScaling.ScalePixels(16);
 
-    private static int VerticalPadding => BC.A(14);
+    private static int VerticalPadding => DpiScaling.ScalePixels(14);
 
-    private static int ButtonWidth => BC.A(163);
+    private static int ButtonWidth => DpiScaling.ScalePixels(163);
 
-    private static int ButtonHeight => BC.A(29);
+    private static int ButtonHeight => DpiScaling.ScalePixels(29);
 
-    private static int ButtonRadius => BC.A(3);
+    private static int ButtonRadius => DpiScaling.ScalePixels(3);
 
-    private static int ButtonGap => BC.A(8);
+    private static int ButtonGap => DpiScaling.ScalePixels(8);
 
     /// <summary>
     /// The secondary button is drawn only when secondaryBtnText is non-empty. Without it, the
@@ -125,7 +125,7 @@ internal class NoticePopup : Ba
     /// </summary>
     private void RenderPopup()
     {
-        var lineHeight = BC.a(20f);
+        var lineHeight = DpiScaling.ScaleLength(20f);
         var textWidth = ContentWidth - HorizontalPadding * 2f;
         var lineCount = 1;
         // A 1x1 bitmap exists only to supply a Graphics object for MeasureString before anything
@@ -134,7 +134,7 @@ internal class NoticePopup : Ba
         {
             using (var graphics = Graphics.FromImage(measureBitmap))
             {
-                using (var font = new Font(wr.agv.Hw(), BC.a(14f), FontStyle.Regular, GraphicsUnit.Pixel))
+                using (var font = new Font(wr.agv.Hw(), DpiScaling.ScaleLength(14f), FontStyle.Regular, GraphicsUnit.Pixel))
                 {
                     var sizeF = graphics.MeasureString(_message, font, (int)textWidth, StringFormat.GenericDefault);
                     // Clamped to at least one line, so an empty message still reserves a text row.
@@ -145,8 +145,8 @@ internal class NoticePopup : Ba
         _height = BaseHeight + (int)(lineCount * lineHeight);
         // Hit rectangles (_closeRect, _leftButton, _rightButton) are assigned inside DrawPopup.
         // Mouse handling therefore only works after at least one render has happened.
-        var bitmap = Bb.A(new Size(ContentWidth, _height), (g, r) => DrawPopup(g, r), default(int?));
-        A(bitmap, aJN);
+        var bitmap = PopupBitmaps.CreateBitmap(new Size(ContentWidth, _height), (g, r) => DrawPopup(g, r), default(int?));
+        ShowBitmap(bitmap, FullOpacity);
     }
 
     private void DrawPopup(Graphics graphics, Rectangle bounds)
@@ -161,7 +161,7 @@ internal class NoticePopup : Ba
         // Grows the border rectangle by half a pixel on each side so the 1px stroke sits just
         // outside the background fill. The integer casts truncate it back onto whole pixels.
         var borderBounds = new RectangleF(rectangle.X - 0.5f, rectangle.Y - 0.5f, rectangle.Width + 1f, rectangle.Height + 1f);
-        using (var borderPath = Bb.A(new Rectangle((int)borderBounds.X, (int)borderBounds.Y, (int)borderBounds.Width, (int)borderBounds.Height), CornerRadius))
+        using (var borderPath = PopupBitmaps.RoundedRectangle(new Rectangle((int)borderBounds.X, (int)borderBounds.Y, (int)borderBounds.Width, (int)borderBounds.Height), CornerRadius))
         {
             using (var pen = new Pen(BorderColor, BorderWidth))
             {
@@ -170,7 +170,7 @@ internal class NoticePopup : Ba
         }
 
         // The background is filled after the border, so it covers the inner half of the stroke.
-        using (var backgroundPath = Bb.A(rectangle, CornerRadius))
+        using (var backgroundPath = PopupBitmaps.RoundedRectangle(rectangle, CornerRadius))
         {
             using (var backgroundBrush = new SolidBrush(BackgroundColor))
             {
@@ -178,13 +178,13 @@ internal class NoticePopup : Ba
             }
         }
 
-        using (var titleFont = new Font(wr.agv.Hw(), BC.a(14f), FontStyle.Bold, GraphicsUnit.Pixel))
-        using (var messageFont = new Font(wr.agv.Hw(), BC.a(14f), FontStyle.Regular, GraphicsUnit.Pixel))
-        using (var buttonFont = new Font(wr.agv.Hw(), BC.a(14f), FontStyle.Regular, GraphicsUnit.Pixel))
+        using (var titleFont = new Font(wr.agv.Hw(), DpiScaling.ScaleLength(14f), FontStyle.Bold, GraphicsUnit.Pixel))
+        using (var messageFont = new Font(wr.agv.Hw(), DpiScaling.ScaleLength(14f), FontStyle.Regular, GraphicsUnit.Pixel))
+        using (var buttonFont = new Font(wr.agv.Hw(), DpiScaling.ScaleLength(14f), FontStyle.Regular, GraphicsUnit.Pixel))
         using (var textBrush = new SolidBrush(TextColor))
         using (var secondaryTextBrush = new SolidBrush(SecondaryTextColor))
         {
-            var lineHeight = BC.a(20f);
+            var lineHeight = DpiScaling.ScaleLength(20f);
             // The extra 20px reserved on the right keeps a long title from running under the close
             // cross.
             graphics.DrawString(_title, titleFont, textBrush, new RectangleF(rectangle.X + HorizontalPadding, rectangle.Y + VerticalPadding, rectangle.Width - HorizontalPadding * 2 - 20, lineHeight));
@@ -192,10 +192,10 @@ internal class NoticePopup : Ba
             // Whatever is left after the title row, the button row and an 8px gap. Below, it is
             // clamped to at least one line, so a tall message can overlap the buttons rather than
             // be hidden.
-            var messageHeight = rectangle.Height - VerticalPadding - lineHeight - VerticalPadding - ButtonHeight - BC.A(8);
+            var messageHeight = rectangle.Height - VerticalPadding - lineHeight - VerticalPadding - ButtonHeight - DpiScaling.ScalePixels(8);
             var messageWidth = rectangle.Width - HorizontalPadding * 2f;
             graphics.DrawString(_message, messageFont, textBrush, new RectangleF(rectangle.X + HorizontalPadding, messageTop, messageWidth, Math.Max(lineHeight, messageHeight)));
-            var closeSize = BC.A(16);
+            var closeSize = DpiScaling.ScalePixels(16);
             // Raised by 2px to line up optically with the title text.
             _closeRect = new Rectangle(rectangle.Right - HorizontalPadding - closeSize, rectangle.Y + VerticalPadding - 2, closeSize, closeSize);
             using (var closePen = new Pen(CloseIconColor, 1.4f) { StartCap = LineCap.Round, EndCap = LineCap.Round })
@@ -218,7 +218,7 @@ internal class NoticePopup : Ba
                     var left = rectangle.X + (rectangle.Width - buttonsWidth) / 2;
                     _leftButton = new Rectangle(left, rectangle.Bottom - VerticalPadding - ButtonHeight, ButtonWidth, ButtonHeight);
                     _rightButton = new Rectangle(left + ButtonWidth + ButtonGap, rectangle.Bottom - VerticalPadding - ButtonHeight, ButtonWidth, ButtonHeight);
-                    using (var leftPath = Bb.A(_leftButton, ButtonRadius))
+                    using (var leftPath = PopupBitmaps.RoundedRectangle(_leftButton, ButtonRadius))
                     using (var leftFill = new SolidBrush(_leftHovered ? AccentButtonHoverColor : AccentButtonColor))
                     using (var leftGradient = new LinearGradientBrush(new Point(_leftButton.X, _leftButton.Y), new Point(_leftButton.X, _leftButton.Bottom), ButtonBorderTopColor, ButtonBorderBottomColor))
                     using (var leftPen = new Pen(leftGradient, 1f))
@@ -230,7 +230,7 @@ internal class NoticePopup : Ba
                     using (var accentTextBrush = new SolidBrush(AccentTextColor))
                     {
                         graphics.DrawString(_primaryText, buttonFont, accentTextBrush, _leftButton, stringFormat);
-                        using (var rightPath = Bb.A(_rightButton, ButtonRadius))
+                        using (var rightPath = PopupBitmaps.RoundedRectangle(_rightButton, ButtonRadius))
                         using (var rightFill = new SolidBrush(_rightHovered ? LightButtonHoverColor : LightButtonColor))
                         using (var rightGradient = new LinearGradientBrush(new Point(_rightButton.X, _rightButton.Y), new Point(_rightButton.X, _rightButton.Bottom), ButtonBorderTopColor, ButtonBorderBottomColor))
                         using (var rightPen = new Pen(rightGradient, 1f))
@@ -248,7 +248,7 @@ internal class NoticePopup : Ba
                     // earlier two-button render as clickable.
                     _leftButton = Rectangle.Empty;
                     _rightButton = new Rectangle(rectangle.Right - HorizontalPadding - ButtonWidth, rectangle.Bottom - VerticalPadding - ButtonHeight, ButtonWidth, ButtonHeight);
-                    using (var buttonPath = Bb.A(_rightButton, ButtonRadius))
+                    using (var buttonPath = PopupBitmaps.RoundedRectangle(_rightButton, ButtonRadius))
                     using (var buttonFill = new SolidBrush(_rightHovered ? LightButtonHoverColor : LightButtonColor))
                     using (var buttonGradient = new LinearGradientBrush(new Point(_rightButton.X, _rightButton.Y), new Point(_rightButton.X, _rightButton.Bottom), ButtonBorderTopColor, ButtonBorderBottomColor))
                     using (var buttonPen = new Pen(buttonGradient, 1f))
@@ -269,7 +269,7 @@ internal class NoticePopup : Ba
     /// </summary>
     public void ShowAt(Point location)
     {
-        A(location.X, location.Y);
+        MoveTo(location.X, location.Y);
         Show();
         RenderPopup();
     }

@@ -135,8 +135,8 @@ public class DesktopWidgetService
 
     private static void ShowAtCorner(NoticePopup popup)
     {
-        var area = BA.A();
-        popup.ShowAt(new Point(area.Right - BC.A(362) - Margin, area.Bottom - BC.A(160) - Margin));
+        var area = PopupScreen.PrimaryWorkingArea();
+        popup.ShowAt(new Point(area.Right - DpiScaling.ScalePixels(362) - Margin, area.Bottom - DpiScaling.ScalePixels(160) - Margin));
     }
 
     private void CloseBubble()

@@ -4,10 +4,10 @@ using System.Drawing;
 namespace B;
 
 /// <summary>
-/// DPI scaling of popup sizes by the system DPI: A(int) for pixel sizes, a(float) for font and
-/// line sizes. 96 dpi is scale 1.
+/// DPI scaling of popup sizes by the system DPI: ScalePixels(int) for pixel sizes,
+/// ScaleLength(float) for font and line sizes. 96 dpi is scale 1.
 /// </summary>
-internal static class BC
+internal static class DpiScaling
 {
     private static float? _scale;
 
@@ -31,12 +31,12 @@ internal static class BC
         }
     }
 
-    public static int A(int value)
+    public static int ScalePixels(int value)
     {
         return (int)Math.Round(value * Scale);
     }
 
-    public static float a(float value)
+    public static float ScaleLength(float value)
     {
         return value * Scale;
     }

@@ -6,21 +6,21 @@ using System.Windows.Forms;
 namespace B;
 
 /// <summary>
-/// Screen helpers for the popups: A() is the working area of the primary screen, a(x, y) the DPI
-/// scale (1 = 96 dpi) of the monitor holding a screen point.
+/// Screen helpers for the popups: PrimaryWorkingArea() is the working area of the primary screen,
+/// DpiScaleAt(x, y) the DPI scale (1 = 96 dpi) of the monitor holding a screen point.
 /// </summary>
-internal static class BA
+internal static class PopupScreen
 {
     private const int MonitorDefaultToNearest = 2;
 
     private const int MdtEffectiveDpi = 0;
 
-    public static Rectangle A()
+    public static Rectangle PrimaryWorkingArea()
     {
         return Screen.PrimaryScreen?.WorkingArea ?? Rectangle.Empty;
     }
 
-    public static float a(int x, int y)
+    public static float DpiScaleAt(int x, int y)
     {
         try
         {
@@ -34,7 +34,7 @@ internal static class BA
         {
             // shcore.dll is missing before Windows 8.1; the system DPI is used instead.
         }
-        return BC.a(1f);
+        return DpiScaling.ScaleLength(1f);
     }
 
     [StructLayout(LayoutKind.Sequential)]
