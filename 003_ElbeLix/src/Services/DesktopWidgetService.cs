@@ -1,8 +1,8 @@
 using System.Diagnostics;
 using System.Drawing;
-using B;
 using Common.Helpers;
 using Common.UI.Events;
+using ElbeLix.Popups;
 using ElbeLix.Services.GameLogin;
 using Serilog;
 

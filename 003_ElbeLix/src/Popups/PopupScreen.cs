@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-namespace B;
+namespace ElbeLix.Popups;
 
 /// <summary>
 /// Screen helpers for the popups: PrimaryWorkingArea() is the working area of the primary screen,

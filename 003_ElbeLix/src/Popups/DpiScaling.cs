@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace B;
+namespace ElbeLix.Popups;
 
 /// <summary>
 /// DPI scaling of popup sizes by the system DPI: ScalePixels(int) for pixel sizes,

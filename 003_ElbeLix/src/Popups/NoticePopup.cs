@@ -5,7 +5,7 @@ using System.Drawing.Text;
 using System.Windows.Forms;
 using Serilog;
 
-namespace B;
+namespace ElbeLix.Popups;
 
 /// <summary>
 /// Borderless popup with a title, a wrapping message, one or two buttons and a close cross. Every

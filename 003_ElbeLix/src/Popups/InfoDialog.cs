@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-namespace B;
+namespace ElbeLix.Popups;
 
 /// <summary>
 /// Draggable dialog with a shadow, a white header and a grey body holding one or two buttons. Sizes
