@@ -4,8 +4,9 @@ using ElbeLix.Services.DisplayDriver;
 namespace ElbeLix;
 
 /// <summary>
-/// The App's link to the background controller a.ax: one controller per process, started with A
-/// then a, given later launches through B, and shut down with h then j.
+/// The App's link to the background controller a.ax: one controller per process, started with
+/// Initialize then Launch, given later launches through HandleSecondLaunch, and shut down with
+/// Shutdown then FinishShutdown.
 /// </summary>
 public partial class App
 {
@@ -14,24 +15,24 @@ public partial class App
     partial void StartController(ServerArgs args)
     {
         _controller = new a.ax(_startTimestamp);
-        _controller.A(args);
-        // A duplicate instance has already exited inside A.
+        _controller.Initialize(args);
+        // A duplicate instance has already exited inside Initialize.
         if (IsTerminating)
         {
             return;
         }
-        _controller.a(args);
+        _controller.Launch(args);
         GetService<DisplayDriverWatchService>().Start();
     }
 
     partial void OnSecondLaunch(ServerArgs args)
     {
-        _controller?.B(args);
+        _controller?.HandleSecondLaunch(args);
     }
 
     partial void RunShutdownSteps()
     {
-        _controller?.h();
-        _controller?.j();
+        _controller?.Shutdown();
+        _controller?.FinishShutdown();
     }
 }

@@ -55,10 +55,10 @@ using App = ElbeLix.App;
 using NetworkHelper = ElbeLix.Utils.NetworkHelper;
 
 /// <summary>
-/// Background-service controller. It drives startup (A, then a), second-launch handling (B),
-/// shutdown (h, then j), wallpaper restore and retry, usage and playback reporting, and event-bus
-/// handlers. It is also the Sentry exception processor, so every captured exception marks the last
-/// run as crashed.
+/// Background-service controller. It drives startup (Initialize, then Launch), second-launch
+/// handling (HandleSecondLaunch), shutdown (Shutdown, then FinishShutdown), wallpaper restore and
+/// retry, usage and playback reporting, and event-bus handlers. It is also the Sentry exception
+/// processor, so every captured exception marks the last run as crashed.
 /// </summary>
 internal class ax : ISentryEventExceptionProcessor
 {
@@ -141,7 +141,7 @@ internal class ax : ISentryEventExceptionProcessor
     /// check is still captured. A duplicate instance returns here, before launch tracking and
     /// service initialisation.
     /// </summary>
-    public void A(ServerArgs args)
+    public void Initialize(ServerArgs args)
     {
         if (RuntimeUtils.IsDevelopment())
         {
@@ -397,7 +397,7 @@ internal class ax : ISentryEventExceptionProcessor
     /// Second startup stage. The wallpaper is restored first unless the launch is a deep link to a
     /// specific target, so the deep link is not overridden by the restored wallpaper.
     /// </summary>
-    public void a(ServerArgs args)
+    public void Launch(ServerArgs args)
     {
         ApplyTencentRegistrySettings();
         var deepLink = args.DeepLink;
@@ -771,7 +771,7 @@ internal class ax : ISentryEventExceptionProcessor
     /// Handles a second launch forwarded to the running instance: deep link first, then the UI
     /// process.
     /// </summary>
-    public void B(ServerArgs args)
+    public void HandleSecondLaunch(ServerArgs args)
     {
         var deepLink = args.DeepLink;
         if (UriHelper.IsDeeplink(deepLink))
@@ -789,7 +789,7 @@ internal class ax : ISentryEventExceptionProcessor
     /// before the player, RPC and watcher services stop, and the single-instance cleanup comes
     /// last.
     /// </summary>
-    public void h()
+    public void Shutdown()
     {
         Log.Information(wr.agv.BL());
         ReportAppExit();
@@ -918,7 +918,7 @@ internal class ax : ISentryEventExceptionProcessor
     /// Last shutdown step. The 2000 ms sleep after Flush gives the reporter time to send before the
     /// logger is closed.
     /// </summary>
-    public void j()
+    public void FinishShutdown()
     {
         App.GetService<SysTrayService>().CloseTrayIcon();
         App.GetService<SensorsReporter>().Flush();
@@ -1437,7 +1437,7 @@ internal class ax : ISentryEventExceptionProcessor
         }
     }
 
-    public static void p()
+    public static void InitializeLogger()
     {
         LogHelper.InitLogger(wr.agv.bQ());
     }

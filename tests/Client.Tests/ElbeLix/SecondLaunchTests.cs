@@ -86,11 +86,12 @@ public class SecondLaunchTests
             if (ElbeLixApp.Current == null) _ = new ElbeLixApp(0, null, () => { });
         }
         var deepLink = UiProcessStandIn.Started.NextDeepLink();
-        // App.Start creates the controller and runs its Windows-only start stages (A, a) before it
-        // keeps it; here the controller's handler for a later launch (B) is called with the command
-        // line parsed as App.OnInstanceInvoked parses it.
+        // App.Start creates the controller and runs its Windows-only start stages (Initialize,
+        // Launch) before it keeps it; here the controller's handler for a later launch
+        // (HandleSecondLaunch) is called with the command line parsed as App.OnInstanceInvoked
+        // parses it.
         var link = Hidden("Resources.StringTable", "StringAt496") + "wallpaper/" + Guid.NewGuid().ToString("N");
-        new global::a.ax(0).B(ServerArgs.FromCmdArgs(CmdArgs.Parse(["--" + Hidden("la.pa", "cE") + "=" + link])));
+        new global::a.ax(0).HandleSecondLaunch(ServerArgs.FromCmdArgs(CmdArgs.Parse(["--" + Hidden("la.pa", "cE") + "=" + link])));
 
         Assert.Equal(link, await deepLink.WaitAsync(TimeSpan.FromSeconds(10)));
     }
