@@ -4,17 +4,17 @@ using ElbeLix.Services.DisplayDriver;
 namespace ElbeLix;
 
 /// <summary>
-/// The App's link to the background controller a.ax: one controller per process, started with
-/// Initialize then Launch, given later launches through HandleSecondLaunch, and shut down with
-/// Shutdown then FinishShutdown.
+/// The App's link to the BackgroundController: one controller per process, started with Initialize
+/// then Launch, given later launches through HandleSecondLaunch, and shut down with Shutdown then
+/// FinishShutdown.
 /// </summary>
 public partial class App
 {
-    private a.ax? _controller;
+    private BackgroundController? _controller;
 
     partial void StartController(ServerArgs args)
     {
-        _controller = new a.ax(_startTimestamp);
+        _controller = new BackgroundController(_startTimestamp);
         _controller.Initialize(args);
         // A duplicate instance has already exited inside Initialize.
         if (IsTerminating)

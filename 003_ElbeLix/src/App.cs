@@ -13,8 +13,8 @@ namespace ElbeLix;
 /// The server process's application object: the service container the files call through
 /// GetService, the UI-thread dispatcher (the WinForms message loop that Program runs) and the
 /// single instance that receives a later launch's command line. It creates one background
-/// controller (a.ax) and drives it: Initialize then Launch at start, HandleSecondLaunch on a second
-/// launch, Shutdown then FinishShutdown at exit.
+/// controller (BackgroundController) and drives it: Initialize then Launch at start,
+/// HandleSecondLaunch on a second launch, Shutdown then FinishShutdown at exit.
 /// </summary>
 public partial class App : ISingleInstance
 {
@@ -65,7 +65,7 @@ public partial class App : ISingleInstance
     /// <summary>
     /// A later launch's command line, handed over by SingleInstance off the UI thread. A restart
     /// request makes this instance exit so the new one takes over; anything else goes to
-    /// ax.HandleSecondLaunch.
+    /// BackgroundController.HandleSecondLaunch.
     /// </summary>
     public void OnInstanceInvoked(string[] args)
     {

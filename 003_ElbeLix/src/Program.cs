@@ -8,15 +8,16 @@ namespace ElbeLix;
 internal static class Program
 {
     /// <summary>
-    /// The server process: logging first (ax.InitializeLogger), then the command line as
-    /// ServerArgs, the App with the UI thread's WinForms context, the controller's start stages, and
-    /// the message loop. The loop ends through App.ExitApplication, after the shutdown steps.
+    /// The server process: logging first (BackgroundController.InitializeLogger), then the command
+    /// line as ServerArgs, the App with the UI thread's WinForms context, the controller's start
+    /// stages, and the message loop. The loop ends through App.ExitApplication, after the shutdown
+    /// steps.
     /// </summary>
     [STAThread]
     private static void Main(string[] args)
     {
         var startTimestamp = TimeUtils.TimeStamp();
-        a.ax.InitializeLogger();
+        BackgroundController.InitializeLogger();
         var serverArgs = ServerArgs.FromCmdArgs(CmdArgs.Parse(args));
         Application.SetHighDpiMode(HighDpiMode.PerMonitorV2);
         Application.EnableVisualStyles();

@@ -6,7 +6,7 @@ namespace Args;
 internal static class Args
 {
     /// <summary>
-    /// The UI process's RPC pipe; the same name ax connects the UI on.
+    /// The UI process's RPC pipe; the same name BackgroundController connects the UI on.
     /// </summary>
     public static string ServerPipeName => wr.agv.kI();
 }

@@ -8,7 +8,7 @@ internal static class RpcConstants
     public const string EventKVRofScene = Common.Constants.RpcDDEnginePlayerName;
 
     /// <summary>
-    /// The UI process's pipe; the same name ax connects the UI on.
+    /// The UI process's pipe; the same name BackgroundController connects the UI on.
     /// </summary>
     public static string SERVICE_UNIQUE_ID_UI => wr.agv.kI();
 }

@@ -24,8 +24,8 @@ public class PingListener
 }
 
 /// <summary>
-/// The common RPC service (the second server ax starts) answering a client from Common's
-/// RpcClientPool over its named pipe.
+/// The common RPC service (the second server BackgroundController starts) answering a client from
+/// Common's RpcClientPool over its named pipe.
 /// </summary>
 [Collection("ElbeLix")]
 public class CommonRpcTests

@@ -29,7 +29,8 @@ public class LogicSettingsTests
     }
 
     /// <summary>
-    /// The start's sync (ax) fetches the groups the push card timer and the share clip read.
+    /// The start's sync (BackgroundController) fetches the groups the push card timer and the share
+    /// clip read.
     /// </summary>
     [Fact]
     public async Task StartSyncFetchesThePushAndShareGroups()
@@ -40,7 +41,7 @@ public class LogicSettingsTests
             : LocalHttpServer.Text(404, "{}");
 
         // The continuation (OnSettingsSynced) applies the settings to the Windows shell and registry.
-        await new global::a.ax(0).SyncSettingsAsync().ContinueWith(_ => { });
+        await new global::ElbeLix.BackgroundController(0).SyncSettingsAsync().ContinueWith(_ => { });
 
         var service = ElbeLixApp.GetService<LogicSettingService>();
         Assert.Equal(45, service.GetInt(LogicSettings.Group.WALLPAPER_PUSH, LogicSettings.Key.TIME_INTERVAL));

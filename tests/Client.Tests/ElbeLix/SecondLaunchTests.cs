@@ -91,7 +91,7 @@ public class SecondLaunchTests
         // (HandleSecondLaunch) is called with the command line parsed as App.OnInstanceInvoked
         // parses it.
         var link = Hidden("Resources.StringTable", "StringAt496") + "wallpaper/" + Guid.NewGuid().ToString("N");
-        new global::a.ax(0).HandleSecondLaunch(ServerArgs.FromCmdArgs(CmdArgs.Parse(["--" + Hidden("la.pa", "cE") + "=" + link])));
+        new global::ElbeLix.BackgroundController(0).HandleSecondLaunch(ServerArgs.FromCmdArgs(CmdArgs.Parse(["--" + Hidden("la.pa", "cE") + "=" + link])));
 
         Assert.Equal(link, await deepLink.WaitAsync(TimeSpan.FromSeconds(10)));
     }

@@ -63,8 +63,8 @@ public class ShareClipTests
     }
 
     /// <summary>
-    /// A share request that cannot start reports its failure on the bus, where ax hides the
-    /// recording pop-up and shows the failure.
+    /// A share request that cannot start reports its failure on the bus, where BackgroundController
+    /// hides the recording pop-up and shows the failure.
     /// </summary>
     [Fact]
     public async Task AFailedShareRecordPostsItsFailureState()

@@ -10,9 +10,9 @@ using ElbeLixApp = global::ElbeLix.App;
 namespace Client.Tests.ElbeLix;
 
 /// <summary>
-/// The wallpaper RPC server, served as ax serves it, answering a client from Common's
-/// RpcClientPool over its named pipe; 010's WallpaperService is the real one, the displays and the
-/// desktop-attached window are stand-ins (WallpaperHostStandIn.cs).
+/// The wallpaper RPC server, served as BackgroundController serves it, answering a client from
+/// Common's RpcClientPool over its named pipe; 010's WallpaperService is the real one, the displays
+/// and the desktop-attached window are stand-ins (WallpaperHostStandIn.cs).
 /// </summary>
 [Collection("ElbeLix")]
 public class WallpaperRpcTests

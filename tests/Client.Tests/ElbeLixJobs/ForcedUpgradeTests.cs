@@ -23,8 +23,9 @@ public class ForcedUpgradeTests
             .GetField(name, BindingFlags.Public | BindingFlags.Static)!.GetRawConstantValue()!;
 
     /// <summary>
-    /// The forced check at every start (ax) clears the updater copies of earlier upgrades, not the
-    /// log folder the server writes to, and then asks the server for the upgrade (none due here).
+    /// The forced check at every start (BackgroundController) clears the updater copies of earlier
+    /// upgrades, not the log folder the server writes to, and then asks the server for the upgrade
+    /// (none due here).
     /// </summary>
     [Fact]
     public async Task ForcedCheckClearsEarlierUpdaterCopiesAndKeepsTheLogs()

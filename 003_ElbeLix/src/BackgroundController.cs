@@ -24,7 +24,6 @@ using Common.UI.Services;
 using Common.UI.SingleInstance;
 using Common.UI.Utils;
 using Common.Utils;
-using ElbeLix;
 using ElbeLix.Net;
 using ElbeLix.Net.Push;
 using ElbeLix.Popups;
@@ -49,9 +48,8 @@ using WallpaperRender.MsgWindows;
 using WallpaperRender.Services;
 using WallpaperRender.Wallpapers;
 
-namespace a;
+namespace ElbeLix;
 
-using App = ElbeLix.App;
 using NetworkHelper = ElbeLix.Utils.NetworkHelper;
 
 /// <summary>
@@ -60,7 +58,7 @@ using NetworkHelper = ElbeLix.Utils.NetworkHelper;
 /// retry, usage and playback reporting, and event-bus handlers. It is also the Sentry exception
 /// processor, so every captured exception marks the last run as crashed.
 /// </summary>
-internal class ax : ISentryEventExceptionProcessor
+internal class BackgroundController : ISentryEventExceptionProcessor
 {
 
     private long launchTimestamp;
@@ -131,7 +129,7 @@ internal class ax : ISentryEventExceptionProcessor
     /// </summary>
     private System.Threading.Timer? restoreRetryTimer;
 
-    public ax(long startTimestamp)
+    public BackgroundController(long startTimestamp)
     {
         processStartTimestamp = startTimestamp;
     }
