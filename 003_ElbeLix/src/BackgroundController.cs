@@ -1171,7 +1171,7 @@ internal class BackgroundController : ISentryEventExceptionProcessor
     public void OnEvent(DesktopWidgetVisibleNotifyBackendEvent e)
     {
         Log.Information(wr.agv.bd(), e.Visible);
-        App.GetService<DesktopWidgetService>().A();
+        App.GetService<DesktopWidgetService>().CloseBubbleOnUiThread();
     }
 
     public void OnEvent(ShareRecordStateChangedEvent e)

@@ -32,7 +32,7 @@ public class DesktopWidgetService
     /// <summary>
     /// Closes the current bubble (the UI asked for it).
     /// </summary>
-    public void A()
+    public void CloseBubbleOnUiThread()
     {
         App.Current.RunInUIThread(() => CloseBubble());
     }
