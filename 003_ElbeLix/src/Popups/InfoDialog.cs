@@ -253,7 +253,7 @@ internal class InfoDialog : LayeredPopupForm
         // here.
         var lineWidth = Math.Max(Scale(HtClient), 1);
         var bitmap = PopupBitmaps.CreateShadowedBitmap(new Size(width, height), CornerRadius, shadowSize, 36, Scale(ShadowOffset), HeaderColor, (g, r) => DrawContent(g, r, lineWidth), shadowSize);
-        ShowBitmap(bitmap, 255);
+        ShowBitmap(bitmap, FullOpacity);
     }
 
     private void DrawContent(Graphics graphics, Rectangle bounds, int lineWidth)
