@@ -100,8 +100,8 @@ namespace ElbeLix.Services
                         var start = TimeUtils.FromTimeStampInS(upload.StartTime);
                         var end = TimeUtils.FromTimeStampInS(upload.EndTime);
                         await App.GetService<TraceReportService>().UploadUserLogsAsync(upload.UserId, start, end, upload.Token, upload.Url);
-                        App.GetService<EventBusService>().PostEvent(pushData);
                     }
+                    App.GetService<EventBusService>().PostEvent(pushData);
                 });
             }
         }

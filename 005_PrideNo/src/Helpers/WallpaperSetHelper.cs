@@ -131,7 +131,7 @@ public static class WallpaperSetHelper
             extArgs[SetWallpaperExt.EXT_IS_RETRY] = true;
             Log.Error("Wait 2s to retry {0}", ErrorCode.EngineRenderError);
             result = await DoSetNormalWallpaperAsync(id, format, filePath, preview, extArgs, fromEditor);
-            Log.Error("Retry result is {0}", result.ErrorType);
+            Log.Error("Retry result is {0}", result?.ErrorType);
         }
 
         return result;
@@ -690,11 +690,11 @@ public static class WallpaperSetHelper
             }
             else if (status == AutoStartBannedStatus.ServiceAndTaskmgnBanned)
             {
-                truthUrl = GeneralConst.AutoStartBannedStatusRegisterBannedHelpUrl;
+                truthUrl = GeneralConst.AutoStartBannedStatusTaskMgnHelpUrl;
             }
             else if (status == AutoStartBannedStatus.RegistryBanned)
             {
-                truthUrl = GeneralConst.AutoStartBannedStatusTaskMgnHelpUrl;
+                truthUrl = GeneralConst.AutoStartBannedStatusRegisterBannedHelpUrl;
             }
 
             // The status-specific key is looked up in the cloud config. If no URL is configured

@@ -9,44 +9,44 @@ namespace Common.Services;
 public class UserInfoReaderImpl : IUserInfoReader
 {
     /// <summary>
-    /// Stays null if Refresh failed, in which case every getter except GetMeUserInfo throws
-    /// NullReferenceException.
+    /// Stays null if Refresh failed, in which case the getters give the values of an empty user
+    /// file and GetMeUserInfo gives null.
     /// </summary>
     private IUserInfoSettings _userInfoResult;
 
     public string GetPhoneNumber()
     {
-        return _userInfoResult.PhoneNumber;
+        return _userInfoResult?.PhoneNumber;
     }
 
     public bool IsVip()
     {
-        return _userInfoResult.IsVip;
+        return _userInfoResult?.IsVip ?? false;
     }
 
     public DateTime GetFirstOrderTime()
     {
-        return _userInfoResult.FirstOrderTime;
+        return _userInfoResult?.FirstOrderTime ?? default;
     }
 
     public DateTime GetLastOrderTime()
     {
-        return _userInfoResult.LastOrderTime;
+        return _userInfoResult?.LastOrderTime ?? default;
     }
 
     public int CumulativePayment()
     {
-        return _userInfoResult.CumulativePayment;
+        return _userInfoResult?.CumulativePayment ?? 0;
     }
 
     public int CumulativeOrder()
     {
-        return _userInfoResult.CumulativeOrder;
+        return _userInfoResult?.CumulativeOrder ?? 0;
     }
 
     public bool IsCreator()
     {
-        return _userInfoResult.VerifiedAuthor;
+        return _userInfoResult?.VerifiedAuthor ?? false;
     }
 
     public MeUserInfoResp GetMeUserInfo()

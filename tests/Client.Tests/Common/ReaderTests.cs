@@ -58,6 +58,12 @@ public class ReaderTests
         Assert.Equal(128, reader.CumulativePayment());
         Assert.Equal(new DateTime(2024, 5, 1, 8, 0, 0), reader.GetFirstOrderTime());
         Assert.Equal(("neo", 4), (me.Nickname, me.Wallpapers));
+
+        // A user file that does not parse reads as an empty one.
+        File.WriteAllText(ConfigFile(global::Common.Helpers.C.UserInfoJson), "{\"IsVip\":");
+        var unreadable = new UserInfoReaderImpl();
+        Assert.False(unreadable.IsVip());
+        Assert.Null(unreadable.GetMeUserInfo());
     }
 
     [Fact]

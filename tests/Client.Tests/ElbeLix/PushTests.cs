@@ -132,6 +132,26 @@ public class PushTests
         Assert.Equal(global::ElbeLix.UiConsts.DeepLinkSettings, await deepLink.WaitAsync(TimeSpan.FromSeconds(10)));
     }
 
+    public class ErrorPushListener
+    {
+        public readonly TaskCompletionSource<ErrorPushData> Received = new(TaskCreationOptions.RunContinuationsAsynchronously);
+
+        public void OnEvent(ErrorPushData e) => Received.TrySetResult(e);
+    }
+
+    [Fact]
+    public async Task ErrorPushIsPostedToTheEventBus()
+    {
+        EnsureApp();
+        var listener = new ErrorPushListener();
+        ElbeLixApp.GetService<EventBusService>().Register(listener);
+
+        await RunPushAsync("{\"op\":\"error\",\"data\":{\"errcode\":true,\"errmsg\":\"bad token\"}}",
+            messages => messages.Count >= 1, () => listener.Received.Task.IsCompleted);
+
+        Assert.Equal("bad token", (await listener.Received.Task.WaitAsync(TimeSpan.FromSeconds(10))).ErrMsg);
+    }
+
     [Fact]
     public void OperationPushBecomesTheCardTextJalvoRoReads()
     {

@@ -59,7 +59,8 @@ internal static class WallpaperHostStandIn
 }
 
 /// <summary>
-/// One primary 1920x1080 display, no changes (in both containers, in place of 010's DisplayService).
+/// One primary 1920x1080 display (in both containers, in place of 010's DisplayService); a test can
+/// report a display change, as Windows does through DisplayService.
 /// </summary>
 internal sealed class DisplayStandIn : IDisplayService
 {
@@ -69,10 +70,11 @@ internal sealed class DisplayStandIn : IDisplayService
     };
     public IDisplayMonitor PrimaryDisplayMonitor => DisplayMonitors[0];
     public Rectangle VirtualScreenBounds => DisplayMonitors[0].Bounds;
-#pragma warning disable CS0067
     public event EventHandler<DisplayChangedArgs> DisplayUpdated;
+#pragma warning disable CS0067
     public event EventHandler TaskbarUpdated;
 #pragma warning restore CS0067
+    public void Change(DisplayChangedReason reason) => DisplayUpdated?.Invoke(this, new DisplayChangedArgs(reason));
     public bool IsMultiScreen() => false;
     public IDisplayMonitor GetDisplayMonitorFromPoint(Point point) => PrimaryDisplayMonitor;
     public int GetWindowWidth() => 1920;

@@ -1,4 +1,5 @@
 using global::Common.Consts;
+using global::Common.Models;
 using global::Common.Rpc;
 using global::Common.Rpc.Interfaces;
 using global::ElbeLix.Rpc;
@@ -96,6 +97,54 @@ public class WallpaperRpcTests
         {
             host.WallpaperError -= onError;
             File.Delete(file);
+        }
+    }
+
+    /// <summary>
+    /// A change that throws before its window is made (a model without its wallpaper's
+    /// information, so the stored-key lookup fails) is reported as failed, not as done.
+    /// </summary>
+    [Fact]
+    public async Task AChangeThatThrowsIsReportedAsFailed()
+    {
+        EnsureApp();
+        var file = Path.GetTempFileName();
+        try
+        {
+            var result = await ElbeLixApp.GetService<IWallpaperService>().SetWallpaperAsync(new WallpaperModel { FilePath = file }, null);
+
+            Assert.Equal((int)ErrorCode.WallpaperException, result);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    /// <summary>
+    /// A display change at run time (a monitor removed) closes the open wallpapers so they can be
+    /// put back on the displays that are left.
+    /// </summary>
+    [Fact]
+    public async Task ADisplayChangeClosesTheOpenWallpapers()
+    {
+        EnsureApp();
+        var host = ElbeLixApp.GetService<IWallpaperService>();
+        var window = new WallpaperWindowStandIn(new WallpaperModel(new WallpaperInfoModel { Id = "w-display", Type = WallpaperType.video }))
+        {
+            Screen = new global::Common.Display.DisplayMonitor("DISPLAY2") { Bounds = new System.Drawing.Rectangle(1920, 0, 1920, 1080) }
+        };
+        host.Wallpapers.Add(window);
+        try
+        {
+            ((DisplayStandIn)ElbeLixApp.GetService<global::Common.Interface.IDisplayService>()).Change(DisplayChangedReason.AddOrRemove);
+
+            for (var i = 0; i < 50 && !window.Terminated; i++) await Task.Delay(100);
+            Assert.True(window.Terminated);
+        }
+        finally
+        {
+            host.Wallpapers.Remove(window);
         }
     }
 }

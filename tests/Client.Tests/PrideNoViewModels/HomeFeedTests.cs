@@ -85,6 +85,19 @@ public class HomeFeedTests
     }
 
     [Fact]
+    public void A_category_with_an_unclosed_guide_shows_its_guide_button()
+    {
+        var behavior = UiApp.GetService<IUserBehaviorReader, UserBehaviorProvider>();
+        behavior.HasClosedWallpaperMouseGuide = false;
+        var guideCategory = UiApp.GetService<LogicSettingService>().GetString(
+            global::Resources.StringTable.CachedString2125(), global::Resources.StringTable.CachedString2306());
+
+        var feed = new SuggestionViewModel(new WallpaperCategoryItemViewModel(new() { CategoryId = guideCategory, CategoryName = "Mouse" }));
+
+        Assert.True(feed.ShowCatetoryGuideBtn);
+    }
+
+    [Fact]
     public async Task Feed_pages_through_the_categorys_recommendations()
     {
         Answers.Set(("/WallpaperRecommendations", request =>

@@ -112,7 +112,6 @@ public partial class SuggestionViewModel : ObservableObject
 
         ShowGuideBtn = !App.GetService<IUserBehaviorReader, UserBehaviorProvider>().HasClosedWallpaperGuide;
         ShowQualityGuideBtn = !App.GetService<IUserBehaviorReader, UserBehaviorProvider>().HasClosedQualityGuide;
-        UpdateShowCategoryGuideBtn();
         // Only the first category whose configured id matches picks a guide key and text. Other
         // categories keep a null key.
         if (CategoryId == App.GetService<LogicSettingService>().GetString(StringTable.CachedString2125(), StringTable.CachedString2306()))
@@ -163,6 +162,7 @@ public partial class SuggestionViewModel : ObservableObject
             _currentGuideKey = StringTable.CachedString1665();
             ShowGuideAsync(false);
         }
+        UpdateShowCategoryGuideBtn();
     }
 
 

@@ -169,8 +169,9 @@ namespace PrideNo.Gui.ViewModels
             }
             catch (Exception e)
             {
-                // Any other exception type is dropped silently, with no analytics and no client
-                // error post.
+                // Any other exception type is dropped with no analytics and no client error post;
+                // the busy flag is still cleared so the user can click apply again.
+                DownloadingOrExtracting = false;
                 if (e is ApplyException applyException) 
                 {
                     // The detail is the error code name, and both the error event and the general

@@ -288,6 +288,7 @@ public partial class WallpaperDetailViewModel
             // Only `ApplyException` is tracked as `DecompressionFail`. Any other exception is
             // swallowed here, and the method goes on to the report check with whatever
             // `applyResult` holds.
+            DownloadingOrExtracting = false;
             if (e is ApplyException applyException)
             {
                 dataMap[SensorsEvents.Reason] = applyException.ApplyResult?.ErrorType.ToString();

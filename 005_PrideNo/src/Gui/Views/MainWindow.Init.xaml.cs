@@ -95,7 +95,7 @@ public sealed partial class MainWindow : Window
             // only goes back when that page reports it cannot.
             if (AbkframeNav.Content is IPageBack pageBack && pageBack.CanGoBack())
                 pageBack.GoBack();
-            else
+            else if (AbkframeNav.CanGoBack)
                 AbkframeNav.GoBack();
         }, () => AbkframeNav.Content is Page);
 
@@ -211,12 +211,14 @@ public sealed partial class MainWindow : Window
 
     /// <summary>
     /// The handler is async void, so by the time the confirmation dialog returns the Closing event
-    /// has already finished; the window is closed by the explicit Close call, not by the event.
+    /// has already finished: the first Closing is cancelled and the window is closed by the explicit
+    /// Close call, whose Closing (_forceClose set) passes through.
     /// </summary>
     private async void AppWindow_Closing(AppWindow sender, ClosingEventArgs args)
     {
         if (_forceClose)
-            args.Cancel = true;
+            return;
+        args.Cancel = true;
 
         // The unsaved-changes check is made only for a logged-in user; otherwise resources are
         // released and the window closes straight away.
@@ -225,7 +227,7 @@ public sealed partial class MainWindow : Window
         {
             if (await CloseForceConfirm())
             {
-                _forceClose = false;
+                _forceClose = true;
 
                 // Resources are released before Close so the clipboard monitor and event
                 // subscriptions do not outlive the window.
@@ -235,7 +237,7 @@ public sealed partial class MainWindow : Window
         }
         else
         {
-            _forceClose = false;
+            _forceClose = true;
 
             DisposeResources();
             Close();

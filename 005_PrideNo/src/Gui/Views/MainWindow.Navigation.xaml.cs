@@ -282,13 +282,13 @@ namespace PrideNo.Gui.Views
         }
 
         /// <summary>
-        /// If the first back-stack entry is the MinePage with the same subpage, this goes back
+        /// If the newest back-stack entry is the MinePage with the same subpage, this goes back
         /// instead of pushing a duplicate. Parameter is an object compared with a string, so the
         /// comparison is by reference, not by value.
         /// </summary>
         public void GotoMinePage(string? subpage = null)
         {
-            var last = AbkframeNav.BackStack.FirstOrDefault();
+            var last = AbkframeNav.BackStack.LastOrDefault();
 
             if (last is not null && last.SourcePageType == typeof(MinePage) && last.Parameter == subpage)
             {
@@ -466,11 +466,11 @@ namespace PrideNo.Gui.Views
 
                              // The dialog has to be built and shown on the UI thread. The
                              // completion source carries its 0 or 1 result back to this callback.
-                             await DispatcherQueue.EnqueueAsync(() => { tcs.SetResult(Run(GetCustomWindow()!.Content.XamlRoot)); });
+                             await DispatcherQueue.EnqueueAsync(async () => { tcs.SetResult(await Run(GetCustomWindow()!.Content.XamlRoot)); });
 
                              return await tcs.Task;
 
-                             int Run(XamlRoot r)
+                             async Task<int> Run(XamlRoot r)
                              {
                                  Log.Information(UiAssets.UI_0138);
 
@@ -492,10 +492,10 @@ namespace PrideNo.Gui.Views
 
                                  x.XamlRoot.Changed += wdc.XamlRoot_Changed;
 
-                                 // Blocks until the dialog closes. The size is then frozen and
+                                 // Waits until the dialog closes. The size is then frozen and
                                  // every control disabled, so the dialog cannot be used again
                                  // while it is being torn down.
-                                 var result = x.ShowAsync().GetAwaiter().GetResult();
+                                 var result = await x.ShowAsync();
 
                                  x.Width = x.ActualWidth;
                                  x.Height = x.ActualHeight;
@@ -546,15 +546,13 @@ namespace PrideNo.Gui.Views
                         return;
                     }
 
-                    // File.Create truncates any existing file at p. When rl is set, the empty
-                    // stream is closed before HandlePluginFile reads the same path. Otherwise the
-                    // raw plugin body from the service is written into it.
-                    await using var stream = System.IO.File.Create(p);
+                    // When rl is set, HandlePluginFile reads the picked file as it is. Otherwise
+                    // File.Create truncates any existing file at p and the raw plugin body from the
+                    // service is written into it.
+                    await using var stream = rl ? null : System.IO.File.Create(p);
 
                     if (rl)
                     {
-                        stream.Close();
-
                         await HandlePluginFile(p!);
 
                         return;
@@ -760,6 +758,8 @@ namespace PrideNo.Gui.Views
                 };
 
                 PluginManager.Instance.CurrentPluginUpgradeInformation = e;
+
+                _ = dialog.ShowAsync();
             });
         }
 

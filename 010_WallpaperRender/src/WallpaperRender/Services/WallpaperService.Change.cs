@@ -318,6 +318,7 @@ namespace WallpaperRender.Services
                 catch (Exception e)
                 {
                     Log.Error(e, "变更壁纸最外层异常");
+                    hResult = (int)ErrorCode.WallpaperException;
                 }
             }
             finally

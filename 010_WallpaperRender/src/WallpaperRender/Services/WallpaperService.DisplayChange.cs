@@ -58,9 +58,8 @@ namespace WallpaperRender.Services
                 // selected display and is saved.
                 _userSettingService.Settings.SelectedDisplay = (monitors.Find(IsSelectedDisplay) ?? _displayService.PrimaryDisplayMonitor) as Common.Display.DisplayMonitor;
                 _userSettingService.Save<ISettingsModel>();
-                // Restore runs only for FromInit, so other reasons only update the display device.
-                if (reason == DisplayChangedReason.FromInit)
-                    await StartRestoreWallapersAsync(reason, reasonText);
+                // Restore runs for every reason; it closes and records by the reason itself.
+                await StartRestoreWallapersAsync(reason, reasonText);
                 UpdateDisplayDevice();
             }
             catch (Exception ex)
