@@ -48,7 +48,8 @@ public class ReaderTests
     [Fact]
     public void UserInfoReaderReadsTheUserFile()
     {
-        File.WriteAllText(ConfigFile(global::Common.Helpers.C.UserInfoJson), "{\"IsVip\":true,\"Nickname\":\"neo\",\"VerifiedAuthor\":true,\"CumulativePayment\":128,\"Wallpapers\":4,\"FirstOrderTime\":\"2024-05-01T08:00:00\"}");
+        var userFile = "{\"IsVip\":true,\"Nickname\":\"neo\",\"VerifiedAuthor\":true,\"CumulativePayment\":128,\"Wallpapers\":4,\"FirstOrderTime\":\"2024-05-01T08:00:00\"}";
+        File.WriteAllText(ConfigFile(global::Common.Helpers.C.UserInfoJson), userFile);
 
         var reader = new UserInfoReaderImpl();
         var me = reader.GetMeUserInfo();
@@ -61,7 +62,15 @@ public class ReaderTests
 
         // A user file that does not parse reads as an empty one.
         File.WriteAllText(ConfigFile(global::Common.Helpers.C.UserInfoJson), "{\"IsVip\":");
-        var unreadable = new UserInfoReaderImpl();
+        UserInfoReaderImpl unreadable;
+        try
+        {
+            unreadable = new UserInfoReaderImpl();
+        }
+        finally
+        {
+            File.WriteAllText(ConfigFile(global::Common.Helpers.C.UserInfoJson), userFile);
+        }
         Assert.False(unreadable.IsVip());
         Assert.Null(unreadable.GetMeUserInfo());
     }

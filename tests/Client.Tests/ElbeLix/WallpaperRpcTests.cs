@@ -128,6 +128,9 @@ public class WallpaperRpcTests
     [Fact]
     public async Task ADisplayChangeClosesTheOpenWallpapers()
     {
+        // The error the change raises is handled by the server, which reads its environment settings: they must
+        // point at the local server first.
+        _ = ElbeLixServer.Instance;
         EnsureApp();
         var host = ElbeLixApp.GetService<IWallpaperService>();
         var window = new WallpaperWindowStandIn(new WallpaperModel(new WallpaperInfoModel { Id = "w-display", Type = WallpaperType.video }))
