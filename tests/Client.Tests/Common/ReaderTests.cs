@@ -48,8 +48,9 @@ public class ReaderTests
     [Fact]
     public void UserInfoReaderReadsTheUserFile()
     {
+        var path = ConfigFile(global::Common.Helpers.C.UserInfoJson);
         var userFile = "{\"IsVip\":true,\"Nickname\":\"neo\",\"VerifiedAuthor\":true,\"CumulativePayment\":128,\"Wallpapers\":4,\"FirstOrderTime\":\"2024-05-01T08:00:00\"}";
-        File.WriteAllText(ConfigFile(global::Common.Helpers.C.UserInfoJson), userFile);
+        File.WriteAllText(path, userFile);
 
         var reader = new UserInfoReaderImpl();
         var me = reader.GetMeUserInfo();
@@ -60,17 +61,10 @@ public class ReaderTests
         Assert.Equal(new DateTime(2024, 5, 1, 8, 0, 0), reader.GetFirstOrderTime());
         Assert.Equal(("neo", 4), (me.Nickname, me.Wallpapers));
 
-        // A user file that does not parse reads as an empty one.
-        File.WriteAllText(ConfigFile(global::Common.Helpers.C.UserInfoJson), "{\"IsVip\":");
-        UserInfoReaderImpl unreadable;
-        try
-        {
-            unreadable = new UserInfoReaderImpl();
-        }
-        finally
-        {
-            File.WriteAllText(ConfigFile(global::Common.Helpers.C.UserInfoJson), userFile);
-        }
+        // A user file that does not parse reads as an empty one (the file is put back for the tests after).
+        File.WriteAllText(path, "{\"IsVip\":");
+        var unreadable = new UserInfoReaderImpl();
+        File.WriteAllText(path, userFile);
         Assert.False(unreadable.IsVip());
         Assert.Null(unreadable.GetMeUserInfo());
     }

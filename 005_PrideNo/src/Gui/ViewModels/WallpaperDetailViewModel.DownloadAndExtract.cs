@@ -287,7 +287,7 @@ public partial class WallpaperDetailViewModel
         {
             // Only `ApplyException` is tracked as `DecompressionFail`. Any other exception is
             // swallowed here, and the method goes on to the report check with whatever
-            // `applyResult` holds.
+            // `applyResult` holds. The busy flag is cleared so the user can click apply again.
             DownloadingOrExtracting = false;
             if (e is ApplyException applyException)
             {
