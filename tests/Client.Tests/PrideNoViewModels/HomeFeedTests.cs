@@ -87,6 +87,8 @@ public class HomeFeedTests
     [Fact]
     public void A_category_with_an_unclosed_guide_shows_its_guide_button()
     {
+        // App's EngineClient is built on the server settings when first resolved: they must point at the local server first.
+        global::Client.Tests.PrideNo.PrideNoServer.Use();
         var behavior = UiApp.GetService<IUserBehaviorReader, UserBehaviorProvider>();
         behavior.HasClosedWallpaperMouseGuide = false;
         var guideCategory = UiApp.GetService<LogicSettingService>().GetString(
